@@ -1,0 +1,37 @@
+using Microsoft.Xna.Framework;
+using MelneTia.Objects;
+
+namespace MelneTia.Engine.Music.ScriptedEvents
+{
+    class GettingHitEvent : ScriptedEvent
+    {
+
+        public static int counter;
+
+        public GettingHitEvent(Hero hero, string eventName, int world, int act, string[] HarmonyID) : base(hero, eventName, world, act, HarmonyID, 1, 0)
+        {
+            counter = 0;
+        }
+
+        public static void HeroGotHurt()
+        {
+            counter = 300;
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            if (counter > 0)
+            {
+                counter--;
+            }
+
+            canBePlayed = (counter > 0);
+        }
+
+        public override void ResetScriptedEvent()
+        {
+            counter = 0;
+            base.ResetScriptedEvent();
+        }
+    }
+}

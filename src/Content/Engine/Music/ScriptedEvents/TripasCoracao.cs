@@ -1,0 +1,30 @@
+using Microsoft.Xna.Framework;
+using MelneTia.Objects;
+
+namespace MelneTia.Engine.Music.ScriptedEvents
+{
+    class TripasCoracao : ScriptedEvent
+    {
+        public static int counter;
+
+        public TripasCoracao(Hero hero, string eventName, int world, int act, string[] HarmonyID) : base(hero, eventName, world, act, HarmonyID, 1, 0)
+        {
+            counter = 0;
+        }
+
+        public static void Droppedheart()
+        {
+            counter = 300;
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            if (counter > 0)
+            {
+                counter--;
+            }
+
+            canBePlayed = (counter > 0);
+        }
+    }
+}

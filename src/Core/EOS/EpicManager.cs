@@ -1,0 +1,23 @@
+using MelneTia.Utils;
+
+namespace MelneTia
+{
+    class EpicManager
+    {
+        void Initialize()
+        {
+           
+        }
+
+        
+
+
+        public void Login()
+        {
+
+        }
+        
+
+
+    }
+}

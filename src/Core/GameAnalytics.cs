@@ -1,0 +1,15 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using MelneTia.Utils;
+namespace MelneTia
+{
+    class GameAnalytics
+    {
+        public static void Start()
+        {
+            return;
+        }
+
+    }
+}

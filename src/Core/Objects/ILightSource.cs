@@ -1,0 +1,10 @@
+using PenumbraLight;
+
+namespace MelneTia.Engine.Core.Objects
+{
+    interface ILightSource
+    {
+        Light GetLight();
+        void UpdateLight();
+    }
+}

@@ -1,0 +1,21 @@
+using MelneTia.Core;
+using MelneTia.Objects;
+using DumaLegend.Com.Codeminister.LuaNet;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+using MelneTia.Engine.Cutscene;
+using MelneTia.Objects.GameObjects;
+using MelneTia.Scenes;
+using Microsoft.Xna.Framework;
+using MelneTia.Engine.Core;
+
+namespace MelneTia.Engine.Core
+{
+    class AlienPorta : Object2D
+    {
+        public AlienPorta() :
+            base(Loader.LoadTexture("Objects/alienportaMeio", Loader.ContentGroup.LEVEL))
+        {
+        }
+    }
+}

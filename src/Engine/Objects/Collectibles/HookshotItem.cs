@@ -1,0 +1,79 @@
+using MelneTia.Core;
+using MelneTia.Engine.Core.Objects;
+using MelneTia.Save;
+using MelneTia.Scenes;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using PenumbraLight;
+
+namespace MelneTia.Objects.GameObjects
+{
+    class HookshotItem : Item, ILightSource
+    {
+        public Animation animation;
+        private Switch potInvisObtanable;
+        private PointLight light = new PointLight();
+        private Switch obtainable;
+
+        public HookshotItem(string globalSwitch, Vector2 position) : base(null, globalSwitch, position)
+        {
+            Texture2D hookshot = Loader.LoadTexture("Levels/6/hookshot", Loader.ContentGroup.LEVEL);
+            animation = new Animation(hookshot);
+
+            this.animation.AddAnimationC("idle", hookshot.Width, hookshot.Height, 1, 8, Animation.LoopType.InfiniteLoop);
+            this.animation.SetAnimation("idle", false);
+            this.glowColor = Color.LightBlue;
+            obtainable = (SwitchManager.local.GetSwitch("hookshotObtainable"));
+        }
+
+        public override void CalculateCollisionBounds()
+        {
+            collisionBounds = new Rectangle(Position.intX(), Position.intY(), 25, 30).CenterOnTopLeft();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            animation.Update();
+            base.Update(gameTime);
+            animation.alpha = this.alpha;
+            this.UpdateLight();
+        }
+
+        public override void OnCollide(Object2D otherObject)
+        {
+            if (obtainable.value)
+                base.OnCollide(otherObject);
+        }
+
+        public override void Draw(SpriteBatch spriteBatch)
+        {
+            base.Draw(spriteBatch);
+            animation.DrawCentered(spriteBatch, Position + drawOffset);
+        }
+
+        #region ILightSource
+        public PenumbraLight.Light GetLight()
+        {
+            light.Color = Color.LightBlue;
+            light.Intensity = 0.8f * alpha;
+            light.SetScale = (collisionBounds.Width + 12) * 2;
+            light.Enabled = true;
+            light.Position = new Vector2(collisionBounds.Center.X + drawOffset.X, collisionBounds.Center.Y + -drawOffset.Y);
+            light.ShadowType = Sandbox.Self.shadowtype;
+
+            return light;
+        }
+
+        public void UpdateLight()
+        {
+            if (!Sandbox.Self.EnableLighting)
+                return;
+
+            light.Intensity = 0.8f * alpha;
+            light.SetScale = (collisionBounds.Width + 12) * 2;
+            light.Position = new Vector2(collisionBounds.Center.X + drawOffset.X, collisionBounds.Center.Y + -drawOffset.Y);
+        }
+        #endregion
+
+    }
+}

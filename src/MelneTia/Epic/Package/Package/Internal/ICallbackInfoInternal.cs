@@ -1,0 +1,9 @@
+namespace Epic.OnlineServices
+{
+    using System;
+
+    internal interface ICallbackInfoInternal
+    {
+        IntPtr ClientDataAddress { get; }
+    }
+}

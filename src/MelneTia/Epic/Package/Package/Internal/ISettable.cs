@@ -1,0 +1,7 @@
+namespace Epic.OnlineServices
+{
+    public interface ISettable
+    {
+        void Set(object other);
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using MelneTia.Core;
+using MelneTia.HUD.LanguageBridge;
+using MelneTia.Scenes.SubMenus;
+using HeroGame;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace MelneTia.Scenes
+{
+  class Options : SceneBaseSubMenu
+  {
+        Object2D _video;
+        Texture2D _bg, _bgBack;
+        InGameOptions _options;
+
+        public void SetInGameOptions(InGameOptions inGameOptions)
+        {
+            _options = inGameOptions;
+            _options.Start();
+        }
+
+        public override void Start(params int[] parameters){
+      _bg = Loader.Load<Texture2D>("Menu/bgmainMenu"); 
+      _bgBack = Loader.Load<Texture2D>("Menu/bgsubMenu"); 
+      _video = new Object2D(Loader.Load<Texture2D>("Menu/sword"));
+      _video.setOrigin(0, 0);
+      _video.Position = new Vector2(55, 25);
+      _video.alpha = 0.6f;
+      _video.effect = SpriteEffects.FlipVertically;
+      base.Start(parameters);
+      if (_options == null)
+          throw new System.InvalidOperationException("You must call SetInGameOptions before starting a Options Scene");
+      _options.bg.visible = false;
+      _options.globalAlpha = 1;
+    }
+
+    public override void Update(GameTime gameTime)
+    {
+      if (lockControls) return;
+      
+      _options.Update(gameTime);
+    }
+
+    void verifyOptionSelection()
+    {
+
+    }
+
+    public override void Draw(SpriteBatch spriteBatch)
+    {
+      HeroGame.HeroGame.Self.GraphicsDevice.SetRenderTarget(rt);
+      HeroGame.HeroGame.Self.GraphicsDevice.Clear(Color.Transparent);
+      spriteBatch.Begin();
+      spriteBatch.Draw(_bgBack, Vector2.Zero, Color.White);
+      _video.Draw(spriteBatch);
+      spriteBatch.Draw(_bg, Vector2.Zero, Color.White);
+
+      _options.Draw(spriteBatch);
+
+      spriteBatch.End();
+    }
+
+    public override void Terminate()
+    {
+    }
+  }
+}

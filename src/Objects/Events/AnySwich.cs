@@ -1,0 +1,34 @@
+namespace MelneTia.Objects.Events;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+class AnySwich : Object2D
+{
+    List<Switch> switches;
+    Switch resultSwitch;
+
+    public AnySwich(string conditionSwitches, string resultSwitch) : base(null)
+    {
+        switches = SwitchManager.local.GetSwitches(conditionSwitches);
+        this.resultSwitch = SwitchManager.local.GetSwitch(resultSwitch);
+        collidesWithSolid = false;
+        ignoresCollision = true;
+    }
+    
+    public override void Initialize()
+    {
+
+    }
+    
+    public override void Update(GameTime gameTime)
+    {
+        resultSwitch.value = false;
+        foreach (Switch sw in switches)
+        {
+            if (sw.value)
+                resultSwitch.value = true;
+        }
+        base.Update(gameTime);
+    }
+}

@@ -1,0 +1,18 @@
+using MelneTia.Core;
+using DumaLegend.Modules.Legacy;
+using MelneTia.Objects.Interaction;
+using MelneTia.Scenes;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+
+namespace MelneTia.Objects
+{
+    enum BarrelType
+    {
+        Default,
+        GreenSnake,
+        YellowSnake,
+        GoldBarrel,
+        IronBarrel, ExplosiveBarrel,
+    }
+}

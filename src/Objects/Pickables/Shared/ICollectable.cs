@@ -1,0 +1,7 @@
+namespace MelneTia.Objects
+{
+    interface ICollectable
+    {
+        void Collect();
+    }
+}

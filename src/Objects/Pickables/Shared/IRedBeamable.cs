@@ -1,0 +1,7 @@
+namespace MelneTia.Objects
+{
+    interface IRedBeamable
+    {
+        void RedBeamTouch();
+    }
+}

@@ -1,0 +1,9 @@
+using Microsoft.Xna.Framework;
+
+namespace MelneTia.Objects
+{
+    interface ITimePauseIgnorer
+    {
+        void TimePausedUpdate(GameTime gameTime);
+    }
+}

@@ -1,0 +1,4 @@
+namespace MelneTia.Objects
+{
+    public enum PenguinSlideDirection { RightToLeft, LeftToRight };
+}

@@ -1,0 +1,7 @@
+namespace MelneTia.Objects.Projectiles
+{
+    public interface IFreezable
+    {
+        void Freeze();
+    }
+}
