@@ -1,7 +1,6 @@
 namespace MelneTia.Objects.Enemies
 {
     using MelneTia.Core;
-    using DumaLegend.Utils;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Scenes;

@@ -1,7 +1,6 @@
 using MelneTia.Objects;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.NPCs;
-using DumaLegend.Save;
 using MelneTia.Engine.Music;
 using FMODWrapper;
 using Microsoft.Xna.Framework;

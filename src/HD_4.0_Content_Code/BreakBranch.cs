@@ -3,7 +3,6 @@ using MelneTia.Core.Particles;
 using MelneTia.Engine;
 using MelneTia.Objects.Events;
 using MelneTia.Scenes;
-using DumaLegend.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;

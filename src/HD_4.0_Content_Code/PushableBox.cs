@@ -9,7 +9,6 @@ using MelneTia.Engine.Utils;
 using MelneTia.Objects.Events;
 using MelneTia.Scenes;
 using MelneTia.Scenes.Components;
-using DumaLegend.Utils;
 using FMODWrapper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

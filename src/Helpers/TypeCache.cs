@@ -23,7 +23,7 @@ namespace MelneTia.src.Engine
 
         private Dictionary<string, Type> _types = new Dictionary<string, Type>();
         private Dictionary<Type, ParameterInfo[]> _paramsInfos = new Dictionary<Type, ParameterInfo[]>();
-        private readonly string[] _folderNames = { "Enemies", "GameObjects", "LightSources", "Particles", "Platforms", "Projectiles", "Events", "Events.Music", "NPCs" };
+        private readonly string[] _folderNames = { "Enemies", "GameObjects", "LightSources", "Particles", "Platforms", "Projectiles", "Events", "Events.Music", "NPCs", "Consumables", "Consumables.Buffs", "Bosses" };
 
         public TypeCache()
         { }
@@ -43,13 +43,13 @@ namespace MelneTia.src.Engine
 
             Type p = null;
             
-            p = Type.GetType("DumaLegend.Objects." + typeName);
+            p = Type.GetType("MelneTia.Objects." + typeName);
 
             if (p == null)
             {
                 foreach (var folderName in _folderNames)
                 {
-                    p = Type.GetType("DumaLegend.Objects." + folderName + "." + typeName);
+                    p = Type.GetType("MelneTia.Objects." + folderName + "." + typeName);
                     if (p != null)
                         break;
                 }

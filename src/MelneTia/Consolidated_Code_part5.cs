@@ -9,7 +9,7 @@ using MelneTia.Objects.Fixed.Treasure;
 using Microsoft.Xna.Framework.Input;
 using BmFont;
 using System.Collections.Generic;
-using MelneTia.src.FMOD.VolumeMixer;
+using static MelneTia.src.FMOD.VolumeMixer;
 using System.Linq;
 using System.IO;
 using MelneTia.Core.SceneManagement;

@@ -1,8 +1,8 @@
 using MelneTia.Core;
-using MelneTia.src.FMOD.VolumeMixer;
+using static MelneTia.src.FMOD.VolumeMixer;
 using MelneTia.Objects.Consumables;
 using MelneTia.src.FMOD;
-using FMOD;
+using FMODWrapper;
 using IndependentResolutionRendering;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -601,7 +601,7 @@ namespace MelneTia.Objects
 
             for (int i = 0; i < 48; i++)
             {
-                SorcererParticle sorcererParticle = new SorcererParticle(MelneTia.Core.Loader.LoadTexture("Enemies/bossSorcerer/fpart" + RNG.NextInt(1, 4).ToString(), Loader.ContentGroup.LEVEL), RNG.NextVector2(bounds));
+                SorcererParticle sorcererParticle = new SorcererParticle(MelneTia.Loader.LoadTexture("Enemies/bossSorcerer/fpart" + RNG.NextInt(1, 4).ToString(), Loader.ContentGroup.LEVEL), RNG.NextVector2(bounds));
                 sorcererParticle.velocity.Y = RNG.NextFloat(0.2f, 1f);
                 sorcererParticle.alphaDecay = 0.002f;
                 sorcererParticle.rotation = RNG.NextFloat(-0.01f, 0.01f);

@@ -19,7 +19,7 @@ namespace MelneTia.Properties
             {
                 if (resourceMan == null)
                 {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("DumaLegend.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("MelneTia.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

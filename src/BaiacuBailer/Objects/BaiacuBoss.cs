@@ -14,7 +14,6 @@ using System.IO.IsolatedStorage;
 using MelneTia.Objects.Particles;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.Enemies;
-using DumaLegend.Constants;
 
 namespace MelneTia.Objects
 {

@@ -1,5 +1,5 @@
 using MelneTia.Core;
-using JalvanexCommon;
+using DumaCommon;
 using MelneTia.Scenes;
 using FMODWrapper;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework;
 
 using MelneTia.Core;
 using MelneTia.Engine.Core;
-using DumaLegend.Utils;
 
 namespace MelneTia.Objects
 {

@@ -5,14 +5,11 @@ using Microsoft.Xna.Framework.Input;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using DumaLegend.AI;
 using MelneTia.Core;
 using MelneTia.Engine;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Tilemap;
-using DumaLegend.GameEnums;
 using MelneTia.Scenes;
-using DumaLegend.SceneTransitions;
 
 namespace MelneTia.Objects
 {

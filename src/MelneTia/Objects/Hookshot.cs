@@ -3,7 +3,6 @@ using MelneTia.Engine.Core.Components;
 using MelneTia.Engine.Utils;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
-using DumaLegend.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

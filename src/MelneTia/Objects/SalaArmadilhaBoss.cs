@@ -1,5 +1,5 @@
 using MelneTia.Core;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Core.Utils;
 using MelneTia.Engine;
 using MelneTia.Engine.Core.Particles;

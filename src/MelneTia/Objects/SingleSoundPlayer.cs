@@ -26,7 +26,7 @@ namespace MelneTia.Objects
                 "NPCs"
             };
 
-            objType = Type.GetType("DumaLegend.Objects." + typeName);
+            objType = Type.GetType("MelneTia.Objects." + typeName);
 
             if(maxVolume == 0) { maxVolume = 1; }
             this.maxVolume = maxVolume;
@@ -36,7 +36,7 @@ namespace MelneTia.Objects
                 //Loop over all folders until found
                 foreach(string f in folderNames)
                 {
-                    objType = Type.GetType("DumaLegend.Objects." + f + "." + typeName);
+                    objType = Type.GetType("MelneTia.Objects." + f + "." + typeName);
                     if(objType != null)
                     {
                         break;

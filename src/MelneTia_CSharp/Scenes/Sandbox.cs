@@ -2,7 +2,7 @@ using PenumbraLight;
 using PenumbraLight.Geometry;
 using System.IO;
 using BmFont;
-using JalvanexCommon.Engine.Tilemap;
+using DumaCommon.Engine.Tilemap;
 using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Core.Utils;
@@ -430,7 +430,7 @@ namespace MelneTia.Scenes
             }
         }
 
-        public void InitializeLight(JalvanexCommon.Engine.Tilemap.MapTemplate temp)
+        public void InitializeLight(DumaCommon.Engine.Tilemap.MapTemplate temp)
         {
             usesCustomLighting = true;
 

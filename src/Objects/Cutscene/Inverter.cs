@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Core.Mapping;
 using System;
-using PrilaBex.Core;
 using FMODWrapper;
 
 namespace MelneTia.Objects.GameObjects

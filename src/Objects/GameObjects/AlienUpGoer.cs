@@ -3,7 +3,7 @@ using MelneTia.Engine.Core.Objects;
 using Microsoft.Xna.Framework;
 using MelneTia.Core;
 using MelneTia.Scenes;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Engine;
 
 namespace MelneTia.Objects.GameObjects

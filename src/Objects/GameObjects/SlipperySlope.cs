@@ -16,7 +16,7 @@ namespace MelneTia.Objects.GameObjects
         bool downLeft;
 
 
-        public SlipperySlope(JalvanexCommon.Engine.Tilemap.ObjectTemplate template, Vector2 position) : base(null)
+        public SlipperySlope(DumaCommon.Engine.Tilemap.ObjectTemplate template, Vector2 position) : base(null)
         {
             points = template.Polyline;
             Position = position;

@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using DumaLegend.Modules.Legacy;
 using MelneTia.Objects.Interaction;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
 using MelneTia.Objects.Attributes;
-using DumaLegend.Object_layers;
 using MelneTia.Engine.Graphics;
 using MelneTia.Engine.Utils;
 using MelneTia.Engine.Core.Objects;

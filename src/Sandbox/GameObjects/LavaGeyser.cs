@@ -10,7 +10,6 @@ using MelneTia.Objects.Enemies;
 using MelneTia;
 using MelneTia.Core;
 using MelneTia.Scenes;
-using DumaLegend.Transitions;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -10,7 +10,6 @@ using MelneTia.Engine.Objects.Parts;
 using MelneTia;
 using MelneTia.Core;
 using MelneTia.Scenes;
-using DumaLegend.Transitions;
 
 namespace MelneTia.Objects.GameObjects
 {

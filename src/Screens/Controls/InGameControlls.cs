@@ -1,13 +1,11 @@
 #region Using Statements
 
 using MelneTia.Core;
-using MelneTia.Core.KeyAction;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
 using MelneTia.HUD;
 using MelneTia.Objects.NPCs;
-using DumaLegend.ScreenManagers;
-using DumaLegend.ScreenObjects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

@@ -1,9 +1,7 @@
 using MelneTia.Core;
 using MelneTia.Core.Controllers;
-using MelneTia.Core.KeyAction;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Engine;
-using DumaLegend.FadeOutInTransitions;
-using DumaLegend.ScreenManagers;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

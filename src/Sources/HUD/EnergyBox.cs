@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Core;
-using DumaLegend.Save;
 
 namespace MelneTia.HUD
 {

@@ -1,6 +1,5 @@
 using BmFont;
 using MelneTia.Objects;
-using DumaLegend.Save;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

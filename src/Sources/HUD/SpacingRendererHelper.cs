@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Core;
-using MelneTia.Core.Controller;
+using static MelneTia.Core.Controller;
 
 namespace MelneTia.HUD
 {

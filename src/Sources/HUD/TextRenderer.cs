@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Core;
-using MelneTia.Core.Controller;
+using static MelneTia.Core.Controller;
 
 namespace MelneTia.HUD
 {

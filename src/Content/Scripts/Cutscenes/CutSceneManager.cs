@@ -72,7 +72,7 @@ namespace MelneTia.Engine.Core
         {
             if (!onCutScene)
             {
-                Type cutsceneType = Type.GetType("DumaLegend.Engine.Core." + eventName, true);
+                Type cutsceneType = Type.GetType("MelneTia.Engine.Core." + eventName, true);
                 Objects.Hero hero = Sandbox.Self.hero;
                 hero.ChangeState("idle", false);
                 hero.Velocity = Vector2.Zero;

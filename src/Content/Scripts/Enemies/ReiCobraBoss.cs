@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Core.Utils;
 using MelneTia.Engine;
 using MelneTia.Engine.Core.Particles;
@@ -14,7 +14,7 @@ using MelneTia.Objects.Cutscenes;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
-using FMOD;
+using FMODWrapper;
 using Save;
 using SpriterDotNet;
 using SpriterDotNet.MonoGame;

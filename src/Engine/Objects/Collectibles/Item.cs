@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Core.Objects;
-using MelneTia.Save;
+using static MelneTia.Save;
 using MelneTia.Scenes;
 
 namespace MelneTia.Objects.GameObjects

@@ -1,5 +1,5 @@
 using MelneTia.Core;
-using MelneTia.Save;
+using static MelneTia.Save;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -6,7 +6,6 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Diagnostics;
 using Microsoft.Xna.Framework.Graphics;
-using DumaLegend.Utils;
 using MelneTia.Scenes;
 using MelneTia.Scenes.History;
 using MelneTia.Objects.Events.Music;

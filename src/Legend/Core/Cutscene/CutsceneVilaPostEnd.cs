@@ -1,4 +1,3 @@
-using DumaLegend.Build;
 using MelneTia.Core;
 using Microsoft.Xna.Framework;
 

@@ -4,7 +4,6 @@ using MelneTia.Engine.GameSystems;
 using MelneTia.Engine.Music;
 using MelneTia.Objects;
 using MelneTia.Objects.NPCs;
-using DumaLegend.PhysicsEngine;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -3,7 +3,6 @@ using MelneTia.Core;
 using MelneTia.Engine.Music;
 using MelneTia.Objects;
 using MelneTia.Objects.NPCs;
-using DumaLegend.PhysicsEngine;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -4,7 +4,6 @@ using MelneTia.Engine.Music;
 using MelneTia.Objects;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.NPCs;
-using DumaLegend.PhysicsEngine;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 

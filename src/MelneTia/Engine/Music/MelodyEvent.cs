@@ -11,8 +11,6 @@ using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Menu;
 using MelneTia.Scenes;
 using MelneTia.src.FMOD;
-using DumaLegend.Worlds.TheStones.Stage3;
-using DumaWeb;
 using FMODWrapper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

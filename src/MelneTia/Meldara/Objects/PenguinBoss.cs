@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Core.Utils;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
@@ -9,7 +9,7 @@ using MelneTia.Engine.Core.Particles;
 using MelneTia.HUD;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.Player;
-using MelneTia.Save;
+using static MelneTia.Save;
 using MelneTia.Scenes;
 using MelneTia.src.Engine;
 using Microsoft.Xna.Framework;

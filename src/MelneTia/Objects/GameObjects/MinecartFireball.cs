@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using JalvanexCommon.Engine.Gfx;
+using DumaCommon.Engine.Gfx;
 using MelneTia.Core;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Engine.Core.Objects;
 using System.Collections.Generic;
-using JalvanexCommon.Engine.Tilemap;
+using DumaCommon.Engine.Tilemap;
 
 namespace MelneTia.Objects.GameObjects
 {

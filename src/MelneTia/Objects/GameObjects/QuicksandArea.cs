@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using DumaCommon.Engine.Tilemap;
-using DumaLegend.Components;
 using MelneTia.Objects.Events;
 using MelneTia.Core;
 using MelneTia.Engine.Core;

@@ -1,6 +1,5 @@
 using MelneTia.Objects.Consumables;
 using MelneTia.Scenes;
-using DumaLegend.Save;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,5 +1,5 @@
 using MelneTia.Core;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Core.Particles;
 using MelneTia.Core.Utils;
 using MelneTia.Engine;
@@ -10,7 +10,7 @@ using MelneTia.HUD;
 using MelneTia.Objects.Bosses;
 using MelneTia.Objects.Enemies;
 using MelneTia.Scenes;
-using MelneTia.Save;
+using static MelneTia.Save;
 using MelneTia.src.Engine;
 using FMODWrapper;
 using Microsoft.Xna.Framework;

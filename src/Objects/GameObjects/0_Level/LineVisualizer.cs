@@ -1,4 +1,4 @@
-using JalvanexCommon.Engine.Tilemap;
+using DumaCommon.Engine.Tilemap;
 using MelneTia.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

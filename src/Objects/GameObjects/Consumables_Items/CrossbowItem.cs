@@ -1,6 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Engine.Core.Objects;
-using MelneTia.Save;
+using static MelneTia.Save;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,6 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Objects.Consumables;
-using MelneTia.Save;
+using static MelneTia.Save;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,5 +1,5 @@
 using MelneTia.Core;
-using MelneTia.Core.KeyAction;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;

@@ -1,6 +1,6 @@
 using System;
 using MelneTia.Core;
-using MelneTia.Core.KeyAction;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;

@@ -1,5 +1,5 @@
 using MelneTia.Core;
-using MelneTia.Core.KeyAction;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;

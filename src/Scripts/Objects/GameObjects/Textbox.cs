@@ -4,11 +4,10 @@ using System.Text;
 using BmFont;
 using MelneTia.Core;
 using MelneTia.Scenes;
-using DumaLegend.Sound;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using static BmFont.FontRenderer;
-using static MelneTia.Core.Loader;
+using static MelneTia.Loader;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -1,9 +1,9 @@
 using MelneTia.Core;
-using MelneTia.Core.KeyAction;
+using static MelneTia.Core.KeyAction;
 using MelneTia.HUD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using static MelneTia.Core.Loader;
+using static MelneTia.Loader;
 
 namespace MelneTia.Objects.GameObjects
 {

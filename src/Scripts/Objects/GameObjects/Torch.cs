@@ -4,11 +4,10 @@ using MelneTia.Engine.Core.Objects;
 using MelneTia.Objects.Platforms;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
-using DumaLegend.Sound;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PenumbraLight;
-using static MelneTia.Core.Loader;
+using static MelneTia.Loader;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -2,12 +2,11 @@ using MelneTia.Core;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
-using DumaLegend.Sound;
 using Microsoft.Xna.Framework.Graphics;
 using PenumbraLight;
 using System;
 using Microsoft.Xna.Framework;
-using static MelneTia.Core.Loader;
+using static MelneTia.Loader;
 
 namespace MelneTia.Objects.GameObjects
 {

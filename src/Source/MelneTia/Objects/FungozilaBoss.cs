@@ -26,7 +26,7 @@ using MelneTia.src.Engine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Color = Microsoft.Xna.Framework.Color;
-using Loader = MelneTia.Core.Loader;
+using Loader = MelneTia.Loader;
 using MathHelper = Microsoft.Xna.Framework.MathHelper;
 using Math = System.Math;
 using Point = Microsoft.Xna.Framework.Point;

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
 using MelneTia.Scenes;
-using static FMODWrapper;
+using FMODWrapper;
 
 namespace MelneTia.Objects.Enemies
 {

@@ -8,7 +8,6 @@ using posXNA = Microsoft.Xna.Framework;
 using posNormal = System.Drawing;
 using MelneTia.Scenes.GameScene;
 using System.Xml.Linq;
-using DumaLegend.Constants;
 using MelneTia.Engine.Core.Particles;
 
 namespace MelneTia.Objects.GameObjects

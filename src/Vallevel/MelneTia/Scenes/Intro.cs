@@ -7,7 +7,6 @@ using BmFont;
 using System.IO;
 using System.Linq;
 using MelneTia.Core;
-using System.Windows.Forms;
 
 namespace MelneTia.Scenes
 {

@@ -1,5 +1,4 @@
 using MelneTia.Engine.Core.Objects;
-using DumaLegend.Enums;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -8,7 +8,6 @@ using MelneTia.Objects;
 using MelneTia.Objects.NPCs;
 using MelneTia.Objects.Events;
 using MelneTia.Objects.GameObjects;
-using DumaLegend.Save;
 using MelneTia.Engine.Music;
 using MelneTia.Objects.Particles;
 using Microsoft.Xna.Framework.Graphics;

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Objects.Enemies;
-using JalvanexCommon.Engine.Tilemap;
+using DumaCommon.Engine.Tilemap;
 using MelneTia.Objects.Events;
 
 namespace MelneTia.Objects.GameObjects

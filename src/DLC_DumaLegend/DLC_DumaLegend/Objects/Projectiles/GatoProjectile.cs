@@ -1,4 +1,4 @@
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Projectiles;

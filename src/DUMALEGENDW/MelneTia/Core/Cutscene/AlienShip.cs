@@ -1,6 +1,5 @@
 using MelneTia.Core;
 using MelneTia.Objects;
-using DumaLegend.Com.Codeminister.LuaNet;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using MelneTia.Engine.Cutscene;

@@ -1,6 +1,5 @@
 using MelneTia.Core;
 using MelneTia.Objects;
-using DumaLegend.Com.Codeminister.LuaNet;
 using MelneTia.Scenes;
 using MelneTia.Engine.Music;
 using Microsoft.Xna.Framework;

@@ -8,7 +8,7 @@ using MelneTia.Objects.Events;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Core;
-using MelneTia.Core.KeyAction;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Engine.Music;
 
 namespace MelneTia.Engine.Core

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Engine.Core.Particles;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 
 namespace MelneTia.Objects.Consumables.Buffs
 {

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Objects.GameObjects.HeroAbilities;
 using MelneTia.Engine.Core.Particles;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 
 namespace MelneTia.Objects.Consumables.Buffs
 {

@@ -2,7 +2,6 @@ using MelneTia.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core.ParticleSystem;
-using DumaLegend.Utils;
 using MelneTia.Objects.Enemies;
 using MelneTia.Scenes;
 

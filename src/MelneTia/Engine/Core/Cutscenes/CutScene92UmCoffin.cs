@@ -8,7 +8,7 @@ using MelneTia.Engine.Music;
 using MelneTia.Objects.Events;
 using MelneTia.Objects.Interactions;
 using MelneTia.Core;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Engine.Core.CollisionModule;
 
 namespace MelneTia.Engine.Core

@@ -8,7 +8,6 @@ using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.Projectiles;
 using OldSpriterImplementation.Monogame;
 using PenumbraLight;
-using System.Windows.Forms;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core.Particles;
 

@@ -1,5 +1,5 @@
 using System;
-using JalvanexCommon;
+using DumaCommon;
 using Microsoft.Xna.Framework;
 using MelneTia.Objects.Enemies;
 

@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using DumaLegend.Utils;
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -4,8 +4,6 @@ using System.IO;
 using BmFont;
 using MelneTia.Core;
 using MelneTia.Engine;
-using DumaLegend.Levels;
-using DumaLegend.Save;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,7 +1,5 @@
-using Accord.Video;
 using MelneTia.Objects.Events.Music;
 using MelneTia.Objects.GameObjects;
-using DumaLegend.Save;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

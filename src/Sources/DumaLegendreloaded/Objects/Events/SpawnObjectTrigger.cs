@@ -46,13 +46,13 @@ namespace MelneTia.Objects.Events
         {
             string[] namespaces = new string[] { "Enemies", "GameObjects", "LightSources", "Particles", "Platforms", "Projectiles", "Events", "Events.Music" };
 
-            Type t = Type.GetType("DumaLegend.Objects." + type);
+            Type t = Type.GetType("MelneTia.Objects." + type);
             
             if (t == null)
             {
                 foreach (string space in namespaces)
                 {
-                    t = Type.GetType("DumaLegend.Objects." + space + "." + type);
+                    t = Type.GetType("MelneTia.Objects." + space + "." + type);
                     if (t != null)
                         break;
                 }

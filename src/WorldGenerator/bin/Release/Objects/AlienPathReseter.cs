@@ -1,6 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Scenes;
-using JalvanexCommon.Engine.Tilemap;
+using DumaCommon.Engine.Tilemap;
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;

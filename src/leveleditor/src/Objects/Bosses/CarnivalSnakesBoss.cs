@@ -6,7 +6,6 @@ using MelneTia.src;
 using MelneTia.src.Engine;
 using MelneTia.Engine;
 using MelneTia.Scenes;
-using DumaLegendSI.ChannelGroups;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MonoGame.Utilities;
 using DumaCommon.Engine.Tilemap;
 
 namespace MelneTia.Engine.Tilemap {

@@ -12,7 +12,6 @@ using MelneTia.src.Engine;
 using DumaCommon.Engine.Tilemap;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using System.Windows.Forms;
 
 namespace MelneTia.Engine.Tilemap {
     class Tilemap {

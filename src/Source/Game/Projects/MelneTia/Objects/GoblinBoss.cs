@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Core.Utils;
 using MelneTia.Core.Utils.Drawing;
 using MelneTia.Engine;

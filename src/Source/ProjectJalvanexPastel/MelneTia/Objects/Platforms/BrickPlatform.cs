@@ -2,7 +2,7 @@ namespace MelneTia.Objects.Platforms
 {
     using System.Collections.Generic;
     using System.Linq;
-    using JalvanexCommon.Engine.Tilemap;
+    using DumaCommon.Engine.Tilemap;
     using MelneTia.Scenes;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;

@@ -1,4 +1,3 @@
-using DumaLegend.Save;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;

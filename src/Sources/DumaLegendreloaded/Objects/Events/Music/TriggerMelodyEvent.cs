@@ -1,5 +1,4 @@
 using MelneTia.Engine.Music;
-using DumaLegend.Save;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MelneTia.Core.Animation;
+using static MelneTia.Core.Animation;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Core;
 using MelneTia.Objects.GameObjects;

@@ -2,7 +2,6 @@ namespace MelneTia.Objects.GameObjects
 {
     using MelneTia.Core;
     using MelneTia.Engine.Utils;
-    using DumaLegend.Levels;
     using MelneTia.Objects.Enemies;
     using MelneTia.Scenes;
     using EntityCounter;

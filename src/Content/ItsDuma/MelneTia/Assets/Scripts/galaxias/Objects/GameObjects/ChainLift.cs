@@ -4,7 +4,6 @@ namespace MelneTia.Objects.GameObjects
     using System.Collections.Generic;
     using MelneTia.Core;
     using MelneTia.Engine.Utils;
-    using DumaLegend.Levels;
     using MelneTia.Objects.Enemies;
     using MelneTia.Scenes;
     using EntityCounter;

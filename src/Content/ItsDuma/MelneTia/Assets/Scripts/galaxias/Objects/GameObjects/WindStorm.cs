@@ -3,7 +3,6 @@ namespace MelneTia.Objects.GameObjects
     using MelneTia.Core;
     using MelneTia.Engine.Core.Lights;
     using MelneTia.Engine.Utils;
-    using DumaLegend.Levels;
     using MelneTia.Objects.Enemies;
     using MelneTia.Objects.Projectiles;
     using MelneTia.Scenes;
