@@ -1,6 +1,5 @@
 using MelneTia.Core;
 using MelneTia.Engine.Core.Objects;
-using MelneTia.Engine.Core.Scenes;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

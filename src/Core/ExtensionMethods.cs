@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Core;
 using MelneTia.src.Engine;
-using MelneTia.Utils;
 
 namespace MelneTia
 {
@@ -95,7 +94,12 @@ namespace MelneTia
             spriteBatch.DrawString(spriteFont, text, position, color, 0f, origin, scale, SpriteEffects.None, 0f);
         }
 
-        public static void DrawCentered(this SpriteBatch spriteBatch, Texture2D texture, Vector2 position, Color color, float depth)
+        public static void DrawCentered(this SpriteBatch spriteBatch, Texture2D texture, Vector2 position)
+        {
+            DrawCentered(spriteBatch, texture, position, Color.White);
+        }
+
+        public static void DrawCentered(this SpriteBatch spriteBatch, Texture2D texture, Vector2 position, Color color, float depth = 0f)
         {
             Vector2 origin = new Vector2(texture.Width / 2, texture.Height / 2);
             spriteBatch.Draw(texture, position, null, color, 0f, origin, 1f, SpriteEffects.None, depth);
@@ -112,6 +116,16 @@ namespace MelneTia
             LineBatch.DrawLine(spriteBatch, color, new Vector2(rect.Left, rect.Top), new Vector2(rect.Right, rect.Top));
             LineBatch.DrawLine(spriteBatch, color, new Vector2(rect.Right, rect.Bottom), new Vector2(rect.Left, rect.Bottom));
             LineBatch.DrawLine(spriteBatch, color, new Vector2(rect.Right, rect.Bottom), new Vector2(rect.Right, rect.Top));
+        }
+
+        public static void DrawRectangle(this Rectangle rect, SpriteBatch spriteBatch, Color color)
+        {
+            DrawRectangle(spriteBatch, rect, color);
+        }
+
+        public static void DrawRectangle(this Rectangle rect, SpriteBatch spriteBatch, Color color)
+        {
+            spriteBatch.DrawRectangle(rect, color);
         }
 
         public static void DrawPoint(this SpriteBatch spriteBatch, Vector2 point, Color color)

@@ -148,11 +148,19 @@ namespace MelneTia
         }
 
 
-        static public bool ChannellStopped(FMODWrapper.Channel c)
+        static public bool ChannellStopped(this FMODWrapper.Channel c)
         {
             bool playing = false;
             c.isPlaying(out playing);
             return !playing;
+        }
+
+        static public void Initialize()
+        {
+            result = FMODWrapper.Factory.System_Create(out soundSystem);
+            ERRCHECK(result);
+            result = soundSystem.init(512, FMODWrapper.INITFLAGS.NORMAL, IntPtr.Zero);
+            ERRCHECK(result);
         }
 
         static public void Update()
@@ -162,7 +170,7 @@ namespace MelneTia
 
 
 
-        static public FMODWrapper.Sound CreateSound(string name, string path, FMODWrapper.MODE modes)
+        static public FMODWrapper.Sound CreateSound(string name, string path, FMODWrapper.MODE modes = FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D)
         {
             if (soundList.ContainsKey(name)) return soundList[name];
 
@@ -182,7 +190,7 @@ namespace MelneTia
                 return CreateSound(name, "Content/Sound/NewFX/" + name + ".ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
         }
 
-        static public FMODWrapper.Channel PlaySound(string name, bool paused, FMODWrapper.ChannelGroup parentGroup)
+        static public FMODWrapper.Channel PlaySound(string name, bool paused = false, FMODWrapper.ChannelGroup parentGroup = default(FMODWrapper.ChannelGroup))
         {
             if (!soundList.ContainsKey(name)) return default(Channel);
 

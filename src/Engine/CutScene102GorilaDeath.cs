@@ -11,7 +11,7 @@ namespace MelneTia.Engine.Core
         GorillaBoss _gorilaBoss;
         MagicMissileRing _missileRing;
         Object2D _cameraDummy;
-        Objects.NPCs.Princesa _princesa;
+        MelneTia.Objects.NPCs.Princesa _princesa;
         CustomMarker _princesaSpawn;
         Rectangle _arena;
 
@@ -25,7 +25,7 @@ namespace MelneTia.Engine.Core
         {
             _gorilaBoss = Scenes.Sandbox.Self.GetObjects<GorillaBoss>().First();
             _gorilaBoss.ignoreCollisionWith.Add(typeof(Hero));
-            _princesa = Scenes.Sandbox.Self.GetObjectByName<Objects.NPCs.Princesa>("PrincesaArena");
+            _princesa = Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.NPCs.Princesa>("PrincesaArena");
             _princesaSpawn = Scenes.Sandbox.Self.GetObjectByName<CustomMarker>("PrincesaSpawn");
 
             _gorilaBoss.DisableHJumpToPosition = true;
@@ -66,7 +66,7 @@ namespace MelneTia.Engine.Core
             AddEvent(
                 () =>
                 {
-                    _princesa.SpeedMode = Objects.NPCs.Princesa.PrincesaSpeeds.NORMAL;
+                    _princesa.SpeedMode = MelneTia.Objects.NPCs.Princesa.PrincesaSpeeds.NORMAL;
                     _princesa.TurnRight();
                     _princesa.Position = _princesaSpawn.area.Center.ToVector2();
                 },

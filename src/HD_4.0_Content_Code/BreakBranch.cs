@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using MelneTia.Core.Particles;
 using MelneTia.Engine;
 using MelneTia.Objects.Events;
 using MelneTia.Scenes;

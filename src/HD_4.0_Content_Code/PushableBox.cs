@@ -1,14 +1,10 @@
 using MelneTia.Core;
-using MelneTia.Core.Atmosphere;
-using MelneTia.Core.Particles;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Core.Lights;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Utils;
 using MelneTia.Objects.Events;
 using MelneTia.Scenes;
-using MelneTia.Scenes.Components;
 using FMODWrapper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -16,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Object2D = MelneTia.Core.Object2D;
 
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
 using Point = Microsoft.Xna.Framework.Point;

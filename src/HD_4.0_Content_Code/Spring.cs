@@ -1,6 +1,5 @@
 using MelneTia.Core;
 using MelneTia.Scenes;
-using MelneTia.Scenes.Components;
 using Microsoft.Xna.Framework.Graphics;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
 namespace MelneTia.Objects.GameObjects

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BmFont;
 using MelneTia.Engine;
-using MelneTia.src.Engine.Utils;
 
 namespace MelneTia.src.Engine
 {

@@ -18,7 +18,7 @@ namespace MelneTia
         [IgnoreDataMember]
         public static SwitchManager stage;
 
-        public void SetSwitch(string key, bool value)
+        public void SetSwitch(string key, bool value = true)
         {
             if (switchList.ContainsKey(key))
                 switchList[key].value = value;

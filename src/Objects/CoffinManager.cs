@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MelneTia.Engine.Local;
 using MelneTia.Objects.Enemies;
 using MelneTia.Engine.Core;
 

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using OldSpriterImplementation.Monogame;
 using MelneTia.Objects.Enemies;
-using MelneTia.Engine.Local;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Particles;
 

@@ -9,17 +9,11 @@ using MelneTia.Engine.Core;
 using MelneTia.Core;
 using MelneTia.Engine;
 using MelneTia.Engine.Core.Particles;
-using MelneTia.Core.Imaging;
 using MelneTia.Scenes;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.Platforms;
-using MelneTia.Objects.Items;
-using MelneTia.Objects.Interactables;
-using MelneTia.Objects.Employed;
 using MelneTia.Objects.Bosses;
-using MelneTia.Objects.Music;
 using MelneTia.Objects.Enemies;
-using MelneTia.Engine.Core.Spriter;
 using MelneTia.src.Engine;
 
 namespace MelneTia.Objects

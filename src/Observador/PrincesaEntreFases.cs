@@ -4,7 +4,6 @@ using MelneTia.Core.SceneManagement;
 using System.IO;
 using Microsoft.Xna.Framework;
 using MelneTia.src.Engine;
-using MelneTia.CameraManagement;
 using MelneTia.Engine;
 
 namespace MelneTia.Scenes
@@ -244,7 +243,7 @@ namespace MelneTia.Scenes
             _videoSubtitle.DrawSubtitle(spriteBatch, new Vector2(423, 275), _subtitleFont, videoTimeMS, 1f);
         }
 
-        public override void Terminate(bool releaseSounds, SceneBase nextScene)
+        public override void Terminate(bool releaseSounds, SceneBase nextScene = null)
         {
             video.Dispose();
             base.Terminate(releaseSounds, nextScene);

@@ -3,12 +3,10 @@
 using System;
 using System.IO;
 using BmFont;
-using MelneTia.Aviators;
 using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
 using MelneTia.src.Engine;
-using MelneTia.src.Engine.Interfaces;
 using FMODWrapper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -5,7 +5,6 @@ using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
 using MelneTia.src.Engine;
-using MelneTia.src.Engine.Interfaces;
 using FMODWrapper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

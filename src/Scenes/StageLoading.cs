@@ -133,7 +133,7 @@ namespace MelneTia.Scenes
 			anim = new AnimatedObject(currentSkin.MainTexture);
 			TextureReader textureReader = currentSkin.TextureReader();
 			anim.animation.AddAnimationC("walk", textureReader.GetTxCoords("walk"), 6, 6, Animation.LoopType.InfiniteLoop, 0, -1, null);
-			anim.animation.SetAnimation("walk", directional: false);
+			anim.animation.SetAnimation("walk", false);
 			newSandbox = new Sandbox();
 			ChannelGroupManager.SceneSound.setPaused(paused: true);
 			ChannelGroupManager.SceneMusic.setPaused(paused: true);

@@ -4,8 +4,6 @@ using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.src.Engine;
-using MelneTia.src.Engine.Interfaces;
-using MelneTia.src.Engine.Translates;
 using FMODWrapper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,4 +1,3 @@
-using MelneTia.Utils;
 
 namespace MelneTia
 {

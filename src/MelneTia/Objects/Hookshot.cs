@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using MelneTia.Engine.Core.Components;
 using MelneTia.Engine.Utils;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;

@@ -1055,7 +1055,7 @@ namespace MelneTia.Objects
             if (_damagingHero)
             {
                 var dmgMultiplier = 1f;
-                var success = Sandbox.Self.hero.Hurt(4, hurtBounds, flipHorizontal: true, thrustBack: false, dmgMultiplier: dmgMultiplier);
+                var success = Sandbox.Self.hero.Hurt(4, hurtBounds, knockback: true, ignoreShield: false, knockbackFactor: dmgMultiplier);
                 if (success)
                 {
                     CanRecieveAchievement = false;

@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using MelneTia.Engine.Renderer;
 using Microsoft.Xna.Framework;
 
 namespace MelneTia.Objects

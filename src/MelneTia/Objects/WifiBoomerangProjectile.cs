@@ -3,7 +3,6 @@
 using System;
 using MelneTia.Core;
 using MelneTia.Engine.Core.Particles;
-using MelneTia.Engine.Core.Sound;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;

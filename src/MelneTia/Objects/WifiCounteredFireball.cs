@@ -1,7 +1,6 @@
 #region
 
 using MelneTia.Core;
-using MelneTia.Engine.Core.Sound;
 using MelneTia.Objects.Projectiles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,7 +1,6 @@
 #region
 
 using MelneTia.Core;
-using MelneTia.Engine.Core.Sound;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Projectiles;

@@ -1,7 +1,6 @@
 using BmFont;
 using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
-using MelneTia.Core.Zenvefen;
 using MelneTia.Engine;
 using MelneTia.HUD;
 using Microsoft.Xna.Framework;

@@ -15,7 +15,7 @@ namespace MelneTia.Objects
     {
         private Engine.Core.Camera2D cameraReference;
         private Rectangle screenArea;
-        public Engine.Core.Objects.Object2D linkedObject;
+        public Object2D linkedObject;
 		public Vector2 cameraTargetPosition;
         public Vector2 offset;
         public class Shake
@@ -71,7 +71,7 @@ namespace MelneTia.Objects
 
         public float gleyOffset = 0;
 
-        public CameraManager(Engine.Core.Objects.Object2D linkedObject, Camera2D camera)
+        public CameraManager(Object2D linkedObject, Camera2D camera)
         {
             this.cameraReference = camera;
             this.linkedObject = linkedObject;

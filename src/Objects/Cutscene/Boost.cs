@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 
 using MelneTia.Scenes;
-using MelneTia.Core.Mapping;
 using MelneTia.Engine.Core;
 using MelneTia.Objects.Enemies;
 

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using MelneTia.Engine.Utils;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.Enemies;
-using MelneTia.Objects.Particle;
-using MelneTia.Engine.Rendering;
 
 namespace MelneTia.Objects.GameObjects
 {

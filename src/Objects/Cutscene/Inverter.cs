@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using MelneTia.Scenes;
-using MelneTia.Core.Mapping;
 using System;
 using FMODWrapper;
 

@@ -2,7 +2,6 @@ using System;
 using MelneTia.Core;
 using MelneTia.Engine;
 using MelneTia.Engine.Music.ScriptedEvents;
-using MelneTia.Engine.Sprites;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.Projectiles;

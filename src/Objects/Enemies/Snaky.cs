@@ -1,7 +1,5 @@
 using MelneTia.Core;
 using MelneTia.Engine;
-using MelneTia.Engine.Sprites;
-using MelneTia.Engine.Input;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects;
 using MelneTia.Objects.Projectiles;

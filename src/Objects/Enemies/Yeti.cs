@@ -179,8 +179,8 @@ namespace MelneTia.Objects.Enemies {
             //Generate smoke particles.
             for (int i = 0; i < 10; i++) {
                 Particle particle;
-                if(Sandbox.Self.nextWorld == 11) particle = new Particle(Loader.LoadTexture("Particles/iceshard_beach" + Core.RNG.NextInt(1, 3), Loader.ContentGroup.LEVEL), initialPos);
-                else particle = new Particle(Loader.LoadTexture("Particles/iceshard" + Core.RNG.NextInt(1, 3), Loader.ContentGroup.LEVEL), initialPos);
+                if(Sandbox.Self.nextWorld == 11) particle = new Particle(Loader.LoadTexture("Particles/iceshard_beach" + RNG.NextInt(1, 3), Loader.ContentGroup.LEVEL), initialPos);
+                else particle = new Particle(Loader.LoadTexture("Particles/iceshard" + RNG.NextInt(1, 3), Loader.ContentGroup.LEVEL), initialPos);
                    particle.velocity = new Vector2(RNG.NextFloat(-3.5f, 3.5f), RNG.NextFloat(-5.5f, -2.0f));
                    particle.alphaDecay = 0.04f;
                    particle.acceleration = new Vector2(0, 0.25f);

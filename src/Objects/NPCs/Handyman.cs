@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using MelneTia.Core;
 using MelneTia.Engine;
-using MelneTia.Entities.Enemies;
 using MelneTia.Objects.GameObjects;
 
 using Microsoft.Xna.Framework;

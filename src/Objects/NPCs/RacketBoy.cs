@@ -1,7 +1,6 @@
 #region Using Statements
 using System.Collections.Generic;
 using MelneTia.Core;
-using MelneTia.Entities.Enemies;
 using MelneTia.Objects.GameObjects;
 
 using Microsoft.Xna.Framework;

@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using MelneTia.Objects.Interaction;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

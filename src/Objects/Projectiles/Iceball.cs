@@ -1,4 +1,3 @@
-using MelneTia.Objects.Player;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,7 +1,6 @@
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.Events;
 using MelneTia.Objects.Platforms;
-using MelneTia.Objects.Player;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

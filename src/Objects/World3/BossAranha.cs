@@ -1,5 +1,4 @@
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Graphics;
 using MelneTia.Engine.Utils;
 using MelneTia.Objects.Enemies;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Graphics;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Engine.Utils;
 using MelneTia.Scenes;

@@ -3,8 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
-using MelneTia.Objects.Attributes;
-using MelneTia.Engine.Graphics;
 using MelneTia.Engine.Utils;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core;

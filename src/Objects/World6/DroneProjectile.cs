@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
-using MelneTia.Objects.Attributes;
-using MelneTia.Engine.Graphics;
 using MelneTia.Engine.Utils;
 using MelneTia.Objects.Projectiles;
 using PenumbraLight;

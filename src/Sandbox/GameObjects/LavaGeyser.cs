@@ -5,7 +5,6 @@ using MelneTia.Engine.Tilemap;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Music;
-using MelneTia.Engine.Objects.Parts;
 using MelneTia.Objects.Enemies;
 using MelneTia;
 using MelneTia.Core;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
-using MelneTia.Core.SpecialEffects;
 using MelneTia.Objects;
 using MelneTia.Engine.Core;
 using Microsoft.Xna.Framework.Input;

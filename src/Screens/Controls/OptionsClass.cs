@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using MelneTia.Core.Controllers;
 using static MelneTia.Core.KeyAction;
 using MelneTia.Engine;
 using MelneTia.Scenes;

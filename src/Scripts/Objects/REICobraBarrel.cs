@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MelneTia.Core;
-using MelneTia.Core.Level;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
@@ -127,7 +126,7 @@ namespace MelneTia.Objects
 
 
             animation = new Animation(Loader.LoadTexture("Objects/barrel_breaking", Loader.ContentGroup.LEVEL));
-            animation.AddAnimationC("break", 64, 64, 4, 4, Animation.LoopType.LoopOnce, actions: () => { kill = true; });
+            animation.AddAnimationC("break", 64, 64, 4, 4, Animation.LoopType.LoopOnce, onFinishAnimation: () => { kill = true; });
             animation.SetAnimation("break", false);
 
             SoundManager.CreateSound("Barrel_break", "Content/Sound/Level 1/Barrel_break.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);

@@ -1,12 +1,10 @@
 using System;
-using MelneTia.Engine.Core.Assets;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Core.Utils;
 using Color = Microsoft.Xna.Framework.Color;
 using Point = System.Drawing.Point;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Core;
+using static MelneTia.Save;
 
 namespace MelneTia.HUD
 {

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Scenes;
+using static MelneTia.Save;
 
 namespace MelneTia.HUD
 {

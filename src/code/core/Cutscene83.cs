@@ -3,6 +3,7 @@ using MelneTia.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
+using static MelneTia.Scenes.Sandbox;
 using MelneTia.Core;
 using MelneTia.Engine.Music;
 using MelneTia.Engine.Core;

@@ -1,14 +1,14 @@
 using MelneTia.Engine;
+using MelneTia.Core;
+using static MelneTia.Scenes.Sandbox;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
-using MelneTia.Services;
 using MelneTia.Engine.Core;
 using MelneTia.Objects.Particles;
 using MelneTia.Engine.Music;
-using MelneTia.Engine.Shapes;
 using MelneTia.Objects.GameObjects;
 using System.IO;
 namespace MelneTia.Engine.Core

@@ -73,7 +73,7 @@ namespace MelneTia.Engine.Core
             if (!onCutScene)
             {
                 Type cutsceneType = Type.GetType("MelneTia.Engine.Core." + eventName, true);
-                Objects.Hero hero = Sandbox.Self.hero;
+                MelneTia.Objects.Hero hero = Sandbox.Self.hero;
                 hero.ChangeState("idle", false);
                 hero.Velocity = Vector2.Zero;
                 hero.HookshotInstance = null;
@@ -95,7 +95,7 @@ namespace MelneTia.Engine.Core
         {
             if (!onCutScene)
             {
-                Objects.Hero hero = Sandbox.Self.hero;
+                MelneTia.Objects.Hero hero = Sandbox.Self.hero;
                 if (hero != null)
                 {
                     hero.ChangeState("idle", false);

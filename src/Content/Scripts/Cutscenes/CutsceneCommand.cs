@@ -10,7 +10,7 @@ namespace MelneTia.Engine.Core
         public double finalTime;
         public double pressTime;
 
-        public CutsceneCommand(KeyAction.Command command, int pressTime)
+        public CutsceneCommand(KeyAction.Command command, int pressTime = 0)
         {
             isInstantEvent = true;
             this.command = command;

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.IO;
-using MelneTia.src.Core;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Engine.Core;
 using MelneTia.Core;
@@ -18,8 +17,6 @@ using static System.Net.Mime.MediaTypeNames;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Objects.Bosses;
 using MelneTia.HUD;
-using MelneTia.Engine.Database;
-using MelneTia.Engine.UI;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects;
 

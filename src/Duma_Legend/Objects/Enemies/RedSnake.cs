@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
-using MelneTia.Core.Particles;
 using Microsoft.Xna.Framework;
 using MelneTia.Scenes;
 using MelneTia.Objects.Projectiles;

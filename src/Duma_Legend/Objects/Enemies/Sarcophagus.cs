@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Core;
 using FMODWrapper;
-using MelneTia.Core.Particles;
 
 namespace MelneTia.Objects.Enemies
 {

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Core;
-using MelneTia.Core.Particles;
 using Microsoft.Xna.Framework.Audio;
 using FMODWrapper;
 

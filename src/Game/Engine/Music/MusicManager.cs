@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.Diagnostics;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
-using MelneTia.Scenes.History;
 using MelneTia.Objects.Events.Music;
 
 namespace MelneTia.Engine.Music

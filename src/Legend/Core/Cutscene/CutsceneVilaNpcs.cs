@@ -13,7 +13,7 @@ namespace MelneTia.Engine.Core
     class CutSceneVilaNpcs : Cutscene    
     {
         int offset;
-        Objects.GameObjects.Lever lever;
+        MelneTia.Objects.GameObjects.Lever lever;
 
         Villager freddi;
         Villager Woman;

@@ -8,7 +8,7 @@ namespace MelneTia.Engine.Core
         int startingTime = 1000;
 
 
-        Objects.NPCs.Villager woman;
+        MelneTia.Objects.NPCs.Villager woman;
         bool watchedWorld10Prologue;
         bool beatenWorld8;
         public CutSceneVilaPostEnd(Rectangle area, string name)
@@ -21,7 +21,7 @@ namespace MelneTia.Engine.Core
             {
                 ShowCinemaBars = true;
 
-                woman = Scenes.Sandbox.Self.GetObjectByName<Objects.NPCs.Villager>("Woman");
+                woman = Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.NPCs.Villager>("Woman");
                 woman.LockNPC();
                 AddEvent(moveHero, startingTime, startingTime + 2500);
 

@@ -1,6 +1,5 @@
 using System;
 using MelneTia.Core;
-using MelneTia.Engine.GameSystems;
 using MelneTia.Engine.Music;
 using MelneTia.Objects;
 using MelneTia.Objects.NPCs;

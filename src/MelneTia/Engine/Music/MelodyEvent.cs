@@ -8,7 +8,6 @@ using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Music;
 using MelneTia.Objects.Enemies;
-using MelneTia.Objects.Menu;
 using MelneTia.Scenes;
 using MelneTia.src.FMOD;
 using FMODWrapper;

@@ -8,7 +8,6 @@ using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.HUD;
 using MelneTia.Objects.GameObjects;
-using MelneTia.Objects.Player;
 using static MelneTia.Save;
 using MelneTia.Scenes;
 using MelneTia.src.Engine;
@@ -20,9 +19,6 @@ using SpriterDotNet.MonoGame.Sprites;
 using SpriterDotNet.Providers;
 using MelneTia.Objects.Bosses;
 using MelneTia.Objects.Enemies;
-using MelneTia.Utils;
-using MelneTia.Scenes.Rooms;
-using MelneTia.Core.Achievements.Enum;
 
 namespace MelneTia.Objects
 {

@@ -3,7 +3,7 @@ using MelneTia.Core.SceneManagement;
 using MelneTia.HUD;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes.SubMenus;
-using HeroGame;
+using static MelneTia.HeroGame;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -78,7 +78,7 @@ namespace MelneTia.Scenes
             if (_backSelected)
                 return;
 
-            if (Menu.GetMenuState() == Menu.MenuState.SelectedOtherMenu) return;
+            if (Menu.GetMenuState() == Menu.MenuState.TRANSITIONING) return;
 
             if (confirmationWindowOpen)
             {
@@ -248,8 +248,8 @@ namespace MelneTia.Scenes
         public override void Draw(SpriteBatch spriteBatch)
         {
             base.Draw(spriteBatch);
-            HeroGame.HeroGame.Self.GraphicsDevice.SetRenderTarget(rt);
-            HeroGame.HeroGame.Self.GraphicsDevice.Clear(Color.Transparent);
+            HeroGame.Self.GraphicsDevice.SetRenderTarget(rt);
+            HeroGame.Self.GraphicsDevice.Clear(Color.Transparent);
             spriteBatch.Begin();
 
             spriteBatch.Draw(bgSubMenu, Vector2.Zero, Color.White);

@@ -5,7 +5,6 @@ using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using DumaCommon.Engine;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using DumaCommon.Engine.Gfx;
 using MelneTia.Core;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DumaCommon.Engine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DumaCommon.Engine;
 using DumaCommon.Engine.Tilemap;
 using MelneTia.Objects.Enemies;
 using Microsoft.Xna.Framework;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DumaCommon.Engine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;

@@ -1,4 +1,3 @@
-using DumaCommon.Engine;
 using MelneTia.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,4 +1,3 @@
-using DumaCommon.Engine;
 using DumaCommon.Engine.Tilemap;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Objects.Enemies;

@@ -2,6 +2,7 @@ using MelneTia.Objects.Consumables;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using static MelneTia.Save;
 
 namespace MelneTia.HUD
 {

@@ -1,10 +1,8 @@
 using MelneTia.Core;
 using static MelneTia.Core.Animation;
-using MelneTia.Core.Particles;
 using MelneTia.Core.Utils;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Locations;
 using MelneTia.Engine.Music;
 using MelneTia.HUD;
 using MelneTia.Objects.Bosses;

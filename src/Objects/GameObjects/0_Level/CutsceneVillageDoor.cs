@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
 using System.Linq;
+using MelneTia.Engine;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -1,5 +1,4 @@
 using DumaCommon.Engine.Tilemap;
-using MelneTia.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;

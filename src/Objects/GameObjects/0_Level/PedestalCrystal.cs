@@ -82,7 +82,7 @@ namespace MelneTia.Objects.GameObjects
 
         public override void CalculateCollisionBounds()
         {
-            collisionBounds = new Rectangle(intX(Position) - 18, intY(Position) - 25, 36, 50);
+            collisionBounds = new Rectangle(Position.intX() - 18, Position.intY() - 25, 36, 50);
         }
 
         public override void Draw(SpriteBatch spriteBatch)

@@ -4,7 +4,6 @@ using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core.Particles;
-using MelneTia.Engine.Core.Scenes;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;

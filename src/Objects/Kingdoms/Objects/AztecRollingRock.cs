@@ -4,7 +4,6 @@ using static MelneTia.Core.KeyAction;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;
-using MelneTia.Engine.Core.Scenes;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MelneTia.Core;
 using MelneTia.Engine.Core.Particles;
-using MelneTia.Engine.Core.Scenes;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -10,7 +10,6 @@ using SpriterDotNet.MonoGame;
 using SpriterDotNet.MonoGame.Sprites;
 using SpriterDotNet.Providers;
 using MelneTia.Core;
-using MelneTia.Core.Managers;
 using MelneTia.Core.Utils;
 
 using MelneTia.Engine.Core;
@@ -19,8 +18,6 @@ using MelneTia.HUD;
 using MelneTia.Objects.Bosses;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
-using MelneTia.Objects.Switches;
-using MelneTia.Resources;
 using MelneTia.Scenes;
 using MelneTia.src.Engine;
 using Microsoft.Xna.Framework;

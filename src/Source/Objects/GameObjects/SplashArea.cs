@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Core;
 using MelneTia.Objects.Enemies;
-using MelneTia.Objects.GameObjects.ParticleGenerators;
 using MelneTia.Engine.Core;
 
 namespace MelneTia.Objects.GameObjects

@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Engine.Core;
+using MelneTia.Core;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -1,6 +1,5 @@
 using MelneTia.Core;
 using MelneTia.Engine;
-using MelneTia.Objects.Characters;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;

@@ -1,10 +1,8 @@
 using System;
 using MelneTia.Core;
 using MelneTia.Engine;
-using MelneTia.Engine.Core.LightSystem;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Utils;
-using MelneTia.Objects.Hazards;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

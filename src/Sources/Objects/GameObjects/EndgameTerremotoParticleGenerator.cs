@@ -4,7 +4,6 @@ using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
-using Object2D = MelneTia.Engine.Object2D;
  
 namespace MelneTia.Objects.GameObjects
 {

@@ -2,7 +2,6 @@ using MelneTia.Core;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Particles;
-using MelneTia.Objects.Items;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -11,7 +10,7 @@ using Microsoft.Xna.Framework.Audio;
 
 namespace MelneTia.Objects.GameObjects
 {
-	class HeroLetter : Engine.Object2D
+	class HeroLetter : Object2D
 	{
 		bool english;
 		Texture2D glow;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using posXNA = Microsoft.Xna.Framework;
 using posNormal = System.Drawing;
-using MelneTia.Scenes.GameScene;
 using System.Xml.Linq;
 using MelneTia.Engine.Core.Particles;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using MelneTia.Core;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Scenes;
-using MelneTia.Scenes.GameScene;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;

@@ -1,7 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Scenes;
-using MelneTia.Scenes.Levels.Custom;
 using Microsoft.Xna.Framework;
 
 namespace MelneTia.Objects.GameObjects {

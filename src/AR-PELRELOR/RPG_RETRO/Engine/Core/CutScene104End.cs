@@ -44,7 +44,7 @@ namespace MelneTia.Engine.Core
         int FimDaCutscene = 20000;
 
 
-        Objects.NPCs.Princesa _princesa;
+        MelneTia.Objects.NPCs.Princesa _princesa;
         SorcererBoss _feiticeiro;
         Vector2 _desiredFeiticeiroPosition;
         Object2D _cameraDummy;
@@ -65,7 +65,7 @@ namespace MelneTia.Engine.Core
             DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("sorcererFinal2", "Content/Sound/Level 10/sorcererFinal2.ogg");
             
 
-        _princesa = Sandbox.Self.GetObjectByName<Objects.NPCs.Princesa>("PrincesaBeggining");
+        _princesa = Sandbox.Self.GetObjectByName<MelneTia.Objects.NPCs.Princesa>("PrincesaBeggining");
             Sandbox.Self.MoveObjectToLayer(_princesa, hero.spriteLayer);
             _feiticeiro = Sandbox.Self.GetIObjects<SorcererBoss>().First();
             _feiticeiro.SetHorizontalFlip(SpriteEffects.None);
@@ -143,7 +143,7 @@ namespace MelneTia.Engine.Core
             AddEvent(() =>
             {
                 _princesa.ApplyGravity = true;
-                _princesa.ChangeState(Objects.NPCs.Princesa.PrincesaStates.Jump);
+                _princesa.ChangeState(MelneTia.Objects.NPCs.Princesa.PrincesaStates.Jump);
             }, AventureiraSaiDaPrisao);
             AddEvent(() =>
             {
@@ -221,12 +221,12 @@ namespace MelneTia.Engine.Core
             {
                 hero.isDashAvaible = true;
                 commandList.Add(new CutsceneCommand(KeyAction.Command.DASH, 0));
-                _princesa.SpeedMode = Objects.NPCs.Princesa.PrincesaSpeeds.VERYFAST;
+                _princesa.SpeedMode = MelneTia.Objects.NPCs.Princesa.PrincesaSpeeds.VERYFAST;
             }, HeroiDash1);
 
             AddEvent(() => 
             {
-                if (_princesa.CurrentState != Objects.NPCs.Princesa.PrincesaStates.Espanto)
+                if (_princesa.CurrentState != MelneTia.Objects.NPCs.Princesa.PrincesaStates.Espanto)
                 {
                     MovePrincessToRight();
                 }
@@ -244,7 +244,7 @@ namespace MelneTia.Engine.Core
             // CAI O PEDREGULHO
             AddEvent(()=> 
             {
-                _alienBlockage.Enable();
+                _alienBlockage.Enable(null);
             }, PedraCaindo1 - DuracaoPedraCaindo);
             
             eventList.Add(new CutsceneEvent(() =>
@@ -255,13 +255,13 @@ namespace MelneTia.Engine.Core
             AddEvent(() => 
             {
                 StopPrincess();
-                _princesa.ChangeState(Objects.NPCs.Princesa.PrincesaStates.Espanto);
+                _princesa.ChangeState(MelneTia.Objects.NPCs.Princesa.PrincesaStates.Espanto);
                 hero.ChangeState("assustado2");
                 hero.Velocity = Vector2.Zero;
             },PedraCaindo1+100);
             AddEvent(() =>
             {
-                _princesa.ChangeState(Objects.NPCs.Princesa.PrincesaStates.IdleFront);
+                _princesa.ChangeState(MelneTia.Objects.NPCs.Princesa.PrincesaStates.IdleFront);
 
             }, PedraCaindo1 + 800);
 
@@ -325,13 +325,13 @@ namespace MelneTia.Engine.Core
                 commandList.Add(new CutsceneCommand(KeyAction.Command.RIGHT, 0));
 
 
-                _princesa.SpeedMode = Objects.NPCs.Princesa.PrincesaSpeeds.FAST;
+                _princesa.SpeedMode = MelneTia.Objects.NPCs.Princesa.PrincesaSpeeds.FAST;
                 MovePrincessToRight();
             }, AtravessamPedra, OlhamPraTras-50);
 
             AddEvent(() =>
             {
-                _princesa.SpeedMode = Objects.NPCs.Princesa.PrincesaSpeeds.VERYFAST;
+                _princesa.SpeedMode = MelneTia.Objects.NPCs.Princesa.PrincesaSpeeds.VERYFAST;
 
             }, HeroiDash2);
 
@@ -378,7 +378,7 @@ namespace MelneTia.Engine.Core
 
             AddEvent(() =>
             {
-                Sandbox.Self.cameraManager.ShakeCamera((int)(FimDaCutscene - TerremotoPesado2 / 16.6666f), 5,freeze:false);
+                Sandbox.Self.cameraManager.ShakeCamera((int)(FimDaCutscene - TerremotoPesado2 / 16.6666f), 5);
 
                 _particleGenerators.ForEach(x => x.Enable());
             }, TerremotoPesado2);
@@ -411,13 +411,13 @@ namespace MelneTia.Engine.Core
             }, FugaFinal + 100);
             AddEvent(() =>
             {
-                _princesa.ChangeState(Objects.NPCs.Princesa.PrincesaStates.Preocupada);
+                _princesa.ChangeState(MelneTia.Objects.NPCs.Princesa.PrincesaStates.Preocupada);
 
             }, FugaFinal + 150);
             AddEvent(() =>
             {
-                _princesa.SpeedMode = Objects.NPCs.Princesa.PrincesaSpeeds.FAST;
-                _princesa.ChangeState(Objects.NPCs.Princesa.PrincesaStates.Idle);
+                _princesa.SpeedMode = MelneTia.Objects.NPCs.Princesa.PrincesaSpeeds.FAST;
+                _princesa.ChangeState(MelneTia.Objects.NPCs.Princesa.PrincesaStates.Idle);
                 hero.ChangeState("idle");
 
                 MovePrincessToRight();
@@ -438,7 +438,7 @@ namespace MelneTia.Engine.Core
 
             AddEvent(() => 
             {
-                _princesa.SpeedMode = Objects.NPCs.Princesa.PrincesaSpeeds.VERYFAST;
+                _princesa.SpeedMode = MelneTia.Objects.NPCs.Princesa.PrincesaSpeeds.VERYFAST;
 
             }, FugaFinal + 1500);
 
@@ -497,7 +497,7 @@ namespace MelneTia.Engine.Core
                 {
                     _princesa.TurnLeft();
                 }
-                _princesa.SpeedMode = Objects.NPCs.Princesa.PrincesaSpeeds.FAST;
+                _princesa.SpeedMode = MelneTia.Objects.NPCs.Princesa.PrincesaSpeeds.FAST;
                 _princesa.VirtualHorizontalAnalogicStickX = toRight? 1: -1;
             }
             else
@@ -522,7 +522,7 @@ namespace MelneTia.Engine.Core
                 {
                     _princesa.TurnLeft();
                 }
-                _princesa.SpeedMode = Objects.NPCs.Princesa.PrincesaSpeeds.FAST;
+                _princesa.SpeedMode = MelneTia.Objects.NPCs.Princesa.PrincesaSpeeds.FAST;
                 _princesa.VirtualHorizontalAnalogicStickX = toRight? 1: -1;
             }
             else

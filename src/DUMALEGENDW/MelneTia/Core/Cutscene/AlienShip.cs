@@ -2,7 +2,6 @@ using MelneTia.Core;
 using MelneTia.Objects;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using MelneTia.Engine.Cutscene;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;

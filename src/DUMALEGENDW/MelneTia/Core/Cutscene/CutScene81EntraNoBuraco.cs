@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Objects.GameObjects;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Objects.Events;
-using MelneTia.Objects.GameObjects.MiniGames;
 
 
 namespace MelneTia.Engine.Core

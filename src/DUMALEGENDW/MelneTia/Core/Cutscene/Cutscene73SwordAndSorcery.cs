@@ -9,13 +9,9 @@ using MelneTia.Core;
 using MelneTia.Engine.Music;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework.Media;
-using MelneTia.Objects.GameObjects.Gimmick;
-using MelneTia.Scenes.SP;
-using MelneTia.Scenes.MP;
 using MelneTia.Objects.Particles;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Objects.Events;
-using MelneTia.Objects.Floor;
 
 namespace MelneTia.Engine.Core
 {

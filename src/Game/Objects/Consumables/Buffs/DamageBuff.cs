@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
-using MelneTia.Objects.GameObjects.HeroAbilities;
 using MelneTia.Engine.Core.Particles;
 using static MelneTia.Core.Animation;
 

@@ -13,7 +13,6 @@ using MelneTia.Objects.Projectiles;
 using MelneTia.Objects.Platforms;
 using MelneTia.Objects.Bosses;
 using MelneTia.Objects.GameObjects;
-using MelneTia.Objects.GameObjects.Switches;
 using MelneTia.Objects.Enemies;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core;

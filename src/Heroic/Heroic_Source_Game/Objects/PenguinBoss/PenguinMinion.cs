@@ -254,7 +254,7 @@ namespace MelneTia.Objects
                 Point opf = new Point(PenguinSlideDirection == PenguinSlideDirection.LeftToRight ? collisionBounds.Right - 2 : collisionBounds.Left + 2
                     , collisionBounds.Bottom + 2);
 
-                Utils.LineBatch.DrawLine(spriteBatch, Color.Red, opf.ToVector2(), opf.ToVector2() + new Vector2(1, 0));
+                LineBatch.DrawLine(spriteBatch, Color.Red, opf.ToVector2(), opf.ToVector2() + new Vector2(1, 0));
             }
         }
 

@@ -1,7 +1,6 @@
 using MelneTia.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MelneTia.Core.ParticleSystem;
 using MelneTia.Objects.Enemies;
 using MelneTia.Scenes;
 

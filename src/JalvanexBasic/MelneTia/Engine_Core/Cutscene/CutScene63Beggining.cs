@@ -1,17 +1,14 @@
 using MelneTia.Core;
-using MelneTia.Core.SheetManagement;
-using MelneTia.Engine.Audio;
 using MelneTia.Engine.Music;
 using MelneTia.Objects;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.NPCs;
-using MelneTia.Objects.PuzzleElements;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Save;
+using static MelneTia.Save;
 
 namespace MelneTia.Engine.Core
 {

@@ -1,15 +1,12 @@
 using MelneTia.Core;
-using MelneTia.Core.SheetManagement;
-using MelneTia.Engine.Audio;
 using MelneTia.Engine.Music;
 using MelneTia.Objects;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.NPCs;
-using MelneTia.Objects.PuzzleElements;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Save;
+using static MelneTia.Save;
 
 namespace MelneTia.Engine.Core
 {

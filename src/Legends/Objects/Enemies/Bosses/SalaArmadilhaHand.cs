@@ -5,16 +5,10 @@ using FMODWrapper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Enums;
-using MelneTia.Engine.Gameplay;
-using MelneTia.Engine.Particles.Factories;
-using MelneTia.Objects.Core;
 using MelneTia.Objects.Enemies;
-using MelneTia.Objects.Helpers;
 using MelneTia.Scenes;
 using SpriterDotNet;
 using SpriterDotNet.MonoGame;
-using SpriterDotNet.MonoGame.Providers;
 using SpriterDotNet.Providers;
 
 namespace MelneTia.Objects

@@ -1,6 +1,5 @@
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Tilemap;
-using MelneTia.Objects.Core;
 using MelneTia.Objects.GameObjects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

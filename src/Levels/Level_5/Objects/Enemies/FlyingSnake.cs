@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using MelneTia.Core.Extended;
 using MelneTia.Objects.GameObjects;
 using FMODWrapper;
 using Microsoft.Xna.Framework;
@@ -9,9 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MelneTia.Scenes;
 using MelneTia.Engine.Core.Objects;
-using MelneTia.Engine.Extensions;
-using MelneTia.Objects.Characters;
-using MelneTia.Objects.Level;
 
 namespace MelneTia.Objects.Enemies
 {
@@ -200,7 +196,7 @@ namespace MelneTia.Objects.Enemies
             }
         }
 
-        public override void OnCollide(Core.Objects.Object2D otherObject)
+        public override void OnCollide(Object2D otherObject)
         {
             if(otherObject is Hero)
             {

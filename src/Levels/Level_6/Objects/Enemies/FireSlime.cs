@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using MelneTia.Core.Extended;
 using MelneTia.Objects.GameObjects;
 using FMODWrapper;
 using Microsoft.Xna.Framework;
@@ -202,7 +201,7 @@ namespace MelneTia.Objects.Enemies
             }
         }
 
-        public override void OnCollide(Core.Objects.Object2D otherObject)
+        public override void OnCollide(Object2D otherObject)
         {
             if(currentState.name == "hurt")
             {

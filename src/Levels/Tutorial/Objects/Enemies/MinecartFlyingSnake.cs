@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
-using MelneTia.Core.Extended;
 using MelneTia.Objects.GameObjects;
-using MelneTia.Objects.PowerUp;
 using FMODWrapper;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
-using MelneTia.Engine.Features;
 using MelneTia.Scenes;
 using MelneTia.Engine.Music;
 using MelneTia.Objects;

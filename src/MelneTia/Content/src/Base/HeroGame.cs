@@ -2,19 +2,16 @@ using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.HUD;
 using MelneTia.Engine.Music;
 using MelneTia.Engine.Utils;
 using MelneTia.HUD;
 using MelneTia.Objects;
-using MelneTia.Objects.Bosses.Boss8;
 using MelneTia.Objects.Events;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using MelneTia.Scenes.SubMenus;
 using MelneTia.src.Engine;
 using MelneTia.src.FMOD;
-using MelneTia.Utils;
 using IndependentResolutionRendering;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -34,6 +31,7 @@ namespace MelneTia
     public class HeroGame : Game
     {
         public static string Version = "UWFix";
+        public static readonly Point SCREENSIZE = new Point(853, 360);
 
         public static bool DrawDebug = false;
         public static GameTime GameTime;
@@ -416,7 +414,7 @@ namespace MelneTia
             base.Draw(gameTime);
         }
 
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             SteamManager.TurnOffAPI();
             if (SceneManager.current is StageLoading)

@@ -6,10 +6,8 @@ using MelneTia.Objects;
 using MelneTia.Scenes;
 using MelneTia.Engine.Music;
 using MelneTia.Objects.Events;
-using MelneTia.Objects.Interactions;
 using MelneTia.Core;
 using static MelneTia.Core.Animation;
-using MelneTia.Engine.Core.CollisionModule;
 
 namespace MelneTia.Engine.Core
 {

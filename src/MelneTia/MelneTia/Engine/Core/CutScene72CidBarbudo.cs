@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using MelneTia.Core;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Scenes;
 using MelneTia.Objects.NPCs;
 using MelneTia.Engine.Music;

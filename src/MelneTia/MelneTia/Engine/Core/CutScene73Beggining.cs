@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Scenes;
 using MelneTia.Objects;
 using MelneTia.Objects.GameObjects;

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using MelneTia.Core;
+using MelneTia.Engine.Tilemap;
 
 namespace MelneTia.Objects.Enemies {
 	class Barrel : DynamicObject, ISwordable {

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Objects.Particles;
 using MelneTia.Scenes;
-using MelneTia.Utils;
-using MelneTia.UI;
 using MelneTia.Core;
 namespace MelneTia.Objects.Enemies
 {

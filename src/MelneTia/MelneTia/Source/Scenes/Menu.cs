@@ -32,9 +32,9 @@ namespace MelneTia.Scenes
         //submenus
         static SubMenus.MainMenu MainMenu = new SubMenus.MainMenu();
         static SubMenus.Armory Armory = new SubMenus.Armory();
-        static SubMenus.SaveSelect SaveSelect = new SubMenus.SaveSelect();
-        static SubMenus.Options Options = new SubMenus.Options();
-        static SubMenus.Controlls Controlls = new SubMenus.Controlls();
+        static SaveSelect SaveSelect = new SaveSelect();
+        static Options Options = new Options();
+        static Controlls Controlls = new Controlls();
 
         static MenuState menuState = MenuState.UPDATE;
         public override void Start(params int[] parameters)

@@ -1,7 +1,6 @@
 #region
 
 using MelneTia.Core;
-using MelneTia.Core.Boss;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

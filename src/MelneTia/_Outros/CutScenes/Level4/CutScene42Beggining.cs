@@ -1,9 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Health;
 using MelneTia.Objects;
-using MelneTia.Objects.Decorations;
-using MelneTia.Objects.Decorations.Parallax;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

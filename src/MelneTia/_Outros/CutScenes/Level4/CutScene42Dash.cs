@@ -1,10 +1,7 @@
 using MelneTia.Core;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Health;
 using MelneTia.Engine.Music;
 using MelneTia.Objects;
-using MelneTia.Objects.Decorations;
-using MelneTia.Objects.Decorations.Parallax;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;

@@ -1,16 +1,12 @@
 using Microsoft.Xna.Framework;
 
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Health;
-using MelneTia.Objects.Decorations;
 using MelneTia.Engine.Utils;
-using MelneTia.Objects.InterfaceObjects;
 using MelneTia.Objects.NPCs;
 using MelneTia.Core;
 using MelneTia.Engine.Music;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Objects.GameObjects;
-using MelneTia.Objects.Decorations.Parallax;
 using MelneTia.Objects.Platforms;
 using MelneTia.Objects;
 using MelneTia.Scenes;

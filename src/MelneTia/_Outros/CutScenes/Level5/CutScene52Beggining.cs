@@ -1,9 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Engine.Core;
-using MelneTia.Engine.Health;
 using MelneTia.Objects;
-using MelneTia.Objects.Decorations;
-using MelneTia.Objects.Decorations.Parallax;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;

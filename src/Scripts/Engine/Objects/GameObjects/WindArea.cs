@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Core;
-using MelneTia.Scenes.Overworld;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -136,7 +136,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
         ChangeState("aparecendo");
         ChannelGroupManager.SceneMusic.stop();
         SoundManager.soundList["bossTheme"].setLoopPoints(14400u, FMODWrapper.TIMEUNIT.MS, 52800u, FMODWrapper.TIMEUNIT.MS);
-        bossMusic = SoundManager.PlaySound("bossTheme", loop: false, ChannelGroupManager.SceneMusic);
+        bossMusic = SoundManager.PlaySound("bossTheme", false, ChannelGroupManager.SceneMusic);
         DisconectedMelodyEventManager.PlayDisconectedEvent("boss1Start", ChannelGroupManager.MusicVoices);
         Sandbox.Self.GetObjectByName<Object2D>("Wall2").Trigger();
     }
@@ -378,7 +378,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
             {
                 factor = 2f;
             }
-            bool num = Sandbox.Self.hero.Hurt(2, collisionBounds, playParticles: true, ignoreShield: false, factor);
+            bool num = Sandbox.Self.hero.Hurt(2, collisionBounds, knockback: true, ignoreShield: false, factor);
             if (num)
             {
                 willEarnAchievement = false;

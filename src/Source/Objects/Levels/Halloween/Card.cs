@@ -77,7 +77,7 @@ namespace MelneTia.Objects.GameObjects
       particle.angle = (double) RNG.NextFloat(0.0f, 1f) > 0.5 ? 0.0f : 0.78539818525314331f;
       particle.alphaDecay = 0.02f;
       particle.color = new Color(RNG.NextInt(150, (int) byte.MaxValue), RNG.NextInt(150, (int) byte.MaxValue), RNG.NextInt(150, (int) byte.MaxValue));
-      Scenes.Sandbox.Self.particleLayers[3].AddSimpleParticle((ParticleBase) particle);
+      Scenes.Sandbox.Self.particleLayers[3].AddSimpleParticle((Particle) particle);
     }
 
     public override void CalculateCollisionBounds()

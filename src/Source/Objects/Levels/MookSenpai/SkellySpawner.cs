@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using MelneTia.Engine.DataStructures;
 using MelneTia.Objects.Enemies;
 
 namespace MelneTia.Objects.GameObjects

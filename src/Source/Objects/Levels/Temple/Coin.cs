@@ -93,7 +93,7 @@ namespace MelneTia.Objects.GameObjects
         particle.alpha = 2f;
         particle.angle = (double) RNG.NextFloat(0.0f, 1f) > 0.5 ? 0.0f : 0.78539818525314331f;
         particle.color = Color.White;
-        Scenes.Sandbox.Self.particleLayers[4].AddSimpleParticle((ParticleBase) particle);
+        Scenes.Sandbox.Self.particleLayers[4].AddSimpleParticle((Particle) particle);
       }
     }
 

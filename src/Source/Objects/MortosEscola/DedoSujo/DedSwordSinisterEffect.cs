@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using static System.Math;
-using MelneTia.Engine.DataStructures;
 using MelneTia.Core;
 using MelneTia.Objects.GameObjects;
 

@@ -1,4 +1,3 @@
-using MelneTia.Engine.Objects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

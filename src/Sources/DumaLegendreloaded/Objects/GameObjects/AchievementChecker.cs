@@ -1,4 +1,3 @@
-using MelneTia.Objects.Characters;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

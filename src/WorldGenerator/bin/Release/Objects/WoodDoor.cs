@@ -1,6 +1,5 @@
 using MelneTia.Core;
 using MelneTia.Scenes;
-using MelneTia.src.Engine.Tilemap.States;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
+using ZlibStream = System.IO.Compression.ZLibStream;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using DumaCommon.Engine.Tilemap;

@@ -1,10 +1,9 @@
 using System;
 using MelneTia.Core;
-using MelneTia.HUD.LanguageBridge;
 using MelneTia.Scenes.Controls;
 using MelneTia.Scenes.SubMenus;
-using HeroGame;
 using Microsoft.Xna.Framework;
+using static MelneTia.HeroGame;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -52,8 +51,8 @@ namespace MelneTia.Scenes
 
     public override void Draw(SpriteBatch spriteBatch)
     {
-      HeroGame.HeroGame.Self.GraphicsDevice.SetRenderTarget(rt);
-      HeroGame.HeroGame.Self.GraphicsDevice.Clear(Color.Transparent);
+      HeroGame.Self.GraphicsDevice.SetRenderTarget(rt);
+      HeroGame.Self.GraphicsDevice.Clear(Color.Transparent);
       spriteBatch.Begin();
       spriteBatch.Draw(_bgBack, Vector2.Zero, Color.White);
       _video.Draw(spriteBatch);

@@ -9,8 +9,6 @@ using FMODWrapper;
 using MelneTia.Scenes;
 using MelneTia.Objects;
 using MelneTia.Objects.GameObjects;
-using MelneTia.Scenes.Levels;
-using MelneTia.Objects.Hud;
 using MelneTia.Engine.Core;
 
 namespace MelneTia.Engine.Music

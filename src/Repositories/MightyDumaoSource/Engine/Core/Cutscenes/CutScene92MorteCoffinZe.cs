@@ -128,9 +128,9 @@ namespace MelneTia.Engine.Core
 
             AddEvent(() =>
             {
-                Scenes.Sandbox.Self.GetObjectByName<Objects.InvisibleWall>("WallBoss").Trigger();
-                Scenes.Sandbox.Self.GetObjectByName<Objects.InvisibleWall>("WallBoss2").Trigger();
-                Scenes.Sandbox.Self.GetObjectByName<Objects.Events.ChangeStageTrigger>("Advance").Trigger();
+                Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.InvisibleWall>("WallBoss").Trigger();
+                Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.InvisibleWall>("WallBoss2").Trigger();
+                Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.Events.ChangeStageTrigger>("Advance").Trigger();
                 SwitchManager.local.SetSwitch("CanEndFase", true);
             }, 96000);
 
@@ -161,8 +161,8 @@ namespace MelneTia.Engine.Core
 
         void UnlockCamera()
         {
-            Scenes.Sandbox.Self.GetObjectByName<Objects.Events.CameraArea>("CameraBossCut").Trigger();
-            Scenes.Sandbox.Self.GetObjectByName<Objects.Events.CameraArea>("CameraBoss").Trigger();
+            Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.Events.CameraArea>("CameraBossCut").Trigger();
+            Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.Events.CameraArea>("CameraBoss").Trigger();
         }
 
         void CloseAllDoors()

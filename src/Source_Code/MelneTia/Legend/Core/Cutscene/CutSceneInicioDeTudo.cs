@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
-using MelneTia.Engine.Game_Logic;
 using MelneTia.Core;
 using MelneTia.Objects.GameObjects;
 

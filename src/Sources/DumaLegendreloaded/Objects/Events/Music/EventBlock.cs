@@ -1,7 +1,6 @@
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MelneTia.Objects.Characters;
 using MelneTia.Engine.Music;
 
 namespace MelneTia.Objects.Events.Music

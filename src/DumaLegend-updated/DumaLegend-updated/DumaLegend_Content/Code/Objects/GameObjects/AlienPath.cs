@@ -1,5 +1,4 @@
 using MelneTia.Core;
-using MelneTia.Objects.Decor;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PenumbraLight;

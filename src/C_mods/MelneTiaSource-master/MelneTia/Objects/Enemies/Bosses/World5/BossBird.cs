@@ -14,7 +14,7 @@ using MelneTia.Objects.Bosses;
 using MelneTia.Scenes;
 using static MelneTia.Save;
 using MelneTia.HUD;
-using HeroGame;
+using static MelneTia.HeroGame;
 using Steamworks;
 using MelneTia.src;
 using MelneTia.src.Engine;

@@ -1,7 +1,7 @@
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Objects.Projectiles;
 using MelneTia.src;
-using HeroGame;
+using static MelneTia.HeroGame;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

@@ -5,7 +5,7 @@ using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Core;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
-using HeroGame;
+using static MelneTia.HeroGame;
 using MelneTia.src;
 
 namespace MelneTia.Objects.Enemies

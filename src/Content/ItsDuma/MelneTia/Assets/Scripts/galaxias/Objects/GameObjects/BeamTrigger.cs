@@ -4,7 +4,6 @@ namespace MelneTia.Objects.GameObjects
     using MelneTia.Engine.Utils;
     using MelneTia.Objects.Enemies;
     using MelneTia.Scenes;
-    using EntityCounter;
     using Microsoft.Xna.Framework;
 
     internal class BeamTrigger : Object2D

@@ -4,11 +4,9 @@ namespace MelneTia.Objects.GameObjects
     using MelneTia.Engine.Utils;
     using MelneTia.Objects.Enemies;
     using MelneTia.Scenes;
-    using EntityCounter;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using MelneTia.Objects.Projectiles;
-    using MelneTia.Engine.Core.Lights;
     using MelneTia.Engine.Core.Objects;
 
     internal class CastleTurret : Object2D

@@ -6,7 +6,6 @@ namespace MelneTia.Objects.GameObjects
     using MelneTia.Engine.Utils;
     using MelneTia.Objects.Enemies;
     using MelneTia.Scenes;
-    using EntityCounter;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
 

@@ -1,12 +1,10 @@
 namespace MelneTia.Objects.GameObjects
 {
     using MelneTia.Core;
-    using MelneTia.Engine.Core.Lights;
     using MelneTia.Engine.Utils;
     using MelneTia.Objects.Enemies;
     using MelneTia.Objects.Projectiles;
     using MelneTia.Scenes;
-    using EntityCounter;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
 

@@ -1,0 +1,8 @@
+namespace MelneTia.Core
+{
+    public static class TimeSystem
+    {
+        // frames por segundo
+        public const int SECOND = 60;
+    }
+}

@@ -1,0 +1,247 @@
+// Stand-in for Steamworks.NET (namespace Steamworks), the Steam client's sign-in, store and achievement service.
+// The API starts without a Steam client; achievements and stats are kept in memory for the session.
+// The store owns nothing: this copy and every DLC answer "not owned" unless SteamApps.SetSubscribed is called,
+// and no store overlay opens.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace Steamworks
+{
+    [Serializable]
+    public struct AppId_t : IEquatable<AppId_t>
+    {
+        public uint m_AppId;
+
+        public AppId_t(uint value)
+        {
+            m_AppId = value;
+        }
+
+        public static explicit operator AppId_t(uint value)
+        {
+            return new AppId_t(value);
+        }
+
+        public static explicit operator uint(AppId_t that)
+        {
+            return that.m_AppId;
+        }
+
+        public bool Equals(AppId_t other)
+        {
+            return m_AppId == other.m_AppId;
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is AppId_t && Equals((AppId_t)other);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_AppId.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return m_AppId.ToString();
+        }
+    }
+
+    public enum EOverlayToStoreFlag
+    {
+        k_EOverlayToStoreFlag_None = 0,
+        k_EOverlayToStoreFlag_AddToCart = 1,
+        k_EOverlayToStoreFlag_AddToCartAndShow = 2,
+    }
+
+    [StructLayout(LayoutKind.Sequential, Pack = 8)]
+    public struct GameOverlayActivated_t
+    {
+        public byte m_bActive;
+    }
+
+    public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
+
+    public static class Packsize
+    {
+        [StructLayout(LayoutKind.Sequential, Pack = 8)]
+        private struct ValvePackingSentinel_t
+        {
+            public uint m_u32;
+            public ulong m_u64;
+            public ushort m_u16;
+            public double m_d;
+        }
+
+        public static bool Test()
+        {
+            return Marshal.SizeOf(typeof(ValvePackingSentinel_t)) == 32;
+        }
+    }
+
+    public static class DllCheck
+    {
+        public static bool Test()
+        {
+            return true;
+        }
+    }
+
+    public static class SteamAPI
+    {
+        internal static bool initialized;
+
+        public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
+        {
+            return false;
+        }
+
+        public static bool Init()
+        {
+            initialized = true;
+            return true;
+        }
+
+        public static void Shutdown()
+        {
+            initialized = false;
+        }
+
+        // No Steam client runs here, so no callback ever arrives.
+        public static void RunCallbacks()
+        {
+        }
+    }
+
+    public sealed class Callback<T>
+    {
+        public delegate void DispatchDelegate(T param);
+
+        private static readonly List<Callback<T>> registered = new List<Callback<T>>();
+        private readonly DispatchDelegate func;
+
+        private Callback(DispatchDelegate func)
+        {
+            this.func = func;
+        }
+
+        public static Callback<T> Create(DispatchDelegate func)
+        {
+            var callback = new Callback<T>(func);
+            registered.Add(callback);
+            return callback;
+        }
+
+    }
+
+    public static class SteamClient
+    {
+        private static SteamAPIWarningMessageHook_t warningHook;
+
+        public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction)
+        {
+            warningHook = pFunction;
+        }
+    }
+
+    public static class SteamUserStats
+    {
+        private static readonly Dictionary<string, int> stats = new Dictionary<string, int>();
+        private static readonly HashSet<string> achievements = new HashSet<string>();
+
+        public static bool RequestCurrentStats()
+        {
+            return SteamAPI.initialized;
+        }
+
+        public static bool GetStat(string pchName, out int pData)
+        {
+            stats.TryGetValue(pchName, out pData);
+            return SteamAPI.initialized;
+        }
+
+        public static bool SetStat(string pchName, int nData)
+        {
+            if (!SteamAPI.initialized)
+                return false;
+            stats[pchName] = nData;
+            return true;
+        }
+
+        public static bool GetAchievement(string pchName, out bool pbAchieved)
+        {
+            pbAchieved = achievements.Contains(pchName);
+            return SteamAPI.initialized;
+        }
+
+        public static bool SetAchievement(string pchName)
+        {
+            if (!SteamAPI.initialized)
+                return false;
+            achievements.Add(pchName);
+            return true;
+        }
+
+        public static bool StoreStats()
+        {
+            return SteamAPI.initialized;
+        }
+
+        public static bool ResetAllStats(bool bAchievementsToo)
+        {
+            if (!SteamAPI.initialized)
+                return false;
+            stats.Clear();
+            if (bAchievementsToo)
+                achievements.Clear();
+            return true;
+        }
+    }
+
+    public static class SteamFriends
+    {
+        public static string GetPersonaName()
+        {
+            return Environment.UserName;
+        }
+
+        // The store is not open here: the overlay does not come up.
+        public static void ActivateGameOverlayToStore(AppId_t nAppID, EOverlayToStoreFlag eFlag)
+        {
+        }
+    }
+
+    public static class SteamApps
+    {
+        private static bool subscribed;
+
+        // Sets the store's answer for this copy of the game; nothing in the game calls it.
+        public static void SetSubscribed(bool value)
+        {
+            subscribed = value;
+        }
+
+        public static bool BIsSubscribed()
+        {
+            return subscribed;
+        }
+
+        public static bool BIsSubscribedApp(AppId_t appID)
+        {
+            return false;
+        }
+
+        public static bool BIsDlcInstalled(AppId_t appID)
+        {
+            return false;
+        }
+
+        public static string GetCurrentGameLanguage()
+        {
+            return "english";
+        }
+    }
+}
