@@ -118,7 +118,7 @@ namespace MelneTia.Core
                 animationList.Add(animationName, animation);
             }
         }
-        public void AddAnimationC(string animationName, int frameWidth, int frameHeight, int[] frameArray, int frameDuration, LoopType loop, int frameCoordX = 0, int frameCoordY = 0, int offsetX = 0, int offsetY = 0, Action onFinishAnimation = null)
+        public void AddAnimationC(string animationName, int frameWidth, int frameHeight, int[] frameArray, int frameDuration, LoopType loop = LoopType.InfiniteLoop, int frameCoordX = 0, int frameCoordY = 0, int offsetX = 0, int offsetY = 0, Action onFinishAnimation = null)
         {   
             AnimationStructure animation = new AnimationStructure();
             

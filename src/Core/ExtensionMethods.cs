@@ -123,11 +123,6 @@ namespace MelneTia
             DrawRectangle(spriteBatch, rect, color);
         }
 
-        public static void DrawRectangle(this Rectangle rect, SpriteBatch spriteBatch, Color color)
-        {
-            spriteBatch.DrawRectangle(rect, color);
-        }
-
         public static void DrawPoint(this SpriteBatch spriteBatch, Vector2 point, Color color)
         {
             LineBatch.DrawLine(spriteBatch, color, point + new Vector2(-1f, 0f), point + new Vector2(1f, 0f));

@@ -295,7 +295,7 @@ namespace MelneTia.Objects.Enemies
 		{
 			for (int i = 0; i < 5; i++)
 			{
-				Coin coin = new Coin();
+				Coin coin = new Coin(true);
 				coin.Velocity = new Vector2(RNG.NextFloat(-3f, 3f), RNG.NextFloat(-1f, -2.5f));
 				coin.Position = Position;
 				Sandbox.Self.AddObject(coin);

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 using MelneTia.Core;
+using static MelneTia.Save;
 
 namespace MelneTia.Engine.Core
 {

@@ -1,5 +1,7 @@
 using MelneTia.Core;
 using MelneTia.Engine;
+using MelneTia.Engine.Core;
+using MelneTia.Engine.Core.Particles;
 using MelneTia.Objects.Events;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;

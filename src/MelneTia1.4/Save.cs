@@ -254,7 +254,7 @@ namespace MelneTia
             // Create a new file stream and serialize into it
             using (FileStream stream = new FileStream(path, FileMode.Create))
             {
-                var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(Save), null, Int32.MaxValue, false, false, null, new MyCustomResolver());
+                var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(Save), new DataContractSerializerSettings { MaxItemsInObjectGraph = Int32.MaxValue, DataContractResolver = new MyCustomResolver() });
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true; // enables a nice hierarchy
                 settings.Encoding = Encoding.UTF8;
@@ -283,7 +283,7 @@ namespace MelneTia
                 {
 
                     XmlDictionaryReader xr = XmlDictionaryReader.CreateTextReader(ms, Encoding.UTF8, new XmlDictionaryReaderQuotas(), null);
-                    var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(Save), null, Int32.MaxValue, false, false, null, new MyCustomResolver());
+                    var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(Save), new DataContractSerializerSettings { MaxItemsInObjectGraph = Int32.MaxValue, DataContractResolver = new MyCustomResolver() });
                     Save loadGame = (Save)ser.ReadObject(xr);
                     CurrentSave = (Save)loadGame;
                 }

@@ -580,7 +580,7 @@ namespace MelneTia.Objects
 
         void OnFinishDeath()
         {
-            AchievementSystem.Achieve(AchievementSystem.AchievementId.WORLD4_SCORPION);
+            AchievementSystem.Achieve(4);
 
             if (willEarnAchiev)
                 SteamManager.ToggleAchievement("NO_DAMAGE_BOSS_WORLD4");

@@ -32,7 +32,7 @@ namespace MelneTia.Objects
                 points.Add(pos + new Vector2(20*i,0));
             }
         }
-        public DragableBezier(List<Vector2> points,float velocity,int numBolinhas)
+        public DragableBezier(List<Vector2> points,float velocity,int numBolinhas = 0)
         {
             this.points = points;
             this.Velocity = velocity;

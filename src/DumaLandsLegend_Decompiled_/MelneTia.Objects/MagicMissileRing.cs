@@ -48,7 +48,7 @@ namespace MelneTia.Objects
 				if (missiles[i] != null && !missiles[i].kill)
 				{
 					Vector2 vector2 = new Vector2(80f, 0f);
-					vector2 = vector2.Rotate(spinAngle + 90 * i);
+					vector2 = ExtensionMethods.Rotate(vector2, spinAngle + 90 * i);
 					missiles[i].targetPosition = vector + vector2;
 				}
 			}

@@ -29,6 +29,11 @@ namespace MelneTia
             return min + (float)rand.NextDouble() * (max - min);
         }
 
+        public static float NextFloat(Vector2 range)
+        {
+            return NextFloat(range.X, range.Y);
+        }
+
         public static double NextDouble(double min, double max)
         {
             return min + rand.NextDouble() * (max - min);

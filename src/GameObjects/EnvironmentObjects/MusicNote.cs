@@ -5,6 +5,7 @@ using PenumbraLight;
 using MelneTia.Core;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;
+using MelneTia.Engine.Core.Particles;
 using MelneTia.Scenes;
 using System.Collections.Generic;
 using System.Linq;

@@ -530,7 +530,7 @@ namespace MelneTia.Objects
 			Sandbox.Self.AddObject(bolt);
 		}
 
-		public override void VerifyFacing()
+		public void VerifyFacing()
 		{
 			if (_controlledByCutscene)
 			{

@@ -103,7 +103,7 @@ namespace MelneTia.Objects
                     Sandbox.Self.cameraManager.overrideHorizontalState = null;
                     Sandbox.Self.cameraManager.gleyOffset = 0;
                     Sandbox.Self.hero.animation.flip = ExitLookLeft ? SpriteEffects.None : SpriteEffects.FlipHorizontally;
-                    Sandbox.Self.cameraManager.horizontalState = ExitLookLeft ? CameraManager.HorizontalState.LEFT : CameraManager.HorizontalState.RIGHT;
+                    Sandbox.Self.cameraManager.horizontalState = ExitLookLeft ? CameraManager.HorizontalState.BACKWARDS : CameraManager.HorizontalState.FORWARD;
                 }
                 else if (transitionCounter <= 60)
                 {

@@ -1,6 +1,7 @@
 #region
 
 using MelneTia.Core;
+using MelneTia.Engine.Core.Objects;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;

@@ -1,6 +1,7 @@
 #region
 
 using MelneTia.Core;
+using MelneTia.Engine.Core.Objects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,6 +1,7 @@
 #region
 
 using MelneTia.Core;
+using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Projectiles;

@@ -1138,7 +1138,7 @@ namespace MelneTia.Scenes
             return false;
         }
 
-        public bool LineCast(Vector2 p1, Vector2 p2, int points)
+        public bool LineCast(Vector2 p1, Vector2 p2, int points = 4)
         {
             if (points < 2)
                 throw new InvalidOperationException("Not enough points in line");

@@ -123,7 +123,7 @@ class IceBlockKillTrigger : EventTrigger
         _meltingIces.Clear();
         for (int i=0; i < _meltingIcesPos.Count; i++) 
         {
-            MeltingIce spawnedIce = new MeltingIce(_meltingIcesContent[i], _meltingIcesPos[i], "");
+            MeltingIce spawnedIce = new MeltingIce(_meltingIcesContent[i], _meltingIcesPos[i], "", true);
             spawnedIce.Position = _meltingIcesPos[i];
             Sandbox.Self.AddObject(spawnedIce);
             _meltingIces.Add(spawnedIce);

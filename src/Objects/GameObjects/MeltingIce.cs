@@ -141,13 +141,13 @@ namespace MelneTia.Objects.GameObjects
                     {
                         Position = new Vector2(initialPosition.intX(), initialPosition.intY() - texture.Height / 2)
                     };
-                    a.Hurt();
+                    a.Hurt(0);
                     Sandbox.Self.AddObject(a);
                     spawnedMonster = a;
                     break;
                 case "snake":
-                    IceSnake b = new IceSnake(new Vector2(initialPosition.intX(), initialPosition.intY() - texture.Height / 2), true, "");
-                    b.Hurt();
+                    IceSnake b = new IceSnake(new Vector2(initialPosition.intX(), initialPosition.intY() - texture.Height / 2), true, "", "");
+                    b.Hurt(0);
                     Sandbox.Self.AddObject(b);
                     spawnedMonster = b;
                     break;

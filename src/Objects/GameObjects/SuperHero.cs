@@ -1,3 +1,4 @@
+using MelneTia.Core;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using MelneTia.Core;
 using MelneTia.Objects.Consumables;
@@ -129,8 +128,9 @@ namespace MelneTia.Objects
                 ignoresSemiSolid = true;
                 Velocity = Vector2.Zero;
                 Position.X = ladder.Center.X;
-                if (OnGround)
+                if (Down(Command.DOWN))
                     Position.Y += 4;
+                Controller.ClearCommandBuffer(Command.JUMP);
                 ChangeState("stairs");
                 return true;
             }
@@ -211,7 +211,7 @@ namespace MelneTia.Objects
         {
             if (OnGround && Velocity.Y >= 0)
             {
-                ChangeState("idle");
+                UpdateGround();
                 return;
             }
             if (StartActions())
@@ -396,7 +396,10 @@ namespace MelneTia.Objects
                 ChangeState(OnGround ? "idle" : "falling");
                 return;
             }
-            if (Buffered(Command.JUMP))
+            // No teclado o pulo e a seta para cima: subindo a escada nao se pula
+            if (Down(Command.UP))
+                Controller.ClearCommandBuffer(Command.JUMP);
+            else if (Buffered(Command.JUMP))
             {
                 ChangeState("falling");
                 Move(InputX());

@@ -4,7 +4,6 @@ using MelneTia.Core;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;
-using MelneTia.Objects.Consumables;
 using MelneTia.Objects.Consumables.Buffs;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.Projectiles;
@@ -140,10 +139,11 @@ namespace MelneTia.Objects
                 "assustado2", "assustado3", "assustado_nave", "confuso", "cutscene-raiva", "cutscene-apatico", "cutscene-sorrindo",
                 "cutscene-olhosFechadosComRaiva", "andando_cabisbaixo_direita", "andando_cabisbaixo_cutscene", "cabisbaixo_parado",
                 "olhandoCima", "olhando_maos", "olhando_maos_first_frame", "caindo_de_alto", "aterrisagem", "hurt2", "hurtToFall",
-                "dormindo", "desoladoIn", "desoladoOut", "cuddling", "startFlutuando", "super_heroi_frente", "collectingItem_cutscene" })
+                "dormindo", "desoladoIn", "desoladoOut", "cuddling", "startFlutuando", "collectingItem_cutscene" })
             {
                 AddState(cutsceneState, UpdateStill, 4, 8, loop);
             }
+            AddState("super_heroi_frente", UpdateStill, 3, 6, loop);
             animation.AddAnimationC("ded", txReader.GetTxCoords("ded"), 1, 6, once);
 
             SaveInfo info = Save.StageSave.saveInfo;
@@ -190,7 +190,7 @@ namespace MelneTia.Objects
                     ApplyGravity = true;
                     ignoresSemiSolid = false;
                 }
-                stateChanged = stateChanged || next != currentState;
+                stateChanged = true;
                 stateTimer = 0;
             }
             currentState = next;

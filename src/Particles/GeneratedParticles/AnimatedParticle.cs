@@ -27,7 +27,7 @@ namespace MelneTia.Engine.Core.Particles
 
         public override bool IsKill()
         {
-            return (animation.currentAnimation.loop != MelneTia.Core.Animation.LoopType.Inifinite && animation.animationEnded) || base.IsKill();
+            return (animation.currentAnimation.loop != MelneTia.Core.Animation.LoopType.InfiniteLoop && animation.animationEnded) || base.IsKill();
         }
 
         public override void Draw(SpriteBatch spriteBatch)

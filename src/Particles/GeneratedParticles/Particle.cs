@@ -7,6 +7,15 @@ namespace MelneTia.Engine.Core.Particles
 {
     public class Particle
     {
+        // indices of Sandbox.particleLayers, in drawing order
+        public enum Layers
+        {
+            Background = 0,
+            CharBody = 2,
+            FgEffects = 3,
+            FgLight = 4
+        }
+
         public Texture2D texture;
         public Vector2 position;
         public Vector2 velocity;

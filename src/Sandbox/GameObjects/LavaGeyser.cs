@@ -188,7 +188,7 @@ namespace MelneTia.Objects.GameObjects
 
             if (otherObject is Slime)
             {
-                (otherObject as Slime).Burn();
+                (otherObject as Slime).Burn(null);
             }
         }
 

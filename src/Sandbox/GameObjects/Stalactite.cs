@@ -163,7 +163,7 @@ namespace MelneTia.Objects.GameObjects
         float rotationVelocity;
 
         public StalactitePart(int size, Vector2 position)
-            : base()
+            : base(null)
         {
             texture = Loader.LoadTexture("Objects/estalactite/estalactite_" + size);
             CalculateSource();

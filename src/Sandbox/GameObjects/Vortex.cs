@@ -152,7 +152,7 @@ namespace MelneTia.Objects.GameObjects
         public override void Update()
         {
             counter += 0.1f;
-            alpha = (-position.Y + range.Bottom) / range.Height;
+            alpha = (-position.Y + this.range.Bottom) / this.range.Height;
 
             float range = this.range.Width * ((-position.Y + this.range.Bottom) / this.range.Height);
 

@@ -26,7 +26,7 @@ namespace MelneTia.HUD
         }
         private void loadInputAssets(KeyAction.Command gameCommand)
         {
-            if (Controller.currentInput == InputType.GAMEPAD)
+            if (Controller.currentInput == InputType.CONTROLLER)
             {
                 string gamepadName = "a";
                 string additional = "";
@@ -166,7 +166,7 @@ namespace MelneTia.HUD
             {
                 obj.alpha = alpha;
                 obj.drawOffset = position;
-                if(inputType == InputType.GAMEPAD)
+                if(inputType == InputType.CONTROLLER)
                 {
                     obj.drawOffset.X += 4;
                 }

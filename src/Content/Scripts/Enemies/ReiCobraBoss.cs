@@ -442,7 +442,7 @@ namespace MelneTia.Objects {
                 ActionTimer t = new ActionTimer(480, ChangeLevel, false);
                 kill = true;
 
-                Sandbox.Self.AddObject(new ScreenFlash(120));
+                Sandbox.Self.AddObject(new ScreenFlash(120, 0.025f));
 
                 Rectangle area = Sandbox.Self.camera.GetCameraBounds();
                 area.Y -= 300;
@@ -480,7 +480,7 @@ namespace MelneTia.Objects {
                     particle.velocity.Y = RNG.NextFloat(0.65f, 2f);
                     Sandbox.Self.particleLayers[RNG.NextInt(0, 4)].AddSimpleParticle(particle);
 
-                    Sandbox.Self.AddObject(new ScreenFlash(15));
+                    Sandbox.Self.AddObject(new ScreenFlash(15, 0.025f));
                 }
             }
         }

@@ -46,7 +46,7 @@ namespace MelneTia.Engine.Core.Objects
 
             this.animation = new Animation(Loader.LoadTexture("Objects/timed_torch", Loader.ContentGroup.LEVEL));
             
-            this.animation.AddAnimationC("unlit", 32, 32, 1, 6, Animation.LoopType.FixedLastFrame, layer: 128, nextAnimation: delegate 
+            this.animation.AddAnimationC("unlit", 32, 32, 1, 6, Animation.LoopType.FixedLastFrame, frameCoordY: 128, onFinishAnimation: delegate 
             {
                 this.animation.SetAnimation("unlit2", false);
                 return;
@@ -54,13 +54,13 @@ namespace MelneTia.Engine.Core.Objects
 
             this.animation.AddAnimationC("unlit2", 32, 32, 4, 6, Animation.LoopType.InfiniteLoop);
             
-            this.animation.AddAnimationC("lit", 32, 32, 1, 6, Animation.LoopType.FixedLastFrame, layer: 128, nextAnimation: delegate
+            this.animation.AddAnimationC("lit", 32, 32, 1, 6, Animation.LoopType.FixedLastFrame, frameCoordY: 128, onFinishAnimation: delegate
             {
                 this.animation.SetAnimation("lit2", false);
                 return;
             });
 
-            this.animation.AddAnimationC("lit2", 32, 32, 4, 6, Animation.LoopType.InfiniteLoop, layer: 160);
+            this.animation.AddAnimationC("lit2", 32, 32, 4, 6, Animation.LoopType.InfiniteLoop, frameCoordY: 160);
 
             this.animation.SetAnimation("unlit2", false);
 

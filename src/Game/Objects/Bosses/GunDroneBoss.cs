@@ -29,7 +29,7 @@ namespace MelneTia.Objects.Bosses
         private List<Effect> effectList = new List<Effect>();
         private Rectangle[] _hurtBoundsRects = new Rectangle[2];
 
-        public GunDroneBoss(Vector2 targetPos) : base()
+        public GunDroneBoss(Vector2 targetPos) : base(null, null)
         {
             HP = 140;
             animation = new ShadedAnimator("Content/Enemies/bossAlien/drones/shooting drone/drone.scml", "Enemies/bossAlien/drones/shooting drone", 0);
@@ -118,12 +118,12 @@ namespace MelneTia.Objects.Bosses
                         Sandbox.Self.AddObject(proj1);
                         break;
                     case 1:
-                        var dir = shootDir.Rotate(20);
+                        var dir = ExtensionMethods.Rotate(shootDir, 20);
 
                         var proj2 = new DroneProjectile(dir) { Position = actualPos };
                         Sandbox.Self.AddObject(proj2);
 
-                        dir = shootDir.Rotate(-20);
+                        dir = ExtensionMethods.Rotate(shootDir, -20);
 
                         var proj3 = new DroneProjectile(dir) { Position = actualPos };
                         Sandbox.Self.AddObject(proj3);
@@ -132,12 +132,12 @@ namespace MelneTia.Objects.Bosses
 
                     case 2:
                     default:
-                        dir = shootDir.Rotate(22);
+                        dir = ExtensionMethods.Rotate(shootDir, 22);
 
                         var proj4 = new DroneProjectile(dir) { Position = actualPos };
                         Sandbox.Self.AddObject(proj4);
 
-                        dir = shootDir.Rotate(-22);
+                        dir = ExtensionMethods.Rotate(shootDir, -22);
 
                         var proj5 = new DroneProjectile(dir) { Position = actualPos };
                         Sandbox.Self.AddObject(proj5);

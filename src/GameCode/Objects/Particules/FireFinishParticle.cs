@@ -12,7 +12,7 @@ namespace MelneTia.Objects.Particles
         private float counter;
 
         public FireFinishParticle()
-            : base(Loader.LoadTexture("Particles/fireFinish"), Sandbox.Self.hero.Position, 6, 4, animationMode: Core.Animation.LoopType.LoopOnce)
+            : base(Loader.LoadTexture("Particles/fireFinish"), Sandbox.Self.hero.Position, 6, 4, loopType: Core.Animation.LoopType.LoopOnce)
         {
             hero = Sandbox.Self.hero;
             counter = 0;

@@ -2,6 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Scenes;
 using MelneTia.Engine.Music;
 using MelneTia.Objects;

@@ -909,7 +909,7 @@ namespace MelneTia.Objects
 		}
 		private void OnFinishMorte()
 		{
-			AchievementSystem.Achieve(LIST_FLAC_ACHIEVEMENT.ACHIEVEMENT_BOSS_PENGUIN);
+			AchievementSystem.Achieve(15);
 			if (CanRecieveAchievement)
 			{
 				SteamManager.ToggleAchievement("NO_DAMAGE_MINIBOSS6");

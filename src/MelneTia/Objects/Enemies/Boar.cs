@@ -21,9 +21,9 @@ namespace MelneTia.Objects.Enemies
             animation.AddAnimationC("idle2", 82, 58, 18, 6, Animation.LoopType.InfiniteLoop);
             animation.AddAnimationC("patrol", 82, 58, 5, 8, Animation.LoopType.InfiniteLoop, 0, 174);
             animation.AddAnimationC("idle", 82, 58, 1, 6, Animation.LoopType.FixedLastFrame);
-            animation.AddAnimationC("prep", 82, 58, 6, 6, Animation.LoopType.FixedLastFrame, 0, 58, onFinish: OnFinishPrep);
+            animation.AddAnimationC("prep", 82, 58, 6, 6, Animation.LoopType.FixedLastFrame, 0, 58, onFinishAnimation: OnFinishPrep);
             animation.AddAnimationC("charge", 82, 58, 5, 6, Animation.LoopType.InfiniteLoop, 492, 58);
-            animation.AddAnimationC("recover", 82, 58, 3, 6, Animation.LoopType.FixedLastFrame, 902, 58, onFinish: () => ChangeState("idle2", true));
+            animation.AddAnimationC("recover", 82, 58, 3, 6, Animation.LoopType.FixedLastFrame, 902, 58, onFinishAnimation: () => ChangeState("idle2", true));
             animation.AddAnimationC("hurt", 82, 58, 1, 36, Animation.LoopType.FixedLastFrame, 0, 116);
 
             AddState("idle", UpdateIdle);

@@ -14,7 +14,7 @@ namespace MelneTia.Objects.Enemies
                 new Point(0, 6), new Point(1, 6), new Point(2, 6),new Point(3, 6),
                 new Point(4, 18), new Point(5, 2), new Point(6, 6), new Point(7, 3),
                 new Point(8, 18), new Point(9, 6),
-            }, Animation.LoopType.FixedLastFrame, 0, 54, onFinish: OnFinishHurt);
+            }, Animation.LoopType.FixedLastFrame, 0, 54, onFinishAnimation: OnFinishHurt);
             animation.AddAnimationC("ded", 54, 54, 4, 6, Animation.LoopType.FixedLastFrame, 0, 108);
 
             AddState("flop", UpdateFlop);

@@ -11,7 +11,7 @@ namespace MelneTia.Objects.Enemies
 
         public DeathAnimation(Vector2 position, float scale = 1f, bool soundless = false) : base(null) {
             anim = new Animation(Loader.LoadTexture("Enemies/death_anim", Loader.ContentGroup.LEVEL));
-            anim.AddAnimationC("default2", 120, 120, 7, 3, Animation.LoopType.LoopOnce, onFinish: () => this.kill = true);
+            anim.AddAnimationC("default2", 120, 120, 7, 3, Animation.LoopType.LoopOnce, onFinishAnimation: () => this.kill = true);
             anim.SetAnimation("default2");
             Position = position;
             anim.Scales = scale;

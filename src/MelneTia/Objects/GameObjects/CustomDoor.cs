@@ -219,7 +219,7 @@ namespace MelneTia.Objects.GameObjects
 					Sandbox.Self.cameraManager.overrideHorizontalState = null;
 					Sandbox.Self.cameraManager.gleyOffset = 0f;
 					Sandbox.Self.hero.animation.flip = (this.ExitLookLeft ? SpriteEffects.None : SpriteEffects.FlipHorizontally);
-					Sandbox.Self.cameraManager.horizontalState = (this.ExitLookLeft ? CameraManager.HorizontalState.RIGHT : CameraManager.HorizontalState.LEFT);
+					Sandbox.Self.cameraManager.horizontalState = (this.ExitLookLeft ? CameraManager.HorizontalState.FORWARD : CameraManager.HorizontalState.BACKWARDS);
 					if (this.theHeroOpensIt)
 					{
 						this.anim.SetAnimation("closing", false);

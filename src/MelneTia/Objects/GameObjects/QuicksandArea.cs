@@ -7,7 +7,6 @@ using MelneTia.Objects.Events;
 using MelneTia.Core;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Particles;
-using static MelneTia.Components.StateManager;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -52,7 +52,7 @@ namespace MelneTia.Objects.GameObjects
             if(anim.timeCounter == 24)
             {
                 SoundManager.PlaySceneSoundFX("Bolt").setVolume(volume);
-                Scenes.Sandbox.Self.AddObject(new Effects.ScreenFlash(2, 0.2f));
+                Scenes.Sandbox.Self.AddObject(new ScreenFlash(2, 0.2f));
             }
 
             anim.Update();

@@ -23,8 +23,8 @@ namespace MelneTia.Objects.Projectiles
 	    {
             ignoredTypes.Add(typeof(Hero));
             animation.AddAnimationC("fire", 47, 35, 7, 2, Animation.LoopType.InfiniteLoop);
-            animation.AddAnimationC("boom", 64, 64, 7, 2, Animation.LoopType.LoopOnce, startOffsetX: 70, callback: killObject);
-            animation.AddAnimationC("dissipando", 47, 35, 6, 2, Animation.LoopType.LoopOnce, startOffsetX: 36, callback: killObject);
+            animation.AddAnimationC("boom", 64, 64, 7, 2, Animation.LoopType.LoopOnce, frameCoordY: 70, onFinishAnimation: killObject);
+            animation.AddAnimationC("dissipando", 47, 35, 6, 2, Animation.LoopType.LoopOnce, frameCoordY: 36, onFinishAnimation: killObject);
             animation.SetAnimation("fire", false);
             lowPriority = true;
             spriteLayer = 3;

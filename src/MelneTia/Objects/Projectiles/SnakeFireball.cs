@@ -27,14 +27,14 @@ namespace MelneTia.Objects.Projectiles
             if(isElectric)
             {
                 animation.AddAnimationC("fire", 47, 35, 7, 2, Animation.LoopType.InfiniteLoop, 3, 0, 0);
-                animation.AddAnimationC("boom", 64, 64, 7, 2, Animation.LoopType.LoopOnce, startOffsetX:70, callback:killObject);
-                animation.AddAnimationC("dissipando", 47, 35, 6, 2, Animation.LoopType.LoopOnce, startOffsetX:36, callback:killObject);
+                animation.AddAnimationC("boom", 64, 64, 7, 2, Animation.LoopType.LoopOnce, frameCoordY: 70, onFinishAnimation: killObject);
+                animation.AddAnimationC("dissipando", 47, 35, 6, 2, Animation.LoopType.LoopOnce, frameCoordY: 36, onFinishAnimation: killObject);
                 animation.SetAnimation("fire", false);
             }
             else {
                 animation.AddAnimationC("fire", 47, 35, 7, 2, Animation.LoopType.InfiniteLoop, 1, 0, 0);
-                animation.AddAnimationC("boom", 64, 64, 7, 2, Animation.LoopType.LoopOnce, startOffsetX:70, callback:killObject);
-                animation.AddAnimationC("dissipando", 47, 35, 6, 2, Animation.LoopType.LoopOnce, startOffsetX:36, callback:killObject);
+                animation.AddAnimationC("boom", 64, 64, 7, 2, Animation.LoopType.LoopOnce, frameCoordY: 70, onFinishAnimation: killObject);
+                animation.AddAnimationC("dissipando", 47, 35, 6, 2, Animation.LoopType.LoopOnce, frameCoordY: 36, onFinishAnimation: killObject);
                 animation.SetAnimation("fire", false);
             }
             animation.Scales = 1f;

@@ -98,12 +98,12 @@ namespace MelneTia.HUD
             
             ttitems.Add(new TextRenderer(LanguageManager.GetHUDString("tooltip_confirm") + ": "));
             ttitems.Add(new SpacingRenderingHelper(2));
-            ttitems.Add(new InputRenderer(Controller.currentInput == Controller.InputType.KEYBOARD ? KeyAction.Command.ENTER : KeyAction.Command.CONFIRM));
+            ttitems.Add(new InputRenderer(Controller.currentInput == Controller.InputType.KEYBOARD ? KeyAction.Command.ATTACK : KeyAction.Command.JUMP));
             ttitems.Add(new SpacingRenderingHelper(20));
             //cancel
             ttitems.Add(new TextRenderer(LanguageManager.GetHUDString("tooltip_back") + ": "));
             ttitems.Add(new SpacingRenderingHelper(2));
-            ttitems.Add(new InputRenderer(Controller.currentInput == Controller.InputType.KEYBOARD ? KeyAction.Command.ESC : KeyAction.Command.CANCEL));
+            ttitems.Add(new InputRenderer(Controller.currentInput == Controller.InputType.KEYBOARD ? KeyAction.Command.DASH : KeyAction.Command.USE_POTION));
             ttitems.Add(new SpacingRenderingHelper(-10));
 
             int xpos = 0;

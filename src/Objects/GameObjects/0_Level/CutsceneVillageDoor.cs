@@ -19,9 +19,9 @@ namespace MelneTia.Objects.GameObjects
 
         public CutsceneVillageDoor(Rectangle area) : base(Loader.LoadTexture("Levels/0/porta"))
         {
-            animation.AddAnimationC("idle", 96, 96, frameCount: 1, fps: 6, loopType: Core.Animation.LoopType.FixedLastFrame);
-            animation.AddAnimationC("opening", 96, 96, frameCount: 5, fps: 6, loopType: Core.Animation.LoopType.FixedLastFrame);
-            animation.AddAnimationC("closing", 96, 96, frames: new int[] { 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 3, 2, 1, 0 }, fps: 6, loopType: Core.Animation.LoopType.FixedLastFrame, onComplete: Reset);
+            animation.AddAnimationC("idle", 96, 96, 1, 6, Core.Animation.LoopType.FixedLastFrame);
+            animation.AddAnimationC("opening", 96, 96, 5, 6, Core.Animation.LoopType.FixedLastFrame);
+            animation.AddAnimationC("closing", 96, 96, new int[] { 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 3, 2, 1, 0 }, 6, Core.Animation.LoopType.FixedLastFrame, onFinishAnimation: Reset);
             animation.SetAnimation("idle", false);
 
             area.Inflate(-6, 0);
@@ -279,7 +279,7 @@ namespace MelneTia.Objects.GameObjects
             cursor.SetAnimation("idle", false);
 
             cursorSelect = new Core.Animation(Loader.LoadTexture("Mapa/cursor select"));
-            cursorSelect.AddAnimationC("idle", cursorSelect.spriteSheet.Width / 4, cursorSelect.spriteSheet.Height / 5, 20, 2, loopYoyo: -1);
+            cursorSelect.AddAnimationC("idle", cursorSelect.spriteSheet.Width / 4, cursorSelect.spriteSheet.Height / 5, 20, 2, Core.Animation.LoopType.InfiniteLoop);
             cursorSelect.AddAnimationC("enfiando", cursorSelect.spriteSheet.Width / 4, cursorSelect.spriteSheet.Height / 5, 20, 2, Core.Animation.LoopType.FixedLastFrame, -1);
             cursorSelect.SetAnimation("idle", false);
 

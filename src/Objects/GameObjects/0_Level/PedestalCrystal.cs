@@ -119,14 +119,14 @@ namespace MelneTia.Objects.GameObjects
 
             if (this._pseudoHP > 0)
             {
-                var shockwave = new Engine.Core.ShockwaveEffect(400, 0.3f, Scenes.Sandbox.Self.camera.ObjectPositionOnScreen(this.Position + this.drawOffset));
+                var shockwave = new Engine.Core.ShockwaveEffect(400, 0.3f, Scenes.Sandbox.Self.camera.ObjectPositionOnScreen(this.Position + this.drawOffset), false);
                 Engine.Core.ShaderManager.preScalingShaders.Add(shockwave);
 
                 this.animation.SetAnimation("brilha", false);
             }
             else
             {
-                var shockwave = new Engine.Core.ShockwaveEffect(1300, 2f, Scenes.Sandbox.Self.camera.ObjectPositionOnScreen(this.Position + this.drawOffset));
+                var shockwave = new Engine.Core.ShockwaveEffect(1300, 2f, Scenes.Sandbox.Self.camera.ObjectPositionOnScreen(this.Position + this.drawOffset), false);
                 shockwave._shockParams *= 1.2f;
                 Engine.Core.ShaderManager.preScalingShaders.Add(shockwave);
 

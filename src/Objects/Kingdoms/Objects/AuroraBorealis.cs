@@ -50,7 +50,7 @@ namespace MelneTia.Objects.GameObjects
         public override void PostUpdate()
         {
             Vector2 focus = Sandbox.Self.cameraPosition + new Vector2( -(float)texture.Width/20f);
-            Vector2 orBuffer = Sandbox.Self.camera.effectiveDrawPosition;
+            Vector2 orBuffer = Sandbox.Self.camera.effectiveDrawPosition.ToVector2();
             Vector2 cameraCenter = Sandbox.Self.cameraPosition;
             Position = new Vector2(focus.X , focus.Y*1f) + new Vector2(-426,-300);
             Position = Position.ToPoint().ToVector2();
@@ -76,7 +76,7 @@ namespace MelneTia.Objects.GameObjects
                 _samplerStates);
 
 
-            spriteBatch.Draw(target, position: Position, scale: Scale, color: Color.White);
+            spriteBatch.Draw(target, Position, null, Color.White, 0f, Vector2.Zero, Scale, SpriteEffects.None, 0f);
         }
     }
 }

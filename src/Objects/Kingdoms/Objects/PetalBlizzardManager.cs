@@ -25,7 +25,7 @@ namespace MelneTia.Objects.GameObjects
             List<Texture2D> texList = new List<Texture2D>();
             texList.Add(_texture);
             _blizzardTop = new PetalBlizzardGenerator(this, Rectangle.Empty, texList);
-            _blizzardTop.SetLayers(0);
+            _blizzardTop.SetLayers(new[] { 0 });
 
             if (spawnInterval == 0) spawnInterval = 300;
 

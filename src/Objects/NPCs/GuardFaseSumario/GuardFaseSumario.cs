@@ -83,9 +83,9 @@ namespace MelneTia.Objects.NPCs
 
             cursor = new Animation(Loader.LoadTexture("Mapa/cursor"));
             cursor.AddAnimationC("idle", cursor.spriteSheet.Width / 6, cursor.spriteSheet.Height,
-                new int[10] { 0, 0, 0, 0, 0, 1, 2, 3, 4, 5 }, 6f, Animation.LoopType.InfiniteLoop);
+                new int[10] { 0, 0, 0, 0, 0, 1, 2, 3, 4, 5 }, 6, Animation.LoopType.InfiniteLoop);
             cursor.AddAnimationC("enfiando", cursor.spriteSheet.Width / 6, cursor.spriteSheet.Height,
-                new int[1] { 0 }, 6f, Animation.LoopType.InfiniteLoop);
+                new int[1] { 0 }, 6, Animation.LoopType.InfiniteLoop);
             cursor.SetAnimation("idle", false);
 
             cursorSelect = new Animation(Loader.LoadTexture("Mapa/cursor select"));

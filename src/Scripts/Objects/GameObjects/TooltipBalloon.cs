@@ -1,5 +1,6 @@
 using MelneTia.Core;
 using static MelneTia.Core.KeyAction;
+using static MelneTia.Core.Controller;
 using MelneTia.HUD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

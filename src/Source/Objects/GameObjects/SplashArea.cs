@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using MelneTia.Core;
 using MelneTia.Objects.Enemies;
 using MelneTia.Engine.Core;
+using MelneTia.Scenes;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -69,11 +69,11 @@ namespace MelneTia.Objects.GameObjects
 
         void Draw2(SpriteBatch spriteBatch)
         {
-            Vector2 hC = -Sandbox.Self.camera.effectiveDrawPosition;
+            Vector2 hC = -Sandbox.Self.camera.effectiveDrawPosition.ToVector2();
             if (!LockY)
-            { pos1 = offset + new Vector2((hC.intX() * scrollFactor - 426).intX(), ((hC.intY() - 180) * verticalScrollFactor).intX()); }
+            { pos1 = offset + new Vector2((int)(hC.intX() * scrollFactor - 426), (int)((hC.intY() - 180) * verticalScrollFactor)); }
             else
-            { pos1 = offset + new Vector2((hC.intX() * scrollFactor - 426).intX(), 0); }
+            { pos1 = offset + new Vector2((int)(hC.intX() * scrollFactor - 426), 0); }
             drawRect = new Rectangle(pos1.intX(), pos1.intY(), textures[t1].Width, textures[t1].Height);
             Rectangle cam = Sandbox.Self.camera.GetCameraBounds();
             while (drawRect.Right < cam.Left)

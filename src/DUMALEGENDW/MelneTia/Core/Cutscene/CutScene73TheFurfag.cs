@@ -1,4 +1,5 @@
 using MelneTia.Core;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Objects;
 using MelneTia.Scenes;
 using MelneTia.Engine.Music;

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using MelneTia.Objects;
+using MelneTia.Objects.GameObjects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
+using static MelneTia.Core.KeyAction;
 using MelneTia.Engine.Music;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework.Media;
@@ -351,7 +353,7 @@ namespace MelneTia.Engine.Core
             if (Sandbox.Self.nextWorld + 1 > Save.StageSave.saveInfo.worldsUnlocked)
                 Save.StageSave.saveInfo.worldsUnlocked = Sandbox.Self.nextWorld + 1;
 
-            AchievementSystem.Achieve(Achievement.ACH_7);
+            AchievementSystem.Achieve(7);
             Save.StageSave.saveInfo.globalSwitches.SetSwitch("world" + Sandbox.Self.currentWorld + "Beaten", true);
             Save.CurrentSave = Save.StageSave;
             Save.SaveGame();

@@ -80,7 +80,7 @@ namespace MelneTia.Engine.Core
 
             if (Sandbox.Self.checkPoint == 0)
             {
-               Sandbox.Self.cameraManager.overrideHorizontalState = Objects.CameraManager.HorizontalState.CENTERED;
+               Sandbox.Self.cameraManager.overrideHorizontalState = MelneTia.Objects.CameraManager.HorizontalState.CENTERED;
 
                 hero.Velocity.Y = 8;
                 hero.Velocity.X = 0;
@@ -390,7 +390,7 @@ namespace MelneTia.Engine.Core
         {
             hero.ApplyGravity = true;
             hero.ChangeState("idle", true);
-            Sandbox.Self.cameraManager.horizontalState = Objects.CameraManager.HorizontalState.FORWARD;
+            Sandbox.Self.cameraManager.horizontalState = MelneTia.Objects.CameraManager.HorizontalState.FORWARD;
             Sandbox.Self.cameraManager.overrideHorizontalState = null;
             Sandbox.Self.cameraManager.linkedObject = hero;
             hero.ChangeState("Idle", false);

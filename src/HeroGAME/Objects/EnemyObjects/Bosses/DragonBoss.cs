@@ -571,9 +571,9 @@ namespace MelneTia.Objects
                     velocity.Y = 7.2f;
 
                 if (isFlipped)
-                    velocity = velocity.Rotate(-8 * (fireballsSpat + 2) + 4 * mult);
+                    velocity = ExtensionMethods.Rotate(velocity, -8 * (fireballsSpat + 2) + 4 * mult);
                 else
-                    velocity = velocity.Rotate(8 * (fireballsSpat + 2) + 4 * mult);
+                    velocity = ExtensionMethods.Rotate(velocity, 8 * (fireballsSpat + 2) + 4 * mult);
 
 
 
@@ -699,7 +699,7 @@ namespace MelneTia.Objects
 
                 Vector2 velocity = endpoint.Value - startPoint.Value;
                 velocity.Normalize();
-                velocity = velocity.Rotate(RNG.NextFloat(-5, 5));
+                velocity = ExtensionMethods.Rotate(velocity, RNG.NextFloat(-5, 5));
                 velocity *= RNG.NextFloat(3.5f, 5.75f);
 
 
@@ -836,7 +836,7 @@ namespace MelneTia.Objects
                     poison.rotation = RNG.NextFloat(-0.1f, 0.1f);
 
                     Vector2 velocity = new Vector2(RNG.NextFloat(1, 2), 0);
-                    velocity = velocity.Rotate(RNG.NextFloat(0, 360));
+                    velocity = ExtensionMethods.Rotate(velocity, RNG.NextFloat(0, 360));
                     poison.velocity = velocity;
 
                     poison.alphaDecay = 0.01f;

@@ -26,48 +26,20 @@ namespace MelneTia.Objects
             int fw = animation.spriteSheet.Width / 6;
             int fh = animation.spriteSheet.Height / 2;
 
-            animation.AddAnimationC("idle", fw, fh, 1, animSpeed: 64, loopType: Animation.LoopType.InfiniteLoop,
-                    spriteSheetPos: null,
-                    offset: null,
-                    samePositionOverride: null,
-                    funcOnEnd: null);
+            animation.AddAnimationC("idle", fw, fh, 1, 64, Animation.LoopType.InfiniteLoop);
 
-            animation.AddAnimationC("salute", fw, fh, new int[] { 0, 1, 2, 3, 4, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5 }, animSpeed: 6, loopType: Animation.LoopType.FixedLastFrame,
-              spriteSheetPos: null,
-              offset: null,
-              samePositionOverride: null,
-              funcOnEnd: null);
+            animation.AddAnimationC("salute", fw, fh, new int[] { 0, 1, 2, 3, 4, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5 }, 6, Animation.LoopType.FixedLastFrame);
 
-            animation.AddAnimationC("jump", fw, fh, 1, animSpeed: 64, loopType: Animation.LoopType.InfiniteLoop,
-              spriteSheetPos: new Point(fw * 4, fh),
-              offset: null,
-              samePositionOverride: null,
-              funcOnEnd: null);
+            animation.AddAnimationC("jump", fw, fh, 1, 64, Animation.LoopType.InfiniteLoop, fw * 4, fh);
 
-            animation.AddAnimationC("dead", fw, fh, 1, animSpeed: 64, loopType: Animation.LoopType.InfiniteLoop,
-              spriteSheetPos: new Point(fw * 4, fh),
-              offset: null,
-              samePositionOverride: null,
-              funcOnEnd: null);
+            animation.AddAnimationC("dead", fw, fh, 1, 64, Animation.LoopType.InfiniteLoop, fw * 4, fh);
 
-            animation.AddAnimationC("jumpIntro", fw, fh, 1, animSpeed: 64, loopType: Animation.LoopType.InfiniteLoop,
-            spriteSheetPos: new Point(fw * 4, fh),
-              offset: null,
-              samePositionOverride: null,
-              funcOnEnd: null);
+            animation.AddAnimationC("jumpIntro", fw, fh, 1, 64, Animation.LoopType.InfiniteLoop, fw * 4, fh);
 
-            animation.AddAnimationC("slide", fw, fh, 4, animSpeed: 6, loopType: Animation.LoopType.InfiniteLoop,
-            spriteSheetPos: new Point(0, fh),
-              offset: null,
-              samePositionOverride: null,
-              funcOnEnd: null);
+            animation.AddAnimationC("slide", fw, fh, 4, 6, Animation.LoopType.InfiniteLoop, 0, fh);
 
 
-            animation.AddAnimationC("slideIntro", fw, fh, 4, animSpeed: 6, loopType: Animation.LoopType.InfiniteLoop,
-            spriteSheetPos: new Point(0, fh),
-              offset: null,
-              samePositionOverride: null,
-              funcOnEnd: null);
+            animation.AddAnimationC("slideIntro", fw, fh, 4, 6, Animation.LoopType.InfiniteLoop, 0, fh);
 
             AddState("idle", delegate { });
             AddState("salute", UpdateSalute);

@@ -27,7 +27,7 @@ namespace MelneTia.Engine.Core
             MusicManager.Self.musicBaseChannel.getPosition(out ms1, FMODWrapper.TIMEUNIT.MS);
 
             int offset;
-            offset = MusicManager.Self.currentHarmony.duration - ((int)ms1 - (int)MusicManager.Self.currentHarmony.entry_time);
+            offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms1 - (int)MusicManager.Self.currentHarmony.entry_time));
             offset = Math.Abs(offset) + (int)MusicManager.Self.verificationOffset * 1;
             if (offset < (int)MusicManager.Self.verificationOffset)
             {

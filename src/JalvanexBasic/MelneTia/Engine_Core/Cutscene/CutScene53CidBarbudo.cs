@@ -28,7 +28,7 @@ namespace MelneTia.Engine.Core
             StageSave.saveInfo.globalSwitches.SetSwitch("53_Cid", true);
             uint ms;
             MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
-            offset = MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time);
+            offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
             hero.Velocity.X = 0;
             cid = Sandbox.Self.GetObjectByName<CidBarbudo>("Cid");
             AddEvent(moveHero, 500 + offset, 3500 + offset);

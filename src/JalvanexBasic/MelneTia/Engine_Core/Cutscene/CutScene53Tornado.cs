@@ -16,7 +16,7 @@ namespace MelneTia.Engine.Core
         {
             uint ms;
             MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
-            int offset = MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time);
+            int offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
 
             AddEvent(MoveHero, 0, 1500 + offset);
             commandList.Add(new CutsceneCommand(KeyAction.Command.RIGHT, 1501 + offset));

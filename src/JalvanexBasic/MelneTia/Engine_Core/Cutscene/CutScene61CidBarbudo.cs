@@ -30,7 +30,7 @@ namespace MelneTia.Engine.Core
             StageSave.saveInfo.globalSwitches.SetSwitch("61_Cid", true);
             uint ms;
             MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
-            offset = MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time);
+            offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
             AddEvent(() => cid.ChangeState("wakingUp"), offset);
             hero.Velocity.X = 0;
             cid = Sandbox.Self.GetObjectByName<CidBarbudo>("Cid");

@@ -33,7 +33,7 @@ namespace MelneTia.Engine.Core
             _specialChest = Sandbox.Self.GetObjectByName<SpecialChest>("SpecialChestHook");
             uint ms;
             MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
-            int offset = MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time);
+            int offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
 
             offset = Math.Abs(offset) + (int)MusicManager.Self.verificationOffset * 1;
             if (offset < (int)MusicManager.Self.verificationOffset)

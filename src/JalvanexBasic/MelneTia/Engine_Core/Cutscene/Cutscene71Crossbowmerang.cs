@@ -29,7 +29,7 @@ namespace MelneTia.Engine.Core
             Sandbox.Self.AddObject(tooltip);
             uint ms;
             MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
-            offset = MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time);
+            offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
             hero.animation.alpha = 0;
             if (offset < 0)
                 offset = 0;

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MelneTia.Scenes;
+using static MelneTia.Scenes.Sandbox;
 using MelneTia.Engine.Core.Objects;
 
 namespace MelneTia.Objects.Enemies

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PenumbraLight;
 using MelneTia.Scenes;
+using static MelneTia.Scenes.Sandbox;
 using MelneTia.Engine.Core.Objects;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Engine.Core;

@@ -5,6 +5,7 @@ using MelneTia.Objects.GameObjects;
 using FMODWrapper;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
+using static MelneTia.Scenes.Sandbox;
 using MelneTia.Engine.Core.Objects;
 
 namespace MelneTia.Objects.Enemies

@@ -15,9 +15,9 @@ namespace MelneTia.Objects.NPCs
         public CaramelDog():base(Loader.LoadTexture("NPCs/carameldog-Sheet", Loader.ContentGroup.LEVEL))
         {
             animation.AddAnimationC("idle", 47, 42, 4, 8, Animation.LoopType.InfiniteLoop);
-            animation.AddAnimationC("cuddle1", 47, 42, 6, 8, Animation.LoopType.FixedLastFrame,startX:188,onComplete:()=>ChangeState("cuddle2"));
-            animation.AddAnimationC("cuddle2", 47, 42, 4, 8, Animation.LoopType.FixedLastFrame, startX: 282, onComplete:()=>EndCuddling());
-            animation.AddAnimationC("tailWhip", 47, 42, 6, 10, Animation.LoopType.LoopOnce, startX: 470, onComplete: () => EndTailWhip());
+            animation.AddAnimationC("cuddle1", 47, 42, 6, 8, Animation.LoopType.FixedLastFrame,frameCoordX: 188, onFinishAnimation: ()=>ChangeState("cuddle2"));
+            animation.AddAnimationC("cuddle2", 47, 42, 4, 8, Animation.LoopType.FixedLastFrame, frameCoordX: 282, onFinishAnimation: ()=>EndCuddling());
+            animation.AddAnimationC("tailWhip", 47, 42, 6, 10, Animation.LoopType.LoopOnce, frameCoordX: 470, onFinishAnimation:  () => EndTailWhip());
             AddState("idle", UpdateIdle);
             AddState("cuddle1",null);
             AddState("cuddle2",null);

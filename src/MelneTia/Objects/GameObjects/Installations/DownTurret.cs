@@ -45,7 +45,7 @@ namespace MelneTia.Objects.GameObjects
 			{
 				Projectile bullet = new Projectile(new Vector2(0, 4f), damage, Loader.LoadTexture("Enemies/punchArrow"), new Point(10, 8));
 				bullet.ignoredTypes.Add(typeof(Enemy));
-				bullet.ignoredTypes.Add(typeof(Turret));
+				bullet.ignoredTypes.Add(typeof(DownTurret));
 				bullet.ignoredTypes.Add(typeof(EventTrigger));
 				bullet.offset = new Point(0, 0);
 				bullet.Rotation = -90;

@@ -122,7 +122,7 @@ namespace MelneTia.Objects.GameObjects
 					if (Sandbox.Self.currentWorld != 1 && Sandbox.Self.currentStage == 0)
 					{
                         Sandbox.Self.hero.animation.flip = ExitLookLeft ? SpriteEffects.None : SpriteEffects.FlipHorizontally;
-						Sandbox.Self.cameraManager.horizontalState = ExitLookLeft ? CameraManager.HorizontalState.CENTER_RIGHT : CameraManager.HorizontalState.CENTER_LEFT;
+						Sandbox.Self.cameraManager.horizontalState = ExitLookLeft ? CameraManager.HorizontalState.FORWARD : CameraManager.HorizontalState.BACKWARDS;
 					}
 				}
 

@@ -146,7 +146,7 @@ namespace MelneTia.Objects
 				Vector2 dir = Scenes.Sandbox.Self.hero.Position - Position;
 				dir.Normalize();
 				dir *= 5; // speed
-				dir = dir.Rotate(RNG.NextFloat(-5, 5));
+				dir = ExtensionMethods.Rotate(dir, RNG.NextFloat(-5, 5));
                 var c = new CustomIcepike(dir);
 				c.Position = Position;
 				c.delay = 10;

@@ -202,7 +202,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
         {
             Vector2 pos = RNG.NextVector2(collisionBounds);
             pos.X -= 16;
-            Particles.Particle p = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"), pos)
+            Particle p = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"), pos)
             {
                 velocity =
                 {
@@ -451,7 +451,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
         {
             Vector2 vector = RNG.NextVector2(collisionBounds);
             vector.X -= 16f;
-            Particles.Particle particle = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"), vector)
+            Particle particle = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"), vector)
             {
                 velocity =
                 {
@@ -601,7 +601,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
         }
         var vector = animation.GetPoint("particle_point").Value;
         vector.X += RNG.NextInt(-6, 6);
-        Particles.Particle particle = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"), vector)
+        Particle particle = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"), vector)
         {
             velocity =
             {
@@ -672,7 +672,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
             {
                 Sandbox.Self.cameraManager.ShakeCamera(1, 1f, false);
                 UpdateBurrowVibration();
-                Particles.Particle particle = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"),
+                Particle particle = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"),
                     Position + Velocity * 10f)
                 {
                     velocity =
@@ -752,7 +752,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
         {
             Vector2 vector = RNG.NextVector2(collisionBounds);
             vector.X -= 16f;
-            Particles.Particle particle = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"), vector)
+            Particle particle = new(Loader.LoadTexture($"{GetPath()}/debris{RNG.NextInt(1, 5)}"), vector)
             {
                 velocity =
                 {

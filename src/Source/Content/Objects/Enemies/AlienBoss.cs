@@ -5,6 +5,7 @@ using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Music;
 using MelneTia.HUD;
 using MelneTia.Objects.Bosses;
+using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using MelneTia.src.Engine;

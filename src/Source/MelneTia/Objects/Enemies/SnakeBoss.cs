@@ -479,7 +479,7 @@ namespace MelneTia.Objects.Enemies
             if (willEarnAchievement)
                 SteamManager.ToggleAchievement("NO_DAMAGE_BOSS_WORLD6");
 
-            AchievementSystem.Achieve(AchievementByID.BOSS_WORLD6);
+            AchievementSystem.Achieve(6);
 
             isPissed = false;
             ChangeState("baby yeti");
@@ -538,7 +538,7 @@ namespace MelneTia.Objects.Enemies
 
             if (currentState.name.Contains("direito"))
             {
-                Controller.VibrateController(0, 20);
+                Controller.VibrateController(0f, 20);
                 for (int i = 0; i < pikesToSpawn; i++)
                 {
 
@@ -759,12 +759,12 @@ namespace MelneTia.Objects.Enemies
         {
             Sandbox.Self.nextWorld = Sandbox.Self.currentWorld;
 
-            if (Sandbox.Self.nextWorld + 1 > Save.Save.StageSave.saveInfo.worldsUnlocked)
-                Save.Save.StageSave.saveInfo.worldsUnlocked = Sandbox.Self.nextWorld + 1;
+            if (Sandbox.Self.nextWorld + 1 > Save.StageSave.saveInfo.worldsUnlocked)
+                Save.StageSave.saveInfo.worldsUnlocked = Sandbox.Self.nextWorld + 1;
 
-            Save.Save.StageSave.saveInfo.globalSwitches.SetSwitch("world" + Sandbox.Self.currentWorld.ToString() + "Beaten", true);
-            Save.Save.CurrentSave = Save.Save.StageSave;
-            Save.Save.SaveGame();
+            Save.StageSave.saveInfo.globalSwitches.SetSwitch("world" + Sandbox.Self.currentWorld.ToString() + "Beaten", true);
+            Save.CurrentSave = Save.StageSave;
+            Save.SaveGame();
 
             Sandbox.Self.nextStage = -2;
             Sandbox.Self.nextWorld = -2;

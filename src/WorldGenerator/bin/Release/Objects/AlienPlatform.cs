@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using static MelneTia.Objects.GameObjects.SpaceShipControler;
 
 namespace MelneTia.Objects
 {

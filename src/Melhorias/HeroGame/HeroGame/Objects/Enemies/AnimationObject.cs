@@ -31,7 +31,7 @@ namespace MelneTia.Objects.Enemies
             if (!bringelDraw)
                 anim.DrawCentered(spriteBatch, Position);
             else
-                anim.BringelDraw (spriteBatch, Position);
+                anim.BralariaDraw(spriteBatch, Position);
         }
     }
 }

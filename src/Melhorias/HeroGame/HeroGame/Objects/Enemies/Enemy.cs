@@ -24,7 +24,7 @@ namespace MelneTia.Objects.Enemies
         public bool NoDrop;
         private bool onlyDropHealth;
 
-        public Enemy(Texture2D texture, Animation animation) : base(texture, animation)
+        public Enemy(Texture2D texture, Animation animation = null) : base(texture, animation)
         {
             collidesWithSolid = true;
             lowPriority = false;

@@ -8,7 +8,7 @@ namespace MelneTia.Engine.Core
             if (Scenes.Sandbox.Self.checkPoint > 0)
             {
                 cutSceneEnded = true;
-                Scenes.Sandbox.Self.GetObjectByName<Objects.InvisibleWall>("Wall2").Trigger();
+                Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.InvisibleWall>("Wall2").Trigger();
                 return;
             }
 
@@ -30,7 +30,7 @@ namespace MelneTia.Engine.Core
         {
             hero.ApplyGravity = true;
             hero.ChangeState("idle", true);
-            Scenes.Sandbox.Self.GetObjectByName<Objects.InvisibleWall>("Wall2").Trigger();
+            Scenes.Sandbox.Self.GetObjectByName<MelneTia.Objects.InvisibleWall>("Wall2").Trigger();
         }
     }
 }

@@ -99,7 +99,7 @@ namespace MelneTia.Engine.Core
 
             AddEvent(() =>
             {
-                _princesa.ChangeState(Objects.NPCs.Princesa.PrincesaStates.Preocupada);
+                _princesa.ChangeState(Princesa.PrincesaStates.Preocupada);
             }, PrincesaPreocupada);
 
             AddEvent(() =>

@@ -16,7 +16,6 @@ using MelneTia.Scenes;
 using MelneTia.src.Engine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Objects;
 using SpriterDotNet;
 using SpriterDotNet.MonoGame;
 using SpriterDotNet.MonoGame.Sprites;
@@ -569,7 +568,7 @@ namespace MelneTia.Objects
             var lightningPoint = animation.GetPoint("charge_point");
             lightningPoint.Y += 2;
 
-            _lightningManager.SummonLightining(lightningPoint);
+            _lightningManager.SummonLightining(lightningPoint, 0);
             _lightningManager.SummonRandomLightnings(_arena, IsPissed ? 5 : 3, 50);
             _spawnedLightnings = true;
         }

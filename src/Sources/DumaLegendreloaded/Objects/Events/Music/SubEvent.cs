@@ -1,4 +1,5 @@
 using MelneTia.Scenes;
+using static MelneTia.Save;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
 using System.Diagnostics;

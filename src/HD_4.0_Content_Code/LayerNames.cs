@@ -1,0 +1,10 @@
+namespace MelneTia.Objects.GameObjects
+{
+    /// <summary>
+    /// Indexes of Sandbox's particle layers
+    /// </summary>
+    enum LayerNames
+    {
+        FRONT = 4
+    }
+}

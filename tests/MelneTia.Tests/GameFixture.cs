@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using MelneTia.Core.SceneManagement;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace MelneTia.Tests
+{
+    // One game for all tests, started as Program starts it, with its files in a fresh folder.
+    public sealed class GameFixture : IDisposable
+    {
+        public HeroGame Game { get; }
+        public string ConfigHome { get; }
+
+        public GameFixture()
+        {
+            ConfigHome = Path.Combine(Path.GetTempPath(), "melnetia-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(ConfigHome);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+            Game = new HeroGame(new string[0]);
+            Game.RunOneFrame();
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Game.RunOneFrame();
+        }
+
+        public bool RunUntil(Func<bool> condition, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+                Game.RunOneFrame();
+            return condition();
+        }
+
+        static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
+
+        public void Hold(params Keys[] keys)
+        {
+            setKeys.Invoke(null, new object[] { new List<Keys>(keys) });
+        }
+
+        public void Press(Keys key)
+        {
+            Hold(key);
+            Frames(2);
+            Hold();
+            Frames(2);
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
