@@ -1,0 +1,569 @@
+#!/usr/bin/env python3
+"""Writes the placeholder content under Content/: plain textures, pass-through effects and tileset
+collision data (.xnb for MonoGame DesktopGL), BMFont .fnt files with a drawn glyph page, Spriter .scml
+files, atlas coordinates, video frames and silent sounds. The names are read from the game's sources
+(src/) and from the maps under Content/Levels. Run from anywhere: python3 tools/contentgen.py"""
+import base64, glob, itertools, json, os, re, shlex, struct, zlib
+
+ROOT = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
+OUT = os.path.join(ROOT, "Content")
+SOURCES = {os.path.relpath(p, ROOT): open(p, encoding="utf-8-sig", errors="replace").read()
+           for p in glob.glob(os.path.join(ROOT, "src", "**", "*.cs"), recursive=True)}
+UNRESOLVED = set()
+MAPS = {p: json.load(open(p, encoding="utf-8")) for p in glob.glob(os.path.join(OUT, "Levels", "*", "*.json"))}
+MAP_OBJECTS = [dict(o.get("properties") or {}, type=o.get("type", ""), width=o.get("width", 0), height=o.get("height", 0))
+               for m in MAPS.values() for l in m.get("layers", []) for o in l.get("objects") or []]
+
+# ---------------------------------------------------------------- xnb
+def varint(n):
+    b = b""
+    while True:
+        b += bytes([(n & 0x7F) | (0x80 if n > 0x7F else 0)])
+        n >>= 7
+        if not n:
+            return b
+
+def xstr(s):
+    s = s.encode("utf-8")
+    return varint(len(s)) + s
+
+def xnb(reader, payload):
+    body = varint(1) + xstr(reader) + struct.pack("<i", 0) + varint(0) + varint(1) + payload
+    return b"XNBd" + bytes([5, 0]) + struct.pack("<I", 10 + len(body)) + body
+
+def write(name, data):
+    path = os.path.join(OUT, name)
+    os.makedirs(os.path.dirname(path), exist_ok=True)
+    with open(path, "wb" if isinstance(data, bytes) else "w", **({} if isinstance(data, bytes) else {"encoding": "utf-8"})) as f:
+        f.write(data)
+
+# ---------------------------------------------------------------- glyphs (X11 misc-fixed 5x8, public domain)
+GLYPH_CODES = list(range(32, 127)) + list(range(160, 256))
+GLYPH_DATA = zlib.decompress(base64.b64decode(
+    "eNpVVIty4yAM1DDEQxiqOjrsSV2H/v9f3q6EezmadiOhN9qKzJNxJIvUWinW+oOfKlm73hT6UnNNgN7xqW4ffgWH9wxQoLA2"
+    "mnnAn2kii1/I+M2FgCnlsq74joQVdrnBX0WapbbCcuSWrFHfB+OM9XS5racRR0K6QvvmMv5qAkpr/CDp4nmRpuQU6VkAhMRy"
+    "0A37Xe5/ts3KQv9hqPs0xD8Zb10ZF5LLyL96XcTV73feuxv8NEf9xI741p+9Q7/ywM9G2Nkx9t28Xpvxz4hnx96Sy+b3JfPe"
+    "42bmCXuHQEQktkb7x6O63eBckU/5Lsr87BhywlH2LW9nSMnXd8UEaR/9Y4AFY8E7hR4V7U++Ry1n8edsPnC3R/4szftP8Eh4"
+    "UEwv+phzETm2bSOGvXfcQvYBIL+yUOmHi7I0vmdBuuo12qwj9gUdb5v3wgHEvXrAkctA8fmZWX+O+VGACt5d/js5Np9L2Tv2"
+    "Mlfko81Dqz4A9QeL7OvOX0W7mjCfa4y6fX1tKktdRENT+7yLdiT0+vp+fatcRsiT/5FBfR15hZ59iyUoM/s+V/l8vT5ut1ny"
+    "b/Elx9Q93AzdWT6WrrfBZ+gHI69lJZG8X84Tjr7vuQSSRsTaA6l51wumM/p+8QKcIhEG/ANh5WgSWLL6u6eJuQZW0cmT++t+"
+    "h9yx9ojPergPrIfotAayHqJJoA+YO6z7fhwn/Gz62fSzaR+Y8uSFr7XzDLTsXHvfa4w5sAZidrHvU0Yd1/6Pj/3z4gUGH3yA"
+    "vyNWMPhRA8vkQ5qI+PFSE/FfNKn3F3ygffQR2CwQ98ETu/ji2+IbtXv/wQv4WdQ7eWJveiYiT8kzC/kvT1o3GQ=="))
+GLYPHS = {c: GLYPH_DATA[i * 8:i * 8 + 8] for i, c in enumerate(GLYPH_CODES)}
+
+def draw_text(px, w, h, x, y, text, rgba):
+    for ch in text:
+        for r, bits in enumerate(GLYPHS.get(ord(ch), GLYPHS[63])):
+            for c in range(5):
+                if bits & (16 >> c) and 0 <= x + c < w and 0 <= y + r < h:
+                    px[((y + r) * w + x + c) * 4:((y + r) * w + x + c) * 4 + 4] = bytes(rgba)
+        x += 6
+
+# ---------------------------------------------------------------- reading names from the sources
+def tops(s):
+    """Index and character of each character of s outside strings and brackets; ends at an unmatched closer."""
+    depth, i = 0, 0
+    while i < len(s):
+        ch = s[i]
+        if ch == '"':
+            verbatim = s[max(0, i - 2):i].count("@") > 0
+            i += 1
+            while True:
+                if s[i] == "\\" and not verbatim:
+                    i += 2
+                elif s[i] == '"' and verbatim and s[i + 1:i + 2] == '"':
+                    i += 2
+                elif s[i] == '"':
+                    break
+                else:
+                    i += 1
+        elif ch in "([{":
+            depth += 1
+        elif ch in ")]}":
+            depth -= 1
+            if depth < 0:
+                yield i, ch
+                return
+        elif depth == 0:
+            yield i, ch
+        i += 1
+
+def split_top(s, sep):
+    cuts = [i for i, ch in tops(s) if ch == sep]
+    return [s[a + 1:b].strip() for a, b in zip([-1] + cuts, cuts + [len(s)])]
+
+def find_top(s, sep):
+    return next((i for i, ch in tops(s) if ch == sep), -1)
+
+def call_args(text, start):
+    """The arguments of the call whose '(' is at text[start]."""
+    inner = text[start + 1:]
+    close = [i for i, ch in tops(inner)][-1]
+    return split_top(inner[:close], ",")
+
+def evaluate(expr, where=""):
+    """Every string an expression can take: literals, concatenations, ternaries, RNG ranges, VARS."""
+    e = expr.strip()
+    while e.startswith("(") and find_top(e[1:], ")") == len(e) - 2:
+        e = e[1:-1].strip()
+    q = find_top(e, "?")
+    if q >= 0 and e[q + 1:q + 2] not in "?.":
+        rest = e[q + 1:]
+        c = find_top(rest, ":")
+        return union(evaluate(rest[:c], where), evaluate(rest[c + 1:], where))
+    cuts = [(i, ch) for i, ch in tops(e) if ch in "+-" and i > 0 and e[i - 1] not in "+-*/(,=<>"]
+    values = []
+    for (a, op), (b, _) in zip([(-1, "+")] + cuts, cuts + [(len(e), "")]):
+        t = e[a + 1:b].strip()
+        v = term(t, where)
+        if v is None:
+            return None
+        values.append((op, not re.match(r'[@$]*"', t), v))
+    out = set()
+    for combo in itertools.product(*[[(op, num, x) for x in v] for op, num, v in values]):
+        acc, acc_num = "", True
+        for op, num, x in combo:
+            if acc_num and num and re.fullmatch(r"-?\d+", x):
+                acc = str(int(acc or 0) + (int(x) if op == "+" else -int(x)))
+            else:
+                acc, acc_num = acc + x, False
+        out.add(acc)
+    return sorted(out)
+
+def union(*lists):
+    return None if any(l is None for l in lists) else sorted(set(sum(lists, [])))
+
+def term(t, where):
+    t = re.sub(r"\.ToString\(\)$", "", t.strip())
+    m = re.fullmatch(r'@"((?:[^"]|"")*)"', t)
+    if m:
+        return [m.group(1).replace('""', '"')]
+    m = re.fullmatch(r'"((?:[^"\\]|\\.)*)"', t)
+    if m:
+        return [re.sub(r"\\(.)", r"\1", m.group(1))]
+    m = re.fullmatch(r'\$"(.*)"', t)
+    if m:
+        parts = re.split(r"\{([^}]*)\}", m.group(1))
+        vals = [[p] if i % 2 == 0 else evaluate(p, where) for i, p in enumerate(parts)]
+        return None if None in vals else ["".join(p) for p in itertools.product(*vals)]
+    if re.fullmatch(r"-?\d+", t):
+        return [t]
+    m = re.fullmatch(r"(?:Core\.)?RNG\.NextInt\((\d+),\s*(\d+)\)", t)
+    if m:
+        return [str(i) for i in range(int(m.group(1)), int(m.group(2)) + 1)]
+    m = re.fullmatch(r"(?:LanguageManager\.)?GetLanguageDependentFileName\((.*)\)", t)
+    if m:
+        v = evaluate(m.group(1), where)
+        return None if v is None else sorted({n for x in v for n in language_names(x)})
+    if t.startswith("(") and find_top(t[1:], ")") == len(t) - 2:
+        return evaluate(t[1:-1], where)
+    key = re.sub(r"\s+", "", t)
+    for k in (os.path.basename(where) + ":" + key, key):
+        if k in VARS:
+            return VARS[k]
+    if (where, key) in _busy or where not in SOURCES:
+        return None
+    if (where, key) not in _known:
+        _busy.add((where, key))
+        _known[where, key] = from_code(SOURCES[where], key, where)
+        _busy.discard((where, key))
+    return _known[where, key]
+
+_busy, _known = set(), {}
+
+def from_code(text, key, where):
+    """Values of a method's returns, a loop counter's range, a variable's assignments, the arguments its
+    method's callers (or the maps' objects) pass for it, and the cases it is compared with."""
+    m = re.fullmatch(r"(?:\w+\.)?(\w+)\(\w*\)", key)
+    if m:
+        d = re.search(r"\b" + m.group(1) + r"\([^)]*\)\s*\{", text)
+        if not d:
+            return None
+        body = text[d.end():d.end() + [i for i, ch in tops(text[d.end():])][-1]]
+        return union(*[evaluate(r, where) for r in re.findall(r"\breturn\s+([^;]+);", body)] or [None])
+    m = re.fullmatch(r"(?:this\.)?(\w+)", key)
+    if not m:
+        return None
+    name = m.group(1)
+    f = re.search(r"foreach\s*\(\s*(?:string|var)\s+" + name + r"\s+in\s+new\s*(?:string\s*)?\[\s*\]\s*\{([^}]*)\}", text)
+    if f:
+        return union(*[evaluate(v, where) for v in split_top(f.group(1), ",")])
+    f = re.search(r"for\s*\(\s*(?:int|var)\s+" + name + r"\s*=\s*(\d+)\s*;\s*" + name + r"\s*(<=?)\s*(\d+)\s*;", text)
+    if f:
+        return [str(i) for i in range(int(f.group(1)), int(f.group(3)) + (f.group(2) == "<="))]
+    found = set()
+    for v in re.findall(r"(?<![\w.])(?:this\.)?" + name + r"\s*=(?!=)\s*([^;]+);", text):
+        found |= set(evaluate(v, where) or [])
+    if found and re.search(r"\b" + name + r"\s*(\+\+|\+=)", text) and all(re.fullmatch(r"-?\d+", v) for v in found):
+        found |= set(rng(min(map(int, found)), max(map(int, found)) + 3))
+    for d in re.finditer(r"(\w+)\s*\(([^()]*(?:\([^()]*\))?[^()]*)\)\s*(?::\s*(?:base|this)\s*\(|\{)", text):
+        params = split_top(d.group(2), ",")
+        idx = [i for i, prm in enumerate(params) if re.fullmatch(r"[\w.<>\[\]]+\s+" + name + r"(\s*=.*)?", prm)]
+        if not idx or d.group(1) in ("if", "for", "foreach", "while", "switch", "catch", "using"):
+            continue
+        found |= {str(o[name]) for o in MAP_OBJECTS if o["type"] == d.group(1) and name in o}
+        for caller, ctext in SOURCES.items() if re.search(r"\bclass\s+" + d.group(1) + r"\b", text) else [(where, text)]:
+            if d.group(1) not in ctext:
+                continue
+            for c in re.finditer(r"(?:\bnew\s+|(?<![\w.]))" + d.group(1) + r"\s*\(", ctext):
+                args = call_args(ctext, c.end() - 1)
+                if c.start() == d.start():
+                    continue
+                if len(args) > idx[0] and ":" not in args[idx[0]].split("?")[0]:
+                    found |= set(evaluate(args[idx[0]], caller) or [])
+    found |= set(re.findall(r"(?<![\w.])(?:this\.)?" + name + r"\s*==\s*[\"']([^\"']*)[\"']", text))
+    for sw in re.finditer(r"switch\s*\(\s*(?:this\.)?" + name + r"\s*\)\s*\{", text):
+        body = text[sw.end():sw.end() + [i for i, ch in tops(text[sw.end():])][-1]]
+        found |= {a or b for a, b in re.findall(r"case\s+(?:[\"']([^\"']*)[\"']|(-?\d+))\s*:", body)}
+    return sorted(found) or None
+
+def calls(pattern, argument=0):
+    """(file, expression) of the given argument of every call matching pattern."""
+    for path, text in SOURCES.items():
+        for m in re.finditer(pattern + r"\s*\(", text):
+            args = call_args(text, m.end() - 1)
+            if len(args) > argument and not re.match(r"(string|String|T)\s", args[argument]):
+                yield path, args[argument]
+
+# ---------------------------------------------------------------- values the sources leave to maps, saves and enums
+LANGUAGE_SUFFIXES = ["", "EN"]  # LanguageManager: Portuguese files bare, English ones with "EN"
+
+def language_names(name):
+    return [name + s for s in LANGUAGE_SUFFIXES]
+
+def rng(a, b):
+    return [str(i) for i in range(a, b + 1)]
+
+WORLDS, STAGES = rng(0, 11), rng(0, 7)
+VARS = {
+    "GetCurrentLanguagePrefix(true)": LANGUAGE_SUFFIXES,
+    "LanguageManager.GetCurrentLanguagePrefix(true)": LANGUAGE_SUFFIXES,
+    "GetCurrentLanguagePrefix()": ["PT_BR", "EN"],
+    "LanguageManager.GetCurrentLanguagePrefix()": ["PT_BR", "EN"],
+    "LanguageManager.GetMelodiesPath()": ["Melodies" + s + "/" for s in LANGUAGE_SUFFIXES],
+    "Sandbox.Self.currentWorld": WORLDS, "Scenes.Sandbox.Self.currentWorld": WORLDS,
+    "Sandbox.Self.currentStage": STAGES, "StageIntro.cs:world": WORLDS, "StageIntro.cs:act": STAGES, "currentWorld": WORLDS,
+    "currentStage": STAGES, "parameters[0]": WORLDS, "parameters[1]": STAGES,
+    "PrincesaEntreFases.cs:parameters[0]": ["0"] + [str(w * 10 + 5) for w in range(1, 9)],
+    "PrincesaEntreFases.cs:id": ["0"] + [str(w * 10 + 5) for w in range(1, 9)],
+    "BigTornado.cs:name": ["leaf1", "leaf2", "rubble1", "rubble2", "rubble3", "rubble4", "pacoquitula",
+                           "knight_leg", "knight_shoulder", "bone1", "bone2", "knight_arm"],
+    "ConsumableItem.cs:itemType": ["HP_S", "HP_M", "HP_L", "Energy", "DEF", "DMG"],
+    "MinibossStone.cs:index": rng(1, 8),
+    "textureID": rng(1, 4), "BigMeteor.cs:textureType": rng(1, 3), "CustomDoor.cs:type": rng(1, 6),
+    "MathHelper.Clamp(type,1,7)": rng(1, 7), "GatoProjectile.cs:type": rng(1, 4),
+    "Stalactite.cs:size": rng(1, 3), "GlassPart.cs:size": rng(1, 3), "WaterBubbles.cs:_bolhaID": rng(1, 5),
+    "GetJarName(size)": ["Objects/" + a + "jar" + str(i) for a in ("", "astec_") for i in (1, 2, 3)],
+    "PushableBox.cs:texture": [""],
+    "FallingPlatform.cs:GetPath()": ["Objects/plat" + s for s in STAGES] + ["Objects/plat_castle", "Objects/plat_cave",
+                                     "Levels/11/sand_plataform", "Levels/9/plat_mansion"],
+    "FallingRock.cs:area.Width": sorted({str(o["width"]) for o in MAP_OBJECTS if o["type"] == "FallingRock"}) or ["32"],
+    "FallingRock.cs:area.Height": sorted({str(o["height"]) for o in MAP_OBJECTS if o["type"] == "FallingRock"}) or ["32"],
+    "TextureObject.cs:texture": sorted({o["texture"] for o in MAP_OBJECTS if o["type"] == "TextureObject" and "texture" in o}),
+}
+
+# ---------------------------------------------------------------- textures
+FOLDER_LOOK = {  # colour and default size of a texture by its first folder
+    "Menu": ((60, 60, 110), (80, 16)), "Pause": ((60, 60, 110), (64, 16)), "Hud": ((50, 100, 60), (32, 32)),
+    "Mapa": ((60, 110, 140), (32, 32)), "Objects": ((120, 90, 50), (32, 32)), "Enemies": ((150, 50, 50), (32, 32)),
+    "NPCs": ((150, 110, 160), (32, 32)), "Levels": ((90, 90, 90), (32, 32)), "Skins": ((200, 170, 60), (32, 32)),
+    "Particles": ((220, 220, 220), (8, 8)), "Textbox": ((40, 40, 80), (64, 32)), "Tooltip": ((40, 40, 80), (64, 16)),
+}
+SIZES = {  # where the code's arithmetic or the screen needs a size of its own
+    "pixel": (1, 1), "Objects/branco": (1, 1), "space": (853, 360), "clouds": (853, 360), "lame_transition": (1800, 360),
+    "Menu/bg": (853, 360), "Menu/bgmainMenu": (854, 360), "Menu/bgsubMenu": (853, 360), "Menu/frame": (160, 120),
+    "Hud/logo1": (640, 360), "Hud/logo2": (640, 360), "Hud/logo3": (640, 360), "Objects/barra loading": (200, 60),
+    "Mapa/cursor": (120, 20), "Mapa/cursor select": (80, 100), "Mapa/base": (1400, 1600), "Mapa/base2": (1400, 1600),
+    "Mapa/hud": (853, 40), "Mapa/lava": (64, 16), "Menu/Save/chibihero": (192, 128), "NPCs/villager6": (320, 64),
+    "Objects/checkpoint": (352, 96), "Objects/moeda": (96, 16), "Menu/Discord": (80, 16),
+}
+SIZES.update({"Skins/%s/%s" % (f, n): s for f in ("Heroi", "HeroiSombrio", "HeroiDourado")
+              for n, s in (("heroi", (256, 48)), ("mapa", (192, 128)), ("cabeca", (32, 32)), ("preview", (64, 64)))})
+WHITE = {"pixel", "Objects/branco"}
+CLEAR = {"Menu/bg", "Menu/bgmainMenu", "clouds"}  # drawn over other screens: a transparent frame
+BIG = 256 * 256  # larger ones are written as .png, which the ContentManager reads when there is no .xnb
+
+def png(path, w, h, pixels):
+    raw = b"".join(b"\0" + pixels[y * w * 4:(y + 1) * w * 4] for y in range(h))
+    chunk = lambda t, d: struct.pack(">I", len(d)) + t + d + struct.pack(">I", zlib.crc32(t + d))
+    write(path, b"\x89PNG\r\n\x1a\n" + chunk(b"IHDR", struct.pack(">IIBBBBB", w, h, 8, 6, 0, 0, 0))
+          + chunk(b"IDAT", zlib.compress(raw, 9)) + chunk(b"IEND", b""))
+
+def texture(name, size=None, rgba=None, label=True, pixels=None):
+    look = FOLDER_LOOK.get(name.split("/")[0], ((110, 110, 110), (32, 32)))
+    w, h = size or SIZES.get(name) or SIZES.get(name[:-2] if name.endswith("EN") else "") or look[1]
+    rgba = rgba or ((255, 255, 255, 255) if name in WHITE else (0, 0, 0, 0) if name in CLEAR else look[0] + (255,))
+    px = bytearray(pixels or bytes(rgba) * (w * h))
+    if name == "lame_transition":  # the curtain: its left screen-width opaque black
+        px = bytearray((bytes((0, 0, 0, 255)) * 853 + bytes(4 * (w - 853))) * h)
+    text = os.path.basename(name)
+    if label and rgba[3] == 255 and w >= 6 * len(text) + 2 and h >= 10:
+        draw_text(px, w, h, 1, 1, text, (255, 255, 255, 255))
+    if w * h > BIG:
+        return png(name + ".png", w, h, px)
+    data = bytes(px)
+    write(name + ".xnb", xnb("Microsoft.Xna.Framework.Content.Texture2DReader",
+                             struct.pack("<iiiii", 0, w, h, 1, len(data)) + data))
+
+def texture_names():
+    names = set()
+    for pattern in (r"\bLoadTexture", r"\bLoad<Texture2D>", r"\bLoadLanguageDependentTexture"):
+        for where, expr in calls(pattern):
+            values = evaluate(expr, where)
+            if values is None:
+                UNRESOLVED.add((where, expr))
+            for n in values or []:
+                names.update(language_names(n) if "Dependent" in pattern else [n])
+    return {n for n in names if n and not n.endswith("/")}
+
+# ---------------------------------------------------------------- effects (MGFX 10 for OpenGL)
+# Each is a pixel shader only, sampling the sprite texture times the vertex colour (SpriteBatch keeps its own
+# vertex shader); it declares every parameter its callers set, with the type they set it with.
+F, F2, F3, F4, TEX = ("f", 0, 1, 1), ("f", 1, 1, 2), ("f", 1, 1, 3), ("f", 1, 1, 4), ("t", 3, 0, 0)
+COLORIZE = [("tintColor", F4), ("colors", F4 + (8,)), ("factor", F), ("addedBrightness", F)]
+GLITCH = [("MaskTexture", TEX)] + [(n, F) for n in ("_GreenLinesStrenght", "_BoxesLevel", "_GreenLevel", "_BoxOffsetX",
+          "_BoxOffsetY", "_InvertUVx", "_InvertUVy", "_changeColors", "_I1cx", "_I1cy", "_I2cx", "_I2cy",
+          "_GlitchnessBoxes", "_GlitchnessGreens")] + [("glitchTiling", F4)]
+EFFECTS = {
+    "Tint": [("tintColor", F4)], "Colorize": [("tintColor", F4), ("factor", F)],
+    "Gorillize": COLORIZE, "Eaglify": COLORIZE, "Yetify": COLORIZE,
+    "FadeObject": [("transitionSize", F), ("factor", F), ("leftToRight", F)],
+    "Edgy": [("pixelSize", F2), ("offsetY", F)],
+    "Dash": [(n, F) for n in ("_Strength", "_Speed", "_Frequency", "_Time", "_Direction")],
+    "BurningPaper": [("MaskTexture", TEX), ("burnLevel", F), ("glowColor", F4), ("burnK", F)],
+    "RadialBlur": [("center", F2), ("strength", F), ("width", F), ("nsamples", F)],
+    "ColorMultiply": [("progress", F), ("increment", F)],
+    "HeatEffect": [("offsetY", F), ("variationDislocation", F)],
+    "WaterEffect": [("offsetY", F), ("variationDislocation", F), ("MaskTexture", TEX)],
+    "ShockwaveEffect": [("center", F2), ("progress", F), ("shockParams", F3), ("effectiveness", F), ("aspectRationFix", F2)],
+    "Glitch": GLITCH, "GlitchAlpha": GLITCH + [(n, F) for n in ("_alphaControl", "_alphaAditionBoxes", "_alphaAditionLines")],
+    "AuroraBorealis": [("Texture1", TEX), ("Texture2", TEX), ("Texture3", TEX), ("Time", F), ("PosX", F)],
+    "BrightPass": [("factor", F)], "Blur": [],
+    "LowLife": [("color", F4), ("progress", F), ("addColor", F4), ("effectiveness", F), ("pi", F)],
+    "Grayscale": [("factor", F), ("grayscaleMultiplier", F3)], "Invert": [("enabled", F)],
+    "gBlur": [("TexSize", F2), ("progress", F), ("r", F), ("g", F), ("b", F)],
+}
+PIXEL_SHADER = b"""#ifdef GL_ES
+precision mediump float;
+precision mediump int;
+#endif
+uniform sampler2D ps_s0;
+varying vec4 vFrontColor;
+varying vec4 vTexCoord0;
+void main()
+{
+	gl_FragColor = texture2D(ps_s0, vTexCoord0.xy) * vFrontColor;
+}
+"""
+
+def effect(name, params):
+    i32 = lambda n: struct.pack("<i", n)
+    def parameter(pname, kind):
+        t, cls, rows, cols = kind[:4]
+        head = bytes([cls, 7 if t == "t" else 3]) + xstr(pname) + xstr("") + i32(0) + bytes([rows, cols])
+        if len(kind) > 4:  # array: its elements, no data of its own
+            return head + i32(kind[4]) + b"".join(parameter("", kind[:4]) for _ in range(kind[4])) + i32(0)
+        return head + i32(0) + i32(0) + (b"" if t == "t" else b"\0" * 4 * rows * cols)
+    params = params + [("Texture", TEX)]
+    shader = (b"\0" + i32(len(PIXEL_SHADER)) + PIXEL_SHADER + b"\1" + bytes([0, 0, 0, 0]) + xstr("ps_s0")
+              + bytes([len(params) - 1]) + b"\0\0")
+    passes = b"".join(xstr("P%d" % i) + i32(0) + i32(-1) + i32(0) + b"\0\0\0" for i in range(2))
+    body = (i32(0) + i32(1) + shader + i32(len(params)) + b"".join(parameter(n, k) for n, k in params)
+            + i32(1) + xstr("Technique1") + i32(0) + i32(2) + passes + b"MGFX")
+    mgfx = b"MGFX" + bytes([10, 0]) + i32(zlib.crc32(name.encode() + body) & 0x7FFFFFFF) + body
+    write("Shaders/" + name + ".xnb", xnb("Microsoft.Xna.Framework.Content.EffectReader", i32(len(mgfx)) + mgfx))
+
+# ---------------------------------------------------------------- sounds: silent PCM WAV under every name FMOD opens
+VARS["SoundExtention.ogg"] = [".ogg"]
+SOUND_CALLS = [(r"\bCreateSound", 1), (r"\bCreateDisconectedMelodyEvent", 1), (r"\bFile\.Exists", 0)]
+
+def wav(name, seconds, rate=2000):
+    n = int(rate * seconds)
+    write(name, b"RIFF" + struct.pack("<I", 36 + n) + b"WAVEfmt " + struct.pack("<IHHIIHH", 16, 1, 1, rate, rate, 1, 8)
+          + b"data" + struct.pack("<I", n) + b"\x80" * n)
+
+def sound_length(name):
+    return 4 if name.startswith("Music/") and "/Melodies" not in name or "Final" in name or "Prologo" in name else 0.5
+
+def sound_names():
+    names = set()
+    for pattern, argument in SOUND_CALLS:
+        for where, expr in calls(pattern, argument):
+            values = evaluate(expr, where)
+            if values is None:
+                UNRESOLVED.add((where, expr))
+            names.update(values or [])
+    for where, expr in calls(r"\bCreateSceneFX"):
+        names.update("Content/Sound/NewFX/" + n + ".ogg" for n in evaluate(expr, where) or [])
+    manager = SOURCES.get(os.path.join("src", "Engine", "Music", "ScriptedEventsManager.cs"), "")
+    for block in re.split(r"(?=currentWorld\s*==\s*\d+\s*&&[^)]*currentStage\s*==\s*\d+)", manager)[1:]:
+        w, a = re.match(r"currentWorld\s*==\s*(\d+)\s*&&[^)]*currentStage\s*==\s*(\d+)", block).groups()
+        for m in re.finditer(r"new\s+\w+\s*\(\s*hero\s*,", block):
+            args = call_args(block, block.index("(", m.start()))
+            count = int(args[-1]) if re.fullmatch(r"\d+", args[-1]) else 1
+            harmonies = len(split_top(args[4][args[4].index("{") + 1:args[4].rindex("}")], ","))
+            for event in evaluate(args[1], "") or []:
+                for melodies in VARS["LanguageManager.GetMelodiesPath()"]:
+                    base = "Content/Music/%s/Act%s/%s%s" % (w, a, melodies, event)
+                    names.update([base + " %d.ogg" % i for i in range(1, harmonies + 1)] if count > 1 else [base + ".ogg"])
+    return {n.replace("Content /", "Content/")[len("Content/"):] for n in names
+            if n.startswith(("Content/", "Content /")) and re.search(r"\.(ogg|wav|mp3)$", n)}
+
+# ---------------------------------------------------------------- fonts: BMFont XML and a page of drawn glyphs
+
+def fonts():  # every "Content/Fonts/<name>.fnt" the sources open; its line height is the 16 or 8 in its name
+    page = bytearray(128 * 96 * 4)
+    chars = ""
+    for i, code in enumerate(GLYPH_CODES):
+        x, y = i % 16 * 8, i // 16 * 8
+        draw_text(page, 128, 96, x, y, chr(code), (255, 255, 255, 255))
+        chars += '    <char id="%d" x="%d" y="%d" width="5" height="8" xoffset="0" yoffset="{top}" xadvance="6"/>\n' % (code, x, y)
+    for name in sorted({f for t in SOURCES.values() for f in re.findall(r'Content/Fonts/(\w+)\.fnt', t)}):
+        line = 16 if "16" in name else 8
+        top = (line - 8) // 2
+        texture("Fonts/%s_0" % name, (128, 96), (0, 0, 0, 0), False, page)
+        write("Fonts/%s.fnt" % name, '<?xml version="1.0"?>\n<font>\n'
+              '  <info face="%s" size="%d" bold="0" italic="0" charset="" unicode="1" stretchH="100" smooth="0" aa="1" padding="0,0,0,0" spacing="1,1" outline="0"/>\n'
+              '  <common lineHeight="%d" base="%d" scaleW="128" scaleH="96" pages="1" packed="0" alphaChnl="0" redChnl="4" greenChnl="4" blueChnl="4"/>\n'
+              '  <pages>\n    <page id="0" file="%s_0.png"/>\n  </pages>\n  <chars count="%d">\n%s  </chars>\n</font>\n'
+              % (name, line, line, top + 7, name, len(GLYPH_CODES), chars.replace("{top}", str(top))))
+
+# ---------------------------------------------------------------- maps: tilesets, their collision data, backgrounds
+TILE_COLOURS = {"solid": (110, 80, 50, 255), "semisolid": (160, 130, 80, 255), "slope": (110, 80, 50, 255),
+                "ladder": (200, 170, 60, 255)}
+
+def map_content():
+    for path, m in MAPS.items():
+        folder = "Levels/%s/" % os.path.basename(os.path.dirname(path))
+        for t in m.get("tilesets", []):
+            w, h, tw, th = t["imagewidth"], t["imageheight"], t["tilewidth"], t["tileheight"]
+            cols = w // (tw + t.get("spacing", 0))
+            props = t.get("tileproperties") or {}
+            px = b"".join(bytes(TILE_COLOURS.get((props.get(str(y // th * cols + x // tw)) or {}).get("solid"), (60, 120, 60, 255)))
+                          for y in range(h) for x in range(w))
+            name = folder + os.path.splitext(os.path.basename(t["image"]))[0]
+            texture(name, (w, h), label=False, pixels=px)
+            write(name + "_collision.xnb", xnb("DumaCommon.CollisionDataReader, MelneTia", struct.pack("<i", w * h) + b"\1" * (w * h)))
+        for l in m.get("layers", []):
+            if l.get("type") == "imagelayer" and l.get("image"):
+                texture(folder + os.path.splitext(os.path.basename(l["image"]))[0], (853, 360), (40, 50, 70, 255))
+
+# ---------------------------------------------------------------- videos: a folder of numbered frames per clip
+def videos(frames=90, w=640, h=360):
+    for where, text in SOURCES.items():
+        for m in re.finditer(r"\bVideo\.Create\s*\(", text):
+            folder, name = call_args(text, m.end() - 1)
+            for f in evaluate(folder, where) or []:
+                for n in evaluate(name, where) or []:
+                    clip = os.path.join(f, n)[len("Content/"):]
+                    for frame in (0, frames - 1):
+                        px = bytearray(bytes((20, 20, 30, 255)) * (w * h))
+                        draw_text(px, w, h, 4, 4, "%s %d" % (n, frame), (255, 255, 255, 255))
+                        png(clip + "/%d.png" % frame, w, h, px)
+
+# ---------------------------------------------------------------- atlas coordinates read by TextureReader
+def atlases(frame=(32, 48)):
+    frames = {}
+    for text in SOURCES.values():
+        for m in re.finditer(r'(?:AddState\(\s*"([^"]+)"\s*,\s*\w+|GetTxCoords\(\s*"([^"]+)"\s*\))\s*,\s*(\d+)', text):
+            frames[m.group(1) or m.group(2)] = int(m.group(3))
+    skins = [f for f in evaluate("folder", os.path.join("src", "Core", "Skins", "Skin.cs")) or [] if f]
+    atlas = {}
+    for where, text in SOURCES.items():
+        files = re.findall(r'new\s+(?:\w+\.)*TextureReader\s*\(\s*"(?:\./)?Content/([^"]+\.txt)"', text)
+        files += ["Skins/%s/heroi.txt" % f for f in skins if re.search(r"\b\w+\.TextureReader\(\)", text)]
+        for f in files:
+            atlas.setdefault(f, set()).update(r for m in re.finditer(r"GetTxCoords\s*\(", text)
+                                              for r in evaluate(call_args(text, m.end() - 1)[0], where) or [])
+    for f, regions in atlas.items():
+        write(f, "".join("%s = 0 0 %d %d\n" % (r, frame[0] * frames.get(r, 4), frame[1]) for r in sorted(regions)))
+
+# ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
+# file | texture folder | ms the state code waits for | animations | boxes | points (+ only in the second half of
+# each animation, - only in the first half) | variables=default
+SPRITER = r"""
+Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | 2100 | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
+Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | 1200 | ataque caindo dano explodindo idle morte | collision_bounds hurt
+Enemies/bossAlien/drones/hammer drone/drone | Enemies/bossAlien/drones/hammer drone | 1000 | ataque_atingindo ataque_caindo ataque_prep chao_idle explodindo idle morte | collision_bounds hurt
+Enemies/bossSpider/aranha | Enemies/bossSpider | 1250 | Recover "attack L" "attack L_rachada" "attack R" "attack R_rachada" attack_L_recoil attack_R_recoil dano fraqueza idle idle_rachada morte morte_caindo morte_lava quebrando_L quebrando_R "shoot egg" "shoot egg_rachada" "side step_L" "side step_L_rachada" "side step_R" "side step_R_rachada" "step up" "step up_rachada" | collision_bounds hurt hurt_3 hurt_6 | +attack_point particle
+Enemies/bossDragon/dragao | Enemies/bossDragon | 1940 | Idle "azul destruida" "bolas de fogo" "cuspir veneno_idle" "cuspir veneno_prep" "cuspir veneno_return" "introdução" morte raios raiosSafe "tempestade de gelo_idle" "tempestade de gelo_prep" "tempestade de gelo_return" "verde destruida" "vermelha destruida" | hurt | cristal_vermelho_point cristal_azul_point cristal_verde_point bola_fogo_point poison_point poison_point_1 bafp_gelo_point bafp_gelo_point_2 | | 77
+Enemies/bossDragon/blob | Enemies/bossDragon | 1000 | blob_bounce_2 | collision_bounds box_001
+Enemies/bossDragon/winter_orb | Enemies/bossDragon | 1000 | "ice ball"
+Enemies/bossSorcerer/feiticeiro | Enemies/bossSorcerer | 8000 | cutsceneLevantaPedra cutsceneOpenSecretPassage glitch hurt idle idleCut introducao_1 introducao_2 introducao_3 introducao_5 introducao_abrindo_olhos introducao_levantando introducao_sentado_idle introducap_4 missel_magico morte ofegante pre-morte raios sumido summon teleporte_aparecendo teleporte_sumindo transforming andando andando_assustado ataque_fatal caido "olhando assustado" | collision_bounds | olhos_1 olhos_2
+Enemies/bossGorilla/master_gorilla | Enemies/bossGorilla | 6050 | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | collision_bounds hurt | -coco_point +coco_release
+Enemies/bossGorilla_ciborgue/master_gorilla | Enemies/bossGorilla_ciborgue | 6050 | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | collision_bounds hurt | -coco_point +coco_release
+Enemies/bossScorpion/scorpion | Enemies/bossScorpion | 2000 | "Attack 2 Attack" "Attack 2 Idle" "Attack 2 Return" "Attack 2 Turn" "Attack 2 Walk" "Attack 2 Weak" Attack Death Idle Intro Walk | collision_bounds hit hurt hurt_sting | particle_point sting_point
+Enemies/bossAranha/aranha | Enemies/bossAranha | 1000 | idle
+Enemies/bossSnake/Queen_Serpent | Enemies/bossSnake | 6000 | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
+Enemies/DLC_BEACH/bossSnake/Queen_Serpent | Enemies/DLC_BEACH/bossSnake | 6000 | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
+Enemies/bossAlien/alien | Enemies/bossAlien | 1630 | apanhando_1a apanhando_1b apanhando_1c "escudo abrindo" "escudo fechado" "escudo fechando" "escudo fechando fresta" idle_1a idle_1b idle_1c idle_2 "introdução" "introdução_forma 3" "introdução_forma 3_001" laser_do_olho "morte_explosão" morte_inicio morte_movendo "olhando por fresta" pre_intro "primeira cut" "primeira morte" "primeira morte cut" "primeira morte cut_2" "tentáculo" "tentáculo_aparecendo" "tentáculo_ataque" "tentáculo_sumido" "tentáculo_sumindo" base_forma_3 | collision_bounds head_hurt idle_2 collision_tentacle tentacle_hurt | eye_point
+Enemies/bossYeti/yeti | Enemies/bossYeti | 2250 | "baby yeti" idle idle_gelo "introdução" morte pulo soco_chao_direito soco_chao_direito_gelo soco_chao_esquerdo soco_chao_esquerdo_gelo soco_parede_direito soco_parede_direito_gelo soco_parede_esquerdo soco_parede_esquerdo_gelo tempestade | collision_bounds hurt hurt_1 face box_000 box_001 box_002 | particle
+Enemies/DLC_MINIBOSS/baiacus/baiacu_frames | Enemies/DLC_MINIBOSS/baiacus | 1000 | BounceHor BounceHorDry BounceVer BounceVerDry Dead Deflate IdleBig IdleBigDry IdleMini Inflate InflateDuplicate Morte | collision_bound hurt | | inInvul=0 duplicate=0
+Enemies/DLC_MINIBOSS/reicobra/reicobra | Enemies/DLC_MINIBOSS/reicobra | 1000 | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
+Enemies/DLC_BEACH/reicobra/reicobra | Enemies/DLC_BEACH/reicobra | 1000 | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
+Enemies/DLC_MORTOS/bossGatoJackson/Felinus | Enemies/DLC_MORTOS/bossGatoJackson | 1000 | arrepiado arrepiado_brilho arrepiado_brilho_aparecendo arrepiado_prep breath_idle breath_recover caindo change_direction contra_ataque derrotado dodge garrada_chao garrada_parede garrada_teto gato_correndo gato_idle girando_ar girando_ar_raiva idle idle_cutscene idle_falando intro moonwalk prepara_sonic pulo pulo_raiva sonic sonic_acelera | collision_bound hitbox hurt | +projectle_point +projectile_point_1 +projectile_point_2 +projectile_point_3 particle_point | inInvul=0 dodgeState=
+Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_mao | Enemies/DLC_MINIBOSS/salaarmadilha | 1000 | Clap Death Idle Slam Slap01 Slap02 | collision_bound hurt
+Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_cabeca | Enemies/DLC_MINIBOSS/salaarmadilha | 1000 | CloseBoca Death Flinch Flipside Idle OpenBoca Recover | collision_bound hurt | left_eye right_eye
+Enemies/DLC_MINIBOSS/genpenguin/genpenguin_frames | Enemies/DLC_MINIBOSS/genpenguin | 1000 | FlagBoth FlagBothFast FlagLeft FlagLeftFast FlagRight FlagRightFast Grump Idle IdleIntro Intro JumpAir JumpAirUp JumpReady LaunchLeft LaunchRight Limbo Morte SlideLeft SlideRight | collision_bound hitbox | | inInvul=0
+Enemies/DLC_MINIBOSS/xamagoblin/xamagoblin_frames | Enemies/DLC_MINIBOSS/xamagoblin | 1000 | AirCharge AirChargeStrike Bite ChargeGround ChargeGroundStrike ChargeGroundWizorb Dash Fall FallBezier Hurt Idle JumpLand Morte Rise RiseBezier Windup | collision_bound hitbox | +charge_point | inInvul=0
+Enemies/DLC_MINIBOSS/fungozilla/fungozilla | Enemies/DLC_MINIBOSS/fungozilla | 1600 | Buried Death Hide Hurt Idle Rise Sheen Spread | collision_bound hitbox hurt | | inInvul=0
+Enemies/bossWifi/Roboteador_final | Enemies/bossWifi | 1000 | WIFI | collision_bound hitbox counter physCounter laser | center ref_point +shoot | inInvul=0
+Enemies/bossWifi/Roboteador_final-effecs | Enemies/bossWifi | 1000 | WIFI
+Enemies/DLC_MORTOS/CoffinZe/zedocaixao | Enemies/DLC_MORTOS/CoffinZe | 1000 | atirando_morcego derrotado derrotado_idle entrando_caixao falando falando_idle idle introducao invocando_bombas invocando_zombies no_caixao rindo saindo_caixao teleport_entrando teleport_no_caixao teleport_saindo | hitbox hurt | +summon_point | CanSummonCoffins=null
+Enemies/DLC_MORTOS/CoffinZe/coffin | Enemies/DLC_MORTOS/CoffinZe | 1000 | aberto abrindo bomba fechado fechando | hurt_box
+Enemies/DLC_MORTOS/Escaravelho/escaravelho | Enemies/DLC_MORTOS/Escaravelho | 1000 | idle idle_brilhando piscando
+""".replace("WIFI", "Beware Caution Counter CounterProjectiles CutsceneWait DashEnd DashIdle DashStart DeathClassic "
+            "DeathPostClassic Idle IdleCutscene LaserDeLeveling LaserEnd LaserIdle LaserLeveling LaserStart Laughing ShootDown "
+            "ShootEnd ShootEndSolo ShootStart ShootStartSolo ShootStraightDouble ShootStraightSolo ShootUp ShotFloorCharge "
+            "ShotFloorEnd ShotFloorIdle ShotFloorStart TeleportIn TeleportInCutscene TeleportOut")
+LOOPING = re.compile(r"idle|walk|andando|correndo|breath|ofegante|tont|cansada$|fechado|aberto|sumido|no_caixao|Bounce|Flag|Slide|Buried|ball|bounce|piscando|brilhando|Limbo", re.I)
+
+def spriter():
+    for line in filter(None, SPRITER.strip().split("\n")):
+        f = [x.strip() for x in line.split("|")] + [""] * 4
+        scml, folder, length, anims, boxes = f[0], f[1], max(int(f[2]), 1000) + 100, shlex.split(f[3]), f[4].split()
+        texture(folder + "/spriter", (48, 48))
+        timelines = [("", "corpo", "")] + [("box", b, "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[5])]
+        x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
+        x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[7] or 1))]
+        x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
+        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="0.5"/>' % b for b in boxes]
+        if f[6]:
+            x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
+                                   for i, v in enumerate(f[6].split())] + ['</var_defs>']
+        for a, name in enumerate(anims):
+            x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if LOOPING.search(name) else ' looping="false"'))
+            for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing
+                x.append('<key id="%d" time="%d">%s</key>' % (k, k * length // 2, "".join(
+                    '<object_ref timeline="%d"/>' % i for i, t in enumerate(timelines) if t[2] != sign)))
+            x.append('</mainline>')
+            if f[6]:
+                x.append('<meta>%s</meta>' % "".join('<varline def="%d"><key time="0" val="%s"/></varline>' % (i, v.split("=")[1])
+                                                      for i, v in enumerate(f[6].split())))
+            x += ['<timeline name="%s"%s><key><object%s/></key></timeline>' % (name_, kind and ' object_type="%s"' % kind,
+                  "" if kind else ' folder="0" file="0"') for kind, name_, sign in timelines]
+            x.append('</animation>')
+        write(scml + ".scml", "\n".join(x + ['</entity>', '</spriter_data>', '']))
+
+def main():
+    for old in glob.glob(os.path.join(OUT, "**", "*.*"), recursive=True):
+        if re.search(r"\.(xnb|png|ogg|wav|mp3|scml|fnt)$", old):
+            os.remove(old)
+    for name in sorted(texture_names()):
+        texture(name)
+    for name, params in EFFECTS.items():
+        effect(name, params)
+    fonts()
+    for name in sorted(sound_names()):
+        wav(name, sound_length(name))
+    map_content()
+    videos()
+    spriter()
+    atlases()
+    for shader in sorted({s for t in SOURCES.values() for s in re.findall(r'"Shaders/(\w+)"', t)} - set(EFFECTS)):
+        print("effect without parameters listed:", shader)
+    for where, expr in sorted(UNRESOLVED):
+        print("not resolved: %s  (%s)" % (expr, where))
+
+if __name__ == "__main__":
+    main()
