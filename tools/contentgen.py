@@ -267,16 +267,25 @@ FOLDER_LOOK = {  # colour and default size of a texture by its first folder
     "Menu": ((60, 60, 110), (80, 16)), "Pause": ((60, 60, 110), (64, 16)), "Hud": ((50, 100, 60), (32, 32)),
     "Mapa": ((60, 110, 140), (32, 32)), "Objects": ((120, 90, 50), (32, 32)), "Enemies": ((150, 50, 50), (32, 32)),
     "NPCs": ((150, 110, 160), (32, 32)), "Levels": ((90, 90, 90), (32, 32)), "Skins": ((200, 170, 60), (32, 32)),
-    "Particles": ((220, 220, 220), (8, 8)), "Textbox": ((40, 40, 80), (64, 32)), "Tooltip": ((40, 40, 80), (64, 16)),
+    "Particles": ((220, 220, 220), (8, 8)), "Textbox": ((40, 40, 80), (18, 18)), "Tooltip": ((40, 40, 80), (64, 16)),
 }
 SIZES = {  # where the code's arithmetic or the screen needs a size of its own
-    "pixel": (1, 1), "Objects/branco": (1, 1), "space": (853, 360), "clouds": (853, 360), "lame_transition": (1800, 360),
+    "pixel": (1, 1), "Objects/branco": (1, 1), "cinema": (853, 40), "space": (853, 360), "clouds": (853, 360), "lame_transition": (1800, 360),
     "Menu/bg": (853, 360), "Menu/bgmainMenu": (854, 360), "Menu/bgsubMenu": (853, 360), "Menu/frame": (160, 120),
     "Hud/logo1": (640, 360), "Hud/logo2": (640, 360), "Hud/logo3": (640, 360), "Objects/barra loading": (200, 60),
     "Mapa/cursor": (120, 20), "Mapa/cursor select": (80, 100), "Mapa/base": (1400, 1600), "Mapa/base2": (1400, 1600),
     "Mapa/hud": (853, 40), "Mapa/lava": (64, 16), "Menu/Save/chibihero": (192, 128), "NPCs/villager6": (320, 64),
-    "Objects/checkpoint": (352, 96), "Objects/moeda": (96, 16), "Menu/Discord": (80, 16),
+    "NPCs/blacksmith": (512, 128), "NPCs/blacksmith_2": (512, 128), "NPCs/shopkeeper1": (640, 64), "NPCs/shopkeeper2": (320, 64),
+    "NPCs/racketboy": (768, 192), "NPCs/guard": (768, 128), "NPCs/barman": (128, 128), "NPCs/carameldog-Sheet": (752, 42),
+    "Objects/checkpoint": (352, 96), "Objects/nave_ss": (416, 368), "Levels/0/porta": (480, 96),
+    "Mapa/fase1": (128, 136), "Mapa/fasevila": (112, 106), "Mapa/fase2": (143, 228), "Mapa/fase3": (153, 257),
+    "Mapa/fase4": (144, 167), "Mapa/fase5": (112, 147), "Mapa/fase6": (112, 147), "Mapa/fase7": (176, 236), "Mapa/bolinha": (13, 8), "Hud/stage_intro": (320, 107), "Objects/moeda": (96, 16), "Menu/Discord": (80, 16),
 }
+SIZES.update({"NPCs/villager%d" % i: (384, 128) for i in (1, 2, 3, 4, 5, 7)})
+SIZES.update({"Enemies/slime": (512, 192), "Enemies/death_anim": (840, 120), "Objects/chest": (420, 38), "Objects/lever": (96, 32),
+              "Objects/spring": (384, 64), "Particles/fireball": (640, 134), "Objects/custom_door_4": (320, 105),
+              "Objects/custom_door_5": (320, 105), "Objects/custom_door_6": (518, 133)})
+SIZES.update({"Objects/custom_door_%d" % i: (1344, 96) for i in (1, 2, 3)})
 SIZES.update({"Skins/%s/%s" % (f, n): s for f in ("Heroi", "HeroiSombrio", "HeroiDourado")
               for n, s in (("heroi", (256, 48)), ("mapa", (192, 128)), ("cabeca", (32, 32)), ("preview", (64, 64)))})
 WHITE = {"pixel", "Objects/branco"}
@@ -382,8 +391,19 @@ def wav(name, seconds, rate=2000):
     write(name, b"RIFF" + struct.pack("<I", 36 + n) + b"WAVEfmt " + struct.pack("<IHHIIHH", 16, 1, 1, rate, rate, 1, 8)
           + b"data" + struct.pack("<I", n) + b"\x80" * n)
 
-def sound_length(name):
+def sound_length(name):  # a stage's base music holds its harmonies' entry points (see music_events)
+    if re.fullmatch(r"Music/\d+/Act\d+/base\.ogg", name):
+        return 8
     return 4 if name.startswith("Music/") and "/Melodies" not in name or "Final" in name or "Prologo" in name else 0.5
+
+def scripted_events():  # (world, act, event names, harmony expressions, count) of each ScriptedEventsManager entry
+    manager = SOURCES.get(os.path.join("src", "Engine", "Music", "ScriptedEventsManager.cs"), "")
+    for block in re.split(r"(?=currentWorld\s*==\s*\d+\s*&&[^)]*currentStage\s*==\s*\d+)", manager)[1:]:
+        w, a = re.match(r"currentWorld\s*==\s*(\d+)\s*&&[^)]*currentStage\s*==\s*(\d+)", block).groups()
+        for m in re.finditer(r"new\s+\w+\s*\(\s*hero\s*,", block):
+            args = call_args(block, block.index("(", m.start()))
+            count = int(args[-1]) if re.fullmatch(r"\d+", args[-1]) else 1
+            yield w, a, evaluate(args[1], "") or [], split_top(args[4][args[4].index("{") + 1:args[4].rindex("}")], ","), count
 
 def sound_names():
     names = set()
@@ -395,19 +415,36 @@ def sound_names():
             names.update(values or [])
     for where, expr in calls(r"\bCreateSceneFX"):
         names.update("Content/Sound/NewFX/" + n + ".ogg" for n in evaluate(expr, where) or [])
-    manager = SOURCES.get(os.path.join("src", "Engine", "Music", "ScriptedEventsManager.cs"), "")
-    for block in re.split(r"(?=currentWorld\s*==\s*\d+\s*&&[^)]*currentStage\s*==\s*\d+)", manager)[1:]:
-        w, a = re.match(r"currentWorld\s*==\s*(\d+)\s*&&[^)]*currentStage\s*==\s*(\d+)", block).groups()
-        for m in re.finditer(r"new\s+\w+\s*\(\s*hero\s*,", block):
-            args = call_args(block, block.index("(", m.start()))
-            count = int(args[-1]) if re.fullmatch(r"\d+", args[-1]) else 1
-            harmonies = len(split_top(args[4][args[4].index("{") + 1:args[4].rindex("}")], ","))
-            for event in evaluate(args[1], "") or []:
-                for melodies in VARS["LanguageManager.GetMelodiesPath()"]:
-                    base = "Content/Music/%s/Act%s/%s%s" % (w, a, melodies, event)
-                    names.update([base + " %d.ogg" % i for i in range(1, harmonies + 1)] if count > 1 else [base + ".ogg"])
+    for w, a, events, harmonies, count in scripted_events():
+        for event in events:
+            for melodies in VARS["LanguageManager.GetMelodiesPath()"]:
+                base = "Content/Music/%s/Act%s/%s%s" % (w, a, melodies, event)
+                names.update([base + " %d.ogg" % i for i in range(1, len(harmonies) + 1)] if count > 1 else [base + ".ogg"])
     return {n.replace("Content /", "Content/")[len("Content/"):] for n in names
             if n.startswith(("Content/", "Content /")) and re.search(r"\.(ogg|wav|mp3)$", n)}
+
+def music_events(names):
+    """MusicManager's events.xml (MusicInfo, XmlSerializer) beside each stage's base music: an INTRO and each
+    harmony its scripted events ask for, spread over the music; two idle loop areas; event group 0 for an EventBlock."""
+    harmonies = {}
+    for w, a, _, hs, _ in scripted_events():
+        for v in union(*[evaluate(h) or [] for h in hs]):  # GimmickManager.VerifyVariation: 1-1 appends variation 1-4
+            harmonies.setdefault((w, a), set()).update([v[:-1] + str(i) for i in range(1, 5)] if (w, a) == ("1", "1") else [v])
+    for name in names:
+        m = re.fullmatch(r"(Music/(\d+)/Act(\d+)/)base\.ogg", name)
+        if not m:
+            continue
+        end = int(sound_length(name) * 1000)
+        ids = ["INTRO"] + sorted(harmonies.get(m.group(2, 3), ()), key=lambda h: [int(n) for n in re.findall(r"\d+", h)])
+        step = end // (len(ids) + 1)
+        x = ['<?xml version="1.0"?>', '<MusicInfo>', '<loopAreaInfo>']
+        x += ['<LoopAreaInfo><ID>%d</ID><times><int>%d</int><int>%d</int></times></LoopAreaInfo>' % (i + 1, i * end // 2, (i + 1) * end // 2 - 10)
+              for i in range(2)]
+        x += ['</loopAreaInfo>', '<eventGroupList><EventGroup><ID>0</ID><eventAreas><EventArea><index>1,2,3,4</index><subEventList />'
+              '</EventArea></eventAreas></EventGroup></eventGroupList>', '<eventInfo>']
+        x += ['<EventInfo><ID>%s</ID><loop_area_ID>0</loop_area_ID><entry_time>%d</entry_time><duration>%d</duration></EventInfo>'
+              % (h, i * step, step) for i, h in enumerate(ids)]
+        write(m.group(1) + "events.xml", "\n".join(x + ['</eventInfo>', '</MusicInfo>', '']))
 
 # ---------------------------------------------------------------- fonts: BMFont XML and a page of drawn glyphs
 
@@ -516,7 +553,7 @@ Enemies/DLC_MORTOS/Escaravelho/escaravelho | Enemies/DLC_MORTOS/Escaravelho | 10
             "DeathPostClassic Idle IdleCutscene LaserDeLeveling LaserEnd LaserIdle LaserLeveling LaserStart Laughing ShootDown "
             "ShootEnd ShootEndSolo ShootStart ShootStartSolo ShootStraightDouble ShootStraightSolo ShootUp ShotFloorCharge "
             "ShotFloorEnd ShotFloorIdle ShotFloorStart TeleportIn TeleportInCutscene TeleportOut")
-LOOPING = re.compile(r"idle|walk|andando|correndo|breath|ofegante|tont|cansada$|fechado|aberto|sumido|no_caixao|Bounce|Flag|Slide|Buried|ball|bounce|piscando|brilhando|Limbo", re.I)
+LOOPING = re.compile(r"idle|walk|andando|correndo|breath|ofegante|tont|cansada$|fechado|aberto|sumido|no_caixao|Bounce|Flag|Slide|Buried|ball|bounce|piscando|brilhando|Limbo|^ataque$", re.I)
 
 def spriter():
     for line in filter(None, SPRITER.strip().split("\n")):
@@ -556,6 +593,7 @@ def main():
     fonts()
     for name in sorted(sound_names()):
         wav(name, sound_length(name))
+    music_events(sound_names())
     map_content()
     videos()
     spriter()

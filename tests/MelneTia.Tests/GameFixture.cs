@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using MelneTia.Core.SceneManagement;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -26,13 +27,22 @@ namespace MelneTia.Tests
         public void Frames(int count)
         {
             for (int i = 0; i < count; i++)
-                Game.RunOneFrame();
+                Frame();
+        }
+
+        // As the SDL loop does: a frame, then the GL work that other threads (the stage loader) queued
+        static readonly MethodInfo runQueued = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+
+        void Frame()
+        {
+            Game.RunOneFrame();
+            runQueued.Invoke(null, null);
         }
 
         public bool RunUntil(Func<bool> condition, int maxFrames)
         {
             for (int i = 0; i < maxFrames && !condition(); i++)
-                Game.RunOneFrame();
+                Frame();
             return condition();
         }
 

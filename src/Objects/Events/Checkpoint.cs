@@ -27,6 +27,13 @@ class Checkpoint : EventTrigger
         ignoreCollisionWith.Add(typeof(MusicNote));
     }
 
+    // O heroi comeca no checkpoint de onde a fase foi carregada
+    public override void Initialize()
+    {
+        if (index == Sandbox.Self.checkPoint)
+            Sandbox.Self.hero.Position = collisionArea.Center.ToVector2();
+    }
+
     protected override void OnTriggerEvent()
     {
         Sandbox.Self.checkPoint = index;

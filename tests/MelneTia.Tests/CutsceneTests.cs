@@ -1,0 +1,174 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MelneTia.Core;
+using MelneTia.Core.SceneManagement;
+using MelneTia.Engine.Core;
+using MelneTia.Objects;
+using MelneTia.Objects.Consumables;
+using MelneTia.Objects.NPCs;
+using MelneTia.Scenes;
+using MelneTia.src.Engine;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace MelneTia.Tests
+{
+    [Collection("Game")]
+    public class CutsceneTests : IDisposable
+    {
+        private readonly GameFixture game;
+
+        public CutsceneTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        public void Dispose()
+        {
+            game.Hold();
+            SceneManager.SetScene(new Menu());
+        }
+
+        // As the world map enters a stage (Map.SaveStuff, then StageLoading)
+        private Sandbox StartStage()
+        {
+            Save.CreateEmptySave(2);
+            File.Delete(Path.Combine(game.ConfigHome, "SongsForAHero", "nsave2.dat"));
+            Save.StageSave = new Save(2);
+            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
+            SceneManager.SetScene(new StageLoading(), false, true, 1, 1, 0);
+            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 600));
+            game.Frames(30);
+            return Sandbox.Self;
+        }
+
+        // A map object made as Tilemap.ParseObjects makes it: its type by name, its constructor filled from area and properties
+        private static Object2D MapObject(string type, Rectangle area, string name = "", string text = "")
+        {
+            Type t = TypeCache.Instance.GetType(type);
+            var p = TypeCache.Instance.GetParemeterInfo(t);
+            object[] args = p.Select(i => i.ParameterType == typeof(Rectangle) ? area : i.ParameterType == typeof(Vector2) ? new Vector2(area.X, area.Y)
+                : i.ParameterType == typeof(string) ? text : Activator.CreateInstance(i.ParameterType)).ToArray();
+            Object2D obj = (Object2D)Activator.CreateInstance(t, args);
+            if (!p.Any(i => i.ParameterType == typeof(Vector2)))
+                obj.Position = new Vector2(area.X, area.Y);
+            obj.name = name;
+            Sandbox.Self.AddObject(obj);
+            return obj;
+        }
+
+        [Fact]
+        public void EventTriggerStartsCutsceneByNameAndItPlaysToItsEnd()
+        {
+            Hero hero = StartStage().hero;
+            hero.Position.X += 420;
+            game.Frames(10);
+            var wall = (InvisibleWall)MapObject("InvisibleWall", new Rectangle(hero.Position.intX() + 64, hero.Position.intY() - 200, 32, 300), "Wall2");
+            Rectangle area = hero.collisionBounds;
+            area.Inflate(32, 32);
+            MapObject("CutsceneCheck", area, text: "CutScene22Beggining");
+
+            Assert.True(game.RunUntil(() => CutSceneManager.onCutScene, 10));
+            Assert.IsType<CutScene22Beggining>(CutSceneManager.CurrentCutScene);
+            Assert.False(CutSceneManager.TriggerCutscene("Cutscene13End", Rectangle.Empty));
+            float start = hero.Position.X;
+            Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 600));
+            Assert.True(hero.Position.X > start + 300);
+            Assert.False(wall.Active);
+            Assert.True(SwitchManager.local.GetSwitchValue("CutScene22BegginingHappened"));
+            Assert.False(SwitchManager.local.GetSwitchValue("CutScene22Beggining"));
+        }
+
+        [Fact]
+        public void LookupsFindTheGamesClassesByMapName()
+        {
+            Assert.Equal(typeof(Blacksmith), TypeCache.Instance.GetType("Blacksmith"));
+            Assert.Null(TypeCache.Instance.GetType("NoSuchObject"));
+            byte[] dll = File.ReadAllBytes(typeof(Sandbox).Assembly.Location);
+            foreach (Encoding e in new[] { Encoding.UTF8, Encoding.Unicode })
+                Assert.True(dll.AsSpan().IndexOf(e.GetBytes("DumaLegend")) < 0);
+        }
+
+        [Fact]
+        public void NpcTextboxOpensAndClosesOnSelect()
+        {
+            Hero hero = StartStage().hero;
+            var npc = (Blacksmith)MapObject("Blacksmith", new Rectangle(hero.Position.intX(), hero.Position.intY(), 64, 64));
+            game.Frames(5);
+            game.Press(Keys.Enter);
+            var textbox = npc.t;
+            Assert.NotNull(textbox);
+            Assert.Contains(textbox, Sandbox.Self.objList);
+            Assert.True(game.RunUntil(() => textbox.ScrollEnded, 600));
+            Assert.True(Walked(hero) == 0);
+
+            game.Press(Keys.Enter);
+            Assert.True(game.RunUntil(() => npc.t == null, 200));
+            Assert.DoesNotContain(textbox, Sandbox.Self.objList);
+            Assert.True(Walked(hero) > 0);
+        }
+
+        private float Walked(Hero hero)
+        {
+            float x = hero.Position.X;
+            game.Hold(Keys.Right);
+            game.Frames(10);
+            game.Hold();
+            return hero.Position.X - x;
+        }
+
+        // Shop 0: heart, fireball, energy piece / small potion, energy potion, armour / life, -, exit
+        private Shop OpenShop(int gold)
+        {
+            Hero hero = StartStage().hero;
+            MapObject("Shopkeeper", new Rectangle(hero.Position.intX() - 32, hero.Position.intY() - 32, 64, 64));
+            Save.StageSave.saveInfo.gold = gold;
+            game.Frames(5);
+            game.Press(Keys.Enter);
+            Shop shop = Sandbox.Self.GetObjects<Shop>().Single();
+            Assert.True(game.RunUntil(() => shop.isActive, 120));
+            return shop;
+        }
+
+        private void Buy()
+        {
+            game.Press(Keys.Enter);
+            game.Frames(8);
+            game.Press(Keys.Up);
+            game.Press(Keys.Enter);
+        }
+
+        [Fact]
+        public void ShopBuysAnItemWithCoinsAndCloses()
+        {
+            Shop shop = OpenShop(100);
+            game.Press(Keys.Down);
+            Buy();
+            Assert.Equal(25, Save.StageSave.saveInfo.gold);
+            Assert.IsType<SmallHealthPot>(Save.StageSave.saveInfo.itemSlot1);
+
+            game.Press(Keys.X);
+            game.Press(Keys.Enter);
+            Assert.False(shop.isActive);
+            Assert.Equal("idle", Sandbox.Self.hero.currentState.name);
+        }
+
+        [Fact]
+        public void ShopKeepsTheCoinsWhenTooFewOrInventoryFull()
+        {
+            OpenShop(100);
+            Buy();
+            Assert.Equal(100, Save.StageSave.saveInfo.gold);
+
+            Save.StageSave.saveInfo.itemSlot1 = new EnergyPot();
+            Save.StageSave.saveInfo.itemSlot2 = new EnergyPot();
+            game.Press(Keys.Down);
+            Buy();
+            Assert.Equal(100, Save.StageSave.saveInfo.gold);
+            Assert.IsType<EnergyPot>(Save.StageSave.saveInfo.itemSlot2);
+        }
+    }
+}

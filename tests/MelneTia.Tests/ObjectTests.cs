@@ -1,0 +1,109 @@
+using System.IO;
+using System.Linq;
+using MelneTia.Core.SceneManagement;
+using MelneTia.Objects;
+using MelneTia.Objects.Bosses;
+using MelneTia.Objects.Consumables;
+using MelneTia.Objects.Consumables.Buffs;
+using MelneTia.Objects.Enemies;
+using MelneTia.Objects.GameObjects;
+using MelneTia.Scenes;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace MelneTia.Tests
+{
+    [Collection("Game")]
+    public class ObjectTests
+    {
+        private readonly GameFixture game;
+
+        public ObjectTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        // Levels/99: map1 holds one object of each kind, map2 a boss; entered as the map screen enters a stage
+        private Sandbox EnterTestStage(int act)
+        {
+            Save.CreateEmptySave(2);
+            File.Delete(Path.Combine(game.ConfigHome, "SongsForAHero", "nsave2.dat"));
+            Save.StageSave = new Save(2);
+            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
+            SceneManager.SetScene(new StageLoading(), true, true, 99, act, 0);
+            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 600));
+            return (Sandbox)SceneManager.current;
+        }
+
+        private void LeaveStage()
+        {
+            game.Hold();
+            SceneManager.SetScene(new Menu());
+        }
+
+        [Fact]
+        public void MapObjectsOfEachKindAreCreatedAndRun()
+        {
+            Sandbox stage = EnterTestStage(1);
+            string[] kinds = stage.objList.Select(o => o.GetType().Name).ToArray();
+            Assert.Subset(kinds.ToHashSet(), new[] { "Slime", "GunDroneBoss", "FallingPlatform", "Lever", "CustomDoor", "TreasureChest",
+                "Spring", "DashScroll", "ConsumableItem", "RubbleMaker", "MinecartFireball", "PointLight", "Villager", "Checkpoint",
+                "TriggerMelodyEvent" }.ToHashSet());
+            Assert.NotNull(stage.lighting);
+            game.Frames(300);
+
+            Save.StageSave.saveInfo.itemSlot1 = new ArmorPot();
+            game.Press(Keys.D);
+            Assert.IsType<ArmorBuff>(stage.hero.buffList.Single());
+            game.Frames(60);
+            Assert.Same(stage, SceneManager.current);
+            LeaveStage();
+        }
+
+        [Fact]
+        public void SlimeHurtsTheHeroAndDiesToTheSword()
+        {
+            Sandbox stage = EnterTestStage(1);
+            Hero hero = stage.hero;
+            Slime slime = stage.GetObjects<Slime>().Single();
+
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => hero.currentHP < hero.maxHP, 400));
+
+            for (int i = 0; i < 40 && !slime.kill; i++)
+            {
+                game.Hold(Keys.Right);
+                game.RunUntil(() => slime.collisionBounds.Left - hero.collisionBounds.Right < 12, 60);
+                game.Press(Keys.Z);
+                game.Frames(10);
+            }
+            Assert.True(slime.kill);
+            Assert.True(Save.StageSave.saveInfo.enemiesKilled > 0);
+            LeaveStage();
+        }
+
+        [Fact]
+        public void GunDroneBossFightRunsToItsDefeat()
+        {
+            Sandbox stage = EnterTestStage(2);
+            Hero hero = stage.hero;
+            GunDroneBoss boss = stage.GetObjects<GunDroneBoss>().Single();
+            Assert.True(game.RunUntil(() => Vector2.Distance(boss.Position, new Vector2(200, 360)) < 40, 600));
+
+            for (int i = 0; i < 60 && boss.HP > 0; i++)
+            {
+                hero.currentHP = hero.maxHP;
+                hero.Position.X = boss.Position.X - 28;
+                game.Hold(Keys.Right);
+                game.Frames(1);
+                game.Press(Keys.Z);
+                game.Frames(12);
+            }
+            Assert.True(boss.HP <= 0);
+            Assert.True(game.RunUntil(() => !stage.objList.Contains(boss), 1200));
+            Assert.Equal(1, Save.StageSave.saveInfo.enemiesKilled);
+            LeaveStage();
+        }
+    }
+}

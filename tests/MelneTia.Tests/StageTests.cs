@@ -1,0 +1,140 @@
+using System.Linq;
+using MelneTia.Core.SceneManagement;
+using MelneTia.Engine.Tilemap;
+using MelneTia.Objects;
+using MelneTia.Objects.Events;
+using MelneTia.Objects.GameObjects;
+using MelneTia.Scenes;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace MelneTia.Tests
+{
+    // The placeholder stage 1-1: floor top at y 400, a ladder at x 480-496, a water pit at x 960-1120,
+    // checkpoints 0 (x 32) and 1 (x 1400), the finish at x 1840
+    [Collection("Game")]
+    public class StageTests
+    {
+        private readonly GameFixture game;
+
+        public StageTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        // A new save; on the world map the first world's summary, its first act
+        private Sandbox EnterFirstStage()
+        {
+            Save.CreateEmptySave(2);
+            SceneManager.SetScene(new Map());
+            game.Frames(30);
+            game.Press(Keys.Enter);
+            game.Press(Keys.Enter);
+            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 900));
+            return Sandbox.Self;
+        }
+
+        [Fact]
+        public void MapEntersStageWithHeroAndObjectsOnTheFloor()
+        {
+            Sandbox s = EnterFirstStage();
+            game.Frames(150);
+            Tilemap map = s.tilemap;
+            Assert.Equal(new[] { 1, 1, 0 }, new[] { s.currentWorld, s.currentStage, s.checkPoint });
+            Assert.Single(map.layerList);
+            Assert.Single(map.backgrounds);
+            Assert.Equal(5, s.GetObjects<Coin>().Count);
+            Assert.Single(s.GetObjects<FinishStageTrigger>());
+            Assert.True(map.collisionMatrix[10, 25].solid);
+            Assert.False(map.collisionMatrix[10, 24].solid);
+            Assert.True(map.collisionMatrix[28, 18].semiSolid);
+
+            Coin falling = s.GetObjects<Coin>().Single(c => c.ApplyGravity);
+            Assert.Equal(400, falling.collisionBounds.Bottom);
+            Assert.Equal(400, s.hero.collisionBounds.Bottom);
+            Assert.True(s.hero.OnGround);
+            game.Frames(30);
+            Assert.Equal(400, falling.collisionBounds.Bottom);
+            Assert.Equal("idle", s.hero.currentState.name);
+        }
+
+        [Fact]
+        public void HeroWalksCollectsCoinsJumpsAttacksClimbsAndSwims()
+        {
+            Sandbox s = EnterFirstStage();
+            Hero hero = s.hero;
+
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => hero.Position.X > 300, 200));
+            Assert.Equal("walk", hero.currentState.name);
+            Assert.Equal(3, Save.StageSave.saveInfo.gold);
+
+            game.Hold(Keys.Up);
+            Assert.True(game.RunUntil(() => hero.collisionBounds.Bottom < 390, 10));
+            Assert.Equal("jump", hero.currentState.name);
+            game.Hold();
+            Assert.True(game.RunUntil(() => hero.currentState.name == "idle", 120));
+
+            game.Press(Keys.Z);
+            Assert.Equal("attack", hero.currentState.name);
+
+            game.Hold(Keys.Right, Keys.Up);
+            Assert.True(game.RunUntil(() => hero.currentState.name == "stairs_move", 200));
+            Assert.Equal(488, hero.Position.X);
+            game.Hold(Keys.Up);
+            Assert.True(game.RunUntil(() => hero.collisionBounds.Bottom < 360, 60));
+            game.Hold(Keys.Down);
+            Assert.True(game.RunUntil(() => hero.currentState.name == "idle", 120));
+
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => hero.currentState.name == "swimming", 400));
+            Assert.True(hero.OnWater);
+            game.Hold();
+        }
+
+        [Fact]
+        public void HurtThenDeathRestartsAtCheckpointThenGameOver()
+        {
+            Sandbox s = EnterFirstStage();
+            Hero hero = s.hero;
+            int hp = hero.currentHP;
+            Assert.True(hero.Hurt(2, Rectangle.Empty));
+            Assert.False(hero.Hurt(2, Rectangle.Empty));
+            game.Frames(1);
+            Assert.Equal(hp - 2, hero.currentHP);
+            Assert.Equal("hurt", hero.currentState.name);
+
+            hero.Position = new Vector2(1370, 380);
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => s.checkPoint == 1, 60));
+            game.Hold();
+
+            Save.StageSave.saveInfo.lives = 1;
+            hero.Hurt(100, Rectangle.Empty, ignoreInvul: true);
+            Assert.True(game.RunUntil(() => Sandbox.Self != null && Sandbox.Self != s && SceneManager.current is Sandbox, 900));
+            s = Sandbox.Self;
+            Assert.Equal(1, s.checkPoint);
+            Assert.Equal(0, Save.StageSave.saveInfo.lives);
+            game.Frames(10);
+            Assert.InRange(s.hero.Position.X, 1400, 1432);
+
+            s.hero.Hurt(100, Rectangle.Empty, ignoreInvul: true);
+            Assert.True(game.RunUntil(() => SceneManager.current is GameOver, 600));
+            Assert.True(game.RunUntil(() => SceneManager.current is Map, 600));
+            Assert.Equal(3, Save.CurrentSave.saveInfo.lives);
+        }
+
+        [Fact]
+        public void ReachingTheFinishBeatsTheWorld()
+        {
+            Sandbox s = EnterFirstStage();
+            s.hero.Position = new Vector2(1810, 380);
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => SceneManager.current is PrincesaEntreFases, 600));
+            game.Hold();
+            Assert.Equal(2, Save.CurrentSave.saveInfo.worldsUnlocked);
+            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("world1Beaten"));
+        }
+    }
+}
