@@ -31,7 +31,17 @@ def xnb(reader, payload):
     body = varint(1) + xstr(reader) + struct.pack("<i", 0) + varint(0) + varint(1) + payload
     return b"XNBd" + bytes([5, 0]) + struct.pack("<I", 10 + len(body)) + body
 
+WRITTEN = {}
+
 def write(name, data):
+    # the build copies Content/ to the output as on a case-insensitive disk: of two names that differ
+    # only in case keep one, the lower-case one the code tries first (e.g. Mapa/icone_coracao_N)
+    other = WRITTEN.setdefault(name.lower(), name)
+    if other != name:
+        if sum(c.islower() for c in name) <= sum(c.islower() for c in other):
+            return
+        os.remove(os.path.join(OUT, other))
+        WRITTEN[name.lower()] = name
     path = os.path.join(OUT, name)
     os.makedirs(os.path.dirname(path), exist_ok=True)
     with open(path, "wb" if isinstance(data, bytes) else "w", **({} if isinstance(data, bytes) else {"encoding": "utf-8"})) as f:
