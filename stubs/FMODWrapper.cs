@@ -25,31 +25,21 @@ namespace FMODWrapper
     [Flags]
     public enum MODE : uint
     {
-        DEFAULT = 0x00000000,
         LOOP_OFF = 0x00000001,
         LOOP_NORMAL = 0x00000002,
         LOOP_BIDI = 0x00000004,
         _2D = 0x00000008,
-        _3D = 0x00000010,
         LOWMEM = 0x08000000,
     }
 
     public enum TIMEUNIT : uint
     {
         MS = 0x00000001,
-        PCM = 0x00000002,
     }
 
     public enum SPEAKERMODE
     {
         DEFAULT,
-        RAW,
-        MONO,
-        STEREO,
-        QUAD,
-        SURROUND,
-        _5POINT1,
-        _7POINT1,
     }
 
     [Flags]
@@ -61,15 +51,12 @@ namespace FMODWrapper
     public enum CHANNELCONTROL_TYPE
     {
         CHANNEL,
-        CHANNELGROUP,
     }
 
     public enum CHANNELCONTROL_CALLBACK_TYPE
     {
         END,
-        VIRTUALVOICE,
         SYNCPOINT,
-        OCCLUSION,
     }
 
     public delegate RESULT CHANNELCONTROL_CALLBACK(IntPtr channelcontrol, CHANNELCONTROL_TYPE controltype,
@@ -77,17 +64,6 @@ namespace FMODWrapper
 
     public struct StringWrapper
     {
-        private string value;
-
-        public StringWrapper(string value)
-        {
-            this.value = value;
-        }
-
-        public static implicit operator string(StringWrapper wrapper)
-        {
-            return wrapper.value;
-        }
     }
 
     public static class Error
@@ -141,18 +117,19 @@ namespace FMODWrapper
         {
             table.Remove(handle);
         }
-    }
 
-    internal static class Time
-    {
-        public static double ToMs(uint value, TIMEUNIT unit, int rate)
+        // The call on a handle that no longer answers fails, as in the native library.
+        public static RESULT Apply<T>(T data, Action<T> action) where T : class
         {
-            return unit == TIMEUNIT.PCM ? value * 1000.0 / rate : value;
+            if (data == null)
+                return RESULT.ERR_INVALID_HANDLE;
+            action(data);
+            return RESULT.OK;
         }
 
-        public static uint FromMs(double ms, TIMEUNIT unit, int rate)
+        public static RESULT Apply<T>(T data, Func<T, RESULT> action) where T : class
         {
-            return (uint)(unit == TIMEUNIT.PCM ? ms * rate / 1000.0 : ms);
+            return data == null ? RESULT.ERR_INVALID_HANDLE : action(data);
         }
     }
 
@@ -169,7 +146,7 @@ namespace FMODWrapper
 
         public RESULT init(int maxchannels, INITFLAGS flags, IntPtr extradriverdata)
         {
-            master = new GroupData(this, "master");
+            master = new GroupData(this);
             master.handle = Handles.Add(master);
             clock.Start();
             return RESULT.OK;
@@ -224,7 +201,7 @@ namespace FMODWrapper
             if (rate <= 0 || blockAlign <= 0 || dataSize < 0)
                 return RESULT.ERR_FORMAT;
 
-            var data = new SoundData(name, mode, rate, dataSize / blockAlign * 1000.0 / rate);
+            var data = new SoundData(mode, dataSize / blockAlign * 1000.0 / rate);
             data.system = this;
             data.handle = Handles.Add(data);
             sound = new Sound(data.handle);
@@ -236,7 +213,7 @@ namespace FMODWrapper
             channelgroup = default(ChannelGroup);
             if (master == null)
                 return RESULT.ERR_UNINITIALIZED;
-            var data = new GroupData(this, name);
+            var data = new GroupData(this);
             data.parent = master;
             data.handle = Handles.Add(data);
             channelgroup = new ChannelGroup(data.handle);
@@ -287,18 +264,14 @@ namespace FMODWrapper
     {
         public IntPtr handle;
         public System system;
-        public readonly string name;
         public MODE mode;
-        public readonly int rate;
         public readonly double length;
         public double loopStart, loopEnd;
         public readonly List<SyncPointData> syncPoints = new List<SyncPointData>();
 
-        public SoundData(string name, MODE mode, int rate, double length)
+        public SoundData(MODE mode, double length)
         {
-            this.name = name;
             this.mode = mode;
-            this.rate = rate;
             this.length = length;
             loopEnd = Math.Max(0, length - 1);
         }
@@ -315,15 +288,13 @@ namespace FMODWrapper
     {
         public IntPtr handle;
         public readonly System system;
-        public readonly string name;
         public GroupData parent;
         public float volume = 1f;
         public bool paused;
 
-        public GroupData(System system, string name)
+        public GroupData(System system)
         {
             this.system = system;
-            this.name = name;
         }
 
         public bool Contains(GroupData group)
@@ -344,7 +315,6 @@ namespace FMODWrapper
         public MODE mode;
         public float volume = 1f, pan, pitch = 1f;
         public bool paused, ended, released;
-        public int priority = 128;
         public double position, loopStart, loopEnd, clock;
         public int direction = 1;
         public CHANNELCONTROL_CALLBACK callback;
@@ -367,17 +337,6 @@ namespace FMODWrapper
                     if (g.paused)
                         return true;
                 return paused;
-            }
-        }
-
-        public float Audibility
-        {
-            get
-            {
-                float v = volume;
-                for (var g = group; g != null; g = g.parent)
-                    v *= g.volume;
-                return v;
             }
         }
 
@@ -466,16 +425,6 @@ namespace FMODWrapper
             handle = ptr;
         }
 
-        public bool hasHandle()
-        {
-            return handle != IntPtr.Zero;
-        }
-
-        public void clearHandle()
-        {
-            handle = IntPtr.Zero;
-        }
-
         private SoundData Data
         {
             get { return Handles.Get<SoundData>(handle); }
@@ -483,58 +432,49 @@ namespace FMODWrapper
 
         public RESULT release()
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            foreach (var ch in data.system.channels.ToArray())
-                if (ch.sound == data)
-                    ch.Release();
-            foreach (var point in data.syncPoints)
-                Handles.Remove(point.handle);
-            Handles.Remove(handle);
-            return RESULT.OK;
+            var self = handle;
+            return Handles.Apply(Data, data =>
+            {
+                foreach (var ch in data.system.channels.ToArray())
+                    if (ch.sound == data)
+                        ch.Release();
+                foreach (var point in data.syncPoints)
+                    Handles.Remove(point.handle);
+                Handles.Remove(self);
+            });
         }
 
         public RESULT getLength(out uint length, TIMEUNIT lengthtype)
         {
-            length = 0;
             var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            length = Time.FromMs(data.length, lengthtype, data.rate);
-            return RESULT.OK;
+            length = data == null ? 0 : (uint)data.length;
+            return data == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         public RESULT setMode(MODE mode)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.mode = mode;
-            return RESULT.OK;
+            return Handles.Apply(Data, data => data.mode = mode);
         }
 
         public RESULT setLoopPoints(uint loopstart, TIMEUNIT loopstarttype, uint loopend, TIMEUNIT loopendtype)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            double start = Time.ToMs(loopstart, loopstarttype, data.rate);
-            double end = Time.ToMs(loopend, loopendtype, data.rate);
-            if (start >= end || end >= data.length)
-                return RESULT.ERR_INVALID_PARAM;
-            data.loopStart = start;
-            data.loopEnd = end;
-            return RESULT.OK;
+            return Handles.Apply(Data, data =>
+            {
+                if (loopstart >= loopend || loopend >= data.length)
+                    return RESULT.ERR_INVALID_PARAM;
+                data.loopStart = loopstart;
+                data.loopEnd = loopend;
+                return RESULT.OK;
+            });
         }
 
         public RESULT addSyncPoint(uint offset, TIMEUNIT offsettype, string name, out IntPtr point)
         {
-            point = IntPtr.Zero;
             var data = Data;
+            point = IntPtr.Zero;
             if (data == null)
                 return RESULT.ERR_INVALID_HANDLE;
-            var sync = new SyncPointData { offset = Time.ToMs(offset, offsettype, data.rate), name = name };
+            var sync = new SyncPointData { offset = offset, name = name };
             sync.handle = Handles.Add(sync);
             data.syncPoints.Add(sync);
             point = sync.handle;
@@ -543,12 +483,9 @@ namespace FMODWrapper
 
         public RESULT getNumSyncPoints(out int numsyncpoints)
         {
-            numsyncpoints = 0;
             var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            numsyncpoints = data.syncPoints.Count;
-            return RESULT.OK;
+            numsyncpoints = data == null ? 0 : data.syncPoints.Count;
+            return data == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         public RESULT getSyncPoint(int index, out IntPtr point)
@@ -573,7 +510,7 @@ namespace FMODWrapper
             if (data == null || sync == null)
                 return RESULT.ERR_INVALID_HANDLE;
             name = sync.name.Length < namelen ? sync.name : sync.name.Substring(0, Math.Max(0, namelen - 1));
-            offset = Time.FromMs(sync.offset, offsettype, data.rate);
+            offset = (uint)sync.offset;
             return RESULT.OK;
         }
     }
@@ -612,11 +549,7 @@ namespace FMODWrapper
 
         public RESULT stop()
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.Release();
-            return RESULT.OK;
+            return Handles.Apply(Data, data => data.Release());
         }
 
         public RESULT isPlaying(out bool isplaying)
@@ -628,20 +561,12 @@ namespace FMODWrapper
 
         public RESULT setPaused(bool paused)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.paused = paused;
-            return RESULT.OK;
+            return Handles.Apply(Data, data => data.paused = paused);
         }
 
         public RESULT setVolume(float volume)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.volume = volume;
-            return RESULT.OK;
+            return Handles.Apply(Data, data => data.volume = volume);
         }
 
         public RESULT getVolume(out float volume)
@@ -651,99 +576,67 @@ namespace FMODWrapper
             return data == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
-        // The volume after the channel groups above it.
-        public RESULT getAudibility(out float audibility)
-        {
-            var data = Data;
-            audibility = data == null ? 0f : data.Audibility;
-            return data == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
         public RESULT setPan(float pan)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.pan = Math.Max(-1f, Math.Min(1f, pan));
-            return RESULT.OK;
+            return Handles.Apply(Data, data => data.pan = Math.Max(-1f, Math.Min(1f, pan)));
         }
 
         public RESULT setPitch(float pitch)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.pitch = pitch;
-            return RESULT.OK;
+            return Handles.Apply(Data, data => data.pitch = pitch);
         }
 
         public RESULT setPriority(int priority)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            if (priority < 0 || priority > 256)
-                return RESULT.ERR_INVALID_PARAM;
-            data.priority = priority;
-            return RESULT.OK;
+            return Handles.Apply(Data, data => priority < 0 || priority > 256 ? RESULT.ERR_INVALID_PARAM : RESULT.OK);
         }
 
         public RESULT setMode(MODE mode)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.mode = mode;
-            if ((mode & MODE.LOOP_BIDI) == 0)
-                data.direction = 1;
-            return RESULT.OK;
+            return Handles.Apply(Data, data =>
+            {
+                data.mode = mode;
+                if ((mode & MODE.LOOP_BIDI) == 0)
+                    data.direction = 1;
+            });
         }
 
         public RESULT getPosition(out uint position, TIMEUNIT postype)
         {
-            position = 0;
             var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            position = Time.FromMs(data.position, postype, data.sound.rate);
-            return RESULT.OK;
+            position = data == null ? 0 : (uint)data.position;
+            return data == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         public RESULT setPosition(uint position, TIMEUNIT postype)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            double ms = Time.ToMs(position, postype, data.sound.rate);
-            if (ms >= data.sound.length)
-                return RESULT.ERR_INVALID_PARAM;
-            data.position = ms;
-            return RESULT.OK;
+            return Handles.Apply(Data, data =>
+            {
+                if (position >= data.sound.length)
+                    return RESULT.ERR_INVALID_PARAM;
+                data.position = position;
+                return RESULT.OK;
+            });
         }
 
         public RESULT setLoopPoints(uint loopstart, TIMEUNIT loopstarttype, uint loopend, TIMEUNIT loopendtype)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            double start = Time.ToMs(loopstart, loopstarttype, data.sound.rate);
-            double end = Time.ToMs(loopend, loopendtype, data.sound.rate);
-            if (start >= end || end >= data.sound.length)
-                return RESULT.ERR_INVALID_PARAM;
-            data.loopStart = start;
-            data.loopEnd = end;
-            return RESULT.OK;
+            return Handles.Apply(Data, data =>
+            {
+                if (loopstart >= loopend || loopend >= data.sound.length)
+                    return RESULT.ERR_INVALID_PARAM;
+                data.loopStart = loopstart;
+                data.loopEnd = loopend;
+                return RESULT.OK;
+            });
         }
 
         public RESULT getLoopPoints(out uint loopstart, TIMEUNIT loopstarttype, out uint loopend, TIMEUNIT loopendtype)
         {
-            loopstart = loopend = 0;
             var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            loopstart = Time.FromMs(data.loopStart, loopstarttype, data.sound.rate);
-            loopend = Time.FromMs(data.loopEnd, loopendtype, data.sound.rate);
-            return RESULT.OK;
+            loopstart = data == null ? 0 : (uint)data.loopStart;
+            loopend = data == null ? 0 : (uint)data.loopEnd;
+            return data == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         public RESULT getCurrentSound(out Sound sound)
@@ -755,11 +648,7 @@ namespace FMODWrapper
 
         public RESULT setCallback(CHANNELCONTROL_CALLBACK callback)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.callback = callback;
-            return RESULT.OK;
+            return Handles.Apply(Data, data => data.callback = callback);
         }
     }
 
@@ -772,16 +661,6 @@ namespace FMODWrapper
             handle = ptr;
         }
 
-        public bool hasHandle()
-        {
-            return handle != IntPtr.Zero;
-        }
-
-        public void clearHandle()
-        {
-            handle = IntPtr.Zero;
-        }
-
         private GroupData Data
         {
             get { return Handles.Get<GroupData>(handle); }
@@ -790,26 +669,24 @@ namespace FMODWrapper
         // Stops every channel in this group and the groups under it.
         public RESULT stop()
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            foreach (var ch in data.system.channels.ToArray())
-                if (data.Contains(ch.group) && !ch.ended)
-                    ch.Release();
-            return RESULT.OK;
+            return Handles.Apply(Data, data =>
+            {
+                foreach (var ch in data.system.channels.ToArray())
+                    if (data.Contains(ch.group) && !ch.ended)
+                        ch.Release();
+            });
         }
 
         // Positions advance up to the moment of the change, and only the unpaused time counts after it.
         public RESULT setPaused(bool paused)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            foreach (var ch in data.system.channels)
-                if (data.Contains(ch.group))
-                    ch.Settle();
-            data.paused = paused;
-            return RESULT.OK;
+            return Handles.Apply(Data, data =>
+            {
+                foreach (var ch in data.system.channels)
+                    if (data.Contains(ch.group))
+                        ch.Settle();
+                data.paused = paused;
+            });
         }
 
         public RESULT getPaused(out bool paused)
@@ -821,11 +698,7 @@ namespace FMODWrapper
 
         public RESULT setVolume(float volume)
         {
-            var data = Data;
-            if (data == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            data.volume = volume;
-            return RESULT.OK;
+            return Handles.Apply(Data, data => data.volume = volume);
         }
 
         public RESULT getVolume(out float volume)
@@ -845,23 +718,15 @@ namespace FMODWrapper
             if (child.Contains(data))
                 return RESULT.ERR_INVALID_PARAM;
             child.parent = data;
-            connection = new DSPConnection(Handles.Add(new object()));
             return RESULT.OK;
         }
     }
 
     public struct DSP
     {
-        public IntPtr handle;
     }
 
     public struct DSPConnection
     {
-        public IntPtr handle;
-
-        public DSPConnection(IntPtr ptr)
-        {
-            handle = ptr;
-        }
     }
 }

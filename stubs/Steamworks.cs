@@ -1,7 +1,6 @@
 // Stand-in for Steamworks.NET (namespace Steamworks), the Steam client's sign-in, store and achievement service.
-// The API starts without a Steam client; achievements and stats are kept in memory for the session.
-// The store owns nothing: this copy and every DLC answer "not owned" unless SteamApps.SetSubscribed is called,
-// and no store overlay opens.
+// The API starts without a Steam client; achievements and stats are kept in memory while the game runs.
+// The store owns nothing: this copy and every DLC answer "not owned", and no store overlay opens.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -10,7 +9,7 @@ using System.Text;
 namespace Steamworks
 {
     [Serializable]
-    public struct AppId_t : IEquatable<AppId_t>
+    public struct AppId_t
     {
         public uint m_AppId;
 
@@ -23,38 +22,11 @@ namespace Steamworks
         {
             return new AppId_t(value);
         }
-
-        public static explicit operator uint(AppId_t that)
-        {
-            return that.m_AppId;
-        }
-
-        public bool Equals(AppId_t other)
-        {
-            return m_AppId == other.m_AppId;
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is AppId_t && Equals((AppId_t)other);
-        }
-
-        public override int GetHashCode()
-        {
-            return m_AppId.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return m_AppId.ToString();
-        }
     }
 
     public enum EOverlayToStoreFlag
     {
         k_EOverlayToStoreFlag_None = 0,
-        k_EOverlayToStoreFlag_AddToCart = 1,
-        k_EOverlayToStoreFlag_AddToCartAndShow = 2,
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 8)]
@@ -120,30 +92,18 @@ namespace Steamworks
     {
         public delegate void DispatchDelegate(T param);
 
-        private static readonly List<Callback<T>> registered = new List<Callback<T>>();
-        private readonly DispatchDelegate func;
-
-        private Callback(DispatchDelegate func)
-        {
-            this.func = func;
-        }
-
+        // No Steam client runs here, so the callback is never dispatched.
         public static Callback<T> Create(DispatchDelegate func)
         {
-            var callback = new Callback<T>(func);
-            registered.Add(callback);
-            return callback;
+            return new Callback<T>();
         }
-
     }
 
     public static class SteamClient
     {
-        private static SteamAPIWarningMessageHook_t warningHook;
-
+        // No Steam client runs here, so no warning ever comes.
         public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction)
         {
-            warningHook = pFunction;
         }
     }
 
@@ -216,25 +176,7 @@ namespace Steamworks
 
     public static class SteamApps
     {
-        private static bool subscribed;
-
-        // Sets the store's answer for this copy of the game; nothing in the game calls it.
-        public static void SetSubscribed(bool value)
-        {
-            subscribed = value;
-        }
-
         public static bool BIsSubscribed()
-        {
-            return subscribed;
-        }
-
-        public static bool BIsSubscribedApp(AppId_t appID)
-        {
-            return false;
-        }
-
-        public static bool BIsDlcInstalled(AppId_t appID)
         {
             return false;
         }

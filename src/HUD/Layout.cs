@@ -17,7 +17,6 @@ namespace MelneTia.HUD
             }
 
             public int WidthHalf => Width / 2;
-            public int HeightHalf => Height / 2;
             public int CenterX => Width / 2;
             public int CenterY => Height / 2;
         }

@@ -1,64 +1,21 @@
-using BmFont;
 using MelneTia.Core;
-using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 namespace MelneTia.HUD
 {
     // Vidas restantes
-    class LifeBox : HudPart
+    class LifeBox : CountBox
     {
-        public int showCounter;
-        public Vector2 position;
-        public bool visible;
-        private Texture2D bgTex;
-        private FontRenderer font;
-        private int tweenCounter;
-
-        public LifeBox()
+        public LifeBox() : base(new Vector2(914f, 121f), 358, Loader.LoadTexture("Hud/lifebox", Loader.ContentGroup.LEVEL))
         {
-            position = new Vector2(914f, 121f);
-            visible = true;
-            bgTex = Loader.LoadTexture("Hud/lifebox", Loader.ContentGroup.LEVEL);
-            font = new FontRenderer(FontLoader.Load(new System.IO.StreamReader("Content/Fonts/OldWizard_16.fnt").BaseStream), Loader.LoadTexture("Fonts/OldWizard_16_0", Loader.ContentGroup.HUD));
             SoundManager.CreateSound("Fanfarra_vida", @"Content/Sound/All/Fanfarra_vida.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
         }
 
-        public void Show()
-        {
-            showCounter = 300;
-        }
+        protected override int Count => Save.StageSave.saveInfo.lives;
 
         public void PlaySound()
         {
             SoundManager.PlaySound("Fanfarra_vida", false, ChannelGroupManager.SceneFX);
-        }
-
-        public override void Update()
-        {
-            if (showCounter > 0)
-            {
-                showCounter--;
-                tweenCounter = tweenCounter.StepTowards(30, 1);
-                position.X = 914 - (int)Tween.BackEaseOut(tweenCounter, 0, 358, 30);
-            }
-            else
-            {
-                tweenCounter = 0;
-                if (!Sandbox.Self.paused)
-                {
-                    position = position.StepTowards(new Vector2(914, 121), 4f);
-                }
-            }
-        }
-
-        public override void Draw(SpriteBatch spriteBatch)
-        {
-            if (!visible)
-                return;
-            spriteBatch.Draw(bgTex, position, Color.White);
-            font.DrawText(spriteBatch, position + new Vector2(32, 6), "x" + Save.StageSave.saveInfo.lives, Color.White, FontRenderer.TextAlignment.Left, 0);
         }
     }
 }

@@ -21,6 +21,8 @@ namespace MelneTia.Tests
             Directory.CreateDirectory(ConfigHome);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
             Game = new HeroGame(new string[0]);
+            // one update a frame, however slow the machine, so that tests count updates
+            Game.MaxElapsedTime = Game.TargetElapsedTime;
             Game.RunOneFrame();
         }
 
