@@ -40,12 +40,11 @@ namespace SpriterDotNet
         public int Id;
         public string Name;
         public SpriterFileType Type;
-        public float Width, Height, PivotX, PivotY;
+        public float PivotX, PivotY;
     }
 
     public class SpriterObjectInfo
     {
-        public string Name;
         public float Width, Height, PivotX, PivotY;
     }
 
@@ -56,8 +55,6 @@ namespace SpriterDotNet
 
     public class SpriterEntity
     {
-        public int Id;
-        public string Name;
         public Spriter Spriter;
         public Dictionary<string, SpriterObjectInfo> ObjectInfos = new Dictionary<string, SpriterObjectInfo>();
         public SpriterVarDef[] Variables;
@@ -186,8 +183,6 @@ namespace SpriterDotNet
                     Id = Int(e, "id", 0),
                     Name = (string)e.Attribute("name"),
                     Type = (string)e.Attribute("type") == "sound" ? SpriterFileType.Sound : SpriterFileType.Image,
-                    Width = Float(e, "width", 0),
-                    Height = Float(e, "height", 0),
                     PivotX = Float(e, "pivot_x", 0),
                     PivotY = Float(e, "pivot_y", 1)
                 }).ToArray()
@@ -200,8 +195,6 @@ namespace SpriterDotNet
         {
             SpriterEntity entity = new SpriterEntity
             {
-                Id = Int(e, "id", 0),
-                Name = (string)e.Attribute("name"),
                 Spriter = spriter,
                 Variables = e.Element("var_defs")?.Elements("i").Select(v => new SpriterVarDef
                 {
@@ -214,7 +207,6 @@ namespace SpriterDotNet
             {
                 entity.ObjectInfos[(string)info.Attribute("name")] = new SpriterObjectInfo
                 {
-                    Name = (string)info.Attribute("name"),
                     Width = Float(info, "w", 0),
                     Height = Float(info, "h", 0),
                     PivotX = Float(info, "pivot_x", 0),

@@ -19,11 +19,6 @@ namespace MelneTia
             return (float)rand.NextDouble();
         }
 
-        public static float NextFloat(float max)
-        {
-            return (float)rand.NextDouble() * max;
-        }
-
         public static float NextFloat(float min, float max)
         {
             return min + (float)rand.NextDouble() * (max - min);

@@ -7,7 +7,7 @@ namespace DumaCommon.Engine.Tilemap
     // Forma de um mapa do Tiled (JSON) como o jogo o le
     public class MapTemplate
     {
-        public int width, height, tilewidth, tileheight;
+        public int width, height, tileheight;
         public PropertyDict properties;
         public List<TilesetTemplate> tilesets;
         public List<LayerTemplate> layers;
