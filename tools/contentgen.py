@@ -333,7 +333,42 @@ def texture_names():
                 UNRESOLVED.add((where, expr))
             for n in values or []:
                 names.update(language_names(n) if "Dependent" in pattern else [n])
+                LOADED.setdefault(where, set()).update(language_names(n) if "Dependent" in pattern else [n])
     return {n for n in names if n and not n.endswith("/")}
+
+# ---------------------------------------------------------------- sprite sheets: as large as the frames that the
+# AddAnimationC calls of the files loading them read (literal numbers only), unless SIZES says otherwise
+LOADED = {}  # source file -> texture names it loads
+
+def num(e):
+    return int(eval(e.replace("/", "//"))) if re.fullmatch(r"(0x[\da-fA-F]+|[\d\s+\-*/()])+", e) else None
+
+def frame_count(e):
+    if "Point" in e:
+        return len(re.findall(r"new\s+Point\s*\(", e))
+    m = re.search(r"\{(.*)\}", e, re.S)
+    if not m:
+        return num(e)
+    v = [num(x) for x in split_top(m.group(1), ",")]
+    return None if None in v else max(v) + 1
+
+def sheet_sizes():
+    sheets = {}
+    for where, names in LOADED.items():
+        w = h = 0
+        for m in re.finditer(r"\bAddAnimationC\s*\(", SOURCES[where]):
+            args = call_args(SOURCES[where], m.end() - 1)
+            named = dict(re.match(r"(\w+)\s*:\s*(.*)", a, re.S).groups() for a in args if re.match(r"\w+\s*:(?!:)", a))
+            args = [a for a in args if not re.match(r"\w+\s*:(?!:)", a)] + ["0"] * 8
+            at = 5 if "Point" in args[3] else 6
+            fw, fh, n = num(args[1]), num(args[2]), frame_count(args[3])
+            x, y = num(named.get("frameCoordX", args[at])), num(named.get("frameCoordY", args[at + 1]))
+            if None not in (fw, fh, n, x, y):
+                w, h = max(w, x + n * fw), max(h, y + fh)
+        for name in names if w else []:
+            size = sheets.get(name, FOLDER_LOOK.get(name.split("/")[0], (0, (32, 32)))[1])
+            sheets[name] = (max(size[0], w), max(size[1], h))
+    SIZES.update({n: s for n, s in sheets.items() if n not in SIZES and not (n.endswith("EN") and n[:-2] in SIZES)})
 
 # ---------------------------------------------------------------- effects (MGFX 10 for OpenGL)
 # Each is a pixel shader only, sampling the sprite texture times the vertex colour (SpriteBatch keeps its own
@@ -596,7 +631,9 @@ def main():
     for old in glob.glob(os.path.join(OUT, "**", "*.*"), recursive=True):
         if re.search(r"\.(xnb|png|ogg|wav|mp3|scml|fnt)$", old):
             os.remove(old)
-    for name in sorted(texture_names()):
+    names = texture_names()
+    sheet_sizes()
+    for name in sorted(names):
         texture(name)
     for name, params in EFFECTS.items():
         effect(name, params)
