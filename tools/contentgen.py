@@ -356,8 +356,11 @@ def sheet_sizes():
     sheets = {}
     for where, names in LOADED.items():
         w = h = 0
-        for m in re.finditer(r"\bAddAnimationC\s*\(", SOURCES[where]):
-            args = call_args(SOURCES[where], m.end() - 1)
+        base = re.search(r"\bclass\s+\w+\s*:\s*(\w+)", SOURCES[where])  # a subclass that only swaps the sheet keeps its base's animations
+        text = SOURCES[where] if "AddAnimationC" in SOURCES[where] or not base else next(
+            (t for t in SOURCES.values() if re.search(r"\bclass\s+" + base.group(1) + r"\b", t)), "")
+        for m in re.finditer(r"\bAddAnimationC\s*\(", text):
+            args = call_args(text, m.end() - 1)
             named = dict(re.match(r"(\w+)\s*:\s*(.*)", a, re.S).groups() for a in args if re.match(r"\w+\s*:(?!:)", a))
             args = [a for a in args if not re.match(r"\w+\s*:(?!:)", a)] + ["0"] * 8
             at = 5 if "Point" in args[3] else 6

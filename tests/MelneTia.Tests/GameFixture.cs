@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using MelneTia.Core.SceneManagement;
+using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -41,10 +44,19 @@ namespace MelneTia.Tests
             runQueued.Invoke(null, null);
         }
 
+        // Frames spent while the stage loader's thread works are not counted: that time is the machine's, up to two minutes
         public bool RunUntil(Func<bool> condition, int maxFrames)
         {
+            Stopwatch clock = Stopwatch.StartNew();
             for (int i = 0; i < maxFrames && !condition(); i++)
+            {
                 Frame();
+                if (SceneManager.current is StageLoading loading && loading.loadThread.IsAlive && clock.Elapsed.TotalMinutes < 2)
+                {
+                    Thread.Sleep(1);
+                    i--;
+                }
+            }
             return condition();
         }
 
