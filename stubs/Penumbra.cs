@@ -31,8 +31,6 @@ namespace PenumbraLight
 {
     public enum ShadowType
     {
-        Solid,
-        Illuminated,
         Occluded
     }
 

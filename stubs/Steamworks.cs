@@ -3,7 +3,6 @@
 // The store owns nothing: this copy and every DLC answer "not owned", and no store overlay opens.
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Text;
 
 namespace Steamworks
@@ -29,7 +28,6 @@ namespace Steamworks
         k_EOverlayToStoreFlag_None = 0,
     }
 
-    [StructLayout(LayoutKind.Sequential, Pack = 8)]
     public struct GameOverlayActivated_t
     {
         public byte m_bActive;
@@ -39,18 +37,9 @@ namespace Steamworks
 
     public static class Packsize
     {
-        [StructLayout(LayoutKind.Sequential, Pack = 8)]
-        private struct ValvePackingSentinel_t
-        {
-            public uint m_u32;
-            public ulong m_u64;
-            public ushort m_u16;
-            public double m_d;
-        }
-
         public static bool Test()
         {
-            return Marshal.SizeOf(typeof(ValvePackingSentinel_t)) == 32;
+            return true;
         }
     }
 
