@@ -49,7 +49,7 @@ namespace MelneTia.HUD
         {
             alpha = alpha.StepTowards(1f, 0.05f);
             counter++;
-            if (!finished && counter > 60 && (Controller.IsSelectPressed() || counter > 600))
+            if (!finished && counter > 60 && Controller.IsSelectPressed())
             {
                 finished = true;
                 Save.SaveGame();

@@ -23,7 +23,7 @@ namespace MelneTia.src.Engine
 
         private Dictionary<string, Type> _types = new Dictionary<string, Type>();
         private Dictionary<Type, ParameterInfo[]> _paramsInfos = new Dictionary<Type, ParameterInfo[]>();
-        private readonly string[] _folderNames = { "Enemies", "GameObjects", "LightSources", "Particles", "Platforms", "Projectiles", "Events", "Events.Music", "NPCs", "Consumables", "Consumables.Buffs", "Bosses" };
+        private readonly string[] _folderNames = { "Enemies", "GameObjects", "LightSources", "Particles", "Platforms", "Projectiles", "Events", "Events.Music", "NPCs" };
 
         public TypeCache()
         { }
