@@ -247,7 +247,7 @@ namespace MelneTia.Objects
             int frame = animation.currentFrame;
             if (frame >= 1 && frame <= 2)
             {
-                swordBounds.Add(new Rectangle(animation.flippedHorizontally ? collisionBounds.Left - 26 : collisionBounds.Right, collisionBounds.Top + 6, 26, 22));
+                swordBounds.Add(new Rectangle(animation.flippedHorizontally ? collisionBounds.Left - 26 : collisionBounds.Right, collisionBounds.Top + 6, 26, collisionBounds.Height - 6));
                 HitWithSword();
             }
             if (frame >= 1 && canAttack && Pressed(Command.ATTACK))
@@ -265,7 +265,7 @@ namespace MelneTia.Objects
             }
         }
 
-        // Inimigos apanham pelo Hurt; o resto que reage a espada, pelo ISwordable. Uma vez por golpe.
+        // Inimigos apanham pelo Hurt; o que reage a espada, inimigo ou não, pelo ISwordable. Uma vez por golpe.
         void HitWithSword()
         {
             List<Object2D> objList = Sandbox.Self.objList;
@@ -284,7 +284,7 @@ namespace MelneTia.Objects
                             hitAnEnemy = true;
                         hitObjects.Add(obj);
                     }
-                    else if (obj is ISwordable)
+                    if (obj is ISwordable)
                     {
                         (obj as ISwordable).HitBySword();
                         hitObjects.Add(obj);
