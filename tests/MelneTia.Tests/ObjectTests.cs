@@ -83,6 +83,26 @@ namespace MelneTia.Tests
             LeaveStage();
         }
 
+        // The sword reaches as low as the hero's feet, and an enemy that reacts to the sword is struck by it too
+        [Fact]
+        public void TheSwordHitsALowEnemyAndChargesASwordableOne()
+        {
+            Sandbox stage = EnterTestStage(1);
+            Hero hero = stage.hero;
+            game.Frames(30);
+            Snaky snaky = new Snaky(false) { Position = hero.Position + new Vector2(36, 0) };
+            stage.AddObject(snaky);
+            stage.AddObject(new CrystalPedestal(hero.Position + new Vector2(13, -1), ""));
+            PedestalCrystal crystal = stage.GetObjects<PedestalCrystal>().Single();
+
+            game.Hold(Keys.Right);
+            game.Frames(1);
+            game.Press(Keys.Z);
+            Assert.True(game.RunUntil(() => crystal.animation.Is("brilha"), 30));
+            Assert.True(snaky.HP <= 0);
+            LeaveStage();
+        }
+
         [Fact]
         public void GunDroneBossFightRunsToItsDefeat()
         {
