@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using MelneTia.Core.SceneManagement;
+using MelneTia.Objects;
 using MelneTia.Scenes;
 using MelneTia.Scenes.SubMenus;
 using Microsoft.Xna.Framework;
@@ -169,6 +170,27 @@ namespace MelneTia.Tests
             Directory.Delete(folder, true);
         }
 
+        // The level select's entry at this point of its 853x360 screen, chosen as its fake mouse chooses
+        private void ChooseInLevelSelect(int x, int y)
+        {
+            Vector2 at = Vector2.Transform(new Vector2(x, y), IndependentResolutionRendering.Resolution.GetTransformationMatrix());
+            Mouse.SetPosition((int)at.X + game.Game.GraphicsDevice.Viewport.X, (int)at.Y + game.Game.GraphicsDevice.Viewport.Y);
+            game.Frames(2);
+            game.Press(Keys.Enter);
+        }
+
+        [Fact]
+        public void LevelSelectEntersAnActOfTheLastWorld()
+        {
+            SceneManager.SetScene(new LameLevelSelect());
+            game.Frames(2);
+            ChooseInLevelSelect(80, 306);
+            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox && !Sandbox.Self.transitioningIn, 900));
+            Assert.Equal((10, 2), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage));
+            Assert.Single(Sandbox.Self.GetObjects<GorillaBoss>());
+            SceneManager.SetScene(new Menu());
+        }
+
         [Fact]
         public void DebugModeKeysOpenLevelSelectAndItsEndingEntry()
         {
@@ -180,10 +202,7 @@ namespace MelneTia.Tests
                 game.Press(Keys.F3);
                 Assert.True(HeroGame.DrawDebug);
 
-                Vector2 end = Vector2.Transform(new Vector2(320, 260), IndependentResolutionRendering.Resolution.GetTransformationMatrix());
-                Mouse.SetPosition((int)end.X + game.Game.GraphicsDevice.Viewport.X, (int)end.Y + game.Game.GraphicsDevice.Viewport.Y);
-                game.Frames(2);
-                game.Press(Keys.Enter);
+                ChooseInLevelSelect(320, 260);
                 Assert.IsType<EndGame>(SceneManager.current);
 
                 game.Press(Keys.F7);
