@@ -60,26 +60,25 @@ namespace MelneTia.Tests
             return obj;
         }
 
+        // Act 1-1 holds CutScene11Beggining's check at x 2000 and the wall it opens, "Wall2", at x 2100
         [Fact]
-        public void EventTriggerStartsCutsceneByNameAndItPlaysToItsEnd()
+        public void WalkingIntoAnActsCutsceneCheckPlaysItToItsEnd()
         {
             Hero hero = StartStage().hero;
-            hero.Position.X += 420;
-            game.Frames(10);
-            var wall = (InvisibleWall)MapObject("InvisibleWall", new Rectangle(hero.Position.intX() + 64, hero.Position.intY() - 200, 32, 300), "Wall2");
-            Rectangle area = hero.collisionBounds;
-            area.Inflate(32, 32);
-            MapObject("CutsceneCheck", area, text: "CutScene22Beggining");
-
-            Assert.True(game.RunUntil(() => CutSceneManager.onCutScene, 10));
-            Assert.IsType<CutScene22Beggining>(CutSceneManager.CurrentCutScene);
+            var wall = Sandbox.Self.GetObjectByName<InvisibleWall>("Wall2");
+            hero.Position.X = 1960;
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => CutSceneManager.onCutScene, 60));
+            game.Hold();
+            Assert.IsType<CutScene11Beggining>(CutSceneManager.CurrentCutScene);
             Assert.False(CutSceneManager.TriggerCutscene("Cutscene13End", Rectangle.Empty));
-            float start = hero.Position.X;
+            Assert.True(wall.Active);
+
             Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 600));
-            Assert.True(hero.Position.X > start + 300);
             Assert.False(wall.Active);
-            Assert.True(SwitchManager.local.GetSwitchValue("CutScene22BegginingHappened"));
-            Assert.False(SwitchManager.local.GetSwitchValue("CutScene22Beggining"));
+            Assert.True(SwitchManager.local.GetSwitchValue("CutScene11BegginingHappened"));
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => hero.Position.X > 2120, 300));
         }
 
         [Fact]

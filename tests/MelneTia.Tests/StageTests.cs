@@ -2,6 +2,7 @@ using System.Linq;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects;
+using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Events;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
@@ -12,7 +13,7 @@ using Xunit;
 namespace MelneTia.Tests
 {
     // The placeholder stage 1-1: floor top at y 400, a ladder at x 480-496, a water pit at x 960-1120,
-    // checkpoints 0 (x 32) and 1 (x 1400), the finish at x 1840
+    // checkpoints 0 (x 32) and 1 (x 1400), the act's end at x 3760
     [Collection("Game")]
     public class StageTests
     {
@@ -45,7 +46,7 @@ namespace MelneTia.Tests
             Assert.Single(map.layerList);
             Assert.Single(map.backgrounds);
             Assert.Equal(5, s.GetObjects<Coin>().Count);
-            Assert.Single(s.GetObjects<FinishStageTrigger>());
+            Assert.Single(s.GetObjects<ChangeStageTrigger>());
             Assert.True(map.collisionMatrix[10, 25].solid);
             Assert.False(map.collisionMatrix[10, 24].solid);
             Assert.True(map.collisionMatrix[28, 18].semiSolid);
@@ -125,16 +126,37 @@ namespace MelneTia.Tests
             Assert.Equal(3, Save.CurrentSave.saveInfo.lives);
         }
 
+        // The world's summary on the map: an act is chosen after the one before it is beaten, the boss act after the three acts
+        private Sandbox ChooseInSummary(int rights)
+        {
+            Assert.True(game.RunUntil(() => SceneManager.current is Map && !((Map)SceneManager.current).transitioningIn, 900));
+            game.Frames(30);
+            game.Press(Keys.Enter);
+            for (int i = 0; i < rights; i++)
+                game.Press(Keys.Right);
+            game.Press(Keys.Enter);
+            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 900));
+            return Sandbox.Self;
+        }
+
         [Fact]
-        public void ReachingTheFinishBeatsTheWorld()
+        public void ReachingTheActsEndOpensTheNextActThenTheBossAct()
         {
             Sandbox s = EnterFirstStage();
-            s.hero.Position = new Vector2(1810, 380);
+            s.hero.Position = new Vector2(3700, 380);
             game.Hold(Keys.Right);
-            Assert.True(game.RunUntil(() => SceneManager.current is PrincesaEntreFases, 600));
+            Assert.True(game.RunUntil(() => Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("act11Beaten"), 600));
             game.Hold();
-            Assert.Equal(2, Save.CurrentSave.saveInfo.worldsUnlocked);
-            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("world1Beaten"));
+            game.Frames(70);
+            game.Press(Keys.Enter);
+
+            Assert.Equal(2, ChooseInSummary(3).currentStage);
+            Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("act12Beaten", true);
+            Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("act13Beaten", true);
+            SceneManager.SetScene(new Map());
+            s = ChooseInSummary(3);
+            Assert.Equal((1, 4), (s.currentWorld, s.currentStage));
+            Assert.Single(s.GetObjects<SnakeBoss>());
         }
     }
 }
