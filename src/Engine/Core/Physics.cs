@@ -94,6 +94,7 @@ namespace MelneTia
             {
                 Object2D obj = objList[i];
                 obj.collidingObjects.Clear();
+                obj.CalculateCollisionBounds();
                 if (sandbox != null && sandbox.quadList != null)
                     AddToQuads(sandbox, obj);
             }
