@@ -3,7 +3,7 @@
 collision data (.xnb for MonoGame DesktopGL), BMFont .fnt files with a drawn glyph page, Spriter .scml
 files, atlas coordinates, video frames and silent sounds. The names are read from the game's sources
 (src/) and from the maps under Content/Levels. Run from anywhere: python3 tools/contentgen.py"""
-import base64, glob, itertools, json, os, re, shlex, struct, zlib
+import base64, functools, glob, itertools, json, os, re, shlex, struct, zlib
 
 ROOT = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
 OUT = os.path.join(ROOT, "Content")
@@ -337,8 +337,9 @@ def texture_names():
     return {n for n in names if n and not n.endswith("/")}
 
 # ---------------------------------------------------------------- sprite sheets: as large as the frames that the
-# AddAnimationC calls of the files loading them read (literal numbers only), unless SIZES says otherwise
+# AddAnimation calls on them read (pixels, atlas regions, or fractions of the sheet's side), unless SIZES says otherwise
 LOADED = {}  # source file -> texture names it loads
+CELL = 48  # a frame cut as a fraction of its sheet (texture.Width / 6) comes out this large
 
 def num(e):
     return int(eval(e.replace("/", "//"))) if re.fullmatch(r"(0x[\da-fA-F]+|[\d\s+\-*/()])+", e) else None
@@ -352,9 +353,104 @@ def frame_count(e):
     v = [num(x) for x in split_top(m.group(1), ",")]
     return None if None in v else max(v) + 1
 
-def sheet_sizes():
+def assigned(name, text):
+    """The right-hand sides assigned to name, or to one of its members (name.animation.spriteSheet = ...)."""
+    return re.findall(r"(?<![\w.])(?:this\.)?" + re.escape(name) + r"(?:\.\w+)*\s*=(?![=>])\s*([^;]+);", text)
+
+def dim(e, where, text, depth=0):
+    """A frame side: ("px", pixels), ("of", n) for the sheet's side / n, or None."""
+    e = re.sub(r"^\(\s*(?:int|float)\s*\)\s*", "", e.strip())
+    while e.startswith("(") and find_top(e[1:], ")") == len(e) - 2:
+        e = e[1:-1].strip()
+    if num(e) is not None:
+        return ("px", num(e))
+    m = re.fullmatch(r"(?:[\w.]+\.)?(?:Width|Height)(?:\s*/\s*(.+))?", e)
+    if m:
+        d = dim(m.group(1), where, text, depth + 1) if m.group(1) else ("px", 1)
+        return ("of", d[1]) if d and d[0] == "px" and d[1] > 0 else None
+    if re.fullmatch(r"(?:this\.)?\w+", e) and depth < 3:
+        for v in assigned(e.split(".")[-1], text):
+            d = dim(v, where, text, depth + 1)
+            if d:
+                return d
+    v = [int(x) for x in evaluate(e, where) or [] if re.fullmatch(r"\d+", x)] if re.fullmatch(r"[\w.]+", e) else []
+    return ("px", max(v)) if v else None
+
+def atlas_frames():
+    frames = {}
+    for text in SOURCES.values():
+        for m in re.finditer(r'(?:AddState\(\s*"([^"]+)"\s*,\s*\w+|GetTxCoords\(\s*"([^"]+)"\s*\))\s*,\s*(\d+)', text):
+            frames[m.group(1) or m.group(2)] = int(m.group(3))
+    return frames
+
+ATLAS_FRAME = (32, 48)
+
+def rect(e, where, text, depth=0):
+    """(x, y, w, h) of a Rectangle expression: literal, an atlas region (as atlases() writes it), or a variable holding one."""
+    e = e.strip()
+    m = re.fullmatch(r"new\s+Rectangle\s*\((.*)\)", e, re.S)
+    if m:
+        v = [num(a) for a in split_top(m.group(1), ",")]
+        return tuple(v) if len(v) == 4 and None not in v else None
+    m = re.fullmatch(r"[\w.]+\.GetTxCoords\s*\((.*)\)", e, re.S)
+    if m:
+        n = max([atlas_frames().get(r, 4) for r in evaluate(m.group(1), where) or []] or [4])
+        return (0, 0, ATLAS_FRAME[0] * n, ATLAS_FRAME[1])
+    if re.fullmatch(r"\w+", e) and depth < 2:
+        for v in assigned(e, text):
+            r = rect(v, where, text, depth + 1)
+            if r:
+                x, y, w, h = r
+                for side, value in re.findall(r"(?<![\w.])" + e + r"\.(Width|Height)\s*=\s*(\d+)\s*;", text):
+                    w, h = (int(value), h) if side == "Width" else (w, int(value))
+                return (x, y, w, h)
+    return None
+
+def animation_needs(text, where):
+    """(receiver, width, height) that each AddAnimation call of text needs of its sheet; each side is
+    ("px", pixels) or ("of", n) (n frames of CELL pixels)."""
+    for m in re.finditer(r"((?:[\w\]\[]+\.)*)\bAddAnimation(C?)\s*\(", text):
+        args = call_args(text, m.end() - 1)
+        if re.match(r"(string|int|Rectangle)\s", args[1] if len(args) > 1 else "string "):
+            continue
+        named = dict(re.match(r"(\w+)\s*:\s*(.*)", a, re.S).groups() for a in args if re.match(r"\w+\s*:(?!:)", a))
+        args = [a for a in args if not re.match(r"\w+\s*:(?!:)", a)] + ["0"] * 8
+        receiver = re.sub(r"^(this|base)\.", "", m.group(1)).split(".")[0]
+        r = rect(args[1], where, text)
+        if r:
+            yield receiver, ("px", r[0] + r[2]), ("px", r[1] + r[3])
+            continue
+        at = 5 if "Point" in args[3] else 6
+        fw, fh, n = dim(args[1], where, text), dim(args[2], where, text), frame_count(args[3])
+        if n is None:
+            n = (dim(args[3], where, text) or ("px", 1))[1]
+        x = dim(named.get("frameCoordX", named.get("frameNumberX", args[at])), where, text)
+        y = dim(named.get("frameCoordY", named.get("frameNumberY", args[at + 1])), where, text)
+        x = x[1] if x and x[0] == "px" else 0
+        y = y[1] if y and y[0] == "px" else 0
+        if not m.group(2) and fw and fh and fw[0] == fh[0] == "px":  # AddAnimation counts its place in frames
+            x, y = x * fw[1], y * fh[1]
+        yield (receiver, fw and (("px", x + n * fw[1]) if fw[0] == "px" else fw),
+               fh and (("px", y + fh[1]) if fh[0] == "px" else fh))
+
+def sheet_names(receiver, where, text, names, depth=0):
+    """The textures that a receiver (a variable holding an animation or an object) is given in text."""
+    found = set()
+    for v in assigned(receiver, text) if receiver else []:
+        for c in re.finditer(r"\bLoad(?:Texture|<Texture2D>)\s*\(", v):
+            found.update(n for n in evaluate(call_args(v, c.end() - 1)[0], where) or [] if n in names)
+        found.update(n for n in re.findall(r'"([^"]+)"', v) if n in names)
+        for a in re.findall(r"new\s+\w+\s*\(\s*(\w+)\s*[,)]", v) if depth < 2 else []:
+            found |= sheet_names(a, where, text, names, depth + 1)
+    return found
+
+def sheet_sizes(names):
     sheets = {}
-    for where, names in LOADED.items():
+    def need(name, w, h):
+        size = sheets.get(name, FOLDER_LOOK.get(name.split("/")[0], (0, (32, 32)))[1])
+        px = lambda d: 0 if not d else d[1] if d[0] == "px" else d[1] * CELL
+        sheets[name] = (max(size[0], px(w)), max(size[1], px(h)))
+    for where, loaded in LOADED.items():  # literal frames: on every sheet that their file loads
         w = h = 0
         base = re.search(r"\bclass\s+\w+\s*:\s*(\w+)", SOURCES[where])  # a subclass that only swaps the sheet keeps its base's animations
         text = SOURCES[where] if "AddAnimationC" in SOURCES[where] or not base else next(
@@ -368,9 +464,35 @@ def sheet_sizes():
             x, y = num(named.get("frameCoordX", args[at])), num(named.get("frameCoordY", args[at + 1]))
             if None not in (fw, fh, n, x, y):
                 w, h = max(w, x + n * fw), max(h, y + fh)
-        for name in names if w else []:
-            size = sheets.get(name, FOLDER_LOOK.get(name.split("/")[0], (0, (32, 32)))[1])
-            sheets[name] = (max(size[0], w), max(size[1], h))
+        for name in loaded if w else []:
+            need(name, ("px", w), ("px", h))
+    # every frame, also those computed from the sheet or read from an atlas: on the sheet its animation is given
+    own = {}  # class -> the needs of the animations it adds on its own sheet
+    for where in sorted(SOURCES):
+        cuts = [m.start() for m in re.finditer(r"\bclass\s+\w+", SOURCES[where])] or [0]
+        for text in (SOURCES[where][a:b] for a, b in zip(cuts, cuts[1:] + [None])):  # each class apart
+            cls, loaded = re.match(r"(?:class\s+(\w+))?", text).group(1), LOADED.get(where, set())
+            sheet = {n for m in re.finditer(r"\bbase\s*\(", text) for v in call_args(text, m.end() - 1)
+                     for c in re.finditer(r"\bLoadTexture\s*\(", v) for n in evaluate(call_args(v, c.end() - 1)[0], where) or []}
+            sheet |= set().union(*[sheet_names(r, where, text, names) for r in ("texture", "animation", "spriteSheet")])
+            for receiver, w, h in animation_needs(text, where):
+                targets, px = sheet_names(receiver, where, text, names), all(d is None or d[0] == "px" for d in (w, h))
+                if receiver in ("", "animation", "anim", "spriteSheet", "texture"):  # the object's own sheet
+                    own.setdefault(cls, []).append((w, h))
+                    targets |= sheet or (loaded if px or len(loaded) == 1 else set())
+                for name in sorted(targets or (loaded if px else ())):
+                    need(name, w, h)
+    for where in sorted(LOADED):
+        text = SOURCES[where]
+        base = re.search(r"\bclass\s+\w+\s*:\s*(\w+)", text)  # a subclass that only swaps the sheet keeps its base's animations
+        if base and "AddAnimation" not in text:
+            for name in sorted(LOADED[where]):
+                for w, h in own.get(base.group(1), []):
+                    need(name, w, h)
+        for v, c in re.findall(r"(\w+)\s*=\s*new\s+(\w+)\s*\(", text):  # an object of a class whose sheet is swapped here
+            for name in sorted(sheet_names(v, where, text, names)):
+                for w, h in own.get(c, []):
+                    need(name, w, h)
     SIZES.update({n: s for n, s in sheets.items() if n not in SIZES and not (n.endswith("EN") and n[:-2] in SIZES)})
 
 # ---------------------------------------------------------------- effects (MGFX 10 for OpenGL)
@@ -564,67 +686,127 @@ def atlases(frame=(32, 48)):
         write(f, "".join("%s = 0 0 %d %d\n" % (r, frame[0] * frames.get(r, 4), frame[1]) for r in sorted(regions)))
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
-# file | texture folder | ms the state code waits for | animations | boxes | points (+ only in the second half of
-# each animation, - only in the first half) | variables=default
+# file | texture folder | animations | boxes | points (+ only in the second half of each animation, - only in
+# the first half) | variables=default | sprite files. Each animation lasts past the latest time the code looks at.
 SPRITER = r"""
-Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | 2100 | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
-Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | 1200 | ataque caindo dano explodindo idle morte | collision_bounds hurt
-Enemies/bossAlien/drones/hammer drone/drone | Enemies/bossAlien/drones/hammer drone | 1000 | ataque_atingindo ataque_caindo ataque_prep chao_idle explodindo idle morte | collision_bounds hurt
-Enemies/bossSpider/aranha | Enemies/bossSpider | 1250 | Recover "attack L" "attack L_rachada" "attack R" "attack R_rachada" attack_L_recoil attack_R_recoil dano fraqueza idle idle_rachada morte morte_caindo morte_lava quebrando_L quebrando_R "shoot egg" "shoot egg_rachada" "side step_L" "side step_L_rachada" "side step_R" "side step_R_rachada" "step up" "step up_rachada" | collision_bounds hurt hurt_3 hurt_6 | +attack_point particle
-Enemies/bossDragon/dragao | Enemies/bossDragon | 1940 | Idle "azul destruida" "bolas de fogo" "cuspir veneno_idle" "cuspir veneno_prep" "cuspir veneno_return" "introdução" morte raios raiosSafe "tempestade de gelo_idle" "tempestade de gelo_prep" "tempestade de gelo_return" "verde destruida" "vermelha destruida" | hurt | cristal_vermelho_point cristal_azul_point cristal_verde_point bola_fogo_point poison_point poison_point_1 bafp_gelo_point bafp_gelo_point_2 | | 77
-Enemies/bossDragon/blob | Enemies/bossDragon | 1000 | blob_bounce_2 | collision_bounds box_001
-Enemies/bossDragon/winter_orb | Enemies/bossDragon | 1000 | "ice ball"
-Enemies/bossSorcerer/feiticeiro | Enemies/bossSorcerer | 8000 | cutsceneLevantaPedra cutsceneOpenSecretPassage glitch hurt idle idleCut introducao_1 introducao_2 introducao_3 introducao_5 introducao_abrindo_olhos introducao_levantando introducao_sentado_idle introducap_4 missel_magico morte ofegante pre-morte raios sumido summon teleporte_aparecendo teleporte_sumindo transforming andando andando_assustado ataque_fatal caido "olhando assustado" | collision_bounds | olhos_1 olhos_2
-Enemies/bossGorilla/master_gorilla | Enemies/bossGorilla | 6050 | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | collision_bounds hurt | -coco_point +coco_release
-Enemies/bossGorilla_ciborgue/master_gorilla | Enemies/bossGorilla_ciborgue | 6050 | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | collision_bounds hurt | -coco_point +coco_release
-Enemies/bossScorpion/scorpion | Enemies/bossScorpion | 2000 | "Attack 2 Attack" "Attack 2 Idle" "Attack 2 Return" "Attack 2 Turn" "Attack 2 Walk" "Attack 2 Weak" Attack Death Idle Intro Walk | collision_bounds hit hurt hurt_sting | particle_point sting_point
-Enemies/bossAranha/aranha | Enemies/bossAranha | 1000 | idle
-Enemies/bossSnake/Queen_Serpent | Enemies/bossSnake | 6000 | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
-Enemies/DLC_BEACH/bossSnake/Queen_Serpent | Enemies/DLC_BEACH/bossSnake | 6000 | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
-Enemies/bossAlien/alien | Enemies/bossAlien | 1630 | apanhando_1a apanhando_1b apanhando_1c "escudo abrindo" "escudo fechado" "escudo fechando" "escudo fechando fresta" idle_1a idle_1b idle_1c idle_2 "introdução" "introdução_forma 3" "introdução_forma 3_001" laser_do_olho "morte_explosão" morte_inicio morte_movendo "olhando por fresta" pre_intro "primeira cut" "primeira morte" "primeira morte cut" "primeira morte cut_2" "tentáculo" "tentáculo_aparecendo" "tentáculo_ataque" "tentáculo_sumido" "tentáculo_sumindo" base_forma_3 | collision_bounds head_hurt idle_2 collision_tentacle tentacle_hurt | eye_point
-Enemies/bossYeti/yeti | Enemies/bossYeti | 2250 | "baby yeti" idle idle_gelo "introdução" morte pulo soco_chao_direito soco_chao_direito_gelo soco_chao_esquerdo soco_chao_esquerdo_gelo soco_parede_direito soco_parede_direito_gelo soco_parede_esquerdo soco_parede_esquerdo_gelo tempestade | collision_bounds hurt hurt_1 face box_000 box_001 box_002 | particle
-Enemies/DLC_MINIBOSS/baiacus/baiacu_frames | Enemies/DLC_MINIBOSS/baiacus | 1000 | BounceHor BounceHorDry BounceVer BounceVerDry Dead Deflate IdleBig IdleBigDry IdleMini Inflate InflateDuplicate Morte | collision_bound hurt | | inInvul=0 duplicate=0
-Enemies/DLC_MINIBOSS/reicobra/reicobra | Enemies/DLC_MINIBOSS/reicobra | 1000 | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
-Enemies/DLC_BEACH/reicobra/reicobra | Enemies/DLC_BEACH/reicobra | 1000 | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
-Enemies/DLC_MORTOS/bossGatoJackson/Felinus | Enemies/DLC_MORTOS/bossGatoJackson | 1000 | arrepiado arrepiado_brilho arrepiado_brilho_aparecendo arrepiado_prep breath_idle breath_recover caindo change_direction contra_ataque derrotado dodge garrada_chao garrada_parede garrada_teto gato_correndo gato_idle girando_ar girando_ar_raiva idle idle_cutscene idle_falando intro moonwalk prepara_sonic pulo pulo_raiva sonic sonic_acelera | collision_bound hitbox hurt | +projectle_point +projectile_point_1 +projectile_point_2 +projectile_point_3 particle_point | inInvul=0 dodgeState=
-Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_mao | Enemies/DLC_MINIBOSS/salaarmadilha | 1000 | Clap Death Idle Slam Slap01 Slap02 | collision_bound hurt
-Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_cabeca | Enemies/DLC_MINIBOSS/salaarmadilha | 1000 | CloseBoca Death Flinch Flipside Idle OpenBoca Recover | collision_bound hurt | left_eye right_eye
-Enemies/DLC_MINIBOSS/genpenguin/genpenguin_frames | Enemies/DLC_MINIBOSS/genpenguin | 1000 | FlagBoth FlagBothFast FlagLeft FlagLeftFast FlagRight FlagRightFast Grump Idle IdleIntro Intro JumpAir JumpAirUp JumpReady LaunchLeft LaunchRight Limbo Morte SlideLeft SlideRight | collision_bound hitbox | | inInvul=0
-Enemies/DLC_MINIBOSS/xamagoblin/xamagoblin_frames | Enemies/DLC_MINIBOSS/xamagoblin | 1000 | AirCharge AirChargeStrike Bite ChargeGround ChargeGroundStrike ChargeGroundWizorb Dash Fall FallBezier Hurt Idle JumpLand Morte Rise RiseBezier Windup | collision_bound hitbox | +charge_point | inInvul=0
-Enemies/DLC_MINIBOSS/fungozilla/fungozilla | Enemies/DLC_MINIBOSS/fungozilla | 1600 | Buried Death Hide Hurt Idle Rise Sheen Spread | collision_bound hitbox hurt | | inInvul=0
-Enemies/bossWifi/Roboteador_final | Enemies/bossWifi | 1000 | WIFI | collision_bound hitbox counter physCounter laser | center ref_point +shoot | inInvul=0
-Enemies/bossWifi/Roboteador_final-effecs | Enemies/bossWifi | 1000 | WIFI
-Enemies/DLC_MORTOS/CoffinZe/zedocaixao | Enemies/DLC_MORTOS/CoffinZe | 1000 | atirando_morcego derrotado derrotado_idle entrando_caixao falando falando_idle idle introducao invocando_bombas invocando_zombies no_caixao rindo saindo_caixao teleport_entrando teleport_no_caixao teleport_saindo | hitbox hurt | +summon_point | CanSummonCoffins=null
-Enemies/DLC_MORTOS/CoffinZe/coffin | Enemies/DLC_MORTOS/CoffinZe | 1000 | aberto abrindo bomba fechado fechando | hurt_box
-Enemies/DLC_MORTOS/Escaravelho/escaravelho | Enemies/DLC_MORTOS/Escaravelho | 1000 | idle idle_brilhando piscando
+Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
+Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
+Enemies/bossAlien/drones/hammer drone/drone | Enemies/bossAlien/drones/hammer drone | ataque_atingindo ataque_caindo ataque_prep chao_idle explodindo idle morte | collision_bounds hurt
+Enemies/bossSpider/aranha | Enemies/bossSpider | Recover "attack L" "attack L_rachada" "attack R" "attack R_rachada" attack_L_recoil attack_R_recoil dano fraqueza idle idle_rachada morte morte_caindo morte_lava quebrando_L quebrando_R "shoot egg" "shoot egg_rachada" "side step_L" "side step_L_rachada" "side step_R" "side step_R_rachada" "step up" "step up_rachada" | collision_bounds hurt hurt_3 hurt_6 | +attack_point particle
+Enemies/bossDragon/dragao | Enemies/bossDragon | Idle "azul destruida" "bolas de fogo" "cuspir veneno_idle" "cuspir veneno_prep" "cuspir veneno_return" "introdução" morte raios raiosSafe "tempestade de gelo_idle" "tempestade de gelo_prep" "tempestade de gelo_return" "verde destruida" "vermelha destruida" | hurt | cristal_vermelho_point cristal_azul_point cristal_verde_point bola_fogo_point poison_point poison_point_1 bafp_gelo_point bafp_gelo_point_2 | | 77
+Enemies/bossDragon/blob | Enemies/bossDragon | blob_bounce_2 | collision_bounds box_001
+Enemies/bossDragon/winter_orb | Enemies/bossDragon | "ice ball"
+Enemies/bossSorcerer/feiticeiro | Enemies/bossSorcerer | cutsceneLevantaPedra cutsceneOpenSecretPassage glitch hurt idle idleCut introducao_1 introducao_2 introducao_3 introducao_5 introducao_abrindo_olhos introducao_levantando introducao_sentado_idle introducap_4 missel_magico morte ofegante pre-morte raios sumido summon teleporte_aparecendo teleporte_sumindo transforming andando andando_assustado ataque_fatal caido "olhando assustado" | collision_bounds | olhos_1 olhos_2
+Enemies/bossGorilla/master_gorilla | Enemies/bossGorilla | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | collision_bounds hurt | -coco_point +coco_release
+Enemies/bossGorilla_ciborgue/master_gorilla | Enemies/bossGorilla_ciborgue | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | collision_bounds hurt | -coco_point +coco_release
+Enemies/bossScorpion/scorpion | Enemies/bossScorpion | "Attack 2 Attack" "Attack 2 Idle" "Attack 2 Return" "Attack 2 Turn" "Attack 2 Walk" "Attack 2 Weak" Attack Death Idle Intro Walk | collision_bounds hit hurt hurt_sting | particle_point sting_point
+Enemies/bossAranha/aranha | Enemies/bossAranha | idle
+Enemies/bossSnake/Queen_Serpent | Enemies/bossSnake | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
+Enemies/DLC_BEACH/bossSnake/Queen_Serpent | Enemies/DLC_BEACH/bossSnake | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
+Enemies/bossAlien/alien | Enemies/bossAlien | apanhando_1a apanhando_1b apanhando_1c "escudo abrindo" "escudo fechado" "escudo fechando" "escudo fechando fresta" idle_1a idle_1b idle_1c idle_2 "introdução" "introdução_forma 3" "introdução_forma 3_001" laser_do_olho "morte_explosão" morte_inicio morte_movendo "olhando por fresta" pre_intro "primeira cut" "primeira morte" "primeira morte cut" "primeira morte cut_2" "tentáculo" "tentáculo_aparecendo" "tentáculo_ataque" "tentáculo_sumido" "tentáculo_sumindo" base_forma_3 | collision_bounds head_hurt idle_2 collision_tentacle tentacle_hurt | eye_point
+Enemies/bossYeti/yeti | Enemies/bossYeti | "baby yeti" idle idle_gelo "introdução" morte pulo soco_chao_direito soco_chao_direito_gelo soco_chao_esquerdo soco_chao_esquerdo_gelo soco_parede_direito soco_parede_direito_gelo soco_parede_esquerdo soco_parede_esquerdo_gelo tempestade | collision_bounds hurt hurt_1 face box_000 box_001 box_002 | particle
+Enemies/DLC_MINIBOSS/baiacus/baiacu_frames | Enemies/DLC_MINIBOSS/baiacus | BounceHor BounceHorDry BounceVer BounceVerDry Dead Deflate IdleBig IdleBigDry IdleMini Inflate InflateDuplicate Morte | collision_bound hurt | | inInvul=0 duplicate=0
+Enemies/DLC_MINIBOSS/reicobra/reicobra | Enemies/DLC_MINIBOSS/reicobra | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
+Enemies/DLC_BEACH/reicobra/reicobra | Enemies/DLC_BEACH/reicobra | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
+Enemies/DLC_MORTOS/bossGatoJackson/Felinus | Enemies/DLC_MORTOS/bossGatoJackson | arrepiado arrepiado_brilho arrepiado_brilho_aparecendo arrepiado_prep breath_idle breath_recover caindo change_direction contra_ataque derrotado dodge garrada_chao garrada_parede garrada_teto gato_correndo gato_idle girando_ar girando_ar_raiva idle idle_cutscene idle_falando intro moonwalk prepara_sonic pulo pulo_raiva sonic sonic_acelera | collision_bound hitbox hurt | +projectle_point +projectile_point_1 +projectile_point_2 +projectile_point_3 particle_point | inInvul=0 dodgeState=
+Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_mao | Enemies/DLC_MINIBOSS/salaarmadilha | Clap Death Idle Slam Slap01 Slap02 | collision_bound hurt
+Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_cabeca | Enemies/DLC_MINIBOSS/salaarmadilha | CloseBoca Death Flinch Flipside Idle OpenBoca Recover | collision_bound hurt | left_eye right_eye
+Enemies/DLC_MINIBOSS/genpenguin/genpenguin_frames | Enemies/DLC_MINIBOSS/genpenguin | FlagBoth FlagBothFast FlagLeft FlagLeftFast FlagRight FlagRightFast Grump Idle IdleIntro Intro JumpAir JumpAirUp JumpReady LaunchLeft LaunchRight Limbo Morte SlideLeft SlideRight | collision_bound hitbox | | inInvul=0
+Enemies/DLC_MINIBOSS/xamagoblin/xamagoblin_frames | Enemies/DLC_MINIBOSS/xamagoblin | AirCharge AirChargeStrike Bite ChargeGround ChargeGroundStrike ChargeGroundWizorb Dash Fall FallBezier Hurt Idle JumpLand Morte Rise RiseBezier Windup | collision_bound hitbox | +charge_point | inInvul=0
+Enemies/DLC_MINIBOSS/fungozilla/fungozilla | Enemies/DLC_MINIBOSS/fungozilla | Buried Death Hide Hurt Idle Rise Sheen Spread | collision_bound hitbox hurt | | inInvul=0
+Enemies/bossWifi/Roboteador_final | Enemies/bossWifi | WIFI | collision_bound hitbox counter physCounter laser | center ref_point +shoot | inInvul=0
+Enemies/bossWifi/Roboteador_final-effecs | Enemies/bossWifi | WIFI
+Enemies/DLC_MORTOS/CoffinZe/zedocaixao | Enemies/DLC_MORTOS/CoffinZe | atirando_morcego derrotado derrotado_idle entrando_caixao falando falando_idle idle introducao invocando_bombas invocando_zombies no_caixao rindo saindo_caixao teleport_entrando teleport_no_caixao teleport_saindo | hitbox hurt | +summon_point | CanSummonCoffins=null
+Enemies/DLC_MORTOS/CoffinZe/coffin | Enemies/DLC_MORTOS/CoffinZe | aberto abrindo bomba fechado fechando | hurt_box
+Enemies/DLC_MORTOS/Escaravelho/escaravelho | Enemies/DLC_MORTOS/Escaravelho | idle idle_brilhando piscando
 """.replace("WIFI", "Beware Caution Counter CounterProjectiles CutsceneWait DashEnd DashIdle DashStart DeathClassic "
             "DeathPostClassic Idle IdleCutscene LaserDeLeveling LaserEnd LaserIdle LaserLeveling LaserStart Laughing ShootDown "
             "ShootEnd ShootEndSolo ShootStart ShootStartSolo ShootStraightDouble ShootStraightSolo ShootUp ShotFloorCharge "
             "ShotFloorEnd ShotFloorIdle ShotFloorStart TeleportIn TeleportInCutscene TeleportOut")
-LOOPING = re.compile(r"idle|walk|andando|correndo|breath|ofegante|tont|cansada$|fechado|aberto|sumido|no_caixao|Bounce|Flag|Slide|Buried|ball|bounce|piscando|brilhando|Limbo|^ataque$", re.I)
+@functools.lru_cache(maxsize=None)
+def spriter_users(scml):
+    """The sources that open an .scml (by its path, or by its name where no source names the path), and those
+    that hold an object of a class that opens it."""
+    name = os.path.basename(scml) + ".scml"
+    users = [w for w, t in SOURCES.items() if scml + ".scml" in t] or [w for w, t in SOURCES.items() if "/" + name in t]
+    classes = {c for w in users for c in re.findall(r"\bclass\s+(\w+)", SOURCES[w])}
+    holders = {w: {v for c in classes for v in re.findall(r"\b" + c + r"\s+(\w+)\s*[;=,)]", t)}
+               for w, t in SOURCES.items() if w not in users}
+    return users, {w: v for w, v in holders.items() if v}
+
+TRANSITION = re.compile(r"\b(?:\w*ChangeState|Play|SetAnimation|Kill|Die|Destroy|\w*Ended|\w*Finished)\s*\(|\bkill\s*=\s*true")
+
+def ends_animation(callback, text):
+    """Whether a finish callback always moves on: a top-level statement of its body changes the state or the
+    animation, with no return before it (a callback that moves on only after some ends wants the animation looped)."""
+    callback = re.sub(r"^new\s+Action\s*\((.*)\)$", r"\1", callback.strip(), flags=re.S)
+    body = re.search(r"(?:delegate\s*(?:\(\s*\))?|\(\s*\)\s*=>)\s*(\{.*\}|.*)$", callback, re.S)
+    if body:
+        body = body.group(1)
+    else:
+        d = re.search(r"\bvoid\s+" + re.escape(callback.split(".")[-1]) + r"\s*\(\s*\)\s*\{", text)
+        if not d:
+            return False
+        body = text[d.end() - 1:d.end() + [i for i, ch in tops(text[d.end():])][-1] + 1]
+    body = body.strip()
+    if body.startswith("{"):
+        body = body[1:body.rindex("}")]
+    for statement in split_top(body.replace("}", "};"), ";"):
+        statement = re.sub(r"^[{};\s]+", "", statement)
+        conditional = re.match(r"(if|else|for|foreach|while|switch|do|case)\b", statement)
+        if conditional and re.search(r"\breturn\b", statement):
+            return False
+        if not conditional and TRANSITION.search(statement):
+            return True
+    return False
+
+def spriter_timing(scml):
+    """The latest time (ms) at which the code that plays an .scml looks at its animations' time."""
+    users, holders = spriter_users(scml)
+    times = []
+    for w, text in SOURCES.items():
+        receivers = holders.get(w)
+        if w not in users and not receivers:
+            continue
+        for m in re.finditer(r"((?:[\w\]\[]+\.)*)Time\s*(?:>=?|\.Between\s*\(|,|=(?![=>]))\s*(\d+)", text):
+            root = re.sub(r"^this\.", "", m.group(1)).split(".")[0]
+            if w in users or root in receivers:
+                times.append(int(m.group(2)))
+    return max(times or [0])
+
+def spriter_loops(scml, name):
+    """An animation loops unless the code that plays it waits for its end (a finish callback that always moves on)."""
+    users, _ = spriter_users(scml)
+    for w in users:
+        text = SOURCES[w]
+        for m in re.finditer(r"AddFinishCallback\s*\(\s*\"" + re.escape(name) + r"\"\s*,", text):
+            if ends_animation(call_args(text, text.index("(", m.start()))[1], text):
+                return False
+    return True
 
 def spriter():
     for line in filter(None, SPRITER.strip().split("\n")):
         f = [x.strip() for x in line.split("|")] + [""] * 4
-        scml, folder, length, anims, boxes = f[0], f[1], max(int(f[2]), 1000) + 100, shlex.split(f[3]), f[4].split()
+        scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
+        length = max(spriter_timing(scml), 1000) + 100
         texture(folder + "/spriter", (48, 48))
-        timelines = [("", "corpo", "")] + [("box", b, "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[5])]
+        timelines = [("", "corpo", "")] + [("box", b, "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
-        x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[7] or 1))]
+        x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[6] or 1))]
         x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
         x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="0.5"/>' % b for b in boxes]
-        if f[6]:
+        if f[5]:
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
-                                   for i, v in enumerate(f[6].split())] + ['</var_defs>']
+                                   for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
-            x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if LOOPING.search(name) else ' looping="false"'))
+            x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))
             for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing
                 x.append('<key id="%d" time="%d">%s</key>' % (k, k * length // 2, "".join(
                     '<object_ref timeline="%d"/>' % i for i, t in enumerate(timelines) if t[2] != sign)))
             x.append('</mainline>')
-            if f[6]:
+            if f[5]:
                 x.append('<meta>%s</meta>' % "".join('<varline def="%d"><key time="0" val="%s"/></varline>' % (i, v.split("=")[1])
-                                                      for i, v in enumerate(f[6].split())))
+                                                      for i, v in enumerate(f[5].split())))
             x += ['<timeline name="%s"%s><key><object%s/></key></timeline>' % (name_, kind and ' object_type="%s"' % kind,
                   "" if kind else ' folder="0" file="0"') for kind, name_, sign in timelines]
             x.append('</animation>')
@@ -635,7 +817,7 @@ def main():
         if re.search(r"\.(xnb|png|ogg|wav|mp3|scml|fnt)$", old):
             os.remove(old)
     names = texture_names()
-    sheet_sizes()
+    sheet_sizes(names)
     for name in sorted(names):
         texture(name)
     for name, params in EFFECTS.items():
