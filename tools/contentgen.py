@@ -254,7 +254,7 @@ VARS = {
     "Sandbox.Self.currentWorld": WORLDS, "Scenes.Sandbox.Self.currentWorld": WORLDS,
     "Sandbox.Self.currentStage": STAGES, "StageIntro.cs:world": WORLDS, "StageIntro.cs:act": STAGES, "currentWorld": WORLDS,
     "currentStage": STAGES, "parameters[0]": WORLDS, "parameters[1]": STAGES,
-    "PrincesaEntreFases.cs:parameters[0]": ["0"] + [str(w * 10 + 5) for w in range(1, 9)],
+    "PrincesaEntreFases.cs:parameters[0]": ["0"] + [str(w * 10 + 5) for w in range(1, 12)] + ["99"],
     "PrincesaEntreFases.cs:id": ["0"] + [str(w * 10 + 5) for w in range(1, 9)],
     "BigTornado.cs:name": ["leaf1", "leaf2", "rubble1", "rubble2", "rubble3", "rubble4", "pacoquitula",
                            "knight_leg", "knight_shoulder", "bone1", "bone2", "knight_arm"],
