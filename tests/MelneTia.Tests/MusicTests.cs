@@ -20,11 +20,11 @@ namespace MelneTia.Tests
             this.game = game;
         }
 
-        private Sandbox StartStage(int world, int stage)
+        private Sandbox StartStage(int world, int stage, int checkPoint = 0)
         {
             Save.StageSave = new Save(0);
             Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
-            SceneManager.SetScene(new StageLoading(), true, true, world, stage, 0);
+            SceneManager.SetScene(new StageLoading(), true, true, world, stage, checkPoint);
             Assert.True(game.RunUntil(() => SceneManager.current is Sandbox && Sandbox.Self.FinishedLoading, 600));
             game.Frames(30);
             return Sandbox.Self;
@@ -39,7 +39,7 @@ namespace MelneTia.Tests
         [Fact]
         public void StageMusicStartsAndTheJumpMelodyPlaysOnItWhenTheHeroKeepsJumping()
         {
-            MusicManager music = StartStage(2, 1).musicManager;
+            MusicManager music = StartStage(2, 1, 1).musicManager;
             uint time = music.GetCurrentTime();
             game.Frames(5);
             Assert.NotEqual(time, music.GetCurrentTime());
