@@ -84,6 +84,7 @@ namespace MelneTia.Tests
         public void EndingPlaysItsVideoThenCreditsThenNewAdventure()
         {
             Creditos.trueEnding = false;
+            Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("watchedWorld10Prologue", false);
             SceneManager.SetScene(new EndGame(), false, false);
             Assert.True(game.RunUntil(() => SceneManager.current is Creditos, 400));
 
@@ -170,13 +171,16 @@ namespace MelneTia.Tests
             Directory.Delete(folder, true);
         }
 
-        // The level select's entry at this point of its 853x360 screen, chosen as its fake mouse chooses
-        private void ChooseInLevelSelect(int x, int y)
+        // The level select's entry at this point of its 853x360 screen, chosen as its fake mouse chooses; a number key held picks the checkpoint
+        private void ChooseInLevelSelect(int x, int y, Keys held = Keys.None)
         {
             Vector2 at = Vector2.Transform(new Vector2(x, y), IndependentResolutionRendering.Resolution.GetTransformationMatrix());
             Mouse.SetPosition((int)at.X + game.Game.GraphicsDevice.Viewport.X, (int)at.Y + game.Game.GraphicsDevice.Viewport.Y);
             game.Frames(2);
-            game.Press(Keys.Enter);
+            game.Hold(held, Keys.Enter);
+            game.Frames(2);
+            game.Hold();
+            game.Frames(2);
         }
 
         [Fact]
@@ -184,9 +188,9 @@ namespace MelneTia.Tests
         {
             SceneManager.SetScene(new LameLevelSelect());
             game.Frames(2);
-            ChooseInLevelSelect(80, 306);
+            ChooseInLevelSelect(80, 306, Keys.D1);
             Assert.True(game.RunUntil(() => SceneManager.current is Sandbox && !Sandbox.Self.transitioningIn, 900));
-            Assert.Equal((10, 2), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage));
+            Assert.Equal((10, 2, 1), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage, Sandbox.Self.checkPoint));
             Assert.Single(Sandbox.Self.GetObjects<GorillaBoss>());
             SceneManager.SetScene(new Menu());
         }
