@@ -158,5 +158,35 @@ namespace MelneTia.Tests
             Assert.Equal((1, 4), (s.currentWorld, s.currentStage));
             Assert.Single(s.GetObjects<SnakeBoss>());
         }
+
+        // The miniboss act 1-6 as its portal enters it; the fight shortened to its last hit point
+        [Fact]
+        public void MinibossBeatenSendsTheHeroBackOutOfItsPortal()
+        {
+            Save.CreateEmptySave(2);
+            Save.StageSave = new Save(2);
+            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
+            SceneManager.SetScene(new StageLoading(), true, true, 1, 6, 0);
+            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 900));
+            Sandbox s = Sandbox.Self;
+            Hero hero = s.hero;
+            ReiCobraBoss boss = s.GetObjects<ReiCobraBoss>().Single();
+            boss.SetHP(2);
+
+            for (int i = 0; i < 200 && boss.HP > 0; i++)
+            {
+                hero.currentHP = hero.maxHP;
+                hero.Position.X = boss.Position.X + (hero.Position.X < boss.Position.X ? -28 : 28);
+                game.Hold(hero.Position.X < boss.Position.X ? Keys.Right : Keys.Left);
+                game.Frames(1);
+                game.Press(Keys.Z);
+                game.Frames(8);
+            }
+            game.Hold();
+            Assert.True(boss.HP <= 0);
+            Assert.True(game.RunUntil(() => Sandbox.Self != s && SceneManager.current is Sandbox, 1500));
+            Assert.Equal((1, 3, 2), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage, Sandbox.Self.checkPoint));
+            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("Miniboss1Beaten"));
+        }
     }
 }
