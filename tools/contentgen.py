@@ -669,11 +669,8 @@ def videos(frames=90, w=640, h=360):
                         png(clip + "/%d.png" % frame, w, h, px)
 
 # ---------------------------------------------------------------- atlas coordinates read by TextureReader
-def atlases(frame=(32, 48)):
-    frames = {}
-    for text in SOURCES.values():
-        for m in re.finditer(r'(?:AddState\(\s*"([^"]+)"\s*,\s*\w+|GetTxCoords\(\s*"([^"]+)"\s*\))\s*,\s*(\d+)', text):
-            frames[m.group(1) or m.group(2)] = int(m.group(3))
+def atlases(frame=ATLAS_FRAME):
+    frames = atlas_frames()
     skins = [f for f in evaluate("folder", os.path.join("src", "Core", "Skins", "Skin.cs")) or [] if f]
     atlas = {}
     for where, text in SOURCES.items():
