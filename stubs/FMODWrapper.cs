@@ -101,21 +101,26 @@ namespace FMODWrapper
 
         public static IntPtr Add(object obj)
         {
-            var handle = new IntPtr(++next);
-            table.Add(handle, obj);
-            return handle;
+            lock (table)
+            {
+                var handle = new IntPtr(++next);
+                table.Add(handle, obj);
+                return handle;
+            }
         }
 
         public static T Get<T>(IntPtr handle) where T : class
         {
             object obj;
-            table.TryGetValue(handle, out obj);
+            lock (table)
+                table.TryGetValue(handle, out obj);
             return obj as T;
         }
 
         public static void Remove(IntPtr handle)
         {
-            table.Remove(handle);
+            lock (table)
+                table.Remove(handle);
         }
 
         // The call on a handle that no longer answers fails, as in the native library.
@@ -138,6 +143,13 @@ namespace FMODWrapper
         internal readonly List<ChannelData> channels = new List<ChannelData>();
         internal GroupData master;
         private readonly Stopwatch clock = new Stopwatch();
+
+        // The game loads sounds on its stage loader's thread while the main thread plays them, as the native library allows.
+        internal ChannelData[] Channels()
+        {
+            lock (channels)
+                return channels.ToArray();
+        }
 
         internal double Now
         {
@@ -232,7 +244,8 @@ namespace FMODWrapper
             ch.paused = paused;
             ch.clock = Now;
             ch.handle = Handles.Add(ch);
-            channels.Add(ch);
+            lock (channels)
+                channels.Add(ch);
             channel = new Channel(ch.handle);
             return RESULT.OK;
         }
@@ -240,7 +253,7 @@ namespace FMODWrapper
         public RESULT update()
         {
             double now = Now;
-            foreach (var ch in channels.ToArray())
+            foreach (var ch in Channels())
             {
                 if (ch.released)
                     continue;
@@ -410,7 +423,8 @@ namespace FMODWrapper
                 return;
             released = ended = true;
             Handles.Remove(handle);
-            system.channels.Remove(this);
+            lock (system.channels)
+                system.channels.Remove(this);
             if (callback != null)
                 callback(handle, CHANNELCONTROL_TYPE.CHANNEL, CHANNELCONTROL_CALLBACK_TYPE.END, IntPtr.Zero, IntPtr.Zero);
         }
@@ -435,7 +449,7 @@ namespace FMODWrapper
             var self = handle;
             return Handles.Apply(Data, data =>
             {
-                foreach (var ch in data.system.channels.ToArray())
+                foreach (var ch in data.system.Channels())
                     if (ch.sound == data)
                         ch.Release();
                 foreach (var point in data.syncPoints)
@@ -671,7 +685,7 @@ namespace FMODWrapper
         {
             return Handles.Apply(Data, data =>
             {
-                foreach (var ch in data.system.channels.ToArray())
+                foreach (var ch in data.system.Channels())
                     if (data.Contains(ch.group) && !ch.ended)
                         ch.Release();
             });
@@ -682,7 +696,7 @@ namespace FMODWrapper
         {
             return Handles.Apply(Data, data =>
             {
-                foreach (var ch in data.system.channels)
+                foreach (var ch in data.system.Channels())
                     if (data.Contains(ch.group))
                         ch.Settle();
                 data.paused = paused;
