@@ -757,19 +757,32 @@ def ends_animation(callback, text):
             return True
     return False
 
-def spriter_timing(scml):
-    """The latest time (ms) at which the code that plays an .scml looks at its animations' time."""
+def state_updates(text, pos):
+    """The states whose update method (named in AddState) holds text[pos]; None outside such a method."""
+    d = list(re.finditer(r"\bvoid\s+(\w+)\s*\(\s*\)\s*\{", text[:pos]))
+    if not d or d[-1].end() + [i for i, ch in tops(text[d[-1].end():])][-1] < pos:
+        return None
+    return set(re.findall(r'AddState\s*\(\s*"([^"]+)"\s*,\s*(?:new\s+Action\s*\(\s*)?(?:this\.)?' + d[-1].group(1) + r"\s*\)", text)) or None
+
+@functools.lru_cache(None)
+def spriter_times(scml):
+    """Each time (ms) at which the code that plays an .scml looks at its animations' time, with the states it looks from."""
     users, holders = spriter_users(scml)
     times = []
     for w, text in SOURCES.items():
         receivers = holders.get(w)
         if w not in users and not receivers:
             continue
-        for m in re.finditer(r"((?:[\w\]\[]+\.)*)Time\s*(?:>=?|\.Between\s*\(|,|=(?![=>]))\s*(\d+)", text):
+        for m in re.finditer(r"((?:[\w\]\[]+\.)*)Time\s*(?:>=?|\.Between\s*\(\s*\d+\s*,|,(?:\s*\d+\s*,)?|=(?![=>]))\s*(\d+)", text):
             root = re.sub(r"^this\.", "", m.group(1)).split(".")[0]
             if w in users or root in receivers:
-                times.append(int(m.group(2)))
-    return max(times or [0])
+                times.append((int(m.group(2)), state_updates(text, m.start()) if w in users else None))
+    return times
+
+def spriter_timing(scml, name):
+    """The latest time (ms) at which the code looks at an animation's time: from its own state's update, or from
+    anywhere but another state's update."""
+    return max([t for t, states in spriter_times(scml) if states is None or name in states] or [0])
 
 def spriter_loops(scml, name):
     """An animation loops unless the code that plays it waits for its end (a finish callback that always moves on)."""
@@ -785,7 +798,6 @@ def spriter():
     for line in filter(None, SPRITER.strip().split("\n")):
         f = [x.strip() for x in line.split("|")] + [""] * 4
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
-        length = max(spriter_timing(scml), 1000) + 100
         texture(folder + "/spriter", (48, 48))
         timelines = [("", "corpo", "")] + [("box", b, "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
@@ -796,6 +808,7 @@ def spriter():
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
+            length = max(spriter_timing(scml, name), 1000) + 100
             x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))
             for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing
                 x.append('<key id="%d" time="%d">%s</key>' % (k, k * length // 2, "".join(
