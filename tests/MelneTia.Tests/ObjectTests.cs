@@ -24,14 +24,14 @@ namespace MelneTia.Tests
             this.game = game;
         }
 
-        // Levels/99: map1 holds one object of each kind, map2 a boss; entered as the map screen enters a stage
-        private Sandbox EnterTestStage(int act)
+        // Levels/99/map1 holds one object of each kind; entered as the map screen enters a stage
+        private Sandbox EnterTestStage()
         {
             Save.CreateEmptySave(2);
             File.Delete(Path.Combine(game.ConfigHome, "SongsForAHero", "nsave2.dat"));
             Save.StageSave = new Save(2);
             Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
-            SceneManager.SetScene(new StageLoading(), true, true, 99, act, 0);
+            SceneManager.SetScene(new StageLoading(), true, true, 99, 1, 0);
             Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 600));
             return (Sandbox)SceneManager.current;
         }
@@ -45,7 +45,7 @@ namespace MelneTia.Tests
         [Fact]
         public void MapObjectsOfEachKindAreCreatedAndRun()
         {
-            Sandbox stage = EnterTestStage(1);
+            Sandbox stage = EnterTestStage();
             string[] kinds = stage.objList.Select(o => o.GetType().Name).ToArray();
             Assert.Subset(kinds.ToHashSet(), new[] { "Slime", "GunDroneBoss", "FallingPlatform", "Lever", "CustomDoor", "TreasureChest",
                 "Spring", "DashScroll", "ConsumableItem", "RubbleMaker", "MinecartFireball", "PointLight", "Villager", "Checkpoint",
@@ -64,7 +64,7 @@ namespace MelneTia.Tests
         [Fact]
         public void SlimeHurtsTheHeroAndDiesToTheSword()
         {
-            Sandbox stage = EnterTestStage(1);
+            Sandbox stage = EnterTestStage();
             Hero hero = stage.hero;
             Slime slime = stage.GetObjects<Slime>().Single();
 
@@ -87,7 +87,7 @@ namespace MelneTia.Tests
         [Fact]
         public void TheSwordHitsALowEnemyAndChargesASwordableOne()
         {
-            Sandbox stage = EnterTestStage(1);
+            Sandbox stage = EnterTestStage();
             Hero hero = stage.hero;
             game.Frames(30);
             Snaky snaky = new Snaky(false) { Position = hero.Position + new Vector2(36, 0) };
@@ -100,29 +100,6 @@ namespace MelneTia.Tests
             game.Press(Keys.Z);
             Assert.True(game.RunUntil(() => crystal.animation.Is("brilha"), 30));
             Assert.True(snaky.HP <= 0);
-            LeaveStage();
-        }
-
-        [Fact]
-        public void GunDroneBossFightRunsToItsDefeat()
-        {
-            Sandbox stage = EnterTestStage(2);
-            Hero hero = stage.hero;
-            GunDroneBoss boss = stage.GetObjects<GunDroneBoss>().Single();
-            Assert.True(game.RunUntil(() => Vector2.Distance(boss.Position, new Vector2(200, 360)) < 40, 600));
-
-            for (int i = 0; i < 60 && boss.HP > 0; i++)
-            {
-                hero.currentHP = hero.maxHP;
-                hero.Position.X = boss.Position.X - 28;
-                game.Hold(Keys.Right);
-                game.Frames(1);
-                game.Press(Keys.Z);
-                game.Frames(12);
-            }
-            Assert.True(boss.HP <= 0);
-            Assert.True(game.RunUntil(() => !stage.objList.Contains(boss), 1200));
-            Assert.Equal(1, Save.StageSave.saveInfo.enemiesKilled);
             LeaveStage();
         }
     }

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects;
@@ -159,16 +161,64 @@ namespace MelneTia.Tests
             Assert.Single(s.GetObjects<SnakeBoss>());
         }
 
+        // An act entered as the world map enters it (Map.SaveStuff, then StageLoading), with a new save
+        private Sandbox EnterAct(int world, int act, bool hasFireball = false)
+        {
+            Save.CreateEmptySave(2);
+            Save.CurrentSave.saveInfo.hasFireball = hasFireball;
+            Save.StageSave = new Save(2);
+            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
+            SceneManager.SetScene(new StageLoading(), true, true, world, act, 0);
+            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 900));
+            return Sandbox.Self;
+        }
+
+        // The boss act 1-4; the serpent, shortened to one hit, swallows a charged fireball while her mouth is open
+        // and is struck with the sword while weak; her death's cutscene walks the hero to the act's end
+        [Fact]
+        public void SnakeBossBeatenInItsActEndsTheWorld()
+        {
+            Sandbox s = EnterAct(1, 4, hasFireball: true);
+            Hero hero = s.hero;
+            SnakeBoss boss = s.GetObjects<SnakeBoss>().Single();
+            FieldInfo state = typeof(Enemy).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<string> bossState = () => (string)state.FieldType.GetField("name").GetValue(state.GetValue(boss));
+            boss.SetHP(40);
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => hero.Position.X > 1100, 600));
+
+            for (int i = 0; i < 3000 && !boss.IsDead(); i++)
+            {
+                hero.currentHP = hero.maxHP;
+                hero.energy = hero.maxEnergy;
+                bool left = boss.Position.X < 1000;
+                if (bossState() == "boca aberta")
+                {
+                    hero.Position.X = boss.Position.X + (left ? 200 : -200);
+                    game.Hold(hero.currentState.name == "fire_charge" ? new Keys[0] : new[] { left ? Keys.Left : Keys.Right, Keys.Z });
+                }
+                else if (bossState() == "fraqueza")
+                {
+                    hero.Position.X = left ? boss.collisionBounds.Right + 14 : boss.collisionBounds.Left - 14;
+                    game.Hold(left ? Keys.Left : Keys.Right);
+                    game.Frames(1);
+                    game.Press(Keys.Z);
+                }
+                else
+                    game.Hold();
+                game.Frames(1);
+            }
+            game.Hold();
+            Assert.True(boss.IsDead());
+            Assert.True(game.RunUntil(() => SceneManager.current is PrincesaEntreFases, 3000));
+            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("world1Beaten"));
+        }
+
         // The miniboss act 1-6 as its portal enters it; the fight shortened to its last hit point
         [Fact]
         public void MinibossBeatenSendsTheHeroBackOutOfItsPortal()
         {
-            Save.CreateEmptySave(2);
-            Save.StageSave = new Save(2);
-            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
-            SceneManager.SetScene(new StageLoading(), true, true, 1, 6, 0);
-            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 900));
-            Sandbox s = Sandbox.Self;
+            Sandbox s = EnterAct(1, 6);
             Hero hero = s.hero;
             ReiCobraBoss boss = s.GetObjects<ReiCobraBoss>().Single();
             boss.SetHP(2);
