@@ -44,7 +44,7 @@ namespace MelneTia
         public bool isIce;
         public bool isHookable;
         public bool ethereal;
-        public bool collidesWithSolid;
+        public bool collidesWithSolid = true;
         public bool ignoresCollision;
         public bool ignoresSemiSolid;
         public bool ignoresEthereal;
