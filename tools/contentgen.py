@@ -683,8 +683,9 @@ def atlases(frame=ATLAS_FRAME):
         write(f, "".join("%s = 0 0 %d %d\n" % (r, frame[0] * frames.get(r, 4), frame[1]) for r in sorted(regions)))
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
-# file | texture folder | animations | boxes | points (+ only in the second half of each animation, - only in
-# the first half) | variables=default | sprite files. Each animation lasts past the latest time the code looks at.
+# file | texture folder | animations | boxes (box@a,b only in animations a and b, box!a,b in all but them) | points (+ only
+# in the second half of each animation, - only in the first half) | variables=default | sprite files. Each animation
+# lasts past the latest time the code looks at.
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
 Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
@@ -713,8 +714,8 @@ Enemies/DLC_MINIBOSS/xamagoblin/xamagoblin_frames | Enemies/DLC_MINIBOSS/xamagob
 Enemies/DLC_MINIBOSS/fungozilla/fungozilla | Enemies/DLC_MINIBOSS/fungozilla | Buried Death Hide Hurt Idle Rise Sheen Spread | collision_bound hitbox hurt | | inInvul=0
 Enemies/bossWifi/Roboteador_final | Enemies/bossWifi | WIFI | collision_bound hitbox counter physCounter laser | center ref_point +shoot | inInvul=0
 Enemies/bossWifi/Roboteador_final-effecs | Enemies/bossWifi | WIFI
-Enemies/DLC_MORTOS/CoffinZe/zedocaixao | Enemies/DLC_MORTOS/CoffinZe | atirando_morcego derrotado derrotado_idle entrando_caixao falando falando_idle idle introducao invocando_bombas invocando_zombies no_caixao rindo saindo_caixao teleport_entrando teleport_no_caixao teleport_saindo | hitbox hurt | +summon_point | CanSummonCoffins=null
-Enemies/DLC_MORTOS/CoffinZe/coffin | Enemies/DLC_MORTOS/CoffinZe | aberto abrindo bomba fechado fechando | hurt_box
+Enemies/DLC_MORTOS/CoffinZe/zedocaixao | Enemies/DLC_MORTOS/CoffinZe | atirando_morcego derrotado derrotado_idle entrando_caixao falando falando_idle idle introducao invocando_bombas invocando_zombies no_caixao rindo saindo_caixao teleport_entrando teleport_no_caixao teleport_saindo | hitbox hurt!derrotado,derrotado_idle,entrando_caixao,falando,falando_idle,no_caixao | +summon_point | CanSummonCoffins=null
+Enemies/DLC_MORTOS/CoffinZe/coffin | Enemies/DLC_MORTOS/CoffinZe | aberto abrindo bomba fechado fechando | hurt_box@bomba
 Enemies/DLC_MORTOS/Escaravelho/escaravelho | Enemies/DLC_MORTOS/Escaravelho | idle idle_brilhando piscando
 """.replace("WIFI", "Beware Caution Counter CounterProjectiles CutsceneWait DashEnd DashIdle DashStart DeathClassic "
             "DeathPostClassic Idle IdleCutscene LaserDeLeveling LaserEnd LaserIdle LaserLeveling LaserStart Laughing ShootDown "
@@ -787,15 +788,17 @@ def spriter():
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
         length = max(spriter_timing(scml), 1000) + 100
         texture(folder + "/spriter", (48, 48))
-        timelines = [("", "corpo", "")] + [("box", b, "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
+        boxes = [re.match(r"([^@!]+)([@!]?)(.*)$", b).groups() for b in boxes]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
         x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[6] or 1))]
         x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
-        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="0.5"/>' % b for b in boxes]
+        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="0.5"/>' % b[0] for b in boxes]
         if f[5]:
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
+            timelines = [("", "corpo", "")] + [("box", b, "") for b, mode, only in boxes if (name in only.split(",")) == (mode == "@")] + \
+                [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
             x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))
             for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing
                 x.append('<key id="%d" time="%d">%s</key>' % (k, k * length // 2, "".join(
