@@ -116,6 +116,7 @@ namespace MelneTia.Tests
             Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("HeroiTemChaveDLCMortos", true);
             Rectangle area = village.hero.collisionBounds;
             area.Inflate(32, 32);
+            area.Y -= 32;
             village.AddObject(new CutsceneVillageDoor(area));
 
             SteamManager.ALendaDosMortosAvaiable = false;
