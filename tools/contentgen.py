@@ -684,7 +684,7 @@ def atlases(frame=ATLAS_FRAME):
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
 # file | texture folder | animations | boxes | points (+ only in the second half of each animation, - only in
-# the first half) | variables=default | sprite files. Each animation lasts past the latest time the code looks at.
+# the first half) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it.
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
 Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
@@ -757,18 +757,38 @@ def ends_animation(callback, text):
             return True
     return False
 
-def spriter_timing(scml):
-    """The latest time (ms) at which the code that plays an .scml looks at its animations' time."""
+@functools.lru_cache(maxsize=None)
+def void_methods(where):
+    """(body start, body end, name) of each parameterless void method of a source."""
+    text = re.sub(r"\"(?:\\.|[^\"\\\n])*\"|'(?:\\.|[^'\\])'|//[^\n]*",  # char literals such as '"' and comments
+                  lambda m: m.group(0) if m.group(0)[0] == '"' else " " * len(m.group(0)), SOURCES[where])  # blanked in place
+    return [(d.end(), d.end() + [i for i, ch in tops(text[d.end():])][-1], d.group(1))
+            for d in re.finditer(r"\bvoid\s+(\w+)\s*\(\s*\)\s*\{", text)]
+
+def spriter_timing(scml, name):
+    """The latest time (ms) at which the code that plays an .scml looks at an animation's time: in the update of
+    that animation's state (or a state update that names it), or outside the states' updates (any animation);
+    a method nothing calls looks at none."""
     users, holders = spriter_users(scml)
     times = []
     for w, text in SOURCES.items():
         receivers = holders.get(w)
         if w not in users and not receivers:
             continue
-        for m in re.finditer(r"((?:[\w\]\[]+\.)*)Time\s*(?:>=?|\.Between\s*\(|,|=(?![=>]))\s*(\d+)", text):
+        methods = void_methods(w)
+        states = {}
+        for m in re.finditer(r"AddState\s*\(\s*\"([^\"]+)\"\s*,\s*(\w+)\s*\)", text):
+            states.setdefault(m.group(2), set()).add(m.group(1))
+        for m in re.finditer(r"((?:[\w\]\[]+\.)*)Time\s*(?:>=?|\.Between\s*\(|,|=(?![=>]))\s*(\d+)(?:f?\s*,\s*(\d+))?", text):
             root = re.sub(r"^this\.", "", m.group(1)).split(".")[0]
-            if w in users or root in receivers:
-                times.append(int(m.group(2)))
+            if w not in users and root not in receivers:
+                continue
+            method = next((d for d in methods if d[0] <= m.start() < d[1]), None)
+            if method and len(re.findall(r"\b" + method[2] + r"\b", text)) == 1:
+                continue
+            if method and method[2] in states and name not in states[method[2]] | set(re.findall(r'"([^"]+)"', text[method[0]:method[1]])):
+                continue
+            times.append(int(m.group(3) or m.group(2)))  # a range's end
     return max(times or [0])
 
 def spriter_loops(scml, name):
@@ -785,7 +805,6 @@ def spriter():
     for line in filter(None, SPRITER.strip().split("\n")):
         f = [x.strip() for x in line.split("|")] + [""] * 4
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
-        length = max(spriter_timing(scml), 1000) + 100
         texture(folder + "/spriter", (48, 48))
         timelines = [("", "corpo", "")] + [("box", b, "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
@@ -796,6 +815,7 @@ def spriter():
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
+            length = max(spriter_timing(scml, name), 1000) + 100
             x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))
             for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing
                 x.append('<key id="%d" time="%d">%s</key>' % (k, k * length // 2, "".join(
