@@ -575,6 +575,11 @@ def scripted_events():  # (world, act, event names, harmony expressions, count) 
             count = int(args[-1]) if re.fullmatch(r"\d+", args[-1]) else 1
             yield w, a, evaluate(args[1], "") or [], split_top(args[4][args[4].index("{") + 1:args[4].rindex("}")], ","), count
 
+# music events that give an act's code a switch it waits for, which nothing else sets: (world, act) -> (event, harmony,
+# conditions, tags) of event group 0, played at the act's EventBlock once the switches of its conditions are on
+SUBEVENTS = {("7", "3"): [("Transformacao", "M1", "Transformando", "start:CanMorph"),
+                          ("UltimasPalavras", "M1", "BruxoIsDead", "cutscene:Cutscene73SwordAndSorcery")]}
+
 def sound_names():
     names = set()
     for pattern, argument in SOUND_CALLS:
@@ -590,16 +595,22 @@ def sound_names():
             for melodies in VARS["LanguageManager.GetMelodiesPath()"]:
                 base = "Content/Music/%s/Act%s/%s%s" % (w, a, melodies, event)
                 names.update([base + " %d.ogg" % i for i in range(1, len(harmonies) + 1)] if count > 1 else [base + ".ogg"])
+    for (w, a), events in SUBEVENTS.items():
+        names.update("Content/Music/%s/Act%s/%s%s.ogg" % (w, a, melodies, e[0])
+                     for e in events for melodies in VARS["LanguageManager.GetMelodiesPath()"])
     return {n.replace("Content /", "Content/")[len("Content/"):] for n in names
             if n.startswith(("Content/", "Content /")) and re.search(r"\.(ogg|wav|mp3)$", n)}
 
 def music_events(names):
     """MusicManager's events.xml (MusicInfo, XmlSerializer) beside each stage's base music: an INTRO and each
-    harmony its scripted events ask for, spread over the music; two idle loop areas; event group 0 for an EventBlock."""
+    harmony its scripted events and SUBEVENTS ask for, spread over the music; two idle loop areas; event group 0 for an
+    EventBlock, with the act's SUBEVENTS."""
     harmonies = {}
     for w, a, _, hs, _ in scripted_events():
         for v in union(*[evaluate(h) or [] for h in hs]):  # GimmickManager.VerifyVariation: 1-1 appends variation 1-4
             harmonies.setdefault((w, a), set()).update([v[:-1] + str(i) for i in range(1, 5)] if (w, a) == ("1", "1") else [v])
+    for (w, a), events in SUBEVENTS.items():
+        harmonies.setdefault((w, a), set()).update(e[1] for e in events)
     for name in names:
         m = re.fullmatch(r"(Music/(\d+)/Act(\d+)/)base\.ogg", name)
         if not m:
@@ -610,8 +621,11 @@ def music_events(names):
         x = ['<?xml version="1.0"?>', '<MusicInfo>', '<loopAreaInfo>']
         x += ['<LoopAreaInfo><ID>%d</ID><times><int>%d</int><int>%d</int></times></LoopAreaInfo>' % (i + 1, i * end // 2, (i + 1) * end // 2 - 10)
               for i in range(2)]
-        x += ['</loopAreaInfo>', '<eventGroupList><EventGroup><ID>0</ID><eventAreas><EventArea><index>1,2,3,4</index><subEventList />'
-              '</EventArea></eventAreas></EventGroup></eventGroupList>', '<eventInfo>']
+        subevents = "".join('<SubEvent><tags>%s</tags><musicID>%s</musicID><eventID>%s</eventID><conditions>%s</conditions></SubEvent>'
+                            % (tags, harmony, event, conditions) for event, harmony, conditions, tags in SUBEVENTS.get(m.group(2, 3), ()))
+        x += ['</loopAreaInfo>', '<eventGroupList><EventGroup><ID>0</ID><eventAreas><EventArea><index>1,2,3,4</index>'
+              + ('<subEventList>%s</subEventList>' % subevents if subevents else '<subEventList />')
+              + '</EventArea></eventAreas></EventGroup></eventGroupList>', '<eventInfo>']
         x += ['<EventInfo><ID>%s</ID><loop_area_ID>0</loop_area_ID><entry_time>%d</entry_time><duration>%d</duration></EventInfo>'
               % (h, i * step, step) for i, h in enumerate(ids)]
         write(m.group(1) + "events.xml", "\n".join(x + ['</eventInfo>', '</MusicInfo>', '']))
