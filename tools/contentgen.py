@@ -698,13 +698,14 @@ def atlases(frame=ATLAS_FRAME):
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
 # file | texture folder | animations | boxes | points (+ only in the second half of each animation, - only in
-# the first half) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it.
+# the first half; @x,y pixels right of and below the entity's origin, such as the dragon's crystals at the height of
+# the fireballs of the hero on its floor) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it.
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
 Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
 Enemies/bossAlien/drones/hammer drone/drone | Enemies/bossAlien/drones/hammer drone | ataque_atingindo ataque_caindo ataque_prep chao_idle explodindo idle morte | collision_bounds hurt
 Enemies/bossSpider/aranha | Enemies/bossSpider | Recover "attack L" "attack L_rachada" "attack R" "attack R_rachada" attack_L_recoil attack_R_recoil dano fraqueza idle idle_rachada morte morte_caindo morte_lava quebrando_L quebrando_R "shoot egg" "shoot egg_rachada" "side step_L" "side step_L_rachada" "side step_R" "side step_R_rachada" "step up" "step up_rachada" | collision_bounds hurt hurt_3 hurt_6 | +attack_point particle
-Enemies/bossDragon/dragao | Enemies/bossDragon | Idle "azul destruida" "bolas de fogo" "cuspir veneno_idle" "cuspir veneno_prep" "cuspir veneno_return" "introdução" morte raios raiosSafe "tempestade de gelo_idle" "tempestade de gelo_prep" "tempestade de gelo_return" "verde destruida" "vermelha destruida" | hurt | cristal_vermelho_point cristal_azul_point cristal_verde_point bola_fogo_point poison_point poison_point_1 bafp_gelo_point bafp_gelo_point_2 | | 77
+Enemies/bossDragon/dragao | Enemies/bossDragon | Idle "azul destruida" "bolas de fogo" "cuspir veneno_idle" "cuspir veneno_prep" "cuspir veneno_return" "introdução" morte raios raiosSafe "tempestade de gelo_idle" "tempestade de gelo_prep" "tempestade de gelo_return" "verde destruida" "vermelha destruida" | hurt | cristal_vermelho_point@0,72 cristal_azul_point@0,72 cristal_verde_point@0,72 bola_fogo_point poison_point poison_point_1 bafp_gelo_point bafp_gelo_point_2 | | 77
 Enemies/bossDragon/blob | Enemies/bossDragon | blob_bounce_2 | collision_bounds box_001
 Enemies/bossDragon/winter_orb | Enemies/bossDragon | "ice ball"
 Enemies/bossSorcerer/feiticeiro | Enemies/bossSorcerer | cutsceneLevantaPedra cutsceneOpenSecretPassage glitch hurt idle idleCut introducao_1 introducao_2 introducao_3 introducao_5 introducao_abrindo_olhos introducao_levantando introducao_sentado_idle introducap_4 missel_magico morte ofegante pre-morte raios sumido summon teleporte_aparecendo teleporte_sumindo transforming andando andando_assustado ataque_fatal caido "olhando assustado" | collision_bounds | olhos_1 olhos_2
@@ -820,7 +821,9 @@ def spriter():
         f = [x.strip() for x in line.split("|")] + [""] * 4
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
         texture(folder + "/spriter", (48, 48))
-        timelines = [("", "corpo", "")] + [("box", b, "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
+        timelines = [("", "corpo", "", "")] + [("box", b, "", "") for b in boxes] + [
+            ("point", p.lstrip("+-").split("@")[0], p[0], ' x="%s" y="%d"' % (p.split("@")[1].split(",")[0], -int(p.split(",")[1])) if "@" in p else "")
+            for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
         x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[6] or 1))]
         x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
@@ -839,7 +842,7 @@ def spriter():
                 x.append('<meta>%s</meta>' % "".join('<varline def="%d"><key time="0" val="%s"/></varline>' % (i, v.split("=")[1])
                                                       for i, v in enumerate(f[5].split())))
             x += ['<timeline name="%s"%s><key><object%s/></key></timeline>' % (name_, kind and ' object_type="%s"' % kind,
-                  "" if kind else ' folder="0" file="0"') for kind, name_, sign in timelines]
+                  at if kind else ' folder="0" file="0"') for kind, name_, sign, at in timelines]
             x.append('</animation>')
         write(scml + ".scml", "\n".join(x + ['</entity>', '</spriter_data>', '']))
 
