@@ -338,6 +338,7 @@ namespace MelneTia.Objects
             Velocity.X = 0;
             ChangeState("morte", true);
             ApplyGravity = true;
+            Sandbox.Self.AddObject(new DedSword(this));
         }
 
         public bool BlockedByShield(Rectangle source)
