@@ -575,6 +575,11 @@ def scripted_events():  # (world, act, event names, harmony expressions, count) 
             count = int(args[-1]) if re.fullmatch(r"\d+", args[-1]) else 1
             yield w, a, evaluate(args[1], "") or [], split_top(args[4][args[4].index("{") + 1:args[4].rindex("}")], ","), count
 
+# music events that give an act's code a switch it waits for, which nothing else sets: (world, act) -> (event, harmony,
+# conditions, tags) of event group 0, played at the act's EventBlock once the switches of its conditions are on
+SUBEVENTS = {("7", "3"): [("Transformacao", "M1", "Transformando", "start:CanMorph"),
+                          ("UltimasPalavras", "M1", "BruxoIsDead", "cutscene:Cutscene73SwordAndSorcery")]}
+
 def sound_names():
     names = set()
     for pattern, argument in SOUND_CALLS:
@@ -590,16 +595,22 @@ def sound_names():
             for melodies in VARS["LanguageManager.GetMelodiesPath()"]:
                 base = "Content/Music/%s/Act%s/%s%s" % (w, a, melodies, event)
                 names.update([base + " %d.ogg" % i for i in range(1, len(harmonies) + 1)] if count > 1 else [base + ".ogg"])
+    for (w, a), events in SUBEVENTS.items():
+        names.update("Content/Music/%s/Act%s/%s%s.ogg" % (w, a, melodies, e[0])
+                     for e in events for melodies in VARS["LanguageManager.GetMelodiesPath()"])
     return {n.replace("Content /", "Content/")[len("Content/"):] for n in names
             if n.startswith(("Content/", "Content /")) and re.search(r"\.(ogg|wav|mp3)$", n)}
 
 def music_events(names):
     """MusicManager's events.xml (MusicInfo, XmlSerializer) beside each stage's base music: an INTRO and each
-    harmony its scripted events ask for, spread over the music; two idle loop areas; event group 0 for an EventBlock."""
+    harmony its scripted events and SUBEVENTS ask for, spread over the music; two idle loop areas; event group 0 for an
+    EventBlock, with the act's SUBEVENTS."""
     harmonies = {}
     for w, a, _, hs, _ in scripted_events():
         for v in union(*[evaluate(h) or [] for h in hs]):  # GimmickManager.VerifyVariation: 1-1 appends variation 1-4
             harmonies.setdefault((w, a), set()).update([v[:-1] + str(i) for i in range(1, 5)] if (w, a) == ("1", "1") else [v])
+    for (w, a), events in SUBEVENTS.items():
+        harmonies.setdefault((w, a), set()).update(e[1] for e in events)
     for name in names:
         m = re.fullmatch(r"(Music/(\d+)/Act(\d+)/)base\.ogg", name)
         if not m:
@@ -610,8 +621,11 @@ def music_events(names):
         x = ['<?xml version="1.0"?>', '<MusicInfo>', '<loopAreaInfo>']
         x += ['<LoopAreaInfo><ID>%d</ID><times><int>%d</int><int>%d</int></times></LoopAreaInfo>' % (i + 1, i * end // 2, (i + 1) * end // 2 - 10)
               for i in range(2)]
-        x += ['</loopAreaInfo>', '<eventGroupList><EventGroup><ID>0</ID><eventAreas><EventArea><index>1,2,3,4</index><subEventList />'
-              '</EventArea></eventAreas></EventGroup></eventGroupList>', '<eventInfo>']
+        subevents = "".join('<SubEvent><tags>%s</tags><musicID>%s</musicID><eventID>%s</eventID><conditions>%s</conditions></SubEvent>'
+                            % (tags, harmony, event, conditions) for event, harmony, conditions, tags in SUBEVENTS.get(m.group(2, 3), ()))
+        x += ['</loopAreaInfo>', '<eventGroupList><EventGroup><ID>0</ID><eventAreas><EventArea><index>1,2,3,4</index>'
+              + ('<subEventList>%s</subEventList>' % subevents if subevents else '<subEventList />')
+              + '</EventArea></eventAreas></EventGroup></eventGroupList>', '<eventInfo>']
         x += ['<EventInfo><ID>%s</ID><loop_area_ID>0</loop_area_ID><entry_time>%d</entry_time><duration>%d</duration></EventInfo>'
               % (h, i * step, step) for i, h in enumerate(ids)]
         write(m.group(1) + "events.xml", "\n".join(x + ['</eventInfo>', '</MusicInfo>', '']))
@@ -684,14 +698,15 @@ def atlases(frame=ATLAS_FRAME):
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
 # file | texture folder | animations | boxes (box@a,b only in animations a and b, box!a,b in all but them) | points (+ only
-# in the second half of each animation, - only in the first half) | variables=default | sprite files. Each animation
-# lasts past the latest time the code looks at.
+# in the second half of each animation, - only in the first half; @x,y pixels right of and below the entity's origin, such
+# as the dragon's crystals at the height of the fireballs of the hero on its floor) | variables=default | sprite files.
+# Each animation lasts past the latest time the code looks at it.
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
 Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
 Enemies/bossAlien/drones/hammer drone/drone | Enemies/bossAlien/drones/hammer drone | ataque_atingindo ataque_caindo ataque_prep chao_idle explodindo idle morte | collision_bounds hurt
 Enemies/bossSpider/aranha | Enemies/bossSpider | Recover "attack L" "attack L_rachada" "attack R" "attack R_rachada" attack_L_recoil attack_R_recoil dano fraqueza idle idle_rachada morte morte_caindo morte_lava quebrando_L quebrando_R "shoot egg" "shoot egg_rachada" "side step_L" "side step_L_rachada" "side step_R" "side step_R_rachada" "step up" "step up_rachada" | collision_bounds hurt hurt_3 hurt_6 | +attack_point particle
-Enemies/bossDragon/dragao | Enemies/bossDragon | Idle "azul destruida" "bolas de fogo" "cuspir veneno_idle" "cuspir veneno_prep" "cuspir veneno_return" "introdução" morte raios raiosSafe "tempestade de gelo_idle" "tempestade de gelo_prep" "tempestade de gelo_return" "verde destruida" "vermelha destruida" | hurt | cristal_vermelho_point cristal_azul_point cristal_verde_point bola_fogo_point poison_point poison_point_1 bafp_gelo_point bafp_gelo_point_2 | | 77
+Enemies/bossDragon/dragao | Enemies/bossDragon | Idle "azul destruida" "bolas de fogo" "cuspir veneno_idle" "cuspir veneno_prep" "cuspir veneno_return" "introdução" morte raios raiosSafe "tempestade de gelo_idle" "tempestade de gelo_prep" "tempestade de gelo_return" "verde destruida" "vermelha destruida" | hurt | cristal_vermelho_point@0,48 cristal_azul_point@0,48 cristal_verde_point@0,48 bola_fogo_point poison_point poison_point_1 bafp_gelo_point bafp_gelo_point_2 | | 77
 Enemies/bossDragon/blob | Enemies/bossDragon | blob_bounce_2 | collision_bounds box_001
 Enemies/bossDragon/winter_orb | Enemies/bossDragon | "ice ball"
 Enemies/bossSorcerer/feiticeiro | Enemies/bossSorcerer | cutsceneLevantaPedra cutsceneOpenSecretPassage glitch hurt idle idleCut introducao_1 introducao_2 introducao_3 introducao_5 introducao_abrindo_olhos introducao_levantando introducao_sentado_idle introducap_4 missel_magico morte ofegante pre-morte raios sumido summon teleporte_aparecendo teleporte_sumindo transforming andando andando_assustado ataque_fatal caido "olhando assustado" | collision_bounds | olhos_1 olhos_2
@@ -758,32 +773,39 @@ def ends_animation(callback, text):
             return True
     return False
 
-def state_updates(text, pos):
-    """The states whose update method (named in AddState) holds text[pos]; None outside such a method."""
-    d = list(re.finditer(r"\bvoid\s+(\w+)\s*\(\s*\)\s*\{", text[:pos]))
-    if not d or d[-1].end() + [i for i, ch in tops(text[d[-1].end():])][-1] < pos:
-        return None
-    return set(re.findall(r'AddState\s*\(\s*"([^"]+)"\s*,\s*(?:new\s+Action\s*\(\s*)?(?:this\.)?' + d[-1].group(1) + r"\s*\)", text)) or None
+@functools.lru_cache(maxsize=None)
+def void_methods(where):
+    """(body start, body end, name) of each parameterless void method of a source."""
+    text = re.sub(r"\"(?:\\.|[^\"\\\n])*\"|'(?:\\.|[^'\\])'|//[^\n]*",  # char literals such as '"' and comments
+                  lambda m: m.group(0) if m.group(0)[0] == '"' else " " * len(m.group(0)), SOURCES[where])  # blanked in place
+    return [(d.end(), d.end() + [i for i, ch in tops(text[d.end():])][-1], d.group(1))
+            for d in re.finditer(r"\bvoid\s+(\w+)\s*\(\s*\)\s*\{", text)]
 
-@functools.lru_cache(None)
-def spriter_times(scml):
-    """Each time (ms) at which the code that plays an .scml looks at its animations' time, with the states it looks from."""
+def spriter_timing(scml, name):
+    """The latest time (ms) at which the code that plays an .scml looks at an animation's time: in the update of
+    that animation's state (or a state update that names it), or outside the states' updates (any animation);
+    a method nothing calls looks at none."""
     users, holders = spriter_users(scml)
     times = []
     for w, text in SOURCES.items():
         receivers = holders.get(w)
         if w not in users and not receivers:
             continue
-        for m in re.finditer(r"((?:[\w\]\[]+\.)*)Time\s*(?:>=?|\.Between\s*\(\s*\d+\s*,|,(?:\s*\d+\s*,)?|=(?![=>]))\s*(\d+)", text):
+        methods = void_methods(w)
+        states = {}
+        for m in re.finditer(r"AddState\s*\(\s*\"([^\"]+)\"\s*,\s*(\w+)\s*\)", text):
+            states.setdefault(m.group(2), set()).add(m.group(1))
+        for m in re.finditer(r"((?:[\w\]\[]+\.)*)Time\s*(?:>=?|\.Between\s*\(|,|=(?![=>]))\s*(\d+)(?:f?\s*,\s*(\d+))?", text):
             root = re.sub(r"^this\.", "", m.group(1)).split(".")[0]
-            if w in users or root in receivers:
-                times.append((int(m.group(2)), state_updates(text, m.start()) if w in users else None))
-    return times
-
-def spriter_timing(scml, name):
-    """The latest time (ms) at which the code looks at an animation's time: from its own state's update, or from
-    anywhere but another state's update."""
-    return max([t for t, states in spriter_times(scml) if states is None or name in states] or [0])
+            if w not in users and root not in receivers:
+                continue
+            method = next((d for d in methods if d[0] <= m.start() < d[1]), None)
+            if method and len(re.findall(r"\b" + method[2] + r"\b", text)) == 1:
+                continue
+            if method and method[2] in states and name not in states[method[2]] | set(re.findall(r'"([^"]+)"', text[method[0]:method[1]])):
+                continue
+            times.append(int(m.group(3) or m.group(2)))  # a range's end
+    return max(times or [0])
 
 def spriter_loops(scml, name):
     """An animation loops unless the code that plays it waits for its end (a finish callback that always moves on)."""
@@ -801,6 +823,8 @@ def spriter():
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
         texture(folder + "/spriter", (48, 48))
         boxes = [re.match(r"([^@!]+)([@!]?)(.*)$", b).groups() for b in boxes]
+        points = [("point", p.lstrip("+-").split("@")[0], p[0], ' x="%s" y="%d"' % (p.split("@")[1].split(",")[0], -int(p.split(",")[1])) if "@" in p else "")
+                  for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
         x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[6] or 1))]
         x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
@@ -810,8 +834,7 @@ def spriter():
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
             length = max(spriter_timing(scml, name), 1000) + 100
-            timelines = [("", "corpo", "")] + [("box", b, "") for b, mode, only in boxes if (name in only.split(",")) == (mode == "@")] + \
-                [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
+            timelines = [("", "corpo", "", "")] + [("box", b, "", "") for b, mode, only in boxes if (name in only.split(",")) == (mode == "@")] + points
             x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))
             for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing
                 x.append('<key id="%d" time="%d">%s</key>' % (k, k * length // 2, "".join(
@@ -821,7 +844,7 @@ def spriter():
                 x.append('<meta>%s</meta>' % "".join('<varline def="%d"><key time="0" val="%s"/></varline>' % (i, v.split("=")[1])
                                                       for i, v in enumerate(f[5].split())))
             x += ['<timeline name="%s"%s><key><object%s/></key></timeline>' % (name_, kind and ' object_type="%s"' % kind,
-                  "" if kind else ' folder="0" file="0"') for kind, name_, sign in timelines]
+                  at if kind else ' folder="0" file="0"') for kind, name_, sign, at in timelines]
             x.append('</animation>')
         write(scml + ".scml", "\n".join(x + ['</entity>', '</spriter_data>', '']))
 
