@@ -575,6 +575,11 @@ def scripted_events():  # (world, act, event names, harmony expressions, count) 
             count = int(args[-1]) if re.fullmatch(r"\d+", args[-1]) else 1
             yield w, a, evaluate(args[1], "") or [], split_top(args[4][args[4].index("{") + 1:args[4].rindex("}")], ","), count
 
+# the music events an act's code waits for (the "Event" + ID switch each sets, the switches its tags set):
+# world, act -> ID, harmony, conditions (switches), tags
+MUSIC_EVENTS = {("8", "3"): [("001", "M1", "", ""), ("002", "M2", "intro", ""), ("003", "M3", "Event002", ""),
+                             ("Papafala", "M4", "CanPlayMorte", "start:canEnterCut")]}
+
 def sound_names():
     names = set()
     for pattern, argument in SOUND_CALLS:
@@ -590,13 +595,16 @@ def sound_names():
             for melodies in VARS["LanguageManager.GetMelodiesPath()"]:
                 base = "Content/Music/%s/Act%s/%s%s" % (w, a, melodies, event)
                 names.update([base + " %d.ogg" % i for i in range(1, len(harmonies) + 1)] if count > 1 else [base + ".ogg"])
+    for (w, a), events in MUSIC_EVENTS.items():
+        names.update("Content/Music/%s/Act%s/%s%s.ogg" % (w, a, melodies, e[0]) for e in events for melodies in VARS["LanguageManager.GetMelodiesPath()"])
     return {n.replace("Content /", "Content/")[len("Content/"):] for n in names
             if n.startswith(("Content/", "Content /")) and re.search(r"\.(ogg|wav|mp3)$", n)}
 
 def music_events(names):
     """MusicManager's events.xml (MusicInfo, XmlSerializer) beside each stage's base music: an INTRO and each
-    harmony its scripted events ask for, spread over the music; two idle loop areas; event group 0 for an EventBlock."""
-    harmonies = {}
+    harmony its scripted events and music events ask for, spread over the music; two idle loop areas; event group 0 for
+    an EventBlock, with the act's music events."""
+    harmonies = {k: {e[1] for e in events} for k, events in MUSIC_EVENTS.items()}
     for w, a, _, hs, _ in scripted_events():
         for v in union(*[evaluate(h) or [] for h in hs]):  # GimmickManager.VerifyVariation: 1-1 appends variation 1-4
             harmonies.setdefault((w, a), set()).update([v[:-1] + str(i) for i in range(1, 5)] if (w, a) == ("1", "1") else [v])
@@ -610,8 +618,11 @@ def music_events(names):
         x = ['<?xml version="1.0"?>', '<MusicInfo>', '<loopAreaInfo>']
         x += ['<LoopAreaInfo><ID>%d</ID><times><int>%d</int><int>%d</int></times></LoopAreaInfo>' % (i + 1, i * end // 2, (i + 1) * end // 2 - 10)
               for i in range(2)]
-        x += ['</loopAreaInfo>', '<eventGroupList><EventGroup><ID>0</ID><eventAreas><EventArea><index>1,2,3,4</index><subEventList />'
-              '</EventArea></eventAreas></EventGroup></eventGroupList>', '<eventInfo>']
+        events = "".join('<SubEvent><tags>%s</tags><musicID>%s</musicID><eventID>%s</eventID><conditions>%s</conditions></SubEvent>'
+                         % (t, h, e, c) for e, h, c, t in MUSIC_EVENTS.get(m.group(2, 3), []))
+        x += ['</loopAreaInfo>', '<eventGroupList><EventGroup><ID>0</ID><eventAreas><EventArea><index>1,2,3,4</index>'
+              + ('<subEventList>%s</subEventList>' % events if events else '<subEventList />')
+              + '</EventArea></eventAreas></EventGroup></eventGroupList>', '<eventInfo>']
         x += ['<EventInfo><ID>%s</ID><loop_area_ID>0</loop_area_ID><entry_time>%d</entry_time><duration>%d</duration></EventInfo>'
               % (h, i * step, step) for i, h in enumerate(ids)]
         write(m.group(1) + "events.xml", "\n".join(x + ['</eventInfo>', '</MusicInfo>', '']))
