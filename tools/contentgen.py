@@ -694,8 +694,9 @@ def atlases(frame=ATLAS_FRAME):
         write(f, "".join("%s = 0 0 %d %d\n" % (r, frame[0] * frames.get(r, 4), frame[1]) for r in sorted(regions)))
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
-# file | texture folder | animations | boxes | points (+ only in the second half of each animation, - only in
-# the first half) | variables=default | sprite files. Each animation lasts past the latest time the code looks at.
+# file | texture folder | animations | boxes (^ standing on the origin, else centred on it) | points (+ only in the
+# second half of each animation, - only in the first half) | variables=default | sprite files. Each animation lasts
+# past the latest time the code looks at.
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
 Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
@@ -716,7 +717,7 @@ Enemies/bossYeti/yeti | Enemies/bossYeti | "baby yeti" idle idle_gelo "introduç
 Enemies/DLC_MINIBOSS/baiacus/baiacu_frames | Enemies/DLC_MINIBOSS/baiacus | BounceHor BounceHorDry BounceVer BounceVerDry Dead Deflate IdleBig IdleBigDry IdleMini Inflate InflateDuplicate Morte | collision_bound hurt | | inInvul=0 duplicate=0
 Enemies/DLC_MINIBOSS/reicobra/reicobra | Enemies/DLC_MINIBOSS/reicobra | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
 Enemies/DLC_BEACH/reicobra/reicobra | Enemies/DLC_BEACH/reicobra | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
-Enemies/DLC_MORTOS/bossGatoJackson/Felinus | Enemies/DLC_MORTOS/bossGatoJackson | arrepiado arrepiado_brilho arrepiado_brilho_aparecendo arrepiado_prep breath_idle breath_recover caindo change_direction contra_ataque derrotado dodge garrada_chao garrada_parede garrada_teto gato_correndo gato_idle girando_ar girando_ar_raiva idle idle_cutscene idle_falando intro moonwalk prepara_sonic pulo pulo_raiva sonic sonic_acelera | collision_bound hitbox hurt | +projectle_point +projectile_point_1 +projectile_point_2 +projectile_point_3 particle_point | inInvul=0 dodgeState=
+Enemies/DLC_MORTOS/bossGatoJackson/Felinus | Enemies/DLC_MORTOS/bossGatoJackson | arrepiado arrepiado_brilho arrepiado_brilho_aparecendo arrepiado_prep breath_idle breath_recover caindo change_direction contra_ataque derrotado dodge garrada_chao garrada_parede garrada_teto gato_correndo gato_idle girando_ar girando_ar_raiva idle idle_cutscene idle_falando intro moonwalk prepara_sonic pulo pulo_raiva sonic sonic_acelera | ^collision_bound ^hitbox ^hurt | +projectle_point +projectile_point_1 +projectile_point_2 +projectile_point_3 particle_point | inInvul=0 dodgeState=
 Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_mao | Enemies/DLC_MINIBOSS/salaarmadilha | Clap Death Idle Slam Slap01 Slap02 | collision_bound hurt
 Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_cabeca | Enemies/DLC_MINIBOSS/salaarmadilha | CloseBoca Death Flinch Flipside Idle OpenBoca Recover | collision_bound hurt | left_eye right_eye
 Enemies/DLC_MINIBOSS/genpenguin/genpenguin_frames | Enemies/DLC_MINIBOSS/genpenguin | FlagBoth FlagBothFast FlagLeft FlagLeftFast FlagRight FlagRightFast Grump Idle IdleIntro Intro JumpAir JumpAirUp JumpReady LaunchLeft LaunchRight Limbo Morte SlideLeft SlideRight | collision_bound hitbox | | inInvul=0
@@ -798,11 +799,11 @@ def spriter():
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
         length = max(spriter_timing(scml), 1000) + 100
         texture(folder + "/spriter", (48, 48))
-        timelines = [("", "corpo", "")] + [("box", b, "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
+        timelines = [("", "corpo", "")] + [("box", b.lstrip("^"), "") for b in boxes] + [("point", p.lstrip("+-"), p[0]) for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
         x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[6] or 1))]
         x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
-        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="0.5"/>' % b for b in boxes]
+        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="%s"/>' % (b.lstrip("^"), 0 if b[0] == "^" else 0.5) for b in boxes]
         if f[5]:
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
