@@ -575,10 +575,12 @@ def scripted_events():  # (world, act, event names, harmony expressions, count) 
             count = int(args[-1]) if re.fullmatch(r"\d+", args[-1]) else 1
             yield w, a, evaluate(args[1], "") or [], split_top(args[4][args[4].index("{") + 1:args[4].rindex("}")], ","), count
 
-# music events that give an act's code a switch it waits for, which nothing else sets: (world, act) -> (event, harmony,
-# conditions, tags) of event group 0, played at the act's EventBlock once the switches of its conditions are on
-SUBEVENTS = {("7", "3"): [("Transformacao", "M1", "Transformando", "start:CanMorph"),
-                          ("UltimasPalavras", "M1", "BruxoIsDead", "cutscene:Cutscene73SwordAndSorcery")]}
+# the music events an act's code waits for (the "Event" + ID switch each sets, the switches its tags set), played at the
+# act's EventBlock once the switches of its conditions are on: world, act -> ID, harmony, conditions (switches), tags
+MUSIC_EVENTS = {("7", "3"): [("Transformacao", "M1", "Transformando", "start:CanMorph"),
+                             ("UltimasPalavras", "M1", "BruxoIsDead", "cutscene:Cutscene73SwordAndSorcery")],
+                ("8", "3"): [("001", "M1", "", ""), ("002", "M2", "intro", ""), ("003", "M3", "Event002", ""),
+                             ("Papafala", "M4", "CanPlayMorte", "start:canEnterCut")]}
 
 def sound_names():
     names = set()
@@ -595,22 +597,19 @@ def sound_names():
             for melodies in VARS["LanguageManager.GetMelodiesPath()"]:
                 base = "Content/Music/%s/Act%s/%s%s" % (w, a, melodies, event)
                 names.update([base + " %d.ogg" % i for i in range(1, len(harmonies) + 1)] if count > 1 else [base + ".ogg"])
-    for (w, a), events in SUBEVENTS.items():
-        names.update("Content/Music/%s/Act%s/%s%s.ogg" % (w, a, melodies, e[0])
-                     for e in events for melodies in VARS["LanguageManager.GetMelodiesPath()"])
+    for (w, a), events in MUSIC_EVENTS.items():
+        names.update("Content/Music/%s/Act%s/%s%s.ogg" % (w, a, melodies, e[0]) for e in events for melodies in VARS["LanguageManager.GetMelodiesPath()"])
     return {n.replace("Content /", "Content/")[len("Content/"):] for n in names
             if n.startswith(("Content/", "Content /")) and re.search(r"\.(ogg|wav|mp3)$", n)}
 
 def music_events(names):
     """MusicManager's events.xml (MusicInfo, XmlSerializer) beside each stage's base music: an INTRO and each
-    harmony its scripted events and SUBEVENTS ask for, spread over the music; two idle loop areas; event group 0 for an
-    EventBlock, with the act's SUBEVENTS."""
-    harmonies = {}
+    harmony its scripted events and music events ask for, spread over the music; two idle loop areas; event group 0 for
+    an EventBlock, with the act's music events."""
+    harmonies = {k: {e[1] for e in events} for k, events in MUSIC_EVENTS.items()}
     for w, a, _, hs, _ in scripted_events():
         for v in union(*[evaluate(h) or [] for h in hs]):  # GimmickManager.VerifyVariation: 1-1 appends variation 1-4
             harmonies.setdefault((w, a), set()).update([v[:-1] + str(i) for i in range(1, 5)] if (w, a) == ("1", "1") else [v])
-    for (w, a), events in SUBEVENTS.items():
-        harmonies.setdefault((w, a), set()).update(e[1] for e in events)
     for name in names:
         m = re.fullmatch(r"(Music/(\d+)/Act(\d+)/)base\.ogg", name)
         if not m:
@@ -621,10 +620,10 @@ def music_events(names):
         x = ['<?xml version="1.0"?>', '<MusicInfo>', '<loopAreaInfo>']
         x += ['<LoopAreaInfo><ID>%d</ID><times><int>%d</int><int>%d</int></times></LoopAreaInfo>' % (i + 1, i * end // 2, (i + 1) * end // 2 - 10)
               for i in range(2)]
-        subevents = "".join('<SubEvent><tags>%s</tags><musicID>%s</musicID><eventID>%s</eventID><conditions>%s</conditions></SubEvent>'
-                            % (tags, harmony, event, conditions) for event, harmony, conditions, tags in SUBEVENTS.get(m.group(2, 3), ()))
+        events = "".join('<SubEvent><tags>%s</tags><musicID>%s</musicID><eventID>%s</eventID><conditions>%s</conditions></SubEvent>'
+                         % (t, h, e, c) for e, h, c, t in MUSIC_EVENTS.get(m.group(2, 3), []))
         x += ['</loopAreaInfo>', '<eventGroupList><EventGroup><ID>0</ID><eventAreas><EventArea><index>1,2,3,4</index>'
-              + ('<subEventList>%s</subEventList>' % subevents if subevents else '<subEventList />')
+              + ('<subEventList>%s</subEventList>' % events if events else '<subEventList />')
               + '</EventArea></eventAreas></EventGroup></eventGroupList>', '<eventInfo>']
         x += ['<EventInfo><ID>%s</ID><loop_area_ID>0</loop_area_ID><entry_time>%d</entry_time><duration>%d</duration></EventInfo>'
               % (h, i * step, step) for i, h in enumerate(ids)]
@@ -697,10 +696,10 @@ def atlases(frame=ATLAS_FRAME):
         write(f, "".join("%s = 0 0 %d %d\n" % (r, frame[0] * frames.get(r, 4), frame[1]) for r in sorted(regions)))
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
-# file | texture folder | animations | boxes (box@a,b only in animations a and b, box!a,b in all but them) | points (+ only
-# in the second half of each animation, - only in the first half; @x,y pixels right of and below the entity's origin, such
-# as the dragon's crystals at the height of the fireballs of the hero on its floor) | variables=default | sprite files.
-# Each animation lasts past the latest time the code looks at it.
+# file | texture folder | animations | boxes (^box standing on the origin, else centred on it; box@a,b only in animations
+# a and b, box!a,b in all but them) | points (+ only in the second half of each animation, - only in the first half; @x,y
+# pixels right of and below the entity's origin, such as the dragon's crystals at the height of the fireballs of the hero
+# on its floor) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it.
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
 Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
@@ -721,7 +720,7 @@ Enemies/bossYeti/yeti | Enemies/bossYeti | "baby yeti" idle idle_gelo "introduç
 Enemies/DLC_MINIBOSS/baiacus/baiacu_frames | Enemies/DLC_MINIBOSS/baiacus | BounceHor BounceHorDry BounceVer BounceVerDry Dead Deflate IdleBig IdleBigDry IdleMini Inflate InflateDuplicate Morte | collision_bound hurt | | inInvul=0 duplicate=0
 Enemies/DLC_MINIBOSS/reicobra/reicobra | Enemies/DLC_MINIBOSS/reicobra | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
 Enemies/DLC_BEACH/reicobra/reicobra | Enemies/DLC_BEACH/reicobra | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
-Enemies/DLC_MORTOS/bossGatoJackson/Felinus | Enemies/DLC_MORTOS/bossGatoJackson | arrepiado arrepiado_brilho arrepiado_brilho_aparecendo arrepiado_prep breath_idle breath_recover caindo change_direction contra_ataque derrotado dodge garrada_chao garrada_parede garrada_teto gato_correndo gato_idle girando_ar girando_ar_raiva idle idle_cutscene idle_falando intro moonwalk prepara_sonic pulo pulo_raiva sonic sonic_acelera | collision_bound hitbox hurt | +projectle_point +projectile_point_1 +projectile_point_2 +projectile_point_3 particle_point | inInvul=0 dodgeState=
+Enemies/DLC_MORTOS/bossGatoJackson/Felinus | Enemies/DLC_MORTOS/bossGatoJackson | arrepiado arrepiado_brilho arrepiado_brilho_aparecendo arrepiado_prep breath_idle breath_recover caindo change_direction contra_ataque derrotado dodge garrada_chao garrada_parede garrada_teto gato_correndo gato_idle girando_ar girando_ar_raiva idle idle_cutscene idle_falando intro moonwalk prepara_sonic pulo pulo_raiva sonic sonic_acelera | ^collision_bound ^hitbox ^hurt | +projectle_point +projectile_point_1 +projectile_point_2 +projectile_point_3 particle_point | inInvul=0 dodgeState=
 Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_mao | Enemies/DLC_MINIBOSS/salaarmadilha | Clap Death Idle Slam Slap01 Slap02 | collision_bound hurt
 Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_cabeca | Enemies/DLC_MINIBOSS/salaarmadilha | CloseBoca Death Flinch Flipside Idle OpenBoca Recover | collision_bound hurt | left_eye right_eye
 Enemies/DLC_MINIBOSS/genpenguin/genpenguin_frames | Enemies/DLC_MINIBOSS/genpenguin | FlagBoth FlagBothFast FlagLeft FlagLeftFast FlagRight FlagRightFast Grump Idle IdleIntro Intro JumpAir JumpAirUp JumpReady LaunchLeft LaunchRight Limbo Morte SlideLeft SlideRight | collision_bound hitbox | | inInvul=0
@@ -822,19 +821,19 @@ def spriter():
         f = [x.strip() for x in line.split("|")] + [""] * 4
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
         texture(folder + "/spriter", (48, 48))
-        boxes = [re.match(r"([^@!]+)([@!]?)(.*)$", b).groups() for b in boxes]
+        boxes = [re.match(r"(\^?)([^@!]+)([@!]?)(.*)$", b).groups() for b in boxes]
         points = [("point", p.lstrip("+-").split("@")[0], p[0], ' x="%s" y="%d"' % (p.split("@")[1].split(",")[0], -int(p.split(",")[1])) if "@" in p else "")
                   for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
         x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[6] or 1))]
         x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
-        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="0.5"/>' % b[0] for b in boxes]
+        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="%s"/>' % (b, 0 if stand else 0.5) for stand, b, mode, only in boxes]
         if f[5]:
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
             length = max(spriter_timing(scml, name), 1000) + 100
-            timelines = [("", "corpo", "", "")] + [("box", b, "", "") for b, mode, only in boxes if (name in only.split(",")) == (mode == "@")] + points
+            timelines = [("", "corpo", "", "")] + [("box", b, "", "") for stand, b, mode, only in boxes if (name in only.split(",")) == (mode == "@")] + points
             x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))
             for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing
                 x.append('<key id="%d" time="%d">%s</key>' % (k, k * length // 2, "".join(
