@@ -136,10 +136,11 @@ namespace MelneTia.Objects
             AddState("idle_locked", UpdateStill, 6, 8, loop);
             AddState("victory", UpdateOneShot, 6, 6, once);
             AddState("idle_piscada", UpdateOneShot, 4, 8, once);
+            AddState("aterrisagem", UpdateOneShot, 4, 8, once);
             foreach (string cutsceneState in new[] { "idle_batendo_pe", "idle_com_frio_cut", "walk_com_frio", "negando_frio",
                 "assustado2", "assustado3", "assustado_nave", "confuso", "cutscene-raiva", "cutscene-apatico", "cutscene-sorrindo",
                 "cutscene-olhosFechadosComRaiva", "andando_cabisbaixo_direita", "andando_cabisbaixo_cutscene", "cabisbaixo_parado",
-                "olhandoCima", "olhando_maos", "olhando_maos_first_frame", "caindo_de_alto", "aterrisagem", "hurt2", "hurtToFall",
+                "olhandoCima", "olhando_maos", "olhando_maos_first_frame", "caindo_de_alto", "hurt2", "hurtToFall",
                 "dormindo", "desoladoIn", "desoladoOut", "cuddling", "startFlutuando", "collectingItem_cutscene" })
             {
                 AddState(cutsceneState, UpdateStill, 4, 8, loop);
