@@ -297,7 +297,8 @@ SIZES.update({"Enemies/slime": (512, 192), "Enemies/death_anim": (840, 120), "Ob
               "Objects/custom_door_5": (320, 105), "Objects/custom_door_6": (518, 133)})
 SIZES.update({"Objects/custom_door_%d" % i: (1344, 96) for i in (1, 2, 3)})
 SIZES.update({"Skins/%s/%s" % (f, n): s for f in ("Heroi", "HeroiSombrio", "HeroiDourado")
-              for n, s in (("heroi", (256, 48)), ("mapa", (192, 128)), ("cabeca", (32, 32)), ("preview", (64, 64)), ("ssj", (1120, 800)))})
+              for n, s in (("heroi", (256, 48)), ("mapa", (192, 128)), ("cabeca", (32, 32)), ("preview", (64, 64)), ("ssj", (1120, 800)),
+                           ("bestarangue", (136, 30)))})
 WHITE = {"pixel", "Objects/branco"}
 CLEAR = {"Menu/bg", "Menu/bgmainMenu", "clouds"}  # drawn over other screens: a transparent frame
 BIG = 256 * 256  # larger ones are written as .png, which the ContentManager reads when there is no .xnb
