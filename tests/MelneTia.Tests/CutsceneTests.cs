@@ -24,6 +24,7 @@ namespace MelneTia.Tests
         public CutsceneTests(GameFixture game)
         {
             this.game = game;
+            game.FinishLoading();
         }
 
         public void Dispose()

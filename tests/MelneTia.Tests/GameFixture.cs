@@ -60,6 +60,12 @@ namespace MelneTia.Tests
             return condition();
         }
 
+        // A stage still loading when a test ended (it failed there) ends its load before the next test: the loader's scene can't be left midway
+        public void FinishLoading()
+        {
+            RunUntil(() => !(SceneManager.current is StageLoading), 600);
+        }
+
         static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
 
         public void Hold(params Keys[] keys)

@@ -19,6 +19,7 @@ namespace MelneTia.Tests
         public MenuTests(GameFixture game)
         {
             this.game = game;
+            game.FinishLoading();
         }
 
         string SaveFolder => Path.Combine(game.ConfigHome, "SongsForAHero");

@@ -18,6 +18,7 @@ namespace MelneTia.Tests
         public MusicTests(GameFixture game)
         {
             this.game = game;
+            game.FinishLoading();
         }
 
         private Sandbox StartStage(int world, int stage, int checkPoint = 0)

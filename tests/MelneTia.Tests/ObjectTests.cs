@@ -22,6 +22,7 @@ namespace MelneTia.Tests
         public ObjectTests(GameFixture game)
         {
             this.game = game;
+            game.FinishLoading();
         }
 
         // Levels/99/map1 holds one object of each kind; entered as the map screen enters a stage

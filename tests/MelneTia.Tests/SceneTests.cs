@@ -20,6 +20,7 @@ namespace MelneTia.Tests
         public SceneTests(GameFixture game)
         {
             this.game = game;
+            game.FinishLoading();
         }
 
         private static readonly string GameDll = "\"" + Path.Combine(AppContext.BaseDirectory, "MelneTia.dll") + "\"";

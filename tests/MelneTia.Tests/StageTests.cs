@@ -24,6 +24,7 @@ namespace MelneTia.Tests
         public StageTests(GameFixture game)
         {
             this.game = game;
+            game.FinishLoading();
         }
 
         // A new save; on the world map the first world's summary, its first act

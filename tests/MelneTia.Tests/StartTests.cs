@@ -14,6 +14,7 @@ namespace MelneTia.Tests
         public StartTests(GameFixture game)
         {
             this.game = game;
+            game.FinishLoading();
         }
 
         [Fact]
