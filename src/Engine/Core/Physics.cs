@@ -27,7 +27,7 @@ namespace MelneTia
             CollideSlopes(tilemap, obj);
             int dim = tilemap.tileDimension;
             Rectangle b = obj.collisionBounds;
-            int x0 = Math.Max(0, b.Left / dim), x1 = Math.Min(tilemap.width - 1, (b.Right - 1) / dim);
+            int x0 = (int)Math.Floor(b.Left / (float)dim), x1 = (int)Math.Floor((b.Right - 1) / (float)dim);
             int y0 = Math.Max(0, b.Top / dim), y1 = Math.Min(tilemap.height - 1, (b.Bottom - 1) / dim);
             Vector2 moved = obj.Position - obj.previousPosition;
 
@@ -35,7 +35,9 @@ namespace MelneTia
             {
                 for (int x = x0; x <= x1; x++)
                 {
-                    Tilemap.CollisionData data = tilemap.collisionMatrix[x, y];
+                    int edgeX = Math.Clamp(x, 0, tilemap.width - 1);
+                    Tilemap.CollisionData data = tilemap.collisionMatrix[edgeX, y];
+                    data.bounds.X += (x - edgeX) * dim;
                     if (data.tileRef == null || data.isSlope || !(data.solid || data.semiSolid))
                         continue;
                     if (data.semiSolid && (!falling || obj.ignoresSemiSolid))
