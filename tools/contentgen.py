@@ -866,6 +866,8 @@ def main():
     videos()
     spriter()
     atlases()
+    for name in sorted({n for t in SOURCES.values() for n in re.findall(r'StreamReader\("Content/([^"]+\.data)"', t)}):
+        write(name, "")  # text read line by line (AlienEyeCut's wave): an empty file reads as silence
     for shader in sorted({s for t in SOURCES.values() for s in re.findall(r'"Shaders/(\w+)"', t)} - set(EFFECTS)):
         print("effect without parameters listed:", shader)
     for where, expr in sorted(UNRESOLVED):
