@@ -18,17 +18,17 @@ namespace MelneTia.Objects
         #region Comandos
         bool Down(Command command)
         {
-            return !locked && Controller.KeyDown(command);
+            return Controller.KeyDown(command);
         }
 
         bool Pressed(Command command)
         {
-            return !locked && Controller.KeyPressed(command);
+            return Controller.KeyPressed(command);
         }
 
         bool Buffered(Command command)
         {
-            if (locked || !Controller.KeyPressedBuffered(command))
+            if (!Controller.KeyPressedBuffered(command))
                 return false;
             Controller.ClearCommandBuffer(command);
             return true;

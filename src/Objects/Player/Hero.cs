@@ -93,7 +93,7 @@ namespace MelneTia.Objects
         public bool hitAnEnemy, defendedProjectile;
         public bool firstItemSelected = true;
 
-        bool locked, talkUntilUnlock;
+        bool talkUntilUnlock;
 
         public Hero() : base(null, null)
         {
@@ -137,8 +137,9 @@ namespace MelneTia.Objects
             AddState("victory", UpdateOneShot, 6, 6, once);
             AddState("idle_piscada", UpdateOneShot, 4, 8, once);
             AddState("aterrisagem", UpdateOneShot, 4, 8, once);
+            AddState("assustado2", UpdateOneShot, 4, 8, once);
             foreach (string cutsceneState in new[] { "idle_batendo_pe", "idle_com_frio_cut", "walk_com_frio", "negando_frio",
-                "assustado2", "assustado3", "assustado_nave", "confuso", "cutscene-raiva", "cutscene-apatico", "cutscene-sorrindo",
+                "assustado3", "assustado_nave", "confuso", "cutscene-raiva", "cutscene-apatico", "cutscene-sorrindo",
                 "cutscene-olhosFechadosComRaiva", "andando_cabisbaixo_direita", "andando_cabisbaixo_cutscene", "cabisbaixo_parado",
                 "olhandoCima", "olhando_maos", "olhando_maos_first_frame", "caindo_de_alto", "hurt2", "hurtToFall",
                 "dormindo", "desoladoIn", "desoladoOut", "cuddling", "startFlutuando", "collectingItem_cutscene" })
@@ -381,12 +382,11 @@ namespace MelneTia.Objects
 
         public void LockHero()
         {
-            locked = true;
+            ChangeState("idle_locked");
         }
 
         public void UnlockHero()
         {
-            locked = false;
             talkUntilUnlock = false;
             if (currentHP > 0 && (currentState.name == "idle_locked" || currentState.name == "talk"))
                 ChangeState("idle");
@@ -402,7 +402,7 @@ namespace MelneTia.Objects
 
         public void VerifyOnWater()
         {
-            if (currentHP > 0 && !locked && IsFree())
+            if (currentHP > 0 && IsFree())
                 ChangeState("swimming");
         }
 
