@@ -46,7 +46,7 @@ namespace MelneTia.Tests
             return Sandbox.Self;
         }
 
-        // A map object made as Tilemap.ParseObjects makes it: its type by name, its constructor filled from area and properties
+        // A map object made as Tilemap.ParseObjects makes it: its type by name, its constructor filled from area and properties; then initialized as the stage's start does
         private static Object2D MapObject(string type, Rectangle area, string name = "", string text = "")
         {
             Type t = TypeCache.Instance.GetType(type);
@@ -58,6 +58,7 @@ namespace MelneTia.Tests
                 obj.Position = new Vector2(area.X, area.Y);
             obj.name = name;
             Sandbox.Self.AddObject(obj);
+            obj.Initialize();
             return obj;
         }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using MelneTia.Core.SceneManagement;
+using MelneTia.HUD;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -64,6 +65,9 @@ namespace MelneTia.Tests
         public void FinishLoading()
         {
             RunUntil(() => !(SceneManager.current is StageLoading), 600);
+            // The menu shows its controls' tooltip, which the stage loader's thread rebuilds (its pause menu) while the main thread draws it: the game hides it before a stage
+            ControllToolTip.Hide();
+            Frames(40);
         }
 
         static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
