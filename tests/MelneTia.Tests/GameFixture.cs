@@ -65,9 +65,9 @@ namespace MelneTia.Tests
         public void FinishLoading()
         {
             RunUntil(() => !(SceneManager.current is StageLoading), 600);
-            // The menu shows its controls' tooltip, which the stage loader's thread rebuilds (its pause menu) while the main thread draws it: the game hides it before a stage
+            // The menu shows its controls' tooltip, which the stage loader's thread rebuilds (its pause menu) while the main thread draws it: the game has it hidden before a stage
             ControllToolTip.Hide();
-            Frames(40);
+            typeof(ControllToolTip).GetField("globalAlpha", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
         }
 
         static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
