@@ -33,17 +33,11 @@ namespace MelneTia.Tests
             SceneManager.SetScene(new Menu());
         }
 
-        // As the world map enters a stage (Map.SaveStuff, then StageLoading)
         private Sandbox StartStage()
         {
-            Save.CreateEmptySave(2);
-            File.Delete(Path.Combine(game.ConfigHome, "SongsForAHero", "nsave2.dat"));
-            Save.StageSave = new Save(2);
-            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
-            SceneManager.SetScene(new StageLoading(), false, true, 1, 1, 0);
-            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 600));
+            Sandbox stage = game.EnterAct(1, 1);
             game.Frames(30);
-            return Sandbox.Self;
+            return stage;
         }
 
         // A map object made as Tilemap.ParseObjects makes it: its type by name, its constructor filled from area and properties; then initialized as the stage's start does

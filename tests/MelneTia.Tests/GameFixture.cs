@@ -61,6 +61,19 @@ namespace MelneTia.Tests
             return condition();
         }
 
+        // An act entered with a new save as the world map enters it (Map.SaveStuff, then StageLoading)
+        internal Sandbox EnterAct(int world, int act, bool hasFireball = false)
+        {
+            Save.CreateEmptySave(2);
+            File.Delete(Path.Combine(ConfigHome, "SongsForAHero", "nsave2.dat"));
+            Save.CurrentSave.saveInfo.hasFireball = hasFireball;
+            Save.StageSave = new Save(2);
+            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
+            SceneManager.SetScene(new StageLoading(), true, true, world, act, 0);
+            Assert.True(RunUntil(() => SceneManager.current is Sandbox, 900));
+            return Sandbox.Self;
+        }
+
         // A stage still loading when a test ended (it failed there) ends its load before the next test: the loader's scene can't be left midway
         public void FinishLoading()
         {

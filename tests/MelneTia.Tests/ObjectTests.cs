@@ -25,28 +25,17 @@ namespace MelneTia.Tests
             game.FinishLoading();
         }
 
-        // Levels/99/map1 holds one object of each kind; entered as the map screen enters a stage
-        private Sandbox EnterTestStage()
-        {
-            Save.CreateEmptySave(2);
-            File.Delete(Path.Combine(game.ConfigHome, "SongsForAHero", "nsave2.dat"));
-            Save.StageSave = new Save(2);
-            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
-            SceneManager.SetScene(new StageLoading(), true, true, 99, 1, 0);
-            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 600));
-            return (Sandbox)SceneManager.current;
-        }
-
         private void LeaveStage()
         {
             game.Hold();
             SceneManager.SetScene(new Menu());
         }
 
+        // Levels/99/map1, the tests' own map, holds one object of each kind
         [Fact]
         public void MapObjectsOfEachKindAreCreatedAndRun()
         {
-            Sandbox stage = EnterTestStage();
+            Sandbox stage = game.EnterAct(99, 1);
             string[] kinds = stage.objList.Select(o => o.GetType().Name).ToArray();
             Assert.Subset(kinds.ToHashSet(), new[] { "Slime", "GunDroneBoss", "FallingPlatform", "Lever", "CustomDoor", "TreasureChest",
                 "Spring", "DashScroll", "ConsumableItem", "RubbleMaker", "MinecartFireball", "PointLight", "Villager", "Checkpoint",
@@ -65,7 +54,7 @@ namespace MelneTia.Tests
         [Fact]
         public void SlimeHurtsTheHeroAndDiesToTheSword()
         {
-            Sandbox stage = EnterTestStage();
+            Sandbox stage = game.EnterAct(99, 1);
             Hero hero = stage.hero;
             Slime slime = stage.GetObjects<Slime>().Single();
 
@@ -88,7 +77,7 @@ namespace MelneTia.Tests
         [Fact]
         public void TheSwordHitsALowEnemyAndChargesASwordableOne()
         {
-            Sandbox stage = EnterTestStage();
+            Sandbox stage = game.EnterAct(99, 1);
             Hero hero = stage.hero;
             game.Frames(30);
             Snaky snaky = new Snaky(false) { Position = hero.Position + new Vector2(36, 0) };

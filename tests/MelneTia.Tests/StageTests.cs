@@ -162,24 +162,12 @@ namespace MelneTia.Tests
             Assert.Single(s.GetObjects<SnakeBoss>());
         }
 
-        // An act entered as the world map enters it (Map.SaveStuff, then StageLoading), with a new save
-        private Sandbox EnterAct(int world, int act, bool hasFireball = false)
-        {
-            Save.CreateEmptySave(2);
-            Save.CurrentSave.saveInfo.hasFireball = hasFireball;
-            Save.StageSave = new Save(2);
-            Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
-            SceneManager.SetScene(new StageLoading(), true, true, world, act, 0);
-            Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 900));
-            return Sandbox.Self;
-        }
-
         // The boss act 1-4; the serpent, shortened to one hit, swallows a charged fireball while her mouth is open
         // and is struck with the sword while weak; her death's cutscene walks the hero to the act's end
         [Fact]
         public void SnakeBossBeatenInItsActEndsTheWorld()
         {
-            Sandbox s = EnterAct(1, 4, hasFireball: true);
+            Sandbox s = game.EnterAct(1, 4, hasFireball: true);
             Hero hero = s.hero;
             SnakeBoss boss = s.GetObjects<SnakeBoss>().Single();
             FieldInfo state = typeof(Enemy).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -219,7 +207,7 @@ namespace MelneTia.Tests
         [Fact]
         public void MinibossBeatenSendsTheHeroBackOutOfItsPortal()
         {
-            Sandbox s = EnterAct(1, 6);
+            Sandbox s = game.EnterAct(1, 6);
             Hero hero = s.hero;
             ReiCobraBoss boss = s.GetObjects<ReiCobraBoss>().Single();
             boss.SetHP(2);
