@@ -261,7 +261,7 @@ VARS = {
     "ConsumableItem.cs:itemType": ["HP_S", "HP_M", "HP_L", "Energy", "DEF", "DMG"],
     "MinibossStone.cs:index": rng(1, 8),
     "textureID": rng(1, 4), "BigMeteor.cs:textureType": rng(1, 3), "CustomDoor.cs:type": rng(1, 6),
-    "MathHelper.Clamp(type,1,7)": rng(1, 7), "GatoProjectile.cs:type": rng(1, 4),
+    "MathHelper.Clamp(type,1,7)": rng(1, 7), "GatoProjectile.cs:type": rng(1, 5),
     "Stalactite.cs:size": rng(1, 3), "GlassPart.cs:size": rng(1, 3), "WaterBubbles.cs:_bolhaID": rng(1, 5),
     "GetJarName(size)": ["Objects/" + a + "jar" + str(i) for a in ("", "astec_") for i in (1, 2, 3)],
     "PushableBox.cs:texture": [""],
