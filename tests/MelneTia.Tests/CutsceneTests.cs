@@ -33,10 +33,11 @@ namespace MelneTia.Tests
             SceneManager.SetScene(new Menu());
         }
 
+        // Act 1-1, once its opening cutscene has walked the hero in
         private Sandbox StartStage()
         {
             Sandbox stage = game.EnterAct(1, 1);
-            game.Frames(30);
+            Assert.True(game.RunUntil(() => SwitchManager.local.GetSwitchValue("CutScene11BegginingHappened") && !CutSceneManager.onCutScene, 900));
             return stage;
         }
 
@@ -56,25 +57,39 @@ namespace MelneTia.Tests
             return obj;
         }
 
-        // Act 1-1 holds CutScene11Beggining's check at x 2000 and the wall it opens, "Wall2", at x 2100
+        // Act 1-1 opens with CutScene11Beggining, whose check stands at checkpoint 0: it walks the hero in and opens "Wall2" (x 560) ahead of him
         [Fact]
-        public void WalkingIntoAnActsCutsceneCheckPlaysItToItsEnd()
+        public void AnActsOpeningCutsceneWalksTheHeroInAndOpensItsWall()
         {
-            Hero hero = StartStage().hero;
-            var wall = Sandbox.Self.GetObjectByName<InvisibleWall>("Wall2");
-            hero.Position.X = 1960;
-            game.Hold(Keys.Right);
+            Sandbox stage = game.EnterAct(1, 1);
+            Hero hero = stage.hero;
+            var wall = stage.GetObjectByName<InvisibleWall>("Wall2");
             Assert.True(game.RunUntil(() => CutSceneManager.onCutScene, 60));
-            game.Hold();
             Assert.IsType<CutScene11Beggining>(CutSceneManager.CurrentCutScene);
             Assert.False(CutSceneManager.TriggerCutscene("Cutscene13End", Rectangle.Empty));
             Assert.True(wall.Active);
+            float x = hero.Position.X;
 
             Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 600));
+            Assert.True(hero.Position.X > x + 300);
             Assert.False(wall.Active);
             Assert.True(SwitchManager.local.GetSwitchValue("CutScene11BegginingHappened"));
             game.Hold(Keys.Right);
-            Assert.True(game.RunUntil(() => hero.Position.X > 2120, 300));
+            Assert.True(game.RunUntil(() => hero.Position.X > 600, 300));
+        }
+
+        // The village's first cutscene on a new save (its check at x 2200) leaves the hero in a pose; he walks again once it ends
+        [Fact]
+        public void VillagesFirstCutsceneEndsWithTheHeroWalkingAgain()
+        {
+            Hero hero = game.EnterAct(0, 1).hero;
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is CutSceneVilaNpcs, 1200));
+            game.Hold();
+            Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 9600));
+            float x = hero.Position.X;
+            game.Hold(Keys.Left);
+            Assert.True(game.RunUntil(() => hero.Position.X < x - 100, 200));
         }
 
         [Fact]

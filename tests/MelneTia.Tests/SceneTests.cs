@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using MelneTia.Core.SceneManagement;
+using MelneTia.Engine.Core;
 using MelneTia.Objects;
 using MelneTia.Scenes;
 using MelneTia.Scenes.SubMenus;
@@ -57,6 +58,7 @@ namespace MelneTia.Tests
         public void PauseResumesOpensOptionsAndControlsAndQuitsToMap()
         {
             Sandbox stage = StartStage(1, 1);
+            Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 600));
             game.Press(Keys.Escape);
             Assert.True(stage.paused);
             Assert.True(game.RunUntil(() => stage.pause.currentState == Pause.State.Open, 200));

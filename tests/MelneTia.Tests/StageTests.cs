@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using MelneTia.Core.SceneManagement;
+using MelneTia.Engine.Core;
 using MelneTia.Engine.Tilemap;
 using MelneTia.Objects;
 using MelneTia.Objects.Enemies;
@@ -14,8 +15,9 @@ using Xunit;
 
 namespace MelneTia.Tests
 {
-    // The placeholder stage 1-1: floor top at y 400, a ladder at x 480-496, a water pit at x 960-1120,
-    // checkpoints 0 (x 32) and 1 (x 1400), the act's end at x 3760
+    // The placeholder stage 1-1: floor top at y 400, checkpoint 0 (x 432) with the check of its opening cutscene and the wall it opens (x 560),
+    // a ladder at x 880-896, a water pit at x 1360-1520, checkpoint 1 (x 1800), the checks of CutScene11Arrows (x 2700) and CutScene11CidBarbudo (x 3000),
+    // the act's end at x 4160
     [Collection("Game")]
     public class StageTests
     {
@@ -27,7 +29,7 @@ namespace MelneTia.Tests
             game.FinishLoading();
         }
 
-        // A new save; on the world map the first world's summary, its first act
+        // A new save; on the world map the first world's summary, its first act, whose opening cutscene walks the hero in
         private Sandbox EnterFirstStage()
         {
             Save.CreateEmptySave(2);
@@ -36,6 +38,7 @@ namespace MelneTia.Tests
             game.Press(Keys.Enter);
             game.Press(Keys.Enter);
             Assert.True(game.RunUntil(() => SceneManager.current is Sandbox, 900));
+            Assert.True(game.RunUntil(() => SwitchManager.local.GetSwitchValue("CutScene11BegginingHappened") && !CutSceneManager.onCutScene, 900));
             return Sandbox.Self;
         }
 
@@ -50,9 +53,9 @@ namespace MelneTia.Tests
             Assert.Single(map.backgrounds);
             Assert.Equal(5, s.GetObjects<Coin>().Count);
             Assert.Single(s.GetObjects<ChangeStageTrigger>());
-            Assert.True(map.collisionMatrix[10, 25].solid);
-            Assert.False(map.collisionMatrix[10, 24].solid);
-            Assert.True(map.collisionMatrix[28, 18].semiSolid);
+            Assert.True(map.collisionMatrix[35, 25].solid);
+            Assert.False(map.collisionMatrix[35, 24].solid);
+            Assert.True(map.collisionMatrix[53, 18].semiSolid);
 
             Coin falling = s.GetObjects<Coin>().Single(c => c.ApplyGravity);
             Assert.Equal(400, falling.collisionBounds.Bottom);
@@ -70,7 +73,7 @@ namespace MelneTia.Tests
             Hero hero = s.hero;
 
             game.Hold(Keys.Right);
-            Assert.True(game.RunUntil(() => hero.Position.X > 300, 200));
+            Assert.True(game.RunUntil(() => hero.Position.X > 700, 200));
             Assert.Equal("walk", hero.currentState.name);
             Assert.Equal(3, Save.StageSave.saveInfo.gold);
 
@@ -85,7 +88,7 @@ namespace MelneTia.Tests
 
             game.Hold(Keys.Right, Keys.Up);
             Assert.True(game.RunUntil(() => hero.currentState.name == "stairs_move", 200));
-            Assert.Equal(488, hero.Position.X);
+            Assert.Equal(888, hero.Position.X);
             game.Hold(Keys.Up);
             Assert.True(game.RunUntil(() => hero.collisionBounds.Bottom < 360, 60));
             game.Hold(Keys.Down);
@@ -109,7 +112,7 @@ namespace MelneTia.Tests
             Assert.Equal(hp - 2, hero.currentHP);
             Assert.Equal("hurt", hero.currentState.name);
 
-            hero.Position = new Vector2(1370, 380);
+            hero.Position = new Vector2(1770, 380);
             game.Hold(Keys.Right);
             Assert.True(game.RunUntil(() => s.checkPoint == 1, 60));
             game.Hold();
@@ -121,7 +124,7 @@ namespace MelneTia.Tests
             Assert.Equal(1, s.checkPoint);
             Assert.Equal(0, Save.StageSave.saveInfo.lives);
             game.Frames(10);
-            Assert.InRange(s.hero.Position.X, 1400, 1432);
+            Assert.InRange(s.hero.Position.X, 1800, 1832);
 
             s.hero.Hurt(100, Rectangle.Empty, ignoreInvul: true);
             Assert.True(game.RunUntil(() => SceneManager.current is GameOver, 600));
@@ -145,11 +148,17 @@ namespace MelneTia.Tests
         [Fact]
         public void ReachingTheActsEndOpensTheNextActThenTheBossAct()
         {
+            // the act walked from its start with the keys: a jump out of the water pit, then through its cutscenes
             Sandbox s = EnterFirstStage();
-            s.hero.Position = new Vector2(3700, 380);
-            game.Hold(Keys.Right);
-            Assert.True(game.RunUntil(() => Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("act11Beaten"), 600));
+            Hero hero = s.hero;
+            for (int i = 0; i < 6000 && !Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("act11Beaten"); i++)
+            {
+                game.Hold(hero.OnWater && i % 20 < 10 ? new[] { Keys.Right, Keys.Up } : new[] { Keys.Right });
+                game.Frames(1);
+            }
             game.Hold();
+            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("act11Beaten"));
+            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("11_Cid"));
             game.Frames(70);
             game.Press(Keys.Enter);
 

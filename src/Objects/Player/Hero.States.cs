@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MelneTia.Core;
+using MelneTia.Engine.Core;
 using MelneTia.Objects.Consumables;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
@@ -433,8 +434,9 @@ namespace MelneTia.Objects
             Velocity.X = dir * SwimSpeed;
 
             bool headUnderwater = Sandbox.Self.PointCastWater(new Point(collisionBounds.Center.X, collisionBounds.Top));
+            // Com a cabeca na superficie (a agua acaba logo acima dela) o pulo tira o heroi da agua
             if (Buffered(Command.JUMP))
-                Velocity.Y = headUnderwater ? -2.5f : -JumpSpeed * 0.8f;
+                Velocity.Y = Sandbox.Self.PointCastWater(new Point(collisionBounds.Center.X, collisionBounds.Top - 8)) ? -2.5f : -JumpSpeed * 0.8f;
             // Sem o escudo melhorado o heroi nao mergulha: boia de volta para a superficie
             if (isShieldUpgradeAvaible)
                 Velocity.Y += (Down(Command.DOWN) ? 0.1f : 0f) - (Down(Command.UP) ? 0.1f : 0f);
@@ -519,6 +521,13 @@ namespace MelneTia.Objects
 
         void UpdateStill()
         {
+        }
+
+        // Pose de cutscene: segura o heroi enquanto a cutscene dura
+        void UpdateCutscenePose()
+        {
+            if (!CutSceneManager.onCutScene)
+                ChangeState(OnGround ? "idle" : "falling");
         }
         #endregion
     }

@@ -139,14 +139,16 @@ namespace MelneTia.Objects
             AddState("aterrisagem", UpdateOneShot, 4, 8, once);
             AddState("assustado2", UpdateOneShot, 4, 8, once);
             AddState("olhando_maos", UpdateOneShot, 4, 8, once);
+            AddState("desoladoOut", UpdateOneShot, 4, 8, once);
             foreach (string cutsceneState in new[] { "idle_batendo_pe", "idle_com_frio_cut", "walk_com_frio", "negando_frio",
                 "assustado3", "assustado_nave", "confuso", "cutscene-raiva", "cutscene-apatico", "cutscene-sorrindo",
                 "cutscene-olhosFechadosComRaiva", "andando_cabisbaixo_direita", "andando_cabisbaixo_cutscene", "cabisbaixo_parado",
                 "olhandoCima", "olhando_maos_first_frame", "caindo_de_alto", "hurt2", "hurtToFall",
-                "dormindo", "desoladoIn", "desoladoOut", "cuddling", "startFlutuando", "collectingItem_cutscene" })
+                "dormindo", "desoladoIn", "startFlutuando", "collectingItem_cutscene" })
             {
-                AddState(cutsceneState, UpdateStill, 4, 8, loop);
+                AddState(cutsceneState, UpdateCutscenePose, 4, 8, loop);
             }
+            AddState("cuddling", UpdateStill, 4, 8, loop);
             AddState("super_heroi_frente", UpdateStill, 3, 6, loop);
             animation.AddAnimationC("ded", txReader.GetTxCoords("ded"), 1, 6, once);
 
