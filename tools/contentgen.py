@@ -577,8 +577,10 @@ def scripted_events():  # (world, act, event names, harmony expressions, count) 
             yield w, a, evaluate(args[1], "") or [], split_top(args[4][args[4].index("{") + 1:args[4].rindex("}")], ","), count
 
 # the music events an act's code waits for (the "Event" + ID switch each sets, the switches its tags set), played at the
-# act's EventBlock once the switches of its conditions are on: world, act -> ID, harmony, conditions (switches), tags
-MUSIC_EVENTS = {("7", "3"): [("Transformacao", "M1", "Transformando", "start:CanMorph"),
+# act's EventBlock once the switches of its conditions are on: world, act -> ID, harmony, conditions (switches), tags;
+# 1-1 and 7-1 open with a melody, as their cutscenes that meet a bar's end stop and restart the current one
+MUSIC_EVENTS = {("1", "1"): [("001", "M1V1", "", "")], ("7", "1"): [("001", "M2", "", "")],
+                ("7", "3"): [("Transformacao", "M1", "Transformando", "start:CanMorph"),
                              ("UltimasPalavras", "M1", "BruxoIsDead", "cutscene:Cutscene73SwordAndSorcery")],
                 ("8", "3"): [("001", "M1", "", ""), ("002", "M2", "intro", ""), ("003", "M3", "Event002", ""),
                              ("Papafala", "M4", "CanPlayMorte", "start:canEnterCut")]}

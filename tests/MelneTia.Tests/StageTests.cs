@@ -159,6 +159,7 @@ namespace MelneTia.Tests
             game.Hold();
             Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("act11Beaten"));
             Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("11_Cid"));
+            Assert.NotNull(s.musicManager.currentEvent); // CutScene11CidBarbudo restarts the current melody at a bar's end
             game.Frames(70);
             game.Press(Keys.Enter);
 
