@@ -700,7 +700,7 @@ def atlases(frame=ATLAS_FRAME):
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
 # file | texture folder | animations | boxes (^box standing on the origin, else centred on it; box@a,b only in animations
-# a and b, box!a,b in all but them) | points (+ only in the second half of each animation, - only in the first half; @x,y
+# a and b, box!a,b in all but them; box@a:y raised y pixels there) | points (+ only in the second half of each animation, - only in the first half; @x,y
 # pixels right of and below the entity's origin, such as the dragon's crystals at the height of the fireballs of the hero
 # on its floor) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it.
 SPRITER = r"""
@@ -712,8 +712,8 @@ Enemies/bossDragon/dragao | Enemies/bossDragon | Idle "azul destruida" "bolas de
 Enemies/bossDragon/blob | Enemies/bossDragon | blob_bounce_2 | collision_bounds box_001
 Enemies/bossDragon/winter_orb | Enemies/bossDragon | "ice ball"
 Enemies/bossSorcerer/feiticeiro | Enemies/bossSorcerer | cutsceneLevantaPedra cutsceneOpenSecretPassage glitch hurt idle idleCut introducao_1 introducao_2 introducao_3 introducao_5 introducao_abrindo_olhos introducao_levantando introducao_sentado_idle introducap_4 missel_magico morte ofegante pre-morte raios sumido summon teleporte_aparecendo teleporte_sumindo transforming andando andando_assustado ataque_fatal caido "olhando assustado" | collision_bounds | olhos_1 olhos_2
-Enemies/bossGorilla/master_gorilla | Enemies/bossGorilla | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | collision_bounds hurt | -coco_point +coco_release
-Enemies/bossGorilla_ciborgue/master_gorilla | Enemies/bossGorilla_ciborgue | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | collision_bounds hurt | -coco_point +coco_release
+Enemies/bossGorilla/master_gorilla | Enemies/bossGorilla | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | ^collision_bounds!jump__air ^collision_bounds@jump__air:8 ^hurt | -coco_point +coco_release
+Enemies/bossGorilla_ciborgue/master_gorilla | Enemies/bossGorilla_ciborgue | dash dropAttack hanging_attack hanging_idle idle jump jump__air landing laser laser_morte morte tonto | ^collision_bounds!jump__air ^collision_bounds@jump__air:8 ^hurt | -coco_point +coco_release
 Enemies/bossScorpion/scorpion | Enemies/bossScorpion | "Attack 2 Attack" "Attack 2 Idle" "Attack 2 Return" "Attack 2 Turn" "Attack 2 Walk" "Attack 2 Weak" Attack Death Idle Intro Walk | collision_bounds hit hurt hurt_sting | particle_point sting_point
 Enemies/bossAranha/aranha | Enemies/bossAranha | idle
 Enemies/bossSnake/Queen_Serpent | Enemies/bossSnake | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
@@ -824,19 +824,21 @@ def spriter():
         f = [x.strip() for x in line.split("|")] + [""] * 4
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
         texture(folder + "/spriter", (48, 48))
-        boxes = [re.match(r"(\^?)([^@!]+)([@!]?)(.*)$", b).groups() for b in boxes]
+        boxes = [re.match(r"(\^?)([^@!]+)([@!]?)([^:]*):?(\d*)$", b).groups() for b in boxes]
         points = [("point", p.lstrip("+-").split("@")[0], p[0], ' x="%s" y="%d"' % (p.split("@")[1].split(",")[0], -int(p.split(",")[1])) if "@" in p else "")
                   for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
         x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[6] or 1))]
         x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
-        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="%s"/>' % (b, 0 if stand else 0.5) for stand, b, mode, only in boxes]
+        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="%s"/>' % (b, 0 if stand else 0.5)
+              for b, stand in dict((b, stand) for stand, b, mode, only, lift in boxes).items()]
         if f[5]:
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
             length = max(spriter_timing(scml, name), 1000) + 100
-            timelines = [("", "corpo", "", "")] + [("box", b, "", "") for stand, b, mode, only in boxes if (name in only.split(",")) == (mode == "@")] + points
+            timelines = [("", "corpo", "", "")] + [("box", b, "", lift and ' x="0" y="%s"' % lift) for stand, b, mode, only, lift in boxes
+                                                   if (name in only.split(",")) == (mode == "@")] + points
             x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))
             for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing
                 x.append('<key id="%d" time="%d">%s</key>' % (k, k * length // 2, "".join(

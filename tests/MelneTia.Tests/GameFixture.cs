@@ -62,14 +62,14 @@ namespace MelneTia.Tests
         }
 
         // An act entered with a new save as the world map enters it (Map.SaveStuff, then StageLoading)
-        internal Sandbox EnterAct(int world, int act, bool hasFireball = false)
+        internal Sandbox EnterAct(int world, int act, bool hasFireball = false, int checkPoint = 0)
         {
             Save.CreateEmptySave(2);
             File.Delete(Path.Combine(ConfigHome, "SongsForAHero", "nsave2.dat"));
             Save.CurrentSave.saveInfo.hasFireball = hasFireball;
             Save.StageSave = new Save(2);
             Save.StageSave.saveInfo = Save.CurrentSave.saveInfo.Clone();
-            SceneManager.SetScene(new StageLoading(), true, true, world, act, 0);
+            SceneManager.SetScene(new StageLoading(), true, true, world, act, checkPoint);
             Assert.True(RunUntil(() => SceneManager.current is Sandbox, 900));
             return Sandbox.Self;
         }

@@ -4,6 +4,7 @@ using System.Reflection;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Tilemap;
+using MelneTia.HUD;
 using MelneTia.Objects;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Events;
@@ -211,6 +212,35 @@ namespace MelneTia.Tests
             Assert.True(boss.IsDead());
             Assert.True(game.RunUntil(() => SceneManager.current is PrincesaEntreFases, 3000));
             Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("world1Beaten"));
+        }
+
+        // The mecha gorilla of act 10-2 from its arena's checkpoint, shortened and beaten at the arena's left wall: it hops to the right,
+        // where its death's cutscene starts, and the cutscenes after it take the hero through the act's door into 10-3
+        [Fact]
+        public void MechaGorillaBeatenAtTheLeftWallHopsRightAndItsActEndsThroughTheDoor()
+        {
+            Sandbox s = game.EnterAct(10, 2, checkPoint: 2);
+            Hero hero = s.hero;
+            GorillaBoss boss = s.GetObjects<GorillaBoss>().Single();
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => SwitchManager.local.GetSwitch("10e2gorila").value, 900));
+            boss.Position.X = 3700;
+            boss.HP = 20;
+
+            for (int i = 0; i < 1500 && !(CutSceneManager.CurrentCutScene is CutScene102GorilaDeath); i++)
+            {
+                hero.currentHP = hero.maxHP;
+                float dx = boss.Position.X - hero.Position.X;
+                game.Hold(Math.Abs(dx) > 40 ? new[] { dx < 0 ? Keys.Left : Keys.Right } : i % 16 < 8 ? new[] { Keys.Z } : new Keys[0]);
+                game.Frames(1);
+            }
+            game.Hold();
+            Assert.True(CutSceneManager.CurrentCutScene is CutScene102GorilaDeath);
+            Assert.True(boss.Position.X > 3900);
+            Assert.True(game.RunUntil(() => s.hud.hudParts.Any(x => x is Scoreboard) && !CutSceneManager.onCutScene, 9000));
+            game.Press(Keys.Enter);
+            Assert.True(game.RunUntil(() => Sandbox.Self != s && SceneManager.current is Sandbox, 900));
+            Assert.Equal((10, 3), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage));
         }
 
         // The miniboss act 1-6 as its portal enters it; the fight shortened to its last hit point

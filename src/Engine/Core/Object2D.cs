@@ -145,9 +145,9 @@ namespace MelneTia
         {
         }
 
+        // as caixas seguem a posição no Physics; quem lê depois de mover vê as do começo do quadro
         public virtual void Update(GameTime gameTime)
         {
-            CalculateCollisionBounds();
             if (Sandbox.Self != null && Sandbox.Self.camera != null)
             {
                 Rectangle view = Sandbox.Self.camera.GetCameraBounds();

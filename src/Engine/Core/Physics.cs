@@ -13,6 +13,7 @@ namespace MelneTia
         // Tiles: empurra o objeto para fora dos tiles sólidos, semi-sólidos (só de cima) e rampas
         public static void Collide(Tilemap tilemap, Object2D obj, bool falling)
         {
+            obj.CalculateCollisionBounds();
             obj.collided[Object2D.Facing.UP] = false;
             obj.collided[Object2D.Facing.DOWN] = false;
             obj.collided[Object2D.Facing.LEFT] = false;
@@ -53,14 +54,14 @@ namespace MelneTia
                 }
             }
 
-            // apoiado no topo de um tile sem entrar nele também colide por baixo: a queda zera no PostUpdate
+            // caindo e apoiado no topo de um tile sem entrar nele também colide por baixo: a queda zera no PostUpdate
             Rectangle f = obj.collisionBounds;
-            if (moved.Y < 0 || f.Bottom < 0 || f.Bottom / dim >= tilemap.height)
+            if (!falling || moved.Y < 0 || f.Bottom < 0 || f.Bottom / dim >= tilemap.height)
                 return;
             for (int x = (int)Math.Floor(f.Left / (float)dim); x <= (int)Math.Floor((f.Right - 1) / (float)dim); x++)
             {
                 Tilemap.CollisionData data = tilemap.collisionMatrix[Math.Clamp(x, 0, tilemap.width - 1), f.Bottom / dim];
-                if (data.tileRef != null && !data.isSlope && data.bounds.Top == f.Bottom && (data.solid || data.semiSolid && falling && !obj.ignoresSemiSolid))
+                if (data.tileRef != null && !data.isSlope && data.bounds.Top == f.Bottom && (data.solid || data.semiSolid && !obj.ignoresSemiSolid))
                     obj.collided[Object2D.Facing.DOWN] = true;
             }
         }
