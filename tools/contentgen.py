@@ -700,9 +700,9 @@ def atlases(frame=ATLAS_FRAME):
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
 # file | texture folder | animations | boxes (^box standing on the origin, else centred on it; box@a,b only in animations
-# a and b, box!a,b in all but them; box@a:y raised y pixels there) | points (+ only in the second half of each animation, - only in the first half; @x,y
-# pixels right of and below the entity's origin, such as the dragon's crystals at the height of the fireballs of the hero
-# on its floor) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it.
+# a and b, box!a,b in all but them; box@a:y raised y pixels there) | points (+ only in the second half of each animation,
+# - only in the first half; @x,y pixels right of and below the entity's origin, such as the dragon's crystals at the height
+# of the fireballs of the hero on its floor) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it.
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
 Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
