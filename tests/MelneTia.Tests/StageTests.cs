@@ -223,7 +223,7 @@ namespace MelneTia.Tests
             Hero hero = s.hero;
             GorillaBoss boss = s.GetObjects<GorillaBoss>().Single();
             game.Hold(Keys.Right);
-            Assert.True(game.RunUntil(() => SwitchManager.local.GetSwitch("10e2gorila").value, 900));
+            Assert.True(game.RunUntil(() => SwitchManager.local.GetSwitchValue("10e2gorila"), 900));
             boss.Position.X = 3700;
             boss.HP = 20;
 
