@@ -702,7 +702,8 @@ def atlases(frame=ATLAS_FRAME):
 # file | texture folder | animations | boxes (^box standing on the origin, else centred on it; box@a,b only in animations
 # a and b, box!a,b in all but them; box@a:y raised y pixels there) | points (+ only in the second half of each animation,
 # - only in the first half; @x,y pixels right of and below the entity's origin, such as the dragon's crystals at the height
-# of the fireballs of the hero on its floor) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it.
+# of the fireballs of the hero on its floor) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it,
+# or a:ms ms (the trap room head's Recover, which lasts until the crystal that the boss fades at 0.01 a frame is gone).
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
 Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
@@ -725,7 +726,7 @@ Enemies/DLC_MINIBOSS/reicobra/reicobra | Enemies/DLC_MINIBOSS/reicobra | dive id
 Enemies/DLC_BEACH/reicobra/reicobra | Enemies/DLC_BEACH/reicobra | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
 Enemies/DLC_MORTOS/bossGatoJackson/Felinus | Enemies/DLC_MORTOS/bossGatoJackson | arrepiado arrepiado_brilho arrepiado_brilho_aparecendo arrepiado_prep breath_idle breath_recover caindo change_direction contra_ataque derrotado dodge garrada_chao garrada_parede garrada_teto gato_correndo gato_idle girando_ar girando_ar_raiva idle idle_cutscene idle_falando intro moonwalk prepara_sonic pulo pulo_raiva sonic sonic_acelera | ^collision_bound ^hitbox ^hurt | +projectle_point +projectile_point_1 +projectile_point_2 +projectile_point_3 particle_point | inInvul=0 dodgeState=
 Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_mao | Enemies/DLC_MINIBOSS/salaarmadilha | Clap Death Idle Slam Slap01 Slap02 | collision_bound hurt
-Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_cabeca | Enemies/DLC_MINIBOSS/salaarmadilha | CloseBoca Death Flinch Flipside Idle OpenBoca Recover | collision_bound hurt | left_eye right_eye
+Enemies/DLC_MINIBOSS/salaarmadilha/salaarmadilha_cabeca | Enemies/DLC_MINIBOSS/salaarmadilha | CloseBoca Death Flinch Flipside Idle OpenBoca Recover:2400 | collision_bound hurt | left_eye right_eye
 Enemies/DLC_MINIBOSS/genpenguin/genpenguin_frames | Enemies/DLC_MINIBOSS/genpenguin | FlagBoth FlagBothFast FlagLeft FlagLeftFast FlagRight FlagRightFast Grump Idle IdleIntro Intro JumpAir JumpAirUp JumpReady LaunchLeft LaunchRight Limbo Morte SlideLeft SlideRight | collision_bound hitbox | | inInvul=0
 Enemies/DLC_MINIBOSS/xamagoblin/xamagoblin_frames | Enemies/DLC_MINIBOSS/xamagoblin | AirCharge AirChargeStrike Bite ChargeGround ChargeGroundStrike ChargeGroundWizorb Dash Fall FallBezier Hurt Idle JumpLand Morte Rise RiseBezier Windup | collision_bound hitbox | +charge_point | inInvul=0
 Enemies/DLC_MINIBOSS/fungozilla/fungozilla | Enemies/DLC_MINIBOSS/fungozilla | Buried Death Hide Hurt Idle Rise Sheen Spread | collision_bound hitbox hurt | | inInvul=0
@@ -836,7 +837,8 @@ def spriter():
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
-            length = max(spriter_timing(scml, name), 1000) + 100
+            name, _, ms = name.partition(":")
+            length = int(ms or max(spriter_timing(scml, name), 1000) + 100)
             timelines = [("", "corpo", "", "")] + [("box", b, "", lift and ' x="0" y="%s"' % lift) for stand, b, mode, only, lift in boxes
                                                    if (name in only.split(",")) == (mode == "@")] + points
             x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))

@@ -267,5 +267,50 @@ namespace MelneTia.Tests
             Assert.Equal((1, 3, 2), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage, Sandbox.Self.checkPoint));
             Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("Miniboss1Beaten"));
         }
+
+        // The trap room miniboss (act 4-6) as the portal of 4-3 enters it, fought from x 300: the boomerang thrown up at the mask until it breaks,
+        // then the crystal that comes out hooked down and struck; its fight shortened to two hit points, one a round
+        [Fact]
+        public void TrapRoomCrystalIsGoneAfterTheBossRecoversAndItsFightEndsBackInAct43()
+        {
+            Sandbox s = game.EnterAct(4, 6);
+            Hero hero = s.hero;
+            hero.isBoomerangAvaible = hero.isHookshotAvaible = true;
+            SalaArmadilhaBoss boss = s.GetObjects<SalaArmadilhaBoss>().Single();
+            SalaArmadilhaHead head = s.GetObjects<SalaArmadilhaHead>().Single();
+            FieldInfo hp = typeof(SalaArmadilhaBoss).GetField("_HP", BindingFlags.NonPublic | BindingFlags.Instance);
+            hp.SetValue(boss, 2);
+
+            void Round()
+            {
+                int before = (int)hp.GetValue(boss);
+                for (int i = 0; i < 400 && (int)hp.GetValue(boss) == before; i++)
+                {
+                    hero.currentHP = hero.maxHP;
+                    hero.Position.X = 300;
+                    game.Hold(Keys.Right);
+                    game.Frames(1);
+                    bool crystalOut = s.GetObjects<SalaArmadilhaHeadCrystal>().Any();
+                    game.Hold(Keys.Up, crystalOut ? Keys.A : Keys.S);
+                    game.Frames(2);
+                    game.Hold();
+                    game.RunUntil(() => hero.HookshotInstance == null, 30);
+                    game.Press(Keys.Z);
+                    game.Frames(6);
+                }
+                Assert.Equal(before - 1, (int)hp.GetValue(boss));
+            }
+
+            Round();
+            Assert.True(game.RunUntil(() => head.animation.Name == "Recover", 900));
+            Assert.True(game.RunUntil(() => head.animation.Name != "Recover", 900));
+            game.Frames(1);
+            Assert.DoesNotContain(s.GetObjects<SalaArmadilhaHeadCrystal>(), c => !c.kill);
+
+            Round();
+            Assert.True(game.RunUntil(() => Sandbox.Self != s && SceneManager.current is Sandbox, 1500));
+            Assert.Equal((4, 3, 2), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage, Sandbox.Self.checkPoint));
+            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("Miniboss4Beaten"));
+        }
     }
 }
