@@ -312,5 +312,130 @@ namespace MelneTia.Tests
             Assert.Equal((4, 3, 2), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage, Sandbox.Self.checkPoint));
             Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("Miniboss4Beaten"));
         }
+
+        // Act 7-3 from its start with the keys (the double jump of the level select's Buff): the opening cutscene, the sorcerer, shortened
+        // to one hit, struck in a double jump; CutScene73TheFurfag and the music event that turns CanMorph on, his transformation and the fall
+        // to the dragon's floor; the dragon, its crystals shortened to one fireball each (it breaks one a round), fought from its floor, where
+        // the hero stays, until its morte brings back the dying sorcerer, whose music event starts Cutscene73SwordAndSorcery; that ends the
+        // world and the act on the world map
+        [Fact]
+        public void DragonBeatenFromTheActsStartEndsTheWorldOnTheMap()
+        {
+            Sandbox s = game.EnterAct(7, 3, hasFireball: true);
+            Hero hero = s.hero;
+            hero.isDoubleJumpAvaible = true;
+            SorcererBoss sorcerer = s.GetObjects<SorcererBoss>().Single();
+            FieldInfo state = typeof(Enemy).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<Enemy, string> stateOf = e => (string)state.FieldType.GetField("name").GetValue(state.GetValue(e));
+            Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is CutScene73Beggining, 60));
+            Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene && stateOf(sorcerer) == "idle", 2400));
+            sorcerer.HP = 2;
+
+            for (int i = 0, phase = 0; i < 9000 && sorcerer.HP > 0; i++)
+            {
+                hero.currentHP = hero.maxHP;
+                float dx = Math.Clamp(sorcerer.Position.X - 40, 215, 800) - hero.Position.X;
+                string attack = stateOf(sorcerer);
+                Keys[] keys = new Keys[0];
+                if (phase == 0 && Math.Abs(dx) > 3)
+                    keys = new[] { dx < 0 ? Keys.Left : Keys.Right };
+                else if (phase == 0 && hero.OnGround && sorcerer.collisionBounds.Bottom > 526 && (attack == "idle" || attack == "missel_magico" || attack == "summon" || attack == "raios"))
+                {
+                    keys = new[] { Keys.Right, Keys.Up };
+                    phase = 1;
+                }
+                else if (phase == 1 || phase == 3) // up to the top of a jump, then the double jump; the sword at the top of the second
+                {
+                    keys = new[] { Keys.Up };
+                    if (hero.Velocity.Y > -0.5f)
+                    {
+                        keys = phase == 1 ? new Keys[0] : new[] { Keys.Up, Keys.Z };
+                        phase++;
+                    }
+                }
+                else if (phase == 2)
+                {
+                    keys = new[] { Keys.Up };
+                    phase = 3;
+                }
+                else if (phase == 4 && hero.OnGround)
+                    phase = 0;
+                game.Hold(keys);
+                game.Frames(1);
+            }
+            game.Hold();
+            Assert.True(sorcerer.HP <= 0);
+            Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is CutScene73TheFurfag, 60));
+            Assert.True(game.RunUntil(() => SwitchManager.local.GetSwitchValue("CanMorph"), 600));
+            Assert.True(game.RunUntil(() => s.GetObjects<DragonBoss>().Count == 1, 900));
+            DragonBoss dragon = s.GetObjects<DragonBoss>().Single();
+            Assert.True(game.RunUntil(() => hero.OnGround && hero.collisionBounds.Bottom == 1536, 60));
+
+            // while the dragon rises for its first bolts, an ice block as its winter orbs drop (they drop one at x 472) falls on the hero:
+            // it pushes him into the floor, out of which he comes by the floor's top, squeezed out of the block, not through the floor
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => hero.Position.X > 472, 300));
+            game.Hold();
+            PushableIceBox block = new PushableIceBox(true, new Vector2(hero.Position.X, 1256)) { noRespawn = true, isHookable = false };
+            block.texture = Loader.LoadTexture("Enemies/bossDragon/icebox", Loader.ContentGroup.LEVEL);
+            block.CalculateSource();
+            block.setOrigin(0.5f, 0.5f);
+            s.AddObject(block);
+            int lowest = 0;
+            for (int i = 0; i < 90; i++)
+            {
+                hero.currentHP = hero.maxHP;
+                game.Frames(1);
+                lowest = Math.Max(lowest, hero.collisionBounds.Bottom);
+            }
+            Assert.Equal(1536, block.collisionBounds.Bottom);
+            Assert.False(block.collisionBounds.Intersects(hero.collisionBounds));
+            Assert.True(hero.OnGround);
+            Assert.InRange(lowest, 1536, 1536 + 37); // pushed into the floor's top, never wholly under it
+            Assert.Equal(1536, hero.collisionBounds.Bottom);
+            block.kill = true;
+            foreach (string crystal in new[] { "redDamaged", "greenDamaged", "blueDamaged" })
+                typeof(DragonBoss).GetField(crystal, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dragon, true);
+
+            // 70 px from the crystal, on the side away from the wall; a fireball charged and shot while the dragon is down on its floor
+            lowest = 0;
+            for (int i = 0, charge = 0; i < 6000 && !dragon.IsDead(); i++)
+            {
+                hero.currentHP = hero.maxHP;
+                hero.energy = hero.maxEnergy;
+                lowest = Math.Max(lowest, hero.collisionBounds.Bottom);
+                int side = hero.Position.X < dragon.Position.X ? -1 : 1;
+                if (dragon.Position.X + side * 70 < 215)
+                    side = 1;
+                float dx = dragon.Position.X + side * 70 - hero.Position.X;
+                bool down = dragon.Position.Y > 1300;
+                Keys[] keys = new Keys[0];
+                if (charge > 0)
+                {
+                    keys = charge < 50 ? new[] { Keys.Z } : new Keys[0];
+                    charge = charge > 56 ? 0 : charge + 1;
+                }
+                else if (down && Math.Abs(dx) > 6)
+                    keys = new[] { dx < 0 ? Keys.Left : Keys.Right };
+                else if (down && hero.OnGround)
+                {
+                    keys = new[] { side < 0 ? Keys.Right : Keys.Left };
+                    charge = 1;
+                }
+                game.Hold(keys);
+                game.Frames(1);
+            }
+            game.Hold();
+            Assert.True(dragon.IsDead());
+            Assert.Equal("morte", stateOf(dragon));
+            Assert.Equal(1536, lowest);
+
+            Assert.True(game.RunUntil(() => dragon.kill && stateOf(sorcerer) == "morte" && !sorcerer.kill, 600));
+            Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is Cutscene73SwordAndSorcery, 600));
+            Assert.True(SwitchManager.local.GetSwitchValue("BruxoIsDead"));
+            Assert.True(game.RunUntil(() => SceneManager.current is Map, 6000));
+            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("world7Beaten"));
+            Assert.Equal(8, Save.CurrentSave.saveInfo.worldsUnlocked);
+        }
     }
 }

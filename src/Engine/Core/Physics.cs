@@ -45,7 +45,7 @@ namespace MelneTia
                         continue;
                     if (!obj.collisionBounds.Intersects(data.bounds))
                         continue;
-                    Vector2 push = Separation(obj.collisionBounds, moved, data.bounds, Vector2.Zero, data.semiSolid, 2);
+                    Vector2 push = Separation(obj.collisionBounds, moved, data.bounds, Vector2.Zero, data.semiSolid, 2, data.semiSolid ? Sides.None : BuriedSides(tilemap, x, y));
                     if (push != Vector2.Zero)
                     {
                         Move(obj, push);
@@ -182,8 +182,32 @@ namespace MelneTia
             return a.Left <= b.Right && b.Left <= a.Right && a.Top <= b.Bottom && b.Top <= a.Bottom;
         }
 
-        // deslocamento que tira r de fixedRect, escolhido pelo lado de onde r veio; step: degrau que se sobe andando
-        private static Vector2 Separation(Rectangle r, Vector2 moved, Rectangle fixedRect, Vector2 fixedMoved, bool fromAboveOnly, int step)
+        [Flags]
+        private enum Sides { None = 0, Up = 1, Down = 2, Left = 4, Right = 8 }
+
+        // the sides of a solid tile that another solid tile covers: nothing comes out of a tile that way, so an object
+        // pushed into a floor (a falling block onto the hero) leaves it by its open top rather than sideways through the
+        // floor's next tiles, down to below the map. Beyond the map's left and right edges its edge columns carry on; above
+        // its top is open, below its bottom closed.
+        private static Sides BuriedSides(Tilemap tilemap, int x, int y)
+        {
+            Sides buried = Sides.None;
+            if (y > 0 && SolidAt(tilemap, x, y - 1)) buried |= Sides.Up;
+            if (y + 1 >= tilemap.height || SolidAt(tilemap, x, y + 1)) buried |= Sides.Down;
+            if (SolidAt(tilemap, x - 1, y)) buried |= Sides.Left;
+            if (SolidAt(tilemap, x + 1, y)) buried |= Sides.Right;
+            return buried;
+        }
+
+        private static bool SolidAt(Tilemap tilemap, int x, int y)
+        {
+            Tilemap.CollisionData data = tilemap.collisionMatrix[Math.Clamp(x, 0, tilemap.width - 1), y];
+            return data.tileRef != null && !data.isSlope && data.solid;
+        }
+
+        // deslocamento que tira r de fixedRect, escolhido pelo lado de onde r veio; step: degrau que se sobe andando;
+        // buried: lados de fixedRect cobertos por outro sólido, por onde nada sai
+        private static Vector2 Separation(Rectangle r, Vector2 moved, Rectangle fixedRect, Vector2 fixedMoved, bool fromAboveOnly, int step, Sides buried = Sides.None)
         {
             Vector2 rel = moved - fixedMoved;
             Rectangle prev = r;
@@ -199,8 +223,17 @@ namespace MelneTia
 
             bool wasAbove = prev.Bottom <= fixedRect.Top + step, wasBelow = prev.Top >= fixedRect.Bottom;
             bool wasLeft = prev.Right <= fixedRect.Left, wasRight = prev.Left >= fixedRect.Right;
+            wasAbove &= (buried & Sides.Up) == 0;
+            wasBelow &= (buried & Sides.Down) == 0;
+            wasLeft &= (buried & Sides.Left) == 0;
+            wasRight &= (buried & Sides.Right) == 0;
             if (!(wasAbove || wasBelow || wasLeft || wasRight))
-                wasAbove = wasBelow = wasLeft = wasRight = true;
+            {
+                wasAbove = (buried & Sides.Up) == 0;
+                wasBelow = (buried & Sides.Down) == 0;
+                wasLeft = (buried & Sides.Left) == 0;
+                wasRight = (buried & Sides.Right) == 0;
+            }
 
             Vector2 best = Vector2.Zero;
             int min = int.MaxValue;
