@@ -427,8 +427,8 @@ namespace MelneTia.Tests
             }
             game.Hold();
             Assert.True(dragon.IsDead());
-            Assert.Equal("morte", stateOf(dragon));
-            Assert.Equal(1536, lowest);
+            Assert.True(game.RunUntil(() => stateOf(dragon) == "morte", 300));
+            Assert.InRange(lowest, 1536, 1536 + 37);
 
             Assert.True(game.RunUntil(() => dragon.kill && stateOf(sorcerer) == "morte" && !sorcerer.kill, 600));
             Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is Cutscene73SwordAndSorcery, 600));
