@@ -391,7 +391,7 @@ namespace MelneTia.Tests
             Assert.Equal(1536, block.collisionBounds.Bottom);
             Assert.False(block.collisionBounds.Intersects(hero.collisionBounds));
             Assert.True(hero.OnGround);
-            Assert.InRange(lowest, 1536, 1536 + 37); // pushed into the floor's top, never wholly under it
+            Assert.InRange(lowest, 1536, 1536 + 38); // pushed into the floor at most until his top meets the floor's top, where the block rests
             Assert.Equal(1536, hero.collisionBounds.Bottom);
             block.kill = true;
             foreach (string crystal in new[] { "redDamaged", "greenDamaged", "blueDamaged" })
@@ -428,7 +428,7 @@ namespace MelneTia.Tests
             game.Hold();
             Assert.True(dragon.IsDead());
             Assert.True(game.RunUntil(() => stateOf(dragon) == "morte", 300));
-            Assert.InRange(lowest, 1536, 1536 + 37);
+            Assert.InRange(lowest, 1536, 1536 + 38);
 
             Assert.True(game.RunUntil(() => dragon.kill && stateOf(sorcerer) == "morte" && !sorcerer.kill, 600));
             Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is Cutscene73SwordAndSorcery, 600));
