@@ -185,10 +185,9 @@ namespace MelneTia
         [Flags]
         private enum Sides { None = 0, Up = 1, Down = 2, Left = 4, Right = 8 }
 
-        // the sides of a solid tile that another solid tile covers: nothing comes out of a tile that way, so an object
-        // pushed into a floor (a falling block onto the hero) leaves it by its open top rather than sideways through the
-        // floor's next tiles, down to below the map. Beyond the map's left and right edges its edge columns carry on; above
-        // its top is open, below its bottom closed.
+        // lados de um tile sólido cobertos por outro tile sólido: nada sai por eles, então um objeto empurrado para dentro
+        // do chão (um bloco que cai sobre o herói) sai pelo topo livre, e não de lado pelos tiles seguintes até abaixo do mapa.
+        // Além das bordas esquerda e direita do mapa seguem as colunas da borda; acima do topo é livre, abaixo do fundo fechado.
         private static Sides BuriedSides(Tilemap tilemap, int x, int y)
         {
             Sides buried = Sides.None;
