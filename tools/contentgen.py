@@ -699,14 +699,15 @@ def atlases(frame=ATLAS_FRAME):
         write(f, "".join("%s = 0 0 %d %d\n" % (r, frame[0] * frames.get(r, 4), frame[1]) for r in sorted(regions)))
 
 # ---------------------------------------------------------------- Spriter: one entity per file, one sprite per animation
-# file | texture folder | animations | boxes (^box standing on the origin, else centred on it; box@a,b only in animations
+# file | texture folder | animations | boxes (^box standing on the origin, else centred on it; box=n n pixels wide and high, else 48,
+# as the boxes that a boomerang must touch before the collision box that marks it as having hit; box@a,b only in animations
 # a and b, box!a,b in all but them; box@a:y raised y pixels there) | points (+ only in the second half of each animation,
 # - only in the first half; @x,y pixels right of and below the entity's origin, such as the dragon's crystals at the height
 # of the fireballs of the hero on its floor) | variables=default | sprite files. Each animation lasts past the latest time the code looks at it,
 # or a:ms ms (the trap room head's Recover, which lasts until the crystal that the boss fades at 0.01 a frame is gone).
 SPRITER = r"""
 Enemies/bossEagle/Tempest_Eagle | Enemies/bossEagle | atirar_penas caindo_chao cansada cansada_hit dash dash_diagonal idle levantando morte tonta tornado trans_cansada_idle | collision_bounds hurt
-Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt
+Enemies/bossAlien/drones/shooting drone/drone | Enemies/bossAlien/drones/shooting drone | ataque caindo dano explodindo idle morte | collision_bounds hurt=64
 Enemies/bossAlien/drones/hammer drone/drone | Enemies/bossAlien/drones/hammer drone | ataque_atingindo ataque_caindo ataque_prep chao_idle explodindo idle morte | collision_bounds hurt
 Enemies/bossSpider/aranha | Enemies/bossSpider | Recover "attack L" "attack L_rachada" "attack R" "attack R_rachada" attack_L_recoil attack_R_recoil dano fraqueza idle idle_rachada morte morte_caindo morte_lava quebrando_L quebrando_R "shoot egg" "shoot egg_rachada" "side step_L" "side step_L_rachada" "side step_R" "side step_R_rachada" "step up" "step up_rachada" | collision_bounds hurt hurt_3 hurt_6 | +attack_point particle
 Enemies/bossDragon/dragao | Enemies/bossDragon | Idle "azul destruida" "bolas de fogo" "cuspir veneno_idle" "cuspir veneno_prep" "cuspir veneno_return" "introdução" morte raios raiosSafe "tempestade de gelo_idle" "tempestade de gelo_prep" "tempestade de gelo_return" "verde destruida" "vermelha destruida" | hurt | cristal_vermelho_point@0,48 cristal_azul_point@0,48 cristal_verde_point@0,48 bola_fogo_point poison_point poison_point_1 bafp_gelo_point bafp_gelo_point_2 | | 77
@@ -719,7 +720,7 @@ Enemies/bossScorpion/scorpion | Enemies/bossScorpion | "Attack 2 Attack" "Attack
 Enemies/bossAranha/aranha | Enemies/bossAranha | idle
 Enemies/bossSnake/Queen_Serpent | Enemies/bossSnake | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
 Enemies/DLC_BEACH/bossSnake/Queen_Serpent | Enemies/DLC_BEACH/bossSnake | "abaixo da terra" "abaixo da terra return" aparecendo "boca aberta" "boca aberta_return" "bola de fogo" "bola de fogo cima" desenterrando "engolindo bola de fogo" enterrando fraqueza fraqueza_levantando idle inicio inicio2 morte rabada | collision_bounds hurt ignoreHeroDamage collision_rabada mouth_area | "bola de fogo point" particle_point
-Enemies/bossAlien/alien | Enemies/bossAlien | apanhando_1a apanhando_1b apanhando_1c "escudo abrindo" "escudo fechado" "escudo fechando" "escudo fechando fresta" idle_1a idle_1b idle_1c idle_2 "introdução" "introdução_forma 3" "introdução_forma 3_001" laser_do_olho "morte_explosão" morte_inicio morte_movendo "olhando por fresta" pre_intro "primeira cut" "primeira morte" "primeira morte cut" "primeira morte cut_2" "tentáculo" "tentáculo_aparecendo" "tentáculo_ataque" "tentáculo_sumido" "tentáculo_sumindo" base_forma_3 | collision_bounds head_hurt idle_2 collision_tentacle tentacle_hurt | eye_point
+Enemies/bossAlien/alien | Enemies/bossAlien | apanhando_1a apanhando_1b apanhando_1c "escudo abrindo" "escudo fechado" "escudo fechando" "escudo fechando fresta" idle_1a idle_1b idle_1c idle_2 "introdução" "introdução_forma 3" "introdução_forma 3_001" laser_do_olho "morte_explosão" morte_inicio morte_movendo "olhando por fresta" pre_intro "primeira cut" "primeira morte" "primeira morte cut" "primeira morte cut_2" "tentáculo" "tentáculo_aparecendo" "tentáculo_ataque" "tentáculo_sumido" "tentáculo_sumindo" base_forma_3 | collision_bounds head_hurt idle_2=64 collision_tentacle tentacle_hurt | eye_point
 Enemies/bossYeti/yeti | Enemies/bossYeti | "baby yeti" idle idle_gelo "introdução" morte pulo soco_chao_direito soco_chao_direito_gelo soco_chao_esquerdo soco_chao_esquerdo_gelo soco_parede_direito soco_parede_direito_gelo soco_parede_esquerdo soco_parede_esquerdo_gelo tempestade | collision_bounds hurt hurt_1 face box_000 box_001 box_002 | particle
 Enemies/DLC_MINIBOSS/baiacus/baiacu_frames | Enemies/DLC_MINIBOSS/baiacus | BounceHor BounceHorDry BounceVer BounceVerDry Dead Deflate IdleBig IdleBigDry IdleMini Inflate InflateDuplicate Morte | collision_bound hurt | | inInvul=0 duplicate=0
 Enemies/DLC_MINIBOSS/reicobra/reicobra | Enemies/DLC_MINIBOSS/reicobra | dive idle_pos idle_pre morte peek retreat rise spit spit_wall start teleporting | collision_bound hitbox hurt | +barrel_point | inInvul=0
@@ -825,21 +826,21 @@ def spriter():
         f = [x.strip() for x in line.split("|")] + [""] * 4
         scml, folder, anims, boxes = f[0], f[1], shlex.split(f[2]), f[3].split()
         texture(folder + "/spriter", (48, 48))
-        boxes = [re.match(r"(\^?)([^@!]+)([@!]?)([^:]*):?(\d*)$", b).groups() for b in boxes]
+        boxes = [re.match(r"(\^?)([^@!=]+)=?(\d*)([@!]?)([^:]*):?(\d*)$", b).groups() for b in boxes]
         points = [("point", p.lstrip("+-").split("@")[0], p[0], ' x="%s" y="%d"' % (p.split("@")[1].split(",")[0], -int(p.split(",")[1])) if "@" in p else "")
                   for p in shlex.split(f[4])]
         x = ['<?xml version="1.0" encoding="UTF-8"?>', '<spriter_data scml_version="1.0">', '<folder id="0">']
         x += ['<file id="%d" name="spriter.png" width="48" height="48" pivot_x="0.5" pivot_y="0.5"/>' % i for i in range(int(f[6] or 1))]
         x += ['</folder>', '<entity id="0" name="%s">' % os.path.basename(scml)]
-        x += ['<obj_info name="%s" type="box" w="48" h="48" pivot_x="0.5" pivot_y="%s"/>' % (b, 0 if stand else 0.5)
-              for b, stand in dict((b, stand) for stand, b, mode, only, lift in boxes).items()]
+        x += ['<obj_info name="%s" type="box" w="%s" h="%s" pivot_x="0.5" pivot_y="%s"/>' % (b, size or 48, size or 48, 0 if stand else 0.5)
+              for b, (stand, size) in dict((b, (stand, size)) for stand, b, size, mode, only, lift in boxes).items()]
         if f[5]:
             x += ['<var_defs>'] + ['<i id="%d" name="%s" type="string" default="%s"/>' % (i, *v.split("="))
                                    for i, v in enumerate(f[5].split())] + ['</var_defs>']
         for a, name in enumerate(anims):
             name, _, ms = name.partition(":")
             length = int(ms or max(spriter_timing(scml, name), 1000) + 100)
-            timelines = [("", "corpo", "", "")] + [("box", b, "", lift and ' x="0" y="%s"' % lift) for stand, b, mode, only, lift in boxes
+            timelines = [("", "corpo", "", "")] + [("box", b, "", lift and ' x="0" y="%s"' % lift) for stand, b, size, mode, only, lift in boxes
                                                    if (name in only.split(",")) == (mode == "@")] + points
             x.append('<animation id="%d" name="%s" length="%d"%s><mainline>' % (a, name, length, "" if spriter_loops(scml, name) else ' looping="false"'))
             for k, sign in enumerate("+-"):  # the second key, at half length, swaps the points that signal by appearing

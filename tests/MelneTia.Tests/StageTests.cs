@@ -6,9 +6,11 @@ using MelneTia.Engine.Core;
 using MelneTia.Engine.Tilemap;
 using MelneTia.HUD;
 using MelneTia.Objects;
+using MelneTia.Objects.Bosses;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Events;
 using MelneTia.Objects.GameObjects;
+using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -436,6 +438,64 @@ namespace MelneTia.Tests
             Assert.True(game.RunUntil(() => SceneManager.current is Map, 6000));
             Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("world7Beaten"));
             Assert.Equal(8, Save.CurrentSave.saveInfo.worldsUnlocked);
+        }
+
+        // Act 8-3 from its start with the keys (the boomerang of the level select's Buff): CutScene83ThatThing, the alien's waves of drones,
+        // its first form struck with the sword until its first death, CutScene83Mid, then its third form: the shooting drone, which flies
+        // above the sword's reach, and the alien itself brought down by the boomerang, the hammer drone by the sword when it lands. Their HP
+        // are lowered. The alien's morte_inicio, CutScene83DiEnd and the end of the game follow
+        [Fact]
+        public void AlienBeatenFromTheActsStartEndsTheGame()
+        {
+            Sandbox s = game.EnterAct(8, 3);
+            Hero hero = s.hero;
+            hero.isBoomerangAvaible = true;
+            AlienBoss alien = s.GetObjects<AlienBoss>().Single();
+            FieldInfo hp = typeof(AlienBoss).GetField("HP", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo state = typeof(Enemy).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<Enemy, string> stateOf = e => (string)state.FieldType.GetField("name").GetValue(state.GetValue(e));
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is CutScene83ThatThing, 300));
+            game.Hold();
+            Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 3000));
+
+            GunDroneBoss gunDrone = null;
+            for (int i = 0; i < 20000 && !alien.IsDead(); i++)
+            {
+                hero.currentHP = hero.maxHP;
+                string form = stateOf(alien);
+                bool third = form == "idle_2" || form == "laser_do_olho";
+                if (form.StartsWith("idle_1") && (float)hp.GetValue(alien) > 330)
+                    hp.SetValue(alien, 330f);
+                if (third && gunDrone == null)
+                {
+                    gunDrone = s.GetObjects<GunDroneBoss>().Single();
+                    gunDrone.HP = 24;
+                    s.GetObjects<HammerDroneBoss>().Single().HP = 10;
+                    hp.SetValue(alien, 12f);
+                }
+                Enemy target = s.GetObjects<Enemy>().Where(e => !e.kill && e.HP > 0 && e.Position.X > 16 && e.Position.X < 944
+                    && (third ? e is GunDroneBoss || e is HammerDroneBoss : e is GroundDrone || e is FlyingDrone) && !form.StartsWith("idle_1") && !form.StartsWith("apanhando"))
+                    .OrderBy(e => Math.Abs(e.Position.X - hero.Position.X)).FirstOrDefault();
+                bool high = target != null && target.collisionBounds.Bottom < hero.collisionBounds.Top;
+                float dx = target != null ? target.Position.X - hero.Position.X : (third ? 380 : 440) - hero.Position.X;
+                Keys[] keys = new Keys[0];
+                if (Math.Abs(dx) > (target == null ? 4 : high ? 60 : 30))
+                    keys = new[] { dx < 0 ? Keys.Left : Keys.Right };
+                else if (high || (target == null && third))
+                    keys = s.GetObjects<BoomerangProjectile>().Count == 0 && i % 4 == 0 ? new[] { high ? Keys.Up : Keys.Right, Keys.S } : new Keys[0];
+                else if (i % 8 < 2)
+                    keys = new[] { dx < 0 ? Keys.Left : Keys.Right, Keys.Z };
+                game.Hold(keys);
+                game.Frames(1);
+            }
+            game.Hold();
+            Assert.True(alien.IsDead());
+            Assert.True(gunDrone.HP <= 0);
+            Assert.True(game.RunUntil(() => stateOf(alien) == "morte_inicio", 600));
+            Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is CutScene83DiEnd, 1200));
+            Assert.True(game.RunUntil(() => SceneManager.current is EndGame, 3000));
+            Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("world8Beaten"));
         }
     }
 }
