@@ -429,6 +429,7 @@ namespace MelneTia.Tests
             }
             game.Hold();
             Assert.True(dragon.IsDead());
+            Assert.Equal(0, s.checkPoint); // no checkpoint on the dragon's floor: a death in its fight restarts the act where the sorcerer and his dragon start
             Assert.True(game.RunUntil(() => stateOf(dragon) == "morte", 300));
             Assert.InRange(lowest, 1536, 1536 + 38);
 
