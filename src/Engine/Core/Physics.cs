@@ -220,18 +220,16 @@ namespace MelneTia
             int left = r.Right - fixedRect.Left;
             int right = fixedRect.Right - r.Left;
 
-            bool wasAbove = prev.Bottom <= fixedRect.Top + step, wasBelow = prev.Top >= fixedRect.Bottom;
-            bool wasLeft = prev.Right <= fixedRect.Left, wasRight = prev.Left >= fixedRect.Right;
-            wasAbove &= (buried & Sides.Up) == 0;
-            wasBelow &= (buried & Sides.Down) == 0;
-            wasLeft &= (buried & Sides.Left) == 0;
-            wasRight &= (buried & Sides.Right) == 0;
+            bool upOpen = (buried & Sides.Up) == 0, downOpen = (buried & Sides.Down) == 0;
+            bool leftOpen = (buried & Sides.Left) == 0, rightOpen = (buried & Sides.Right) == 0;
+            bool wasAbove = upOpen && prev.Bottom <= fixedRect.Top + step, wasBelow = downOpen && prev.Top >= fixedRect.Bottom;
+            bool wasLeft = leftOpen && prev.Right <= fixedRect.Left, wasRight = rightOpen && prev.Left >= fixedRect.Right;
             if (!(wasAbove || wasBelow || wasLeft || wasRight))
             {
-                wasAbove = (buried & Sides.Up) == 0;
-                wasBelow = (buried & Sides.Down) == 0;
-                wasLeft = (buried & Sides.Left) == 0;
-                wasRight = (buried & Sides.Right) == 0;
+                wasAbove = upOpen;
+                wasBelow = downOpen;
+                wasLeft = leftOpen;
+                wasRight = rightOpen;
             }
 
             Vector2 best = Vector2.Zero;
