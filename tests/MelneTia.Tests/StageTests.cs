@@ -245,6 +245,42 @@ namespace MelneTia.Tests
             Assert.Equal((10, 3), (Sandbox.Self.currentWorld, Sandbox.Self.currentStage));
         }
 
+        // Act 10-2 walked from its start: the rock that CutScene102BolaGigante releases from under the platform rolls right, turns at the pillar
+        // over the hero's hiding place and rolls back left, short of the arena, so the mecha gorilla is met with its HP whole
+        [Fact]
+        public void RollingRockTurnsAtThePillarAndLeavesTheMechaGorillaWhole()
+        {
+            Sandbox s = game.EnterAct(10, 2);
+            AztecRollingRock rock = s.GetObjectByName<AztecRollingRock>("ROCK");
+            GorillaBoss boss = s.GetObjects<GorillaBoss>().Single();
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is Cutscene102AvoidingStone, 6000));
+            Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 600));
+            Assert.True(rock.FramesAfterTurn > 0);
+            Assert.True(game.RunUntil(() => SwitchManager.local.GetSwitchValue("heroOnBossStage"), 6000));
+            game.Hold();
+            Assert.True(rock.collisionBounds.Right < s.GetObjectByName<CustomMarker>("Arena").area.Left);
+            Assert.Equal(1150, boss.HP);
+        }
+
+        // Act 10-4 from its start: WiFurious dashes from the right end of its range to the left end, and back
+        [Fact]
+        public void WiFuriousDashesToBothEndsOfItsRange()
+        {
+            Sandbox s = game.EnterAct(10, 4);
+            Hero hero = s.hero;
+            WiFuriousBoss boss = s.GetObjects<WiFuriousBoss>().Single();
+            FieldInfo state = typeof(Enemy).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is CutScene104Beggining, 60));
+            Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 3000));
+            foreach (int end in new[] { 320, 1180 })
+            {
+                boss.SetupAction(WiFuriousBoss.WifiActions.Dash);
+                Assert.True(game.RunUntil(() => { hero.currentHP = hero.maxHP; return (string)state.FieldType.GetField("name").GetValue(state.GetValue(boss)) == "DashEnd"; }, 600));
+                Assert.Equal(end, boss.Position.X);
+            }
+        }
+
         // The miniboss act 1-6 as its portal enters it; the fight shortened to its last hit point
         [Fact]
         public void MinibossBeatenSendsTheHeroBackOutOfItsPortal()
@@ -303,10 +339,23 @@ namespace MelneTia.Tests
                 Assert.Equal(before - 1, (int)hp.GetValue(boss));
             }
 
+            // boomerangs thrown at the head while it has no mask pass it: its Recover still ends the boss's
+            FieldInfo machine = typeof(SalaArmadilhaBoss).GetField("_stateMachine", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo current = machine.FieldType.GetField("CurrentState");
+            Func<string> bossState = () => current.FieldType.GetField("ID").GetValue(current.GetValue(machine.GetValue(boss))).ToString();
             Round();
-            Assert.True(game.RunUntil(() => head.animation.Name == "Recover", 900));
-            Assert.True(game.RunUntil(() => head.animation.Name != "Recover", 900));
-            game.Frames(1);
+            bool recovered = false;
+            for (int i = 0; i < 1800 && !(recovered && bossState() == "TwoHandsIdle"); i++)
+            {
+                hero.currentHP = hero.maxHP;
+                hero.Position.X = 300;
+                recovered |= head.animation.Name == "Recover";
+                game.Hold(i % 8 < 2 ? new[] { Keys.Up, Keys.S } : new Keys[0]);
+                game.Frames(1);
+            }
+            game.Hold();
+            Assert.True(recovered);
+            Assert.Equal("TwoHandsIdle", bossState());
             Assert.DoesNotContain(s.GetObjects<SalaArmadilhaHeadCrystal>(), c => !c.kill);
 
             Round();
