@@ -339,7 +339,7 @@ namespace MelneTia.Tests
                 Assert.Equal(before - 1, (int)hp.GetValue(boss));
             }
 
-            // boomerangs thrown at the head while it has no mask pass it: its Recover still ends the boss's
+            // boomerangs thrown at the head while its mask is off pass it: the head's Recover still ends the boss's, which goes back to TwoHandsIdle
             FieldInfo machine = typeof(SalaArmadilhaBoss).GetField("_stateMachine", BindingFlags.NonPublic | BindingFlags.Instance);
             FieldInfo current = machine.FieldType.GetField("CurrentState");
             Func<string> bossState = () => current.FieldType.GetField("ID").GetValue(current.GetValue(machine.GetValue(boss))).ToString();
