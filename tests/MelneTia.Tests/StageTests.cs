@@ -271,12 +271,13 @@ namespace MelneTia.Tests
             Hero hero = s.hero;
             WiFuriousBoss boss = s.GetObjects<WiFuriousBoss>().Single();
             FieldInfo state = typeof(Enemy).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<Enemy, string> stateOf = e => (string)state.FieldType.GetField("name").GetValue(state.GetValue(e));
             Assert.True(game.RunUntil(() => CutSceneManager.CurrentCutScene is CutScene104Beggining, 60));
             Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 3000));
             foreach (int end in new[] { 320, 1180 })
             {
                 boss.SetupAction(WiFuriousBoss.WifiActions.Dash);
-                Assert.True(game.RunUntil(() => { hero.currentHP = hero.maxHP; return (string)state.FieldType.GetField("name").GetValue(state.GetValue(boss)) == "DashEnd"; }, 600));
+                Assert.True(game.RunUntil(() => { hero.currentHP = hero.maxHP; return stateOf(boss) == "DashEnd"; }, 600));
                 Assert.Equal(end, boss.Position.X);
             }
         }
