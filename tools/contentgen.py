@@ -578,12 +578,16 @@ def scripted_events():  # (world, act, event names, harmony expressions, count) 
 
 # the music events an act's code waits for (the "Event" + ID switch each sets, the switches its tags set), played at the
 # act's EventBlock once the switches of its conditions are on: world, act -> ID, harmony, conditions (switches), tags;
-# 1-1 and 7-1 open with a melody, as their cutscenes that meet a bar's end stop and restart the current one
-MUSIC_EVENTS = {("1", "1"): [("001", "M1V1", "", "")], ("7", "1"): [("001", "M2", "", "")],
+# 1-1, 7-1, 9-3 and world 10's acts open with a melody, as their cutscenes that meet a bar's end stop and restart the
+# current one; the village plays it once world 10 is beaten, when its guard's beach cutscene can start
+MUSIC_EVENTS = {("0", "1"): [("001", "M1", "g_world10Beaten", "")],
+                ("1", "1"): [("001", "M1V1", "", "")], ("7", "1"): [("001", "M2", "", "")],
                 ("7", "3"): [("Transformacao", "M1", "Transformando", "start:CanMorph"),
                              ("UltimasPalavras", "M1", "BruxoIsDead", "cutscene:Cutscene73SwordAndSorcery")],
                 ("8", "3"): [("001", "M1", "", ""), ("002", "M2", "intro", ""), ("003", "M3", "Event002", ""),
-                             ("Papafala", "M4", "CanPlayMorte", "start:canEnterCut")]}
+                             ("Papafala", "M4", "CanPlayMorte", "start:canEnterCut")],
+                ("9", "3"): [("001", "M13", "", "")], ("10", "1"): [("001", "M1", "", "")],
+                ("10", "2"): [("001", "M1", "", "")], ("10", "3"): [("001", "M1", "", "")]}
 
 def sound_names():
     names = set()

@@ -1,5 +1,6 @@
 using FMODWrapper;
 using MelneTia.Core.SceneManagement;
+using MelneTia.Engine.Core;
 using MelneTia.Engine.Music;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
@@ -92,6 +93,31 @@ namespace MelneTia.Tests
 
             Assert.True(Achieved(1) && Achieved(2) && Achieved(18));
             Assert.False(Achieved(3) || Achieved(19));
+        }
+
+        // Act 10-1 from checkpoint 1, the hero walking right to the check of CutScene101Mid (x 1280) and meeting it 50 ms before a bar's end,
+        // where the cutscene stops the act's current melody and plays the next
+        [Fact]
+        public void CutsceneMetAtABarsEndFindsTheActsMelody()
+        {
+            Sandbox s = game.EnterAct(10, 1, checkPoint: 1);
+            MusicManager music = s.musicManager;
+            game.Hold(Keys.Right);
+            Assert.True(game.RunUntil(() => s.hero.collisionBounds.Right > 1276, 600));
+            game.Hold();
+            uint barEnd = music.currentHarmony.entry_time + music.currentHarmony.duration;
+            Assert.True(game.RunUntil(() => music.GetCurrentTime() >= barEnd - 50, 20000));
+            Assert.False(CutSceneManager.onCutScene);
+            uint met = 0;
+            game.Hold(Keys.Right);
+            for (int i = 0; i < 60 && !CutSceneManager.onCutScene; i++)
+            {
+                met = music.GetCurrentTime();
+                game.Frames(1);
+            }
+            game.Hold();
+            Assert.True(CutSceneManager.CurrentCutScene is CutScene101Mid);
+            Assert.InRange(met, barEnd - 50, barEnd - 1);
         }
 
         [Fact]
