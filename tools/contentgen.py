@@ -578,7 +578,7 @@ def scripted_events():  # (world, act, event names, harmony expressions, count) 
 
 # the music events an act's code waits for (the "Event" + ID switch each sets, the switches its tags set), played at the
 # act's EventBlock once the switches of its conditions are on: world, act -> ID, harmony, conditions (switches), tags;
-# 1-1, 7-1, 9-3 and world 10's acts open with a melody, as their cutscenes that meet a bar's end stop and restart the
+# 1-1, 7-1, 9-3 and 10-1 to 10-3 open with a melody, as their cutscenes that meet a bar's end stop and restart the
 # current one; the village plays it once world 10 is beaten, when its guard's beach cutscene can start
 MUSIC_EVENTS = {("0", "1"): [("001", "M1", "g_world10Beaten", "")],
                 ("1", "1"): [("001", "M1V1", "", "")], ("7", "1"): [("001", "M2", "", "")],
