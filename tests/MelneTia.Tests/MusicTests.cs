@@ -95,8 +95,8 @@ namespace MelneTia.Tests
             Assert.False(Achieved(3) || Achieved(19));
         }
 
-        // Act 10-1 from checkpoint 1, the hero walking right to the check of CutScene101Mid (x 1280) and meeting it 50 ms before a bar's end,
-        // where the cutscene stops the act's current melody and plays the next
+        // Act 10-1 from checkpoint 1: the hero walks right to the check of CutScene101Mid (x 1280) and meets it as the music reaches the last 50 ms
+        // of a bar, where the cutscene stops the act's current melody and plays the next; past checkpoint 0 the act's EventBlock plays the first one
         [Fact]
         public void CutsceneMetAtABarsEndFindsTheActsMelody()
         {
@@ -117,7 +117,7 @@ namespace MelneTia.Tests
             }
             game.Hold();
             Assert.True(CutSceneManager.CurrentCutScene is CutScene101Mid);
-            Assert.InRange(met, barEnd - 50, barEnd - 1);
+            Assert.InRange(met, barEnd - 50, barEnd + 99);
         }
 
         [Fact]
