@@ -118,6 +118,7 @@ namespace MelneTia.Tests
             game.Hold();
             Assert.True(CutSceneManager.CurrentCutScene is CutScene101Mid);
             Assert.InRange(met, barEnd - 50, barEnd + 99);
+            Assert.True(game.RunUntil(() => !CutSceneManager.onCutScene, 4000));
         }
 
         [Fact]
