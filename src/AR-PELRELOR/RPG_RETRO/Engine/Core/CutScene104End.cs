@@ -100,14 +100,14 @@ namespace MelneTia.Engine.Core
 
             AddEvent(() =>
             {
-                Sandbox.Self.cameraManager.ShakeCamera((int)(TerremotoPesado1 - TerremotoLeve / 16.6666f), 1);
+                Sandbox.Self.cameraManager.ShakeCamera((int)((TerremotoPesado1 - TerremotoLeve) / 16.6666f), 1);
             }, TerremotoLeve);
 
 
             // Terremoto pesado
             AddEvent(() =>
             {
-                Sandbox.Self.cameraManager.ShakeCamera((int)(TerremotoPesado2- TerremotoPesado1 / 16.6666f), 2);
+                Sandbox.Self.cameraManager.ShakeCamera((int)((TerremotoPesado2- TerremotoPesado1) / 16.6666f), 2);
                 Controller.VibrateController(40);
 
                 _particleGenerators.ForEach(x => x.Enable());
@@ -201,7 +201,7 @@ namespace MelneTia.Engine.Core
 
             AddEvent(() => 
             {
-                Sandbox.Self.cameraManager.ShakeCamera((int)(TerremotoPesado1 - TerremotoLeve / 16.6666f), 1);
+                Sandbox.Self.cameraManager.ShakeCamera((int)((TerremotoPesado1 - TerremotoLeve) / 16.6666f), 1);
 
             },TerremotoLeve);
 
@@ -378,7 +378,7 @@ namespace MelneTia.Engine.Core
 
             AddEvent(() =>
             {
-                Sandbox.Self.cameraManager.ShakeCamera((int)(FimDaCutscene - TerremotoPesado2 / 16.6666f), 5);
+                Sandbox.Self.cameraManager.ShakeCamera((int)((FimDaCutscene - TerremotoPesado2) / 16.6666f), 5);
 
                 _particleGenerators.ForEach(x => x.Enable());
             }, TerremotoPesado2);
