@@ -305,7 +305,7 @@ namespace MelneTia.Objects
                     {
                         Velocity.Y = -Velocity.Y * 0.8f;
                     }
-                    this.Velocity.Y = MathHelper.Clamp(Velocity.Y, -2, -2 + -2 * 3);
+                    this.Velocity.Y = MathHelper.Clamp(Velocity.Y, -2 + -2 * 3, -2);
                     this.Position.Y = shieldBound.Top - (this.collisionBounds.Height / 2) - 2;
                     SoundManager.PlaySceneSoundFX("Splash" + RNG.NextInt(1, 6), false);
                 }
@@ -326,7 +326,7 @@ namespace MelneTia.Objects
                     {
                         Velocity.X = -Velocity.X * 0.8f;
                     }
-                    Velocity.X = MathHelper.Clamp(Velocity.X, -2, -2 + -2 * 3);
+                    Velocity.X = MathHelper.Clamp(Velocity.X, -2 + -2 * 3, -2);
                     this.Position.X = shieldBound.Left - (this.collisionBounds.Width / 2) - 2;
                     SoundManager.PlaySceneSoundFX("Splash" + RNG.NextInt(1, 6), false);
 
@@ -587,7 +587,7 @@ namespace MelneTia.Objects
             }
         private void OnFinishBounceHorDry() {
             _ignoreIgleBigDryStart = true;
-            this.ChangeState("IdleBig");
+            this.ChangeState("IdleBigDry");
         }
 
         private void OnStartBounceVerDry() {
@@ -599,8 +599,8 @@ namespace MelneTia.Objects
                  UpdateIdleBigDry();
             }
         private void OnFinishBounceVerDry() {
-            _ignoreIgleBigStart = true;
-            this.ChangeState("IdleBig");
+            _ignoreIgleBigDryStart = true;
+            this.ChangeState("IdleBigDry");
         }
 
         private void OnStartIdleBigDry() {
@@ -635,7 +635,7 @@ namespace MelneTia.Objects
                 Velocity.X *= -1;
                 Velocity.Normalize();
                 Velocity.X *= RNG.NextFloat(4, 6);
-                Velocity.Y *= originalVerticalVelocity;
+                Velocity.Y *= Math.Abs(originalVerticalVelocity);
                 this.ChangeState("BounceHorDry");
             }
         }
