@@ -51,7 +51,7 @@ namespace MelneTia.Objects.GameObjects
                 fallTimer++;
                 if (fallTimer > 0 && fallTimer <= 90)
                 {
-                    this.Position.X = initialPosition.X + (float)Tween.BounceEaseOut(fallTimer, 0, dropHeight, 90);
+                    this.Position.Y = initialPosition.Y + (float)Tween.BounceEaseOut(fallTimer, 0, dropHeight, 90);
                 }
             }
             else
@@ -62,7 +62,7 @@ namespace MelneTia.Objects.GameObjects
 
                     riseTimer++;
 
-                    Position.X = initialPosition.X + dropHeight - (float)Tween.CubicEaseOut(riseTimer, 0, dropHeight, 120);
+                    Position.Y = initialPosition.Y + dropHeight - (float)Tween.CubicEaseOut(riseTimer, 0, dropHeight, 120);
                 }
             }
 
