@@ -47,7 +47,7 @@ namespace MelneTia
             device.SetRenderTarget(target);
             device.Clear(Color.Transparent);
 
-            extraBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, shader, null);
+            extraBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, samplerStates != null && samplerStates.Length > 0 ? samplerStates[0] : null, null, null, shader, null);
             if (samplerStates != null)
             {
                 for (int i = 0; i < samplerStates.Length; i++)
