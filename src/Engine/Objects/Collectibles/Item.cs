@@ -123,7 +123,7 @@ namespace MelneTia.Objects.GameObjects
                     {
                         OnTouch();
                     }
-                    if (name != "fireBall" || name != "invisPotion" || name != "shieldScroll" || name != "dashScroll" || name != "jumpScroll" || name != "hookshot" || name != "crossbow")
+                    if (name != "fireBall" && name != "invisPotion" && name != "shieldScroll" && name != "dashScroll" && name != "jumpScroll" && name != "hookshot" && name != "crossbow")
                     {
                         SoundManager.PlaySound("ItemCollect", false, ChannelGroupManager.SceneFX);
                     }
