@@ -28,6 +28,7 @@ namespace MelneTia.Objects.NPCs
         {
             if (!_canAddText)
             {
+                _texts.Add(text);
                 return;
             }
 
