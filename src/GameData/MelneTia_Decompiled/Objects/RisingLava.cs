@@ -82,7 +82,7 @@ namespace MelneTia.Objects
                 Sandbox.Self.AddObject(new LavaSplash(new Vector2((float)(otherObject.collisionBounds.Right + 16), (float)this._internalRect.Top), true));
                 return;
             }
-            if (otherObject is Enemy && !(otherObject is SpiderBoss) && this._collidingWith.Contains(otherObject))
+            if (otherObject is Enemy && !(otherObject is SpiderBoss) && !this._collidingWith.Contains(otherObject))
             {
                 (otherObject as Enemy).Hurt(9999, 0);
                 this._collidingWith.Add(otherObject);
