@@ -53,7 +53,7 @@ namespace MelneTia.Engine
 
         private void ShowFrame(int frame)
         {
-            int index = Array.FindLastIndex(imageStarts, s => s <= frame);
+            int index = Math.Max(0, Array.FindLastIndex(imageStarts, s => s <= frame));
             if (index == currentImage)
                 return;
             currentImage = index;
