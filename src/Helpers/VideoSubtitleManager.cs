@@ -67,8 +67,7 @@ namespace MelneTia.src.Engine
                     vibLoc = AddVibration(videoTimeMS);
                 }
 
-                position.X += st.offsetX;
-                font.DrawText(spriteBatch, position + vibLoc, st.Text, new Color(st.R, st.G, st.B) * fadeOutPower * alpha, FontRenderer.TextAlignment.Center, 18, '|', appearProgress);
+                font.DrawText(spriteBatch, position + new Vector2(st.offsetX, 0) + vibLoc, st.Text, new Color(st.R, st.G, st.B) * fadeOutPower * alpha, FontRenderer.TextAlignment.Center, 18, '|', appearProgress);
             }
         }
 
