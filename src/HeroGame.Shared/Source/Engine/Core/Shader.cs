@@ -153,7 +153,7 @@ namespace MelneTia.Engine.Core
 
         public virtual void Dispose()
         {
-            if (!IsDisposed) return;
+            if (IsDisposed) return;
             IsDisposed = true;
             ShaderTarget.Dispose();
         }
@@ -331,8 +331,7 @@ namespace MelneTia.Engine.Core
 
         public override void Dispose()
         {
-            if (!IsDisposed) return;
-            IsDisposed = true;
+            if (IsDisposed) return;
             _maskTarget.Dispose();
             base.Dispose();
         }
@@ -400,8 +399,7 @@ namespace MelneTia.Engine.Core
 
         public override void Dispose()
         {
-            if (!IsDisposed) return;
-            IsDisposed = true;
+            if (IsDisposed) return;
             _maskTarget.Dispose();
             base.Dispose();
         }

@@ -125,8 +125,6 @@ namespace MelneTia.Engine.Core
             if (IsDisposed)
                 return;
 
-            IsDisposed = true;
-
             foreach (RenderTarget2D rt in _downSamplesRTs)
                 rt.Dispose();
             _downSamplesRTs = null;

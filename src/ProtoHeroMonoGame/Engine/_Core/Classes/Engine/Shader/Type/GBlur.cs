@@ -91,7 +91,6 @@ namespace MelneTia.Engine.Core
             if (IsDisposed)
                 return;
 
-            IsDisposed = true;
             _verticalBlurRTs.Dispose();
             _tempRt.Dispose();
             base.Dispose();
