@@ -281,6 +281,8 @@ namespace MelneTia.Objects
 				ChangeState("teleporte_sumindo", true);
 				forceTeleport = false;
 				damageTakenOnSpot = 0;
+				VerifyFacing();
+				return;
 			}
 			if (Sandbox.Self.GetObjects<MagicMissileRing>().Count > 0)
 				return;
