@@ -91,7 +91,7 @@ namespace MelneTia
                 email.Body = ex.ToString();
 
                 smpt.Port = 587;
-                smpt.Credentials = new System.Net.NetworkCredential("crash.reports@mail.example", "<SMTP_PASSWORD>");
+                smpt.Credentials = new System.Net.NetworkCredential("crash.reports@mail.example", Environment.GetEnvironmentVariable("MELNETIA_CRASH_SMTP_PASSWORD"));
                 smpt.EnableSsl = true;
                 smpt.Send(email);
             }
