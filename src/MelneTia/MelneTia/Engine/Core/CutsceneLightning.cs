@@ -53,7 +53,7 @@ namespace MelneTia.Engine.Core
 
         public override void OnCollide(Object2D otherObject)
         {
-            if (hurtHero == false && otherObject is Hero && animation.currentFrame >= 6)
+            if (hurtHero == true && otherObject is Hero && animation.currentFrame >= 6)
             {
                 (otherObject as Hero).Hurt(0, collisionBounds, true,false,1f,"",false,false);
             }
