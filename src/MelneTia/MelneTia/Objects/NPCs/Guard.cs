@@ -120,9 +120,12 @@ namespace MelneTia.Objects.NPCs
                 }
                 
                 Save.SaveGame();
-                Sandbox.Self.AddObject(_textbox);
-                ChangeState("talk");
-                Sandbox.Self.hero.TalkToNPC(false);
+                if (_textbox != null)
+                {
+                    Sandbox.Self.AddObject(_textbox);
+                    ChangeState("talk");
+                    Sandbox.Self.hero.TalkToNPC(false);
+                }
             }
         }
         void UpdateTalk()
