@@ -62,7 +62,7 @@ namespace MelneTia.Objects.Enemies
             }
             else {
                 if (Sandbox.Self.PointCastSlope(new Point(collisionBounds.Right + 1, collisionBounds.Bottom + 2))) {
-                    left = false;
+                    left = true;
                 }
 
                 if (!Sandbox.Self.PointCast(new Point(collisionBounds.Right, collisionBounds.Bottom + 2)))
