@@ -7,7 +7,7 @@ namespace MelneTia.Objects.Projectiles
 {
 	internal class HeroFireballLarge : HeroFireball
 	{
-		public HeroFireballLarge(Vector2 velocity) : base(velocity, (int)(4*Self.hero.damageDealtFactor))
+		public HeroFireballLarge(Vector2 velocity) : base(velocity, 4)
         {            
             animation = new Animation(Loader.LoadTexture("Particles/hero_fireball_G", Loader.ContentGroup.LEVEL));
             animation.AddAnimationC("fire", 42, 34, 4, 4, Animation.LoopType.InfiniteLoop);

@@ -6,7 +6,7 @@ namespace MelneTia.Objects.Projectiles
     internal class HeroFireballSmall : HeroFireball
     {
         public HeroFireballSmall(Vector2 velocity)
-            : base(velocity, (int)(1 * Scenes.Sandbox.Self.hero.damageDealtFactor))
+            : base(velocity, 1)
         {
             animation = new Animation(Loader.LoadTexture("Particles/hero_fireball_S", Loader.ContentGroup.LEVEL));
             animation.AddAnimationC("fire", 16, 16, 2, 4, Core.Animation.LoopType.InfiniteLoop);
