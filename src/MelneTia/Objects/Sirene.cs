@@ -41,11 +41,18 @@ namespace MelneTia.Objects
             {
                 counter++;
                 alpha = (float)Math.Cos(counter / 100f);
-                Sandbox.Self.lighting.AmbientColor = Color.Lerp(storedColor.Value, Color.Red, alpha);
+                if (storedColor.HasValue && Sandbox.Self.lighting != null)
+                {
+                    Sandbox.Self.lighting.AmbientColor = Color.Lerp(storedColor.Value, Color.Red, alpha);
+                }
                 if (alpha <= 0)
                 {
                     kill = true;
                 }
+            }
+            else
+            {
+                kill = true;
             }
             base.Update(gameTime);
         }
