@@ -18,7 +18,7 @@ namespace MelneTia.Objects
             ignoredTypes.Add(typeof (WiFuriousBoss));
             ignoreCollisionWith.Add(typeof (WiFuriousBoss));
             spriteLayer = 4;
-            damage = 4;
+            this.damage = 4;
             animation.flip = flip;
         }
 
@@ -46,7 +46,7 @@ namespace MelneTia.Objects
             animation.flip = flip;
 
             size = new Point(12, 8);
-            damage = 3;
+            this.damage = 3;
         }
     }
 
@@ -63,7 +63,7 @@ namespace MelneTia.Objects
             animation.flip = flip;
 
             size = new Point(30, 30);
-            damage = 6;
+            this.damage = 6;
         }
     }
 }
