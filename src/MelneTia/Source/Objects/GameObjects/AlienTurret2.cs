@@ -111,6 +111,7 @@ namespace MelneTia.Objects.GameObjects
             }
             AlienProjectile proj = new AlienProjectile(vel) { Position = pos };
             proj.ignoredTypes.Add(typeof(AlienTurret));
+            proj.ignoredTypes.Add(typeof(AlienTurret2));
             Sandbox.Self.AddObject(proj);
         }
 
