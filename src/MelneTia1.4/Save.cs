@@ -341,6 +341,7 @@ namespace MelneTia
                 if (!newFileExists && newNorOldFileExists)
                 {
                     Trace.WriteLine("Save antigo sendo movido de [" + oldFileLocation + "] para [" + newFileLocation + "]");
+                    Directory.CreateDirectory(newSavePath);
                     System.IO.File.Copy(oldFileLocation,newFileLocation);
                 }
             }
@@ -489,6 +490,9 @@ namespace MelneTia
             c.heroPosOnMap = heroPosOnMap;
             c.totalGold = totalGold;
             c.enemiesKilled = enemiesKilled;
+            c.totalHeartPieces = totalHeartPieces;
+            c.totalEnergyPieces = totalEnergyPieces;
+            c.totalMusicNotes = totalMusicNotes;
             c.hasAirHookshotUpgrade = hasAirHookshotUpgrade;
 
             return c;

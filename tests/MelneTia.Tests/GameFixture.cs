@@ -24,6 +24,7 @@ namespace MelneTia.Tests
             ConfigHome = Path.Combine(Path.GetTempPath(), "melnetia-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(ConfigHome);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+            Environment.SetEnvironmentVariable("HOME", ConfigHome);
             Game = new HeroGame(new string[0]);
             // one update a frame, however slow the machine, so that tests count updates
             Game.MaxElapsedTime = Game.TargetElapsedTime;

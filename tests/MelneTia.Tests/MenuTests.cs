@@ -75,6 +75,17 @@ namespace MelneTia.Tests
             Assert.IsType<Objects.Consumables.SmallHealthPot>(Save.CurrentSave.saveInfo.itemSlot1);
             Assert.Equal(120, Save.CurrentSave.saveInfo.gold);
 
+            // A save of the game's earlier folder is moved in on a first start, before the save folder is made
+            string oldFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "my games", "LDHOJ");
+            Directory.CreateDirectory(oldFolder);
+            File.Copy(Path.Combine(SaveFolder, "nsave2.dat"), Path.Combine(oldFolder, "save2.dat"));
+            Directory.Move(SaveFolder, SaveFolder + "Kept");
+            Save.LoadGame(2);
+            Assert.Equal(120, Save.CurrentSave.saveInfo.gold);
+            Directory.Delete(SaveFolder, true);
+            Directory.Delete(Path.GetDirectoryName(oldFolder), true);
+            Directory.Move(SaveFolder + "Kept", SaveFolder);
+
             foreach (string backup in Directory.GetFiles(SaveFolder, "BACKUPsave*"))
                 File.Delete(backup);
             File.WriteAllText(Path.Combine(SaveFolder, "nsave2.dat"), "<Save");
