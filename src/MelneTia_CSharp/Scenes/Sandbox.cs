@@ -484,6 +484,7 @@ namespace MelneTia.Scenes
                                     Hull hull = new Hull(vectors2);
                                     hull.Position = new Vector2(tile.X * 16 + poly.x - 16f, 16 * tile.Y - poly.y);
                                     shadowHulls[tile.X, tile.Y] = hull;
+                                    lighting.Hulls.Add(hull);
                                 }
                                 else if (foundMatrix[tile.X, tile.Y] == Rectangle.Empty)
                                 {
