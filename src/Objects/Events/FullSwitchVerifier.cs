@@ -25,11 +25,11 @@ class FullSwitchVerifier : Object2D
     
     public override void Update(GameTime gameTime)
     {
-        resultSwitch.value = false;
+        resultSwitch.value = true;
         foreach (Switch sw in switches)
         {
-            if (sw.value)
-                resultSwitch.value = true;
+            if (!sw.value)
+                resultSwitch.value = false;
         }
         base.Update(gameTime);
     }
