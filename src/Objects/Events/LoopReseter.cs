@@ -34,7 +34,7 @@ namespace MelneTia.Objects.Events
                     uint time = 0;
                     MusicManager.Self.musicBaseChannel.getPosition(out time, FMODWrapper.TIMEUNIT.MS);
 
-                    if (startTime > time && time < (startTime + 10 * 1000))
+                    if (startTime < time && time < (startTime + 10 * 1000))
                     {
                         MusicManager.Self.SetLoopPoint(loop - 1);
                         if (oneTime)
