@@ -17,7 +17,7 @@ namespace MelneTia.Objects.Events
             collisionBounds = rect;
             collidesWithSolid = false;
             ignoresCollision = true;
-            targetObject = Sandbox.Self.GetObjectByName<Object2D>("IceBoxB23");
+            targetObject = Sandbox.Self.GetObjectByName<Object2D>(objectName);
         }
 
         public override void Update(GameTime gameTime)
