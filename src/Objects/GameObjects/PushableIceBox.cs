@@ -229,7 +229,8 @@ namespace MelneTia.Objects.GameObjects
                             }
                            
                         }
-                        _countToCancelPush = 0;
+                        else
+                            _countToCancelPush = 0;
                         return;
                     case  Facing.RIGHT:
                         if (!pressedRight || pressedLeft)
@@ -245,7 +246,8 @@ namespace MelneTia.Objects.GameObjects
                                 return;
                             }
                         }
-                        _countToCancelPush = 0;
+                        else
+                            _countToCancelPush = 0;
                         return;
                 }
             }
