@@ -25,7 +25,7 @@ namespace MelneTia.Engine.Core.Objects
         public override void CalculateCollisionBounds()
         {
             collisionBounds = new Rectangle((int)(Position.X - animation.currentAnimation.frameSize.X * getOriginFactor().X * ScaleX),
-                (int)(Position.Y - animation.currentAnimation.frameSize.X * getOriginFactor().Y * ScaleY),
+                (int)(Position.Y - animation.currentAnimation.frameSize.Y * getOriginFactor().Y * ScaleY),
                 (int)(animation.currentAnimation.frameSize.X * ScaleX),
                 (int)(animation.currentAnimation.frameSize.Y * ScaleY));
             collisionBounds.X += Offset.X;
