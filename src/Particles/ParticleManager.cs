@@ -51,7 +51,7 @@ namespace MelneTia.Engine.Core.Particles
             int i = _particleList.Count;
             for (int j = i - 1; j >= 0; j--)
             {
-                if (_particleList[j] is T) _particleList.RemoveAt(j);
+                if (_particleList[j] is T) RemoveParticleAt(j, _particleList[j]);
             }
         }
 
