@@ -41,6 +41,7 @@ namespace MelneTia.Scenes.Controls
 
             LoadInputAssets(gameCommand);
             this.GameCommand = gameCommand;
+            this.movementButton = movementButton;
 
             _borro = new Object2D(Loader.LoadTexture("Menu/Controles/borro", Loader.ContentGroup.LEVEL));
         }
