@@ -309,24 +309,28 @@ namespace MelneTia.Scenes.Controls
                 {
                     optionList[optionIndex].OnDeselect();
                     optionIndex--;
+                    optionList[optionIndex].OnSelect();
                     SoundManager.PlaySound("Selection", false, ChannelGroupManager.GlobalSound).setVolume(0.45f);
                 }
                 else if (Controller.KeyPressed(KeyAction.Command.LEFT) && optionIndex == optionList.Count - 3)
                 {
                     optionList[optionIndex].OnDeselect();
                     optionIndex+=2;
+                    optionList[optionIndex].OnSelect();
                     SoundManager.PlaySound("Selection", false, ChannelGroupManager.GlobalSound).setVolume(0.45f);
                 }
                 else if (Controller.KeyPressed(KeyAction.Command.RIGHT) && (optionIndex == optionList.Count - 2 || optionIndex == optionList.Count - 3))
                 {
                     optionList[optionIndex].OnDeselect();
                     optionIndex++;
+                    optionList[optionIndex].OnSelect();
                     SoundManager.PlaySound("Selection", false, ChannelGroupManager.GlobalSound).setVolume(0.45f);
                 }
                 else if (Controller.KeyPressed(KeyAction.Command.RIGHT) && optionIndex == optionList.Count - 1)
                 {
                     optionList[optionIndex].OnDeselect();
                     optionIndex-=2;
+                    optionList[optionIndex].OnSelect();
                     SoundManager.PlaySound("Selection", false, ChannelGroupManager.GlobalSound).setVolume(0.45f);
                 }
                 else if (Controller.IsBackPressed() && optionIndex != optionList.Count - 1)
