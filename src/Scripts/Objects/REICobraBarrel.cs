@@ -444,6 +444,7 @@ namespace MelneTia.Objects
                 _bounced = true;
                 Velocity.X = -Velocity.X;
                 Velocity.Y = -2;
+                return;
             }
             base.OnColideWithSolid();
         }
