@@ -858,6 +858,8 @@ namespace MelneTia.Objects
             ChangeState("tentáculo_ataque", true);
             if (Sandbox.Self.hero.collisionBounds.Left < Position.X)
                 animation.ScaleX = -1;
+            else
+                animation.ScaleX = 1;
         }
         private void OnFinishAttack()
         {
