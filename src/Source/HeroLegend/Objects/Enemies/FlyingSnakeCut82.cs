@@ -29,7 +29,7 @@ namespace MelneTia.Objects.Enemies
             AddState("hurt", delegate
             {
                 idlevariation += 0.024f;
-                position.Y = 584 + (float)Math.Cos(idlevariation) * 2;
+                Position.Y = 584 + (float)Math.Cos(idlevariation) * 2;
             });
             AddState("ground", delegate
             {
