@@ -41,7 +41,7 @@ namespace MelneTia.Objects.Enemies
             AddState("hurt", delegate
             {
                 idlevariation += 0.021f;
-                position.Y = 601 + (float)Math.Cos(idlevariation) * 2;
+                Position.Y = 601 + (float)Math.Cos(idlevariation) * 2;
                 ApplyGravity = false;
 
             });
