@@ -195,7 +195,10 @@ namespace MelneTia.Objects
          HP -= damage;
          tintTimer = 10;
          if (HP > 0)
+         {
+            _hurtTimer = 20;
             ChangeState("hurt");
+         }
          else
          {
             _deathTimer = 20;
