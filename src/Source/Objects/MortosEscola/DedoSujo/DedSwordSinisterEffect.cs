@@ -23,7 +23,7 @@ namespace MelneTia.Objects.GameObjects
             animation.AddAnimationC("brilhandoEnd", animation.spriteSheet.Width/10, animation.spriteSheet.Height, new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 9, 8, 7, 6, 5, 4, 3, 2, 1, 0 }, 4, Animation.LoopType.InfiniteLoop, 0, 0, 0, 0, null);
             animation.SetAnimation("normal", false);
 
-            Origin = new Vector2((float)Math.Round(animation.spriteSheet.Width * 0.5f), (float)Math.Round(animation.spriteSheet.Height * 0.5f));
+            Origin = new Vector2((float)Math.Round(animation.spriteSheet.Width / 10 * 0.5f), (float)Math.Round(animation.spriteSheet.Height * 0.5f));
             spriteLayer = 1;
             name = "dedSword";
         }
