@@ -75,6 +75,7 @@ namespace MelneTia.Objects.Platforms
                     if (this._resetTimer == this._resetFrames)
                     {
                         this.ChangeActiveGroup(-1);
+                        this._currentGroup = this._groupCount - 1;
                     }
 
                     if (--this._resetTimer <= 0)
