@@ -58,12 +58,14 @@ namespace MelneTia.Engine.Core
             logo.setOrigin(0, 0);
 
             AddEvent(() =>{
-                princesaEntreFases.alphaControl = princesaEntreFases.alphaControl.StepTowards(2f, 0.005f);
+                if (princesaEntreFases != null)
+                    princesaEntreFases.alphaControl = princesaEntreFases.alphaControl.StepTowards(2f, 0.005f);
             }, 0, 5000);
 
             AddEvent(() =>
             {
-                princesaEntreFases.alphaControl = 0f;
+                if (princesaEntreFases != null)
+                    princesaEntreFases.alphaControl = 0f;
             }, videoLenght + 2800);
 
             AddEvent(() =>
@@ -119,7 +121,8 @@ namespace MelneTia.Engine.Core
             commandList.Add(new CutsceneCommand(KeyAction.Command.JUMP, videoLenght + (23954), videoLenght + (24838)));
             AddEvent(() =>
             {                
-                princesaEntreFases.Terminate(false);
+                if (princesaEntreFases != null)
+                    princesaEntreFases.Terminate(false);
             }, videoLenght + (24838));
 
             AddEvent(SetShaders, 0, 80000);
@@ -160,7 +163,7 @@ namespace MelneTia.Engine.Core
 
         public override void Update(GameTime gameTime)
         {
-            if (cutsceneTime.TotalMilliseconds < videoLenght + 5000)
+            if (princesaEntreFases != null && cutsceneTime.TotalMilliseconds < videoLenght + 5000)
             {
                 princesaEntreFases.Update(gameTime);
             }
@@ -185,7 +188,7 @@ namespace MelneTia.Engine.Core
         public override void Draw(SpriteBatch sb)
         {
             base.Draw(sb);
-            if (cutsceneTime.TotalMilliseconds < videoLenght + 5000)
+            if (princesaEntreFases != null && cutsceneTime.TotalMilliseconds < videoLenght + 5000)
             {
                 princesaEntreFases.DrawInGame(sb);
             }
