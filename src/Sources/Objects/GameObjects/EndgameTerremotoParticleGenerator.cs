@@ -75,7 +75,7 @@ namespace MelneTia.Objects.GameObjects
 			foreach (ParticleDef particle in _particles)
 			{
 				Rectangle sourceRectangle = _sourceRectangles[particle.TexID];
-				spriteBatch.Draw(_texture, particle.Position, sourceRectangle, Color.White, particle.Rotation, sourceRectangle.Center.ToVector2(), Vector2.One, SpriteEffects.None, 0.5f);
+				spriteBatch.Draw(_texture, particle.Position, sourceRectangle, Color.White, particle.Rotation, new Vector2(sourceRectangle.Width / 2f, sourceRectangle.Height / 2f), Vector2.One, SpriteEffects.None, 0.5f);
 			}
 		}
 
