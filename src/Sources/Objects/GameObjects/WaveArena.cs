@@ -96,7 +96,7 @@ namespace MelneTia.Objects.GameObjects
 		private void InitializeWaveEnemies()
 		{
 			//wave1
-			armoredSnake1 = new Snake((int)Position.X-30,(int)Position.X+30,"","",true);
+			armoredSnake1 = new Snake((int)spawnPoint3.X-30,(int)spawnPoint3.X+30,"","",true);
 			armoredSnake1.Position = spawnPoint3;
 			wave1Enemies.Add(armoredSnake1);
 
