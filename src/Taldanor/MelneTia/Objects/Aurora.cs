@@ -92,6 +92,8 @@ namespace MelneTia.Objects.GameObjects
 
             spriteBatch.Draw(textures[t1], pos1, Color.White * a1);
             spriteBatch.Draw(textures[t2], pos1, Color.White * a2);
+            spriteBatch.Draw(textures[t1], pos2, Color.White * a1);
+            spriteBatch.Draw(textures[t2], pos2, Color.White * a2);
         }
     }
 }
