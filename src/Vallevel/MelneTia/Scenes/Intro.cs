@@ -25,6 +25,9 @@ namespace MelneTia.Scenes
         public Video videoR;
         public Video video2L;
         public Video video2R;
+        private Video videoIntro;
+        private Video videoIntroL;
+        private Video videoIntroR;
 
         public override void Start(params int[] parameters)
         {
@@ -70,6 +73,9 @@ namespace MelneTia.Scenes
             video2.videoObject.setOrigin(-.15f, 0);
 
             this.video2.VideoLooped = videoLooped;
+            videoIntro = video;
+            videoIntroL = videoL;
+            videoIntroR = videoR;
             textAlpha = 0;
             logoAlpha = 0;
 
@@ -156,12 +162,18 @@ namespace MelneTia.Scenes
 
         public override void Terminate(bool releaseSounds, SceneBase nextScene)
         {
-            if(video != null)
-                video.Dispose();
-            if (videoL != null)
-                videoL.Dispose();
+            if(videoIntro != null)
+                videoIntro.Dispose();
+            if (videoIntroL != null)
+                videoIntroL.Dispose();
+            if (videoIntroR != null)
+                videoIntroR.Dispose();
             if(video2 != null)
                 video2.Dispose();
+            if (video2L != null)
+                video2L.Dispose();
+            if (video2R != null)
+                video2R.Dispose();
             base.Terminate(releaseSounds, nextScene);
 
         }
