@@ -69,7 +69,7 @@ namespace MelneTia.Objects
                 Scenes.Sandbox.Self.AddObject(energyBall);
             }
             SoundManager.CreateSound("Elevador alien ligando", "Content/Sound/Level 8/Ato 2/Elevador alien ligando.ogg", MODE.LOOP_OFF | MODE._2D);
-            SoundManager.CreateSound("Elevador alien movendo", "Content /Sound/Level 8/Ato 2/Elevador alien movendo.ogg", MODE.LOOP_NORMAL | MODE._2D);
+            SoundManager.CreateSound("Elevador alien movendo", "Content/Sound/Level 8/Ato 2/Elevador alien movendo.ogg", MODE.LOOP_NORMAL | MODE._2D);
             _sound = SoundManager.PlaySceneSoundFX("Elevador alien movendo", true);
             Reset(0);
         }
