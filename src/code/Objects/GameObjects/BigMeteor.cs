@@ -3,6 +3,7 @@ using MelneTia.Engine.Core.Objects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using System.Collections.Generic;
 
 namespace MelneTia.Objects.GameObjects {
     class BigMeteor : Object2D {
@@ -17,6 +18,7 @@ namespace MelneTia.Objects.GameObjects {
         SuperHero shero;
 
         static bool[][,] collisionData = new bool[5][,];
+        static Dictionary<Texture2D, bool[,]> textureCollisionData = new Dictionary<Texture2D, bool[,]>();
 
         public BigMeteor(int textureType, Vector2 position, Rectangle area, float speedX, float speedY)
             : base(Loader.LoadTexture("Objects/meteoro" + textureType + (textureType == 1 ? RNG.NextInt(0, 3).ToString() : ""), Loader.ContentGroup.LEVEL)) {
@@ -46,6 +48,7 @@ namespace MelneTia.Objects.GameObjects {
                 }
             }
             collisionData[type] = data;
+            textureCollisionData[texture] = data;
         }
 
         public override void CalculateCollisionBounds() {
@@ -54,7 +57,7 @@ namespace MelneTia.Objects.GameObjects {
         }
 
         public override void Update(GameTime gameTime) {
-            if (collisionData[type] == null) InitData(type);
+            if (!textureCollisionData.ContainsKey(texture)) InitData(type);
             if (onScreen) {
                 Position.X += speedX;
                 Position.Y += speedY;
@@ -93,7 +96,7 @@ namespace MelneTia.Objects.GameObjects {
             return 
                 ExtensionMethods.Between(p.X, 0f, texture.Width - 1f) && 
                 ExtensionMethods.Between(p.Y, 0f, texture.Height - 1f) && 
-                collisionData[type][p.X, p.Y];
+                textureCollisionData[texture][p.X, p.Y];
         }
 
         public void VerifyColideSuperHero(SuperHero otherObject) {
