@@ -1184,8 +1184,8 @@ namespace MelneTia.Scenes
         public bool PixelCast(Point p, Tile t)
         {
             var ts = Sandbox.Self.tilemap.tileSet;
-            int tileSetX = (t.ID - 1) % ts.widthInTiles * 16;
-            int tileSetY = (t.ID - 1) / ts.widthInTiles * 16;
+            int tileSetX = (t.ID - 1) % ts.widthInTiles * (16 + ts.spacing);
+            int tileSetY = (t.ID - 1) / ts.widthInTiles * (16 + ts.spacing);
             int pixelX = p.X % 16;
             int pixelY = p.Y % 16;
             return ts.PixelTestCollision(pixelX + tileSetX, pixelY + tileSetY);

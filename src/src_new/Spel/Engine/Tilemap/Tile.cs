@@ -82,8 +82,8 @@ namespace MelneTia.Engine.Tilemap {
                 Point topLeftmostPixel = new Point(size, size);
                 Point bottomRightmostPixel = new Point(0, 0);
 
-                int px = ((int)index % tileset.widthInTiles) * size;
-                int py = ((int)index / tileset.widthInTiles) * size;
+                int px = ((int)index % tileset.widthInTiles) * (size + tileset.spacing);
+                int py = ((int)index / tileset.widthInTiles) * (size + tileset.spacing);
 
                 for (int i = 0; i < size; i++) {
                     for (int j = 0; j < size; j++) {
@@ -319,8 +319,8 @@ namespace MelneTia.Engine.Tilemap {
             imageWidth = texture.Width;
             imageHeight = texture.Height;
 
-            widthInTiles = imageWidth / (tileWidth + spacing);
-            heightInTiles = imageHeight / (tileHeight + spacing);
+            widthInTiles = (imageWidth + spacing) / (tileWidth + spacing);
+            heightInTiles = (imageHeight + spacing) / (tileHeight + spacing);
 
             properties = new DumaCommon.Engine.Tilemap.TilePropertyTemplate[widthInTiles * heightInTiles];
             for (int i = 0; i < properties.Length; i++) {
