@@ -1,198 +1,169 @@
-using MelneTia.Core;
+using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using System;
 using System.Collections.Generic;
 using System.Linq;
-using posXNA = Microsoft.Xna.Framework;
-using posNormal = System.Drawing;
-using System.Xml.Linq;
-using MelneTia.Engine.Core.Particles;
 
 namespace MelneTia.Objects.GameObjects
 {
-    class Avalanche : Object2D
+    class SnowParticle : MelneTia.Engine.Core.Particles.Particle
     {
-        string pathwayName;
-        int X = 191, Y = 144;
-        Pathway pathway;
-        List<Vector2> points;
-        List<Particle> particleList;
-        public Object2D dummy;
-        Vector2 dummyOffset;
-        FMODWrapper.Channel eqChannel;
-        float secondRotation = 316;
-        int counter;
-        Color snowColor = new Color(199, 213, 214);
-        public Avalanche(string pathway, Vector2 position)
-            : base(Loader.LoadTexture("Objects/avalanche", Loader.ContentGroup.LEVEL))
+        public float layer;
+        public SnowParticle(Texture2D t, Vector2 p) : base(t, p)
         {
-            Position = position + new Vector2(texture.Width / 2, texture.Height / 2);
-            pathwayName = pathway;
-            collidesWithSolid = false;
-            isSolid = false;
-            spriteLayer = 4;
-            dummy = new Object2D(null);
-            particleList = new List<Particle>();
-            SoundManager.CreateSound("Avalanche", "Content/Sound/Level 6/Avalanche.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            eqChannel = SoundManager.PlaySceneSoundFX("Avalanche");
-            eqChannel.setVolume(0);
         }
-        ~Avalanche()
+    }
+
+    class SnowParticleGenerator : MelneTia.Engine.Core.Particles.AreaParticleGenerator<SnowParticle>
+    {
+        BlizzardManager blizzard;
+        public SnowParticleGenerator(BlizzardManager b, Rectangle rect, List<Texture2D> list) : base(rect, list)
         {
-            try
-            { eqChannel.stop(); }
-            catch { }
+            blizzard = b;
         }
-        public override void Initialize()
+
+        public override void AddParticle(SnowParticle p)
         {
-            pathway = Sandbox.Self.GetObjectByName<Pathway>(pathwayName);
-            points = pathway.PointList;
-            points.Offset( -new Vector2(480, -180));
-            base.Initialize();
-        }
-        public override void Update(GameTime gameTime)
-        {
-            Rotation += 0.8f;
-            secondRotation += 0.8f;
-            Position.X += 2;
-            if (Position.X < points.Last().X)
+            if (multipleLayers)
             {
-                Sandbox.Self.cameraManager.ShakeCamera(5, 1, false, false);
-                Position.Y = GetPoint(Position.X).Y;
-                float v = 0;eqChannel.getVolume(out v);
-                v = v.StepTowards(1, 0.01f);
-                eqChannel.setVolume(v);
+                int l = layers.GetRandomElement(RNG.rand);
+                float m = 0.6f + 0.2f * l;
+                p.velocity *= m;
+                p.scale *= m;
+                p.layer = 0.6f + 0.2f * l;
+                Sandbox.Self.particleLayers[l].AddSimpleParticle(p);
             }
             else
-            {
-                float v = 0; eqChannel.getVolume(out v);
-                v = v.StepTowards(0, 0.01f);
-                eqChannel.setVolume(v);
-                Position.Y += 2;
-                dummyOffset.Y -= 2;
-                alpha -= 0.0025f;
-                if (alpha <= 0.5f)
-                {
-                    kill = true;
-                    eqChannel.stop();
-                    Sandbox.Self.cameraManager.linkedObject = Sandbox.Self.hero;
-                }
+            { Sandbox.Self.particleLayers[particleLayer].AddSimpleParticle(p); }
+            blizzard.particles.Add(p);
+        }
 
-            }
-            dummy.Position = Position + new Vector2(620, -145) + dummyOffset;
-            VerifyParticles();
-            for (int i = particleList.Count - 1; i >= 0; i--)
+        public override void GenerateParticle(Vector2 generationPosition)
+        {
+            Vector2 generationPosition2 = new Vector2(RNG.NextFloat(particleArea.Left, particleArea.Right), RNG.NextFloat(particleArea.Top, particleArea.Bottom));
+            generationPosition = generationPosition2;
+            if (followCamera) { generationPosition = generationPosition + Sandbox.Self.cameraPosition; }
+            SnowParticle p;
+            if (usesTextureArray)
+            { p = new SnowParticle(particleTextures[RNG.NextInt(0, particleTextures.Count)], generationPosition); }
+            else
+            { p = new SnowParticle(particleTextures[0], generationPosition); }
+            p.velocity.X = RNG.NextFloat(initialXSpeed);
+            p.velocity.Y = RNG.NextFloat(initialYSpeed);
+            p.velocity.X += RNG.NextFloat(-initialVelocityVariation.X, initialVelocityVariation.X);
+            p.velocity.Y += RNG.NextFloat(-initialVelocityVariation.Y, initialVelocityVariation.Y);
+            p.alpha = RNG.NextFloat(initialAlpha);
+            p.scale = RNG.NextFloat(initialScale);
+            p.angle = RNG.NextFloat(MathHelper.ToRadians(initialAngle.X), MathHelper.ToRadians(initialAngle.Y));
+            p.acceleration = acceleration;
+            p.color = color;
+            p.rotation = RNG.NextFloat(MathHelper.ToRadians(rotationVariation.X), MathHelper.ToRadians(rotationVariation.Y));
+            p.scaleVariation = RNG.NextFloat(scaleVariation);
+            p.alphaDecay = RNG.NextFloat(alphaDecayVariation);
+            AddParticle(p);
+        }
+    }
+
+    class BlizzardManager : Object2D
+    {
+        public Vector2 direction;
+        SnowParticleGenerator blizzard;
+        SnowParticleGenerator blizzardTop;
+        List<Texture2D> _textureList;
+        public List<SnowParticle> particles = new List<SnowParticle>();
+        int _spawnInterval;
+        public float targetAlpha = 0.2f;
+
+        public BlizzardManager(int spawnInterval) : base(Loader.LoadTexture("pixel", Loader.ContentGroup.LEVEL))
+        {
+            spriteLayer = 4;
+            _textureList = LoadTextures();
+            blizzard = new SnowParticleGenerator(this, Rectangle.Empty, _textureList);
+            blizzard.SetLayers(new int[] { 0, 1, 2, 3, 4 });
+            if (spawnInterval == 0) { spawnInterval = 300; }
+            blizzard.alphaDecayVariation = new Vector2(0.004f, 0.005f);
+            blizzard.initialAngle = new Vector2(0, 360);
+            blizzard.rotationVariation = new Vector2(-2, 2);
+            blizzard.spawnInterval = spawnInterval;
+            blizzard.particlesPerCycle = 1;
+            _spawnInterval = spawnInterval;
+            blizzard.followCamera = false;
+            blizzardTop = (SnowParticleGenerator)blizzard.GetClone();
+            collidesWithSolid = false; ignoresCollision = true;
+        }
+
+        public override void Initialize()
+        {
+            direction = new Vector2(-0.5f, 2.25f);
+            for (int i = 0; i < 1200 / _spawnInterval; i++)
             {
-                particleList[i].Update();
-                if (particleList[i].IsKill())
-                { particleList.RemoveAt(i); }
+                Vector2 position = Sandbox.Self.cameraPosition + new Vector2((float)RNG.NextInt(0, 700), (float)RNG.NextInt(0, 360)) - new Vector2(320, 100);
+                SnowParticle p = new SnowParticle(_textureList[RNG.NextInt(0, _textureList.Count)], position)
+                                   {
+                                       velocity = new Vector2(RNG.NextFloat(new Vector2(direction.X - 0.2f, direction.X + 0.2f)), RNG.NextFloat(new Vector2(direction.Y - 0.2f, direction.Y + 0.2f))),
+                                       alpha = RNG.NextFloat(0.7f, 0.8f),
+                                       scale = 1f,
+                                       angle = RNG.NextFloat(MathHelper.ToRadians(0), MathHelper.ToRadians(360)),
+                                       acceleration = Vector2.Zero,
+                                       rotation = RNG.NextFloat(MathHelper.ToRadians(-2), MathHelper.ToRadians(2)),
+                                       scaleVariation = 0f,
+                                       alphaDecay = RNG.NextFloat(0.004f, 0.005f)
+                                   };
+                blizzard.AddParticle(p);
+            }
+            base.Initialize();
+        }
+
+
+        public override void CalculateCollisionBounds()
+        {
+            Rectangle camera = Sandbox.Self.camera.GetCameraBounds();
+            if (direction.X > 0) { blizzard.particleArea = new Rectangle(camera.Left, camera.Top - 128, -48, camera.Height + 128); }
+            else if (direction.X < 0) { blizzard.particleArea = new Rectangle(camera.Right, camera.Top - 128, 48, camera.Height + 128); }
+            blizzardTop.particleArea = new Rectangle(camera.Left - 256, camera.Top - 64, camera.Width + 512, 64);
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            if (alpha != targetAlpha)
+            { alpha = alpha.StepTowards(targetAlpha, 0.01f); }
+            if (Sandbox.Self.currentWorld == 6 && Sandbox.Self.currentStage == 1)
+            {
+                alpha = 0;
+            }
+            blizzard.initialXSpeed = new Vector2(direction.X - 0.2f, direction.X + 0.2f);
+            blizzard.initialYSpeed = new Vector2(direction.Y - 0.2f, direction.Y + 0.2f);
+            if (Math.Abs(direction.X) > 1)
+            { blizzard.Update(gameTime); }
+            blizzardTop.initialXSpeed = new Vector2(direction.X - 0.2f, direction.X + 0.2f);
+            blizzardTop.initialYSpeed = new Vector2(direction.Y - 0.2f, direction.Y + 0.2f);
+            blizzardTop.Update(gameTime);
+            for (int i = particles.Count - 1; i >= 0; i--)
+            {
+                if (particles[i].IsKill())
+                { particles.RemoveAt(i); }
             }
             base.Update(gameTime);
         }
 
-        void VerifyParticles()
+        private List<Texture2D> LoadTextures()
         {
-            for (int i = 0; i < 12; i++)
-            { GenerateSnowFlake(); }
-            counter++;
-            if (counter % 2 == 0)
+            List<Texture2D> texList = new List<Texture2D>();
+            for (int i = 1; i <= 9; i++)
             {
-                GenerateBigFuckingParticle();
+                texList.Add(Loader.LoadTexture("Particles/Snow/snow" + i.ToString(), Loader.ContentGroup.LEVEL));
             }
-        }
-        void GenerateSnowFlake()
-        {
-            int l = RNG.NextInt(0, 3);
-            Vector2 pos = RNG.RandomPointInRadius(470, 280, 400f);
-            Particle p = new Particle(Loader.LoadTexture("Particles/Snow/snow" + RNG.NextInt(1, 10).ToString(), Loader.ContentGroup.LEVEL), pos);
-            p.velocity = RNG.NextVector2(3.5f, 6f, -1.5f, 1.5f);
-            p.color = Color.Snow;
-            p.acceleration.Y = 0.1f;
-            p.acceleration.X = -0.05f;
-            p.rotation = RNG.NextFloat(-0.5f, 0.5f);
-            p.alphaDecay = 0.025f;
-            switch (l)
-            {
-                case 0:
-                    p.position += Position + new Vector2(-90, 0);
-                    Sandbox.Self.particleLayers[4].AddSimpleParticle(p); break;
-                case 1:
-                    p.position += Position;
-                    particleList.Add(p); break;
-                case 2:
-                default:
-                    p.position += Position + new Vector2(X, Y);
-                    Sandbox.Self.particleLayers[3].AddSimpleParticle(p); break;
-            }
-        }
-        void GenerateBigFuckingParticle()
-        {
-            int l = RNG.NextInt(0, 3);
-            Vector2 pos = RNG.RandomPointInRadius(470, 280, 400f);
-            Particle p = new Particle(Loader.LoadTexture("Particles/Snow/snow" + RNG.NextInt(11, 16).ToString(), Loader.ContentGroup.LEVEL), pos);
-            p.velocity = RNG.NextVector2(3f, 5f, -1.5f, 1.5f);
-            p.velocity.X += 1.5f;
-            p.color = Color.GhostWhite;
-            p.acceleration.Y = 0.1f;
-            p.rotation = RNG.NextFloat(-0.5f, 0.5f);
-            p.alphaDecay = 0.01f;
-            switch (l)
-            {
-                case 0:
-                    p.position += Position + new Vector2(-90, 0);
-                    Sandbox.Self.particleLayers[4].AddSimpleParticle(p); break;
-                case 1:
-                    p.position += Position;
-                    particleList.Add(p); break;
-                case 2:
-                default:
-                    p.position += Position + new Vector2(X, Y);
-                    Sandbox.Self.particleLayers[3].AddSimpleParticle(p); break;
-            }
-        }
-
-        public override void CalculateCollisionBounds()
-        {
-            collisionBounds = new Rectangle((int)Sandbox.Self.camera.GetCameraBounds().Left -24, (int)Sandbox.Self.camera.GetCameraBounds().Top, 64, (int)Sandbox.Self.camera.GetCameraBounds().Height);
-        }
-
-        public override void OnCollide(Object2D otherObject)
-        {
-            if (otherObject is Hero)
-            {
-                (otherObject as Hero).Hurt(9001, collisionBounds, true, true);
-            }
-            base.OnCollide(otherObject);
-        }
-
-        private Point GetPoint(float x)
-        {
-            Vector2 A, B;
-            Vector2 point = Vector2.Zero;
-            point.X = x;
-            A = B = Vector2.Zero;
-            for (int i = 0; i < points.Count - 1; i++)
-            {
-                if (x >= points[i].X && x <= points[i + 1].X || x <= points[i].X && x >= points[i + 1].X)
-                {
-                    A = points[i];
-                    B = points[i + 1];
-                    point.Y = (((B.Y - A.Y) * (x - A.X) / (B.X - A.X)) + A.Y);
-                    break;
-                }
-            }
-            return point.ToPoint();
+            return texList;
         }
 
         public override void Draw(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(texture, new Vector2((int)Position.X + X, (int)Position.Y + Y), sourceRectangle, Color.Multiply(color, alpha), MathHelper.ToRadians(secondRotation), Origin, _scale, effect, depth);
-            for (int i = 0; i < particleList.Count; i++)
+            if (alpha > 0)
             {
-                particleList[i].Draw(spriteBatch);
+                spriteBatch.Draw(texture, Sandbox.Self.camera.GetCameraBounds(), Color.White * alpha);
             }
-            base.Draw(spriteBatch);
         }
     }
 }
