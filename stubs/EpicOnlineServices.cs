@@ -1,4 +1,4 @@
-// Stand-in for the rest of the Epic Online Services C# wrapper: the types that src/d/OtherEOS.cs and
+// Stand-in for the rest of the Epic Online Services C# wrapper: the types that src/Epic/OnlineServices/Achievements/OtherEOS.cs and
 // the Epic.OnlineServices files in src/ declare against. Declarations only; the game makes no EOS call.
 namespace Epic.OnlineServices
 {

@@ -691,7 +691,7 @@ def videos(frames=90, w=640, h=360):
 # ---------------------------------------------------------------- atlas coordinates read by TextureReader
 def atlases(frame=ATLAS_FRAME):
     frames = atlas_frames()
-    skins = [f for f in evaluate("folder", os.path.join("src", "Core", "Skins", "Skin.cs")) or [] if f]
+    skins = [f for f in evaluate("folder", os.path.join("src", "Skin.cs")) or [] if f]
     atlas = {}
     for where, text in SOURCES.items():
         files = re.findall(r'new\s+(?:\w+\.)*TextureReader\s*\(\s*"(?:\./)?Content/([^"]+\.txt)"', text)
