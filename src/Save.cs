@@ -2,7 +2,7 @@ using MelneTia.Core;
 using static MelneTia.src.FMOD.VolumeMixer;
 using MelneTia.Objects.Consumables;
 using MelneTia.src.FMOD;
-using FMODWrapper;
+using FMOD;
 using IndependentResolutionRendering;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

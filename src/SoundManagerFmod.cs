@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia
 {
@@ -130,25 +130,25 @@ namespace MelneTia
     public static class SoundManager
     {
         private static int numDrivers = 0;
-        public static FMODWrapper.System soundSystem = null;
+        public static FMOD.System soundSystem = null;
         private static readonly object balanceLock = new object();
 
-        private static FMODWrapper.SPEAKERMODE speakerMode;
-        private static FMODWrapper.RESULT result;
+        private static FMOD.SPEAKERMODE speakerMode;
+        private static FMOD.RESULT result;
 
-        public static Dictionary<string, FMODWrapper.Sound> soundList = new Dictionary<string, FMODWrapper.Sound>();
+        public static Dictionary<string, FMOD.Sound> soundList = new Dictionary<string, FMOD.Sound>();
 
-        public static FMODWrapper.RESULT OpenCB(FMODWrapper.StringWrapper name, ref uint filesize, ref IntPtr handle, IntPtr userdata)
+        public static FMOD.RESULT OpenCB(FMOD.StringWrapper name, ref uint filesize, ref IntPtr handle, IntPtr userdata)
         {
 
             System.Diagnostics.Trace.WriteLine("Open");
             Console.WriteLine("Open");
 
-            return FMODWrapper.RESULT.OK;
+            return FMOD.RESULT.OK;
         }
 
 
-        static public bool ChannellStopped(this FMODWrapper.Channel c)
+        static public bool ChannellStopped(this FMOD.Channel c)
         {
             bool playing = false;
             c.isPlaying(out playing);
@@ -157,9 +157,9 @@ namespace MelneTia
 
         static public void Initialize()
         {
-            result = FMODWrapper.Factory.System_Create(out soundSystem);
+            result = FMOD.Factory.System_Create(out soundSystem);
             ERRCHECK(result);
-            result = soundSystem.init(512, FMODWrapper.INITFLAGS.NORMAL, IntPtr.Zero);
+            result = soundSystem.init(512, FMOD.INITFLAGS.NORMAL, IntPtr.Zero);
             ERRCHECK(result);
         }
 
@@ -170,12 +170,12 @@ namespace MelneTia
 
 
 
-        static public FMODWrapper.Sound CreateSound(string name, string path, FMODWrapper.MODE modes = FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D)
+        static public FMOD.Sound CreateSound(string name, string path, FMOD.MODE modes = FMOD.MODE.LOOP_OFF | FMOD.MODE._2D)
         {
             if (soundList.ContainsKey(name)) return soundList[name];
 
-            FMODWrapper.Sound sound;
-            FMODWrapper.RESULT result = soundSystem.createSound(path, modes, out sound);
+            FMOD.Sound sound;
+            FMOD.RESULT result = soundSystem.createSound(path, modes, out sound);
             Trace.WriteLine("LOADING: " + path + " Result: " + result.ToString());
             Console.WriteLine("LOADING: " + path + " Result: " + result.ToString());
             soundList.Add(name, sound);
@@ -183,19 +183,19 @@ namespace MelneTia
             return sound;
         }
 
-        static public FMODWrapper.Sound CreateSceneFX(string name)
+        static public FMOD.Sound CreateSceneFX(string name)
         {
             Trace.WriteLine("CREATE SOUND FX: {0}", name);
                 Console.WriteLine("CREATE SOUND FX: {0}", name);
-                return CreateSound(name, "Content/Sound/NewFX/" + name + ".ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                return CreateSound(name, "Content/Sound/NewFX/" + name + ".ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
-        static public FMODWrapper.Channel PlaySound(string name, bool paused = false, FMODWrapper.ChannelGroup parentGroup = default(FMODWrapper.ChannelGroup))
+        static public FMOD.Channel PlaySound(string name, bool paused = false, FMOD.ChannelGroup parentGroup = default(FMOD.ChannelGroup))
         {
             if (!soundList.ContainsKey(name)) return default(Channel);
 
-            FMODWrapper.Channel channel;
-            FMODWrapper.RESULT result = soundSystem.playSound(soundList[name], parentGroup, paused, out channel);
+            FMOD.Channel channel;
+            FMOD.RESULT result = soundSystem.playSound(soundList[name], parentGroup, paused, out channel);
             return channel;
         }
 
@@ -208,18 +208,18 @@ namespace MelneTia
             soundList.Clear();
         }
 
-        static public FMODWrapper.Channel PlaySceneSoundFX(string name, bool paused = false)
+        static public FMOD.Channel PlaySceneSoundFX(string name, bool paused = false)
         {
             return PlaySound(name, paused, ChannelGroupManager.SceneFX);
         }
 
-        private static void ERRCHECK(FMODWrapper.RESULT result)
+        private static void ERRCHECK(FMOD.RESULT result)
         {
 
-            if (result != FMODWrapper.RESULT.OK)
+            if (result != FMOD.RESULT.OK)
             {
-                Trace.WriteLine("FMOD error! " + result.ToString() + " - " + FMODWrapper.Error.String(result));
-                Console.WriteLine("FMOD error! " + result.ToString() + " - " + FMODWrapper.Error.String(result));
+                Trace.WriteLine("FMOD error! " + result.ToString() + " - " + FMOD.Error.String(result));
+                Console.WriteLine("FMOD error! " + result.ToString() + " - " + FMOD.Error.String(result));
 
             }
             else
@@ -229,9 +229,9 @@ namespace MelneTia
             }
         }
 
-        public static void CheckResult(FMODWrapper.RESULT result)
+        public static void CheckResult(FMOD.RESULT result)
         {
-            if (result == FMODWrapper.RESULT.OK)
+            if (result == FMOD.RESULT.OK)
             {
                 bool teste = true;
             }

@@ -1,13 +1,13 @@
-// Stand-in for the Penumbra 2D lighting library (the game's build of it, namespace PenumbraLight).
+// Stand-in for the Penumbra 2D lighting library (the game's build of it, namespace Penumbra).
 // It keeps the lights and shadow hulls and lights the scene with a light map: the ambient colour
 // plus each enabled light's glow, multiplied over the scene. Hulls are kept but cast no shadows.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight.Geometry;
+using Penumbra.Geometry;
 
-namespace PenumbraLight.Geometry
+namespace Penumbra.Geometry
 {
     public struct BoundingRectangle
     {
@@ -27,7 +27,7 @@ namespace PenumbraLight.Geometry
     }
 }
 
-namespace PenumbraLight
+namespace Penumbra
 {
     public enum ShadowType
     {

@@ -8,7 +8,7 @@ namespace MelneTia.HUD
     {
         public LifeBox() : base(new Vector2(914f, 121f), 358, Loader.LoadTexture("Hud/lifebox", Loader.ContentGroup.LEVEL))
         {
-            SoundManager.CreateSound("Fanfarra_vida", @"Content/Sound/All/Fanfarra_vida.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Fanfarra_vida", @"Content/Sound/All/Fanfarra_vida.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         protected override int Count => Save.StageSave.saveInfo.lives;

@@ -9,13 +9,13 @@ using MelneTia.Objects.Enemies;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using MelneTia.src.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using static MelneTia.HeroGame;
 using OldSpriterImplementation.Monogame;
-using PenumbraLight;
+using Penumbra;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -681,7 +681,7 @@ namespace MelneTia.Objects
             }
             base.Update(gameTime);
         }
-        PenumbraLight.PointLight light = new PenumbraLight.PointLight() { };
+        Penumbra.PointLight light = new Penumbra.PointLight() { };
 
         public Light GetLight()
         {

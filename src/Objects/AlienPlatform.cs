@@ -4,7 +4,7 @@ using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using MelneTia.src.Engine;
 using DumaCommon.Engine.Tilemap;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

@@ -94,16 +94,16 @@ namespace MelneTia.Objects
             this.HP = 1000;
             this.MAXHP = 1000f;
 
-            SoundManager.CreateSound("Powerdown", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Powerdown.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Powerup", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Powerup.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Quica1", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Quica1.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Quica2", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Quica2.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Quica3", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Quica3.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Splash1", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash1.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Splash2", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash2.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Splash3", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash3.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Splash4", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash4.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Splash5", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash5.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Powerdown", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Powerdown.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Powerup", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Powerup.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Quica1", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Quica1.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Quica2", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Quica2.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Quica3", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Quica3.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Splash1", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash1.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Splash2", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash2.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Splash3", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash3.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Splash4", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash4.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Splash5", "Content/Enemies/DLC_MINIBOSS/baiacus/Sound/Splash5.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
         }
 
@@ -145,7 +145,7 @@ namespace MelneTia.Objects
                     if(file.Type == SpriterFileType.Sound)
                     {
                         var path = "Content/"+ FormatPath(folder, file, spriterName) + ".wav";
-                        var sound = SoundManager.CreateSound(file.Name, path, FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                        var sound = SoundManager.CreateSound(file.Name, path, FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                         providerFactory.SetSound(spriter, folder, file, file.Name);
                     } else
                     {

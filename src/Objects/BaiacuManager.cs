@@ -3,7 +3,7 @@ using MelneTia.Objects.Bosses;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using MelneTia.src.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using System.Linq;
 

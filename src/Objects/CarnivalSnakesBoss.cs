@@ -24,7 +24,7 @@ namespace MelneTia.Objects
       private BossHealthBar _bossHealthBar;
       private bool _fightEnded;
 
-      public FMODWrapper.Channel bossMusic;
+      public FMOD.Channel bossMusic;
 
       //INIMIGOS A SEREM ZERADOS
       private SnakeBoss _carnivalQueenSnake;//Cobra rainha
@@ -53,7 +53,7 @@ namespace MelneTia.Objects
 
         var path = LanguageManager.GetCurrentLanguage() == "Portugues" ? "Content/Music/11/Act4/Melodies/" : "Content/Music/11/Act4/MelodiesEN/";
 
-        SoundManager.CreateSound("bossTheme", path + "Enredo.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+        SoundManager.CreateSound("bossTheme", path + "Enredo.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 
         pulledPhrases = new List<string>();
 
@@ -90,7 +90,7 @@ namespace MelneTia.Objects
 
       private void InitMusic()
       {
-        SoundManager.soundList["bossTheme"].setLoopPoints(31516, FMODWrapper.TIMEUNIT.MS, 89328, FMODWrapper.TIMEUNIT.MS);
+        SoundManager.soundList["bossTheme"].setLoopPoints(31516, FMOD.TIMEUNIT.MS, 89328, FMOD.TIMEUNIT.MS);
         bossMusic = SoundManager.PlaySound("bossTheme", false, ChannelGroupManager.SceneMusic);
         bossMusic.setVolume(0.6f);
       }
@@ -152,8 +152,8 @@ namespace MelneTia.Objects
 
       private void EndBattle()
       {
-        bossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-        bossMusic.setPosition(89328, FMODWrapper.TIMEUNIT.MS);
+        bossMusic.setMode(FMOD.MODE.LOOP_OFF);
+        bossMusic.setPosition(89328, FMOD.TIMEUNIT.MS);
         battleEnded = true;
         if (pullerCounter > TimeBetweenPhrases)
           PlayPullerPhrase("SnakeQueenEnd", 1, true);

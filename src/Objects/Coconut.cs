@@ -28,7 +28,7 @@ namespace MelneTia.Objects
             this.collidesWithSolid = false;
 
             string path = mecha ? "Content/Enemies/bossGorilla_ciborgue/Gorila Coco quebrando.ogg" : "Content/Enemies/bossGorilla/Gorila Coco quebrando.ogg";
-            SoundManager.CreateSound("coconut_break", path, FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("coconut_break", path, FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void CalculateCollisionBounds()

@@ -1,4 +1,4 @@
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpriterDotNet;
@@ -133,7 +133,7 @@ namespace MelneTia.Objects
                     if (file.Type == SpriterFileType.Sound)
                     {
                         String soundPath = "Content/" + FormatPath(folder, file, spriterName) + ".wav";
-                        FMODWrapper.Sound snd = SoundManager.CreateSound(file.Name, soundPath, MODE.LOOP_OFF | MODE._2D);
+                        FMOD.Sound snd = SoundManager.CreateSound(file.Name, soundPath, MODE.LOOP_OFF | MODE._2D);
                         // Set the player to play the file with the same name
                         providerFactory.SetSound(spriter, folder, file, file.Name);
                     }

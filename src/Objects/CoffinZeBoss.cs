@@ -7,7 +7,7 @@ namespace MelneTia.Objects
     using MelneTia.Objects.Enemies;
     using MelneTia.Scenes;
     using MelneTia.src.Engine;
-    using FMODWrapper;
+    using FMOD;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using SpriterDotNet;

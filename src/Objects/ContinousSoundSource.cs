@@ -5,7 +5,7 @@ namespace MelneTia.Objects
 {
     class ContinousSoundSource : Object2D
     {
-        FMODWrapper.Channel soundChannel;
+        FMOD.Channel soundChannel;
         float volume;
         Rectangle area;
 
@@ -17,7 +17,7 @@ namespace MelneTia.Objects
             this.volume = volume;
             if (volume == 0) this.volume = 1;
 
-            SoundManager.CreateSound(fileName, "Content/Sound/Level " + Scenes.Sandbox.Self.currentWorld.ToString() +"/" + fileName + ".ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound(fileName, "Content/Sound/Level " + Scenes.Sandbox.Self.currentWorld.ToString() +"/" + fileName + ".ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             soundChannel = SoundManager.PlaySceneSoundFX(fileName, false);
             soundChannel.setVolume(0);
         }

@@ -7,7 +7,7 @@ using MelneTia.Engine.Utils;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core;
 using MelneTia.Objects.Projectiles;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects
 {

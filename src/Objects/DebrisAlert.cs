@@ -1,7 +1,7 @@
 using MelneTia.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects
 {

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 using OldSpriterImplementation.Monogame;
-using FMODWrapper;
+using FMOD;
 using MelneTia;
 using MelneTia.HUD;
 using MelneTia.Scenes;
@@ -81,7 +81,7 @@ namespace MelneTia.Objects
 
         bool _iceGroundAdded = false;
 
-        private PenumbraLight.PointLight light = new PenumbraLight.PointLight();
+        private Penumbra.PointLight light = new Penumbra.PointLight();
 
         #endregion
 
@@ -144,7 +144,7 @@ namespace MelneTia.Objects
 
         #region "Light Method"s
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
 
             Color lightColor = new Color(255, 64, 0);

@@ -13,7 +13,7 @@ namespace MelneTia.Objects
 			animation.AddAnimationC("dissipando", 56, 56, 8, 6, Core.Animation.LoopType.LoopOnce, 0, 0, 0, 0, () => { kill = true; });
 			animation.AddAnimationC("boom", 56,56,1,1, Core.Animation.LoopType.LoopOnce, 0, 0, 0, 0, () => { kill = true; });
 			animation.SetAnimation("fire", false);
-			SoundManager.CreateSound("dgr_fireball", "Content/Enemies/bossDragon/Dragao Red crystal Fireball.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("dgr_fireball", "Content/Enemies/bossDragon/Dragao Red crystal Fireball.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.PlaySceneSoundFX("dgr_fireball", false).setVolume(0.8f);
 		}
 		public override void CalculateCollisionBounds()

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
 using MelneTia.Engine.Utils;
 using MelneTia.Objects.Projectiles;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core;
 
@@ -21,7 +21,7 @@ namespace MelneTia.Objects
 
             ignoredTypes.Add(typeof(Enemies.Enemy));
 
-            SoundManager.CreateSound("Drone shot", "Content/Sound/Level 8/Ato 2/Drone shot.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Drone shot", "Content/Sound/Level 8/Ato 2/Drone shot.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.PlaySceneSoundFX("Drone shot", false).setVolume(0.45f);
         }
 

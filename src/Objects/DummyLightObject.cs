@@ -2,7 +2,7 @@ using MelneTia;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects
 {

@@ -150,9 +150,9 @@ namespace MelneTia.Objects
 		int lifespan;
 		bool kill;
 
-		private PenumbraLight.PointLight light = new PenumbraLight.PointLight();
+		private Penumbra.PointLight light = new Penumbra.PointLight();
 
-		public PenumbraLight.Light GetLight()
+		public Penumbra.Light GetLight()
 		{
 			light.Color = new Color(243, 232, 62) * alpha;
 			light.Intensity = 0.55f * intensityMultiplier;

@@ -1,7 +1,7 @@
 using MelneTia.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using System;
 
 namespace MelneTia.Objects
@@ -159,7 +159,7 @@ namespace MelneTia.Objects
             return base.Hurt(damage, invulTime);
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = HP <= 0 ? Color.Red : new Color(180, 255, 255);
             light.Intensity = 1;

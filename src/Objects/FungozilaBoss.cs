@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using FMODWrapper;
+using FMOD;
 using SpriterDotNet;
 using SpriterDotNet.MonoGame;
 using SpriterDotNet.MonoGame.Sprites;
@@ -185,7 +185,7 @@ namespace MelneTia.Objects
         }
         public void InitMusic()
         {
-            SoundManager.soundList["bossTheme"].setLoopPoints( 12800, FMODWrapper.TIMEUNIT.MS, 51200, FMODWrapper.TIMEUNIT.MS);
+            SoundManager.soundList["bossTheme"].setLoopPoints( 12800, FMOD.TIMEUNIT.MS, 51200, FMOD.TIMEUNIT.MS);
             bossMusic = SoundManager.PlaySound("bossTheme",false,ChannelGroupManager.SceneMusic);
             bossMusic.setVolume(0.6f);
         }
@@ -369,7 +369,7 @@ namespace MelneTia.Objects
         private void OnStartDeath()
         {
             bossMusic.setMode(MODE.LOOP_OFF);
-            bossMusic.setPosition(51200, FMODWrapper.TIMEUNIT.MS);
+            bossMusic.setPosition(51200, FMOD.TIMEUNIT.MS);
             StageTimeCounter.StopTime();
         }
 

@@ -98,11 +98,11 @@ namespace MelneTia.Objects
         int dodgeDuration = 0;
 
         //sons
-        public FMODWrapper.Channel bossMusic;
-        public FMODWrapper.Channel prepSonicChannel;
-        public FMODWrapper.Channel puloChannel;
-        public FMODWrapper.Channel tazChannel;
-        public FMODWrapper.Channel sonicSoundChannel;
+        public FMOD.Channel bossMusic;
+        public FMOD.Channel prepSonicChannel;
+        public FMOD.Channel puloChannel;
+        public FMOD.Channel tazChannel;
+        public FMOD.Channel sonicSoundChannel;
 
         public GatosoBoss() : base(null, null)
         {
@@ -203,19 +203,19 @@ namespace MelneTia.Objects
             HP = 97;
             MAXHP = 100;
 
-            SoundManager.CreateSound("Breath", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Breath.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Razor blade", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Razor blade.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("sonic_sound", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Razor blade.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Taz", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Taz.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Gatoso Parede", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Gatoso Parede.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Miau", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Miau.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Gatoso circulo", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Gatoso circulo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Breath", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Breath.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Razor blade", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Razor blade.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("sonic_sound", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Razor blade.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Taz", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Taz.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Gatoso Parede", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Gatoso Parede.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Miau", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Miau.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Gatoso circulo", "Content/Enemies/DLC_MORTOS/bossGatoJackson/Sfx/Gatoso circulo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             
             bossHealthBar = new BossHealthBar(this);
             Sandbox.Self.hud.hudParts.Add(bossHealthBar);
 
-            SoundManager.CreateSound("bossTheme", "Content/Music/9/Act3/bossMix.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.soundList["bossTheme"].setLoopPoints(4248, FMODWrapper.TIMEUNIT.MS, 123186, FMODWrapper.TIMEUNIT.MS);
+            SoundManager.CreateSound("bossTheme", "Content/Music/9/Act3/bossMix.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.soundList["bossTheme"].setLoopPoints(4248, FMOD.TIMEUNIT.MS, 123186, FMOD.TIMEUNIT.MS);
 
             bossHealthBar.alphaControl = 0;
         }
@@ -293,7 +293,7 @@ namespace MelneTia.Objects
                     if (file.Type == SpriterFileType.Sound)
                     {
                         var path = "Content/" + FormatPath(folder, file, spriterName) + ".wav";
-                        var soundObject = SoundManager.CreateSound(file.Name, path, FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                        var soundObject = SoundManager.CreateSound(file.Name, path, FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                         providerFactory.SetSound(spriter, folder, file, file.Name);
                         continue;
                     }

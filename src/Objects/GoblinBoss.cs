@@ -100,7 +100,7 @@ namespace MelneTia.Objects
             _lowLeftToHighRight;
 
 
-        public FMODWrapper.Channel bossMusic;
+        public FMOD.Channel bossMusic;
 
 
         public GoblinBoss()
@@ -194,46 +194,46 @@ namespace MelneTia.Objects
 
             //audio
             SoundManager.CreateSound("bossTheme", "Content/Music/All/miniboss.ogg",
-                          FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             SoundManager.CreateSound("Bola disparo", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Bola disparo.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Dano 1", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Dano 1.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Dano 2", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Dano 2.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Dano 3", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Dano 3.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Dano 4", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Dano 4.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Dano 5", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Dano 5.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Dash", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Dash.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Lightining", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Lightining.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Mordida 1", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Mordida 1.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Mordida 2", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Mordida 2.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Mordida 3", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Mordida 3.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Mordida 4", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Mordida 4.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Mordida 5", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Mordida 5.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Mordida 6", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Mordida 6.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Power up bola", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Power up bola.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Powerup lighting",
                           "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Powerup lighting.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Risada 1", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Risada 1.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Risada 2", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Risada 2.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.CreateSound("Risada 3", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Risada 3.wav",
-                          FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                          FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             CanRecieveAchievement = true;
         }
@@ -283,8 +283,8 @@ namespace MelneTia.Objects
 
         public void InitMusic()
         {
-            SoundManager.soundList["bossTheme"].setLoopPoints(12800, FMODWrapper.TIMEUNIT.MS, 51200,
-                                                  FMODWrapper.TIMEUNIT.MS);
+            SoundManager.soundList["bossTheme"].setLoopPoints(12800, FMOD.TIMEUNIT.MS, 51200,
+                                                  FMOD.TIMEUNIT.MS);
             bossMusic = SoundManager.PlaySound("bossTheme", false, ChannelGroupManager.SceneMusic);
             bossMusic.setVolume(0.6f);
         }
@@ -300,8 +300,8 @@ namespace MelneTia.Objects
                     if (file.Type == SpriterFileType.Sound)
                     {
                         string path = "Content/" + FormatPath(folder, file, spriterName) + ".wav";
-                        FMODWrapper.Sound sound = SoundManager.CreateSound(file.Name, path,
-                               FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                        FMOD.Sound sound = SoundManager.CreateSound(file.Name, path,
+                               FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                         providerFactory.SetSound(spriter, folder, file, file.Name);
 
                         continue;
@@ -877,8 +877,8 @@ namespace MelneTia.Objects
 
 
             StageTimeCounter.StopTime();
-            bossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-            bossMusic.setPosition(51200, FMODWrapper.TIMEUNIT.MS);
+            bossMusic.setMode(FMOD.MODE.LOOP_OFF);
+            bossMusic.setPosition(51200, FMOD.TIMEUNIT.MS);
         }
 
         private void UpdateMorte()

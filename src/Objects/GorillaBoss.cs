@@ -12,7 +12,7 @@ using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using static MelneTia.Save;
 using MelneTia.src.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using OldSpriterImplementation.Monogame;
@@ -100,7 +100,7 @@ namespace MelneTia.Objects
         float gorilationFactor;
         List<Effect> effectList = new List<Effect>();
 
-        public FMODWrapper.Channel BossMusic;
+        public FMOD.Channel BossMusic;
 
         List<Switch> _conditions;
 

@@ -167,10 +167,10 @@ namespace MelneTia.Objects
             isFireBallAvaible = info.hasFireball;
 
             collidesWithSolid = true;
-            SoundManager.CreateSound("hurtHero", "Content/Sound/heroi/hurtHero.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("heroJump", "Content/Sound/heroi/jump.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("heroSword", "Content/Sound/heroi/sword.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("shieldBlock", "Content/Sound/heroi/shieldBlock.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("hurtHero", "Content/Sound/heroi/hurtHero.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("heroJump", "Content/Sound/heroi/jump.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("heroSword", "Content/Sound/heroi/sword.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("shieldBlock", "Content/Sound/heroi/shieldBlock.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             ChangeState("idle");
         }
 

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using FMODWrapper;
+using FMOD;
 
 using MelneTia.Engine.Core;
 using MelneTia.Core;

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using System.Runtime.Serialization.Json;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Engine.Core;
 using MelneTia.Core;
 using MelneTia.Engine.Core.Objects;
@@ -57,8 +57,8 @@ class MagicMissile : Object2D, ILightSource
         anim.AddAnimationC("default", 37, 37, 8, 6, Animation.LoopType.InfiniteLoop);
         anim.SetAnimation("default", false);
 
-        SoundManager.CreateSound("mm_prep", "Content/Enemies/bossSorcerer/Feiticeiro Missiles preparacao p atacar heroi.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-        SoundManager.CreateSound("mm_travel", "Content/Enemies/bossSorcerer/Feiticeiro Missiles rodeando heroi.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+        SoundManager.CreateSound("mm_prep", "Content/Enemies/bossSorcerer/Feiticeiro Missiles preparacao p atacar heroi.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+        SoundManager.CreateSound("mm_travel", "Content/Enemies/bossSorcerer/Feiticeiro Missiles rodeando heroi.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
     }
 
     public override void Update(GameTime gameTime)

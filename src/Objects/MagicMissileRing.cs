@@ -21,7 +21,7 @@ namespace MelneTia.Objects
 			: base(null)
 		{
 			bossRef = boss;
-			SoundManager.CreateSound("mm_shot", "Content/Enemies/bossSorcerer/Feiticeiro Missiles disparo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("mm_shot", "Content/Enemies/bossSorcerer/Feiticeiro Missiles disparo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		public override void Update(GameTime gameTime)

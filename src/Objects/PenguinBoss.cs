@@ -86,7 +86,7 @@ namespace MelneTia.Objects
 		private Vector2 _initialPos;
 		private int WaveCounts;
 		public int JumpCounts;
-		public FMODWrapper.Channel bossMusic;
+		public FMOD.Channel bossMusic;
 		private float tintLevel = 0.15f;
 		public float MAXHP;
 		private int _idleIntroCounter;
@@ -189,65 +189,65 @@ namespace MelneTia.Objects
 			MAXHP = 60f;
 			SoundManager.CreateSound("Ataque_1",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Ataque_1.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Ataque_2",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Ataque_2.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Ataque_3",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Ataque_3.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Ataque_4",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Ataque_4.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Caindo no chao",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Caindo no chao.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Corneta_1",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Corneta_1.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Dano_1",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Dano_1.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Dano_2",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Dano_2.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Dano_3",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Dano_3.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Dano_4",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Dano_4.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Pulo_1",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Pulo_1.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Pulo_2",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Pulo_2.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Puto_1",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Puto_1.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Puto_2",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Puto_2.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Puto_3",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Puto_3.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Puto_4",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Puto_4.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 				
 			SoundManager.CreateSound("Xinga_1",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Xinga_1.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Xinga_2",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Xinga_2.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			SoundManager.CreateSound("Xinga_3",
 				"Content/Enemies/DLC_MINIBOSS/genpenguin/Sound/Xinga_3.wav",
-				FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			_bossHealthBar = new BossHealthBar(this);
 			Sandbox.Self.hud.hudParts.Add(_bossHealthBar);
-		SoundManager.CreateSound("bossTheme", "Content/Music/All/miniboss.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+		SoundManager.CreateSound("bossTheme", "Content/Music/All/miniboss.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 
 		}
 
@@ -277,9 +277,9 @@ namespace MelneTia.Objects
 		public void InitMusic()
 		{
 		SoundManager.soundList["bossTheme"].setLoopPoints(12800,
-			FMODWrapper.TIMEUNIT.MS,
+			FMOD.TIMEUNIT.MS,
 			51200,
-			FMODWrapper.TIMEUNIT.MS);
+			FMOD.TIMEUNIT.MS);
 		bossMusic = SoundManager.PlaySound("bossTheme", false, ChannelGroupManager.SceneMusic);
 
 		bossMusic.setVolume(0.6f);
@@ -296,7 +296,7 @@ namespace MelneTia.Objects
 					{
 						var filepath = "Content/" + FormatPath(folder, file, spriterName) + ".wav";
 
-						SoundManager.CreateSound(file.Name, filepath, FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+						SoundManager.CreateSound(file.Name, filepath, FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 						providerFactory.SetSound(spriter, folder, file, file.Name);
 						continue;
 					}
@@ -895,8 +895,8 @@ namespace MelneTia.Objects
 			ApplyGravity = false;
 			Velocity = Vector2.Zero;
 			StageTimeCounter.StopTime();
-			bossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-			bossMusic.setPosition(51200, FMODWrapper.TIMEUNIT.MS);
+			bossMusic.setMode(FMOD.MODE.LOOP_OFF);
+			bossMusic.setPosition(51200, FMOD.TIMEUNIT.MS);
 			foreach (PenguinMinion penguin in SpawnedPenguins)
 			{
 				penguin.ChangeState("dead");

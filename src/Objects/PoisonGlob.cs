@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using OldSpriterImplementation.Monogame;
 using MelneTia.Objects.Enemies;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects
 {
@@ -149,7 +149,7 @@ namespace MelneTia.Objects
 			animation.Draw(16.66f, spriteBatch);
 		}
 
-		public PenumbraLight.Light GetLight()
+		public Penumbra.Light GetLight()
 		{
 			light.Color = new Color(128, 255, 128);
 			light.Intensity = 1.0f;

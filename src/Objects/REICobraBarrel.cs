@@ -129,9 +129,9 @@ namespace MelneTia.Objects
             animation.AddAnimationC("break", 64, 64, 4, 4, Animation.LoopType.LoopOnce, onFinishAnimation: () => { kill = true; });
             animation.SetAnimation("break", false);
 
-            SoundManager.CreateSound("Barrel_break", "Content/Sound/Level 1/Barrel_break.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Barrel_fall", "Content/Sound/Level 1/Barrel_fall.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Barrel_roll", "Content/Sound/Level 1/Barrel_roll.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Barrel_break", "Content/Sound/Level 1/Barrel_break.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Barrel_fall", "Content/Sound/Level 1/Barrel_fall.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Barrel_roll", "Content/Sound/Level 1/Barrel_roll.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             ignoreCollisionWith.Add(typeof(PunchArrow));
         }

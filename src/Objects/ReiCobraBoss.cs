@@ -11,7 +11,7 @@ using MelneTia.Objects.Bosses;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 using SpriterDotNet;
 using SpriterDotNet.MonoGame;
 using SpriterDotNet.MonoGame.Sprites;
@@ -66,7 +66,7 @@ namespace MelneTia.Objects {
         private bool _isCarnival;
         private bool _freeMovement;
 
-        public FMODWrapper.Channel bossMusic;
+        public FMOD.Channel bossMusic;
 
         public float MAXHP;
 
@@ -147,7 +147,7 @@ namespace MelneTia.Objects {
                 _bossHealthBar = new BossHealthBar(this);
                 Sandbox.Self.hud.hudParts.Add(_bossHealthBar);
 
-                SoundManager.CreateSound("bossTheme", "Content/Music/All/miniboss.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("bossTheme", "Content/Music/All/miniboss.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             }
         }
 
@@ -204,7 +204,7 @@ namespace MelneTia.Objects {
         }
 
         public void InitMusic() {
-            SoundManager.soundList["bossTheme"].setLoopPoints(12800, FMODWrapper.TIMEUNIT.MS, 51200, FMODWrapper.TIMEUNIT.MS);
+            SoundManager.soundList["bossTheme"].setLoopPoints(12800, FMOD.TIMEUNIT.MS, 51200, FMOD.TIMEUNIT.MS);
             bossMusic = SoundManager.PlaySound("bossTheme", false, ChannelGroupManager.SceneMusic);
             bossMusic.setVolume(0.6f);
         }
@@ -215,7 +215,7 @@ namespace MelneTia.Objects {
                     if (file.Type == SpriterFileType.Sound) {
                         var filePath = "Content/" + FormatPath(folder, file, spriterName) + ".wav";
 
-                        var sound = SoundManager.CreateSound(file.Name, filePath, FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                        var sound = SoundManager.CreateSound(file.Name, filePath, FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                         providerFactory.SetSound(spriter, folder, file, file.Name);
 
                         continue;
@@ -429,8 +429,8 @@ namespace MelneTia.Objects {
             if (_isCarnival) {
                 _carnivalSnakesBoss.KillKingCobra();
             } else {
-                bossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-                bossMusic.setPosition(51200, FMODWrapper.TIMEUNIT.MS);
+                bossMusic.setMode(FMOD.MODE.LOOP_OFF);
+                bossMusic.setPosition(51200, FMOD.TIMEUNIT.MS);
                 src.Engine.StageTimeCounter.StopTime();
             }
         }

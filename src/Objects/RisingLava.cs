@@ -9,7 +9,7 @@ using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects
 {
@@ -194,7 +194,7 @@ namespace MelneTia.Objects
 
         private Animation _anim;
 
-        private FMODWrapper.Channel _lavaChannel;
+        private FMOD.Channel _lavaChannel;
 
         private Rectangle _internalRect;
 

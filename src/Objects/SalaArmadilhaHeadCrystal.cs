@@ -2,7 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using FMODWrapper;
+using FMOD;
 
 using MelneTia.Engine.Core;
 using MelneTia.Core;
@@ -15,7 +15,7 @@ using MelneTia.Objects.Platforms;
 using MelneTia.Objects.Bosses;
 using MelneTia.Objects.Enemies;
 
-using PenumbraLight;
+using Penumbra;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace MelneTia.Objects
@@ -129,7 +129,7 @@ namespace MelneTia.Objects
                 kill = true;
         }
 
-        PenumbraLight.PointLight light = new PointLight();
+        Penumbra.PointLight light = new PointLight();
         public Light GetLight()
         {
             light.Color = new Color(128, 255, 255);

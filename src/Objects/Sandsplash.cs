@@ -1,6 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 
 namespace MelneTia.Objects

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using FMODWrapper;
+using FMOD;
 using MelneTia.Engine.Core;
 using MelneTia.Core;
 using MelneTia.Engine;
@@ -42,7 +42,7 @@ namespace MelneTia.Objects
 
         float targetWalkX = 0;
 
-        FMODWrapper.Channel bossMusic;
+        FMOD.Channel bossMusic;
 
         public ScorpionBoss()
             : base(null, null)

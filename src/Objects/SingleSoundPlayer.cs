@@ -10,7 +10,7 @@ namespace MelneTia.Objects
     class SingleSoundPlayer : Object2D
     {
         Type objType;
-        FMODWrapper.Channel sound;
+        FMOD.Channel sound;
         List<Object2D> objs;
         float maxVolume;
         public SingleSoundPlayer(string typeName, string soundName, float maxVolume) : base(null)
@@ -44,7 +44,7 @@ namespace MelneTia.Objects
                 }
             }
             sound = SoundManager.PlaySceneSoundFX(soundName, false);
-            sound.setMode(FMODWrapper.MODE.LOOP_NORMAL);
+            sound.setMode(FMOD.MODE.LOOP_NORMAL);
             sound.setVolume(0);
 
         }

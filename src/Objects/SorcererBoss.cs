@@ -14,11 +14,11 @@ using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Engine.Utils;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Objects.Bosses;
 using MelneTia.Engine.Core;
 using Microsoft.Xna.Framework.Audio;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Objects
 {

@@ -3,7 +3,7 @@ using MelneTia.Engine.Core.Objects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 namespace MelneTia.Objects
 {
 	internal class SorcererLightning : AnimatedObject, ILightSource
@@ -42,11 +42,11 @@ namespace MelneTia.Objects
 			spriteLayer = 4;
 			if (!goblinMinibossSound)
 			{
-				SoundManager.CreateSound("lightning_boom", "Content/Enemies/bossSorcerer/Feiticeiro Lightning strike.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				SoundManager.CreateSound("lightning_boom", "Content/Enemies/bossSorcerer/Feiticeiro Lightning strike.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			}
 			else
 			{
-				SoundManager.CreateSound("lightning_boom", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Lightining.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				SoundManager.CreateSound("lightning_boom", "Content/Enemies/DLC_MINIBOSS/xamagoblin/Sound/Lightining.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			}
 			collidesWithSolid = false;
 		}
@@ -55,7 +55,7 @@ namespace MelneTia.Objects
 		{
 			if (animation.timeCounter == 48f)
 			{
-				FMODWrapper.Channel channel = SoundManager.PlaySceneSoundFX("lightning_boom");
+				FMOD.Channel channel = SoundManager.PlaySceneSoundFX("lightning_boom");
 				channel.setVolume(_goblinMinibossSound ? 0.4f : 0.7f);
 				Sandbox.Self.AddObject(new ScreenFlash(3, 0.2f));
 			}

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia;
 using MelneTia.Engine.Core.Particles;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Scenes;
 

@@ -7,7 +7,7 @@ namespace MelneTia.Objects
     class SoundArea : Object2D
     {
 
-        FMODWrapper.Channel _channel;
+        FMOD.Channel _channel;
         float _maxVolume;
         Rectangle _area;
 

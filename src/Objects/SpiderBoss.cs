@@ -15,7 +15,7 @@ using MelneTia.Engine.Music;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using OldSpriterImplementation.Monogame;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects
 {
@@ -82,8 +82,8 @@ namespace MelneTia.Objects
             this.VerifyChangeState("idle");
             this._legParticlesTexture = Loader.LoadTexture("Enemies/bossSpider/pata3armor_rachada", Loader.ContentGroup.LEVEL);
             this._legParticlesSources = JewUtils.ShatterSource(this._legParticlesTexture, 3, 6);
-            SoundManager.CreateSound("bossTheme", "Content/Music/All/boss.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.soundList["bossTheme"].setLoopPoints(14400U, FMODWrapper.TIMEUNIT.MS, 52800U, FMODWrapper.TIMEUNIT.MS);
+            SoundManager.CreateSound("bossTheme", "Content/Music/All/boss.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.soundList["bossTheme"].setLoopPoints(14400U, FMOD.TIMEUNIT.MS, 52800U, FMOD.TIMEUNIT.MS);
             DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("boss3Start", "Content/Sound/Level 3/boss3start" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg");
         }
 
@@ -365,8 +365,8 @@ namespace MelneTia.Objects
             {
                 this.ChangeState("morte", true);
                 src.Engine.StageTimeCounter.StopTime();
-                this.bossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-                this.bossMusic.setPosition(52800U, FMODWrapper.TIMEUNIT.MS);
+                this.bossMusic.setMode(FMOD.MODE.LOOP_OFF);
+                this.bossMusic.setPosition(52800U, FMOD.TIMEUNIT.MS);
                 return;
             }
             this.vulnCycles++;
@@ -675,7 +675,7 @@ namespace MelneTia.Objects
 
         private Texture2D _legParticlesTexture;
 
-        private FMODWrapper.Channel bossMusic;
+        private FMOD.Channel bossMusic;
 
         private enum SpiderPosition
         {

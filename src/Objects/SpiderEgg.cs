@@ -19,7 +19,7 @@ namespace MelneTia.Objects
             collidesWithSolid = false;
             _sources = JewUtils.ShatterSource(texture, 3, 3);
 
-            SoundManager.CreateSound("eggbreak", "Content/Enemies/bossSpider/Spider Mini aranha caindo na plataforma.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("eggbreak", "Content/Enemies/bossSpider/Spider Mini aranha caindo na plataforma.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             ApplyGravity = true;
             gravityMultiplier = 0.5f;

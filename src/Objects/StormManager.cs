@@ -14,7 +14,7 @@ namespace MelneTia.Objects
         {
             rainDrop = Loader.LoadTexture("Particles/raindrop", Loader.ContentGroup.LEVEL);
             ignoresCollision = true;
-            SoundManager.CreateSound("rainLoop", "Content/Enemies/bossEagle/Ambience rain.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("rainLoop", "Content/Enemies/bossEagle/Ambience rain.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             SoundManager.PlaySceneSoundFX("rainLoop", false);
             
         }

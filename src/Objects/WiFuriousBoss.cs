@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using System.IO;
-using FMODWrapper;
+using FMOD;
 using MelneTia.Engine.Utils;
 using MelneTia.Core;
 using MelneTia.Scenes;
@@ -22,7 +22,7 @@ using MelneTia.Objects.GameObjects;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Objects.Enemies;
 using MelneTia.Engine.Music;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Engine;
 
 namespace MelneTia.Objects
@@ -70,7 +70,7 @@ namespace MelneTia.Objects
             }
         }
 
-        public FMODWrapper.Channel bossMusic;
+        public FMOD.Channel bossMusic;
 
         public float MAXHP;
 

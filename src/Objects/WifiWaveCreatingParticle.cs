@@ -8,7 +8,7 @@ using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 #endregion
 

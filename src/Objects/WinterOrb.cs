@@ -7,7 +7,7 @@ using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.Projectiles;
 using OldSpriterImplementation.Monogame;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core.Particles;
 
@@ -25,7 +25,7 @@ namespace MelneTia.Objects
 		public int rotationTimes;
 		private bool spawningIce;
 		PointLight light = new PointLight();
-		FMODWrapper.Channel wind;
+		FMOD.Channel wind;
 
 		public WinterOrb() : base(null)
 		{
@@ -35,8 +35,8 @@ namespace MelneTia.Objects
 			collidesWithSolid = false;
 			animation.Alpha = 0;
 
-			SoundManager.CreateSound("wind_crystal", "Content/Enemies/bossDragon/Dragao Blue Crystal nuvens.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("freeze_crystal", "Content/Enemies/bossDragon/Dragao Blue Crystal nuvem congelando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("wind_crystal", "Content/Enemies/bossDragon/Dragao Blue Crystal nuvens.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("freeze_crystal", "Content/Enemies/bossDragon/Dragao Blue Crystal nuvem congelando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		public void Start(int counterOffset, int waypointOffset, bool destroyOnFinish)
@@ -69,7 +69,7 @@ namespace MelneTia.Objects
 			base.OnDestroy();
 		}
 
-		public PenumbraLight.Light GetLight()
+		public Penumbra.Light GetLight()
 		{
 			light.Color = new Color(128, 160, 255);
 			light.Intensity = 1.0f;
@@ -184,7 +184,7 @@ namespace MelneTia.Objects
             spriteLayer = 1;
             alpha = 0;
             _rotation = (float)Math.Atan2(velocity.Y, velocity.X);
-			SoundManager.CreateSound("Gelo quebrando", "Content/Sound/Level 6/Gelo quebrando.ogg", (FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D));
+			SoundManager.CreateSound("Gelo quebrando", "Content/Sound/Level 6/Gelo quebrando.ogg", (FMOD.MODE.LOOP_OFF | FMOD.MODE._2D));
 		}
         public override void Update(GameTime gameTime)
         {

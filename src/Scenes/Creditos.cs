@@ -8,7 +8,7 @@ using BmFont;
 using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -56,7 +56,7 @@ namespace MelneTia.Scenes
                 velocity = 0.3f;
                 baseInterval = 1000;
                 goToPostCredits = false;
-                SoundManager.CreateSound("video1", "Content/FinalDLC.ogg", FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("video1", "Content/FinalDLC.ogg", FMOD.MODE._2D);
             }
             else
             {
@@ -65,7 +65,7 @@ namespace MelneTia.Scenes
                 velocity = 0.12f;
                 baseInterval = 3000;
                 goToPostCredits = Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("played101");
-                SoundManager.CreateSound("video1", "Content/Final.ogg", FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("video1", "Content/Final.ogg", FMOD.MODE._2D);
             }
 
             font = new FontRenderer(FontLoader.Load(new StreamReader("Content/Fonts/iso8_16.fnt").BaseStream), Loader.LoadTexture("Fonts/iso8_16_0", Loader.ContentGroup.LEVEL));
@@ -77,7 +77,7 @@ namespace MelneTia.Scenes
             threshold = interval;
             dualMode = false;
 
-            SoundManager.CreateSound("Unpause", "Content/Sound/Hud/Unpause.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Unpause", "Content/Sound/Hud/Unpause.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             HeroGame.Self.GraphicsDevice.SetRenderTarget(HeroGame.Self.FinalRenderTarget);
             HeroGame.Self.GraphicsDevice.Clear(Color.Black);

@@ -3,7 +3,7 @@
 using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -7,7 +7,7 @@ using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
 using MelneTia.src.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

@@ -5,7 +5,7 @@ using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
 using MelneTia.src.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

@@ -79,9 +79,9 @@ namespace MelneTia.Scenes
             textAlpha = 0;
             logoAlpha = 0;
 
-            SoundManager.CreateSound("video1", "Content/Sound/All/LDH_TITULO_ANIM_ENTRADA.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("video2", "Content/Sound/All/LDH_TITULO_LOOP_BRILHO.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("startmusic", "Content/Sound/All/Start.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("video1", "Content/Sound/All/LDH_TITULO_ANIM_ENTRADA.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("video2", "Content/Sound/All/LDH_TITULO_LOOP_BRILHO.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("startmusic", "Content/Sound/All/Start.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.PlaySound("video1", false, ChannelGroupManager.SceneMusic);
         }
 

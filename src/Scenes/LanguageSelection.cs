@@ -6,7 +6,7 @@ using BmFont;
 using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -68,8 +68,8 @@ namespace MelneTia.Scenes
             textEN = "English";
             textPT = "Português (Brasil)";
 
-            SoundManager.CreateSound("Selection", "Content/Sound/Hud/Selection.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Confirm 2", "Content/Sound/Hud/Confirm 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);            
+            SoundManager.CreateSound("Selection", "Content/Sound/Hud/Selection.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Confirm 2", "Content/Sound/Hud/Confirm 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);            
         }
 
         public override void Draw(SpriteBatch spriteBatch)

@@ -13,7 +13,7 @@ using MelneTia.Objects;
 using MelneTia.Objects.GameObjects;
 using MelneTia.HUD;
 using BmFont;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Scenes
 {

@@ -44,7 +44,7 @@ namespace MelneTia.Scenes
             _mask = Loader.Load<Texture2D>(@"clouds", Loader.ContentGroup.LEVEL);
 
 
-            SoundManager.CreateSound("video1", "Content/Sound/All/startloop2.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("video1", "Content/Sound/All/startloop2.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             SoundManager.PlaySound("video1", false, ChannelGroupManager.SceneMusic);
 
             Armory = new SubMenus.Armory();

@@ -25,7 +25,7 @@ namespace MelneTia.Scenes
         float pushingPan;
         float pushingVolume;
 
-        FMODWrapper.Channel pushingFx;
+        FMOD.Channel pushingFx;
 
         public override void Start(params int[] parameters)
         {
@@ -34,8 +34,8 @@ namespace MelneTia.Scenes
             textImage.Position = new Vector2(426, 180);
             textImage.Scale = new Vector2(.75f, .75f);
 
-            SoundManager.CreateSound("fallingFx", "Content/Sound/Level 4/Heroi caindo 43.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("pushingFx", "Content/Sound/Level 4/Empurrar objeto.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("fallingFx", "Content/Sound/Level 4/Heroi caindo 43.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("pushingFx", "Content/Sound/Level 4/Empurrar objeto.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

@@ -21,7 +21,7 @@ namespace MelneTia.Scenes
         private int autoEndTime;
         private TimeSpan videoTime;
         public float alphaControl = 0;
-        public FMODWrapper.Channel themeChannel;
+        public FMOD.Channel themeChannel;
         public Video video;
         private bool toCasaDoHeroi;
 
@@ -84,12 +84,12 @@ namespace MelneTia.Scenes
 
             if (File.Exists("Content/Sound/princesa/" + id.ToString() + "princesa" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg"))
             {
-                SoundManager.CreateSound("princesatheme", "Content/Sound/princesa/" + parameters[0] + "princesa" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("princesatheme", "Content/Sound/princesa/" + parameters[0] + "princesa" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                 themeChannel = SoundManager.PlaySound("princesatheme", false, ChannelGroupManager.SceneMusic);
             }
             else
             {
-                SoundManager.CreateSound("princesatheme", "Content/Sound/All/Intro Reduzida.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("princesatheme", "Content/Sound/All/Intro Reduzida.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                 themeChannel = SoundManager.PlaySound("princesatheme", false, ChannelGroupManager.SceneMusic);
             }
 

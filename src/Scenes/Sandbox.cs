@@ -1,5 +1,5 @@
-using PenumbraLight;
-using PenumbraLight.Geometry;
+using Penumbra;
+using Penumbra.Geometry;
 using System.IO;
 using BmFont;
 using DumaCommon.Engine.Tilemap;
@@ -16,7 +16,7 @@ using MelneTia.Objects;
 using MelneTia.Objects.Events.Music;
 using MelneTia.Objects.GameObjects;
 using MelneTia.src.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
@@ -55,7 +55,7 @@ namespace MelneTia.Scenes
         public bool usesCustomLighting;
         public bool hasFirefly;
         public float transitionCounter = 1f;
-        public PenumbraLight.ShadowType shadowtype = PenumbraLight.ShadowType.Occluded;
+        public Penumbra.ShadowType shadowtype = Penumbra.ShadowType.Occluded;
         #region New Variables
         public bool _changingStage;
         public bool StageEnded;
@@ -248,7 +248,7 @@ namespace MelneTia.Scenes
             TraceStopWatchMark(stopWatch, "Camera created");
             InitializeMusicManager();
             TraceStopWatchMark(stopWatch, "Initialize MusicManager");
-            SoundManager.CreateSound("morte", "Content/Music/Marcha Morte.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("morte", "Content/Music/Marcha Morte.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             GimmickManager.LoadGimmicks(newWorld, newStage);
             TraceStopWatchMark(stopWatch, "Load Sounds and Gimmicks");
@@ -354,7 +354,7 @@ namespace MelneTia.Scenes
 
         public void InitializeAmbience(string sound)
         {
-            SoundManager.CreateSceneFX(sound).setMode(FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSceneFX(sound).setMode(FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             ambience = SoundManager.PlaySound(sound, false, ChannelGroupManager.SceneFX);
         }
 

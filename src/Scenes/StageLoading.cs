@@ -160,9 +160,9 @@ namespace MelneTia.Scenes
 				CutSceneVilaNpcs.staticVideo.Play();
 				CutSceneVilaNpcs.staticVideo.Pause();
 				Trace.WriteLine($"0princesa loaded: {stopwatch.ElapsedMilliseconds}");
-				SoundManager.CreateSound("cutsound", "Content/Music/0/Act1/" + LanguageManager.GetMelodiesPath() + "Cut-1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-				SoundManager.CreateSound("videoSound", "Content/Music/0/Act1/Prologo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-				SoundManager.CreateSound("cutsound2", "Content/Music/0/Act1/" + LanguageManager.GetMelodiesPath() + "Cut-2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				SoundManager.CreateSound("cutsound", "Content/Music/0/Act1/" + LanguageManager.GetMelodiesPath() + "Cut-1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+				SoundManager.CreateSound("videoSound", "Content/Music/0/Act1/Prologo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+				SoundManager.CreateSound("cutsound2", "Content/Music/0/Act1/" + LanguageManager.GetMelodiesPath() + "Cut-2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 				Trace.WriteLine("Loading video Prologo");
 				CutSceneVilaPrincesa.staticVideo = Video.Create("Content/Objects/Videos/", "Prologo");
 				CutSceneVilaPrincesa.staticVideo.Play();

@@ -4,7 +4,7 @@ using BmFont;
 using MelneTia.Core;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

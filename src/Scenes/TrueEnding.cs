@@ -4,7 +4,7 @@ using MelneTia.Core.SceneManagement;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
 using MelneTia.src.Engine;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

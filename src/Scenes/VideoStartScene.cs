@@ -34,8 +34,8 @@ namespace MelneTia.Scenes
                 _subtitleFont = new FontRenderer(FontLoader.Load(new System.IO.StreamReader("Content/Fonts/iso8_16.fnt").BaseStream), Loader.LoadTexture("Fonts/iso8_16_0", Loader.ContentGroup.LEVEL));
                 this._autoTime = new TimeSpan(0L);
 
-                SoundManager.CreateSound("darkVila", "Content/Music/9/DarkVila/darkvila.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("voices", "Content/Music/9/DarkVila/vozes" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("darkVila", "Content/Music/9/DarkVila/darkvila.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("voices", "Content/Music/9/DarkVila/vozes" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                 SoundManager.PlaySound("darkVila", false, ChannelGroupManager.SceneMusic);
                 SoundManager.PlaySound("voices", false, ChannelGroupManager.MusicVoices);
                 this._autoEndTime = 152000;

@@ -1,4 +1,4 @@
-using FMODWrapper;
+using FMOD;
 using MelneTia.Core.SceneManagement;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Music;

@@ -42,7 +42,7 @@ namespace MelneTia.Engine.Core
             Sandbox.Self.cameraManager.overrideHorizontalState = CameraManager.HorizontalState.FORWARD;
 
             uint position;
-            MusicManager.Self.musicBaseChannel.getPosition(out position, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out position, FMOD.TIMEUNIT.MS);
             int offset = (int)(MusicManager.Self.currentHarmony.duration - (position - MusicManager.Self.currentHarmony.entry_time));
             offset = Math.Abs(offset);
 
@@ -50,7 +50,7 @@ namespace MelneTia.Engine.Core
             {
                 MusicManager.Self.currentEvent.melodyChannel.stop();
                 MusicManager.Self.TryPlayNextEvent();
-                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMOD.TIMEUNIT.MS);
             }
 
             HeroiAndaUmPouco += offset;

@@ -44,7 +44,7 @@ namespace MelneTia.Engine.Core
 
             int offset = 0;
             uint value = 0;
-            Music.MusicManager.Self.musicBaseChannel.getPosition(out value, FMODWrapper.TIMEUNIT.MS);
+            Music.MusicManager.Self.musicBaseChannel.getPosition(out value, FMOD.TIMEUNIT.MS);
             offset = (int)(Music.MusicManager.Self.currentHarmony.duration - (value - Music.MusicManager.Self.currentHarmony.entry_time));
             offset = Math.Abs(offset);
 
@@ -52,7 +52,7 @@ namespace MelneTia.Engine.Core
             {
                 Music.MusicManager.Self.currentEvent.melodyChannel.stop();
                 Music.MusicManager.Self.TryPlayNextEvent();
-                Music.MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMODWrapper.TIMEUNIT.MS);
+                Music.MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMOD.TIMEUNIT.MS);
             }
 
             _princesa.TurnLeft();

@@ -38,7 +38,7 @@ namespace MelneTia.Engine.Core
             
             uint currentPosition = 0;
             
-            MusicManager.Self.musicBaseChannel.getPosition(out currentPosition, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out currentPosition, FMOD.TIMEUNIT.MS);
             int restingTimeForNextLoop = (int)(MusicManager.Self.currentHarmony.duration - (currentPosition - MusicManager.Self.currentHarmony.entry_time));
 
             restingTimeForNextLoop = Math.Abs(restingTimeForNextLoop);
@@ -47,7 +47,7 @@ namespace MelneTia.Engine.Core
             {
                 MusicManager.Self.currentEvent.melodyChannel.stop();
                 MusicManager.Self.TryPlayNextEvent();
-                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint) restingTimeForNextLoop, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint) restingTimeForNextLoop, FMOD.TIMEUNIT.MS);
             }
 
             HeroiCaminhaTriste += restingTimeForNextLoop;

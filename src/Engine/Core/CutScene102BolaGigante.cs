@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Core;
 using MelneTia.Engine.Music;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace MelneTia.Engine.Core

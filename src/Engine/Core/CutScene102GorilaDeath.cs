@@ -1,5 +1,5 @@
 using MelneTia.Objects;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using System.Linq;
 

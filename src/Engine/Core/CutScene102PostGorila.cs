@@ -4,7 +4,7 @@ using MelneTia.Objects;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.NPCs;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Linq;

@@ -37,7 +37,7 @@ namespace MelneTia.Engine.Core
             _princesa = Sandbox.Self.GetObjectByName<Princesa>("Princesita");
 
             uint music_pos = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out music_pos, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out music_pos, FMOD.TIMEUNIT.MS);
 
             int timeForReleaseChannel = (int)(MusicManager.Self.currentHarmony.duration - (music_pos - MusicManager.Self.currentHarmony.entry_time));
             timeForReleaseChannel = Math.Abs(timeForReleaseChannel) + 100;
@@ -46,7 +46,7 @@ namespace MelneTia.Engine.Core
             {
                 MusicManager.Self.currentEvent.melodyChannel.stop();
                 MusicManager.Self.TryPlayNextEvent();
-                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)timeForReleaseChannel, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)timeForReleaseChannel, FMOD.TIMEUNIT.MS);
             }
 
             _princesa.TurnLeft();

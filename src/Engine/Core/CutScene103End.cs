@@ -41,14 +41,14 @@ namespace MelneTia.Engine.Core
             : base(area, name)
         {
             var nullPosition = 0u;
-            MusicManager.Self.musicBaseChannel.getPosition(out nullPosition, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out nullPosition, FMOD.TIMEUNIT.MS);
             var currentPosition = (int)(MusicManager.Self.currentHarmony.duration - (nullPosition - MusicManager.Self.currentHarmony.entry_time));
             currentPosition = System.Math.Abs(currentPosition) + 100;
             if (currentPosition < MusicManager.Self.verificationOffset)
             {
                 MusicManager.Self.currentEvent.melodyChannel.stop();
                 MusicManager.Self.TryPlayNextEvent();
-                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)currentPosition, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)currentPosition, FMOD.TIMEUNIT.MS);
             }
             FeiticeiroOsTresCaminhos += currentPosition;
             PrincesaPreocupada += currentPosition;

@@ -54,10 +54,10 @@ namespace MelneTia.Engine.Core
         public CutScene104Beggining(Rectangle area, String name) : base(area, name)
         {
             DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("sorcererInicio", "Content/Sound/Level 10/sorcererInicio.ogg");
-            SoundManager.CreateSound("bolhasAtivadas", "Content/Sound/Level 10/Bolhas_ativadas.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("energia", "Content/Sound/Level 10/Energia.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("superHeroi", "Content/Sound/Level 10/Super_heroi.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("charge", "Content/Sound/Level 10/charge.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("bolhasAtivadas", "Content/Sound/Level 10/Bolhas_ativadas.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("energia", "Content/Sound/Level 10/Energia.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("superHeroi", "Content/Sound/Level 10/Super_heroi.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("charge", "Content/Sound/Level 10/charge.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             // Loading DL Values
             _storedTweenFactor = Sandbox.Self.camera.tweenFactor;
             _feiticeiro = Sandbox.Self.GetIObjects<SorcererBoss>().First();

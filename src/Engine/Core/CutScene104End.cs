@@ -60,7 +60,7 @@ namespace MelneTia.Engine.Core
         public CutScene104End(Rectangle area, string name)
             : base(area, name)
         {
-            SoundManager.CreateSound("Pedra caindo", "Content/Sound/Level 10/Pedregulho.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Pedra caindo", "Content/Sound/Level 10/Pedregulho.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("sorcererFinal", "Content/Sound/Level 10/sorcererFinal.ogg");
             DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("sorcererFinal2", "Content/Sound/Level 10/sorcererFinal2.ogg");
             

@@ -2,7 +2,7 @@ using MelneTia.Objects;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.NPCs;
 using MelneTia.Engine.Music;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

@@ -19,7 +19,7 @@ namespace MelneTia.Engine.Core
                 hero.Velocity = Vector2.Zero;
 
                 uint pos = 0;
-                Music.MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+                Music.MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
                 int offset = (int)(Music.MusicManager.Self.currentHarmony.duration - (pos - Music.MusicManager.Self.currentHarmony.entry_time));
                 offset = Math.Abs(offset) + (int)Music.MusicManager.Self.verificationOffset;
                 if (offset < Music.MusicManager.Self.verificationOffset)
@@ -28,7 +28,7 @@ namespace MelneTia.Engine.Core
                     {
                         Music.MusicManager.Self.currentEvent?.melodyChannel.stop();
                         Music.MusicManager.Self.TryPlayNextEvent();
-                        Music.MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMODWrapper.TIMEUNIT.MS);
+                        Music.MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMOD.TIMEUNIT.MS);
                     }
 
                 }

@@ -25,7 +25,7 @@ namespace MelneTia.Engine.Core
             Save.StageSave.saveInfo.globalSwitches.SetSwitch("22_Cid", true);
 
             uint pos = 0;
-            Music.MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+            Music.MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
             offset = (int)(Music.MusicManager.Self.currentHarmony.duration - (pos - Music.MusicManager.Self.currentHarmony.entry_time));
 
             hero.Velocity.X = 0;
@@ -59,7 +59,7 @@ namespace MelneTia.Engine.Core
         {
             base.Update(gameTime);
             uint pos = 0;
-            Music.MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+            Music.MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
         }
     }
 }

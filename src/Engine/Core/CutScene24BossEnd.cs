@@ -19,10 +19,10 @@ namespace MelneTia.Engine.Core
             commandList.Add(new CutsceneCommand(KeyAction.Command.RIGHT, 100));
 
             var bossScene = Sandbox.Self.GetObjectByName<GorillaBoss>("Boss");
-            bossScene.BossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-            bossScene.BossMusic.setPosition(52800, FMODWrapper.TIMEUNIT.MS);
+            bossScene.BossMusic.setMode(FMOD.MODE.LOOP_OFF);
+            bossScene.BossMusic.setPosition(52800, FMOD.TIMEUNIT.MS);
 
-            SoundManager.CreateSound("Arvore quebrando cut", @"Content/Sound/Level 2/Arvore quebrando cut.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Arvore quebrando cut", @"Content/Sound/Level 2/Arvore quebrando cut.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         void WalkHero()

@@ -9,7 +9,7 @@ namespace MelneTia.Engine.Core
     {
         public CutScene31BegginingFalling(Rectangle area, string name) : base(area, name)
         {
-            SoundManager.CreateSound("Heroi caindo 31", @"Content/Sound/Level 3/Heroi caindo 31.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Heroi caindo 31", @"Content/Sound/Level 3/Heroi caindo 31.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             if (Sandbox.Self.checkPoint > 0)
             {

@@ -28,7 +28,7 @@ namespace MelneTia.Engine.Core
             }
 
             uint pos = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
             int offset = (int)(MusicManager.Self.currentHarmony.duration - (pos - MusicManager.Self.currentHarmony.entry_time));
             offset = Math.Abs(offset) + (int)MusicManager.Self.verificationOffset;
 
@@ -38,7 +38,7 @@ namespace MelneTia.Engine.Core
                 {
                     MusicManager.Self.currentEvent?.melodyChannel.stop();
                     MusicManager.Self.TryPlayNextEvent();
-                    MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMODWrapper.TIMEUNIT.MS);
+                    MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMOD.TIMEUNIT.MS);
                 }
             }
 

@@ -32,7 +32,7 @@ namespace MelneTia.Engine.Core
             Save.StageSave.saveInfo.globalSwitches.SetSwitch("33_Cid", true);
 
             uint pos = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - (pos - MusicManager.Self.currentHarmony.entry_time));
 
             hero.Velocity.X = 0;
@@ -69,7 +69,7 @@ namespace MelneTia.Engine.Core
         {
             base.Update(gameTime);
             uint pos = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
         }
     }
 }

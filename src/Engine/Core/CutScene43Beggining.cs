@@ -21,7 +21,7 @@ namespace MelneTia.Engine.Core
                 return;
             }
 
-            SoundManager.CreateSound("Heroi caindo 43", "Content/Sound/Level 4/Heroi caindo 43.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Heroi caindo 43", "Content/Sound/Level 4/Heroi caindo 43.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             Sandbox.Self.camera.tweenFactor = 1;
             Sandbox.Self.cameraManager.gleyOffset = 90;

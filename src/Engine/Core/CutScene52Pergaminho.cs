@@ -24,7 +24,7 @@ namespace MelneTia.Engine.Core
                 return;
             }
             uint ms1;
-            MusicManager.Self.musicBaseChannel.getPosition(out ms1, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out ms1, FMOD.TIMEUNIT.MS);
 
             int offset;
             offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms1 - (int)MusicManager.Self.currentHarmony.entry_time));
@@ -36,7 +36,7 @@ namespace MelneTia.Engine.Core
                     // Se não for evento verificar se é bem uma balada do item
                     MusicManager.Self.currentEvent?.melodyChannel.stop();
                     MusicManager.Self.TryPlayNextEvent();
-                    MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMODWrapper.TIMEUNIT.MS);
+                    MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMOD.TIMEUNIT.MS);
                 }
             }
 

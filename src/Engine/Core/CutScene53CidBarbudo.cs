@@ -27,7 +27,7 @@ namespace MelneTia.Engine.Core
             CurrentSave.saveInfo.globalSwitches.SetSwitch("53_Cid", true);
             StageSave.saveInfo.globalSwitches.SetSwitch("53_Cid", true);
             uint ms;
-            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
             hero.Velocity.X = 0;
             cid = Sandbox.Self.GetObjectByName<CidBarbudo>("Cid");
@@ -51,7 +51,7 @@ namespace MelneTia.Engine.Core
         {
             base.Update(gameTime);
             uint ms;
-            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMOD.TIMEUNIT.MS);
         }        
     }
 

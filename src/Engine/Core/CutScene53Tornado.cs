@@ -15,7 +15,7 @@ namespace MelneTia.Engine.Core
             : base(area, name)
         {
             uint ms;
-            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMOD.TIMEUNIT.MS);
             int offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
 
             AddEvent(MoveHero, 0, 1500 + offset);

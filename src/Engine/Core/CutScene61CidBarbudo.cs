@@ -29,7 +29,7 @@ namespace MelneTia.Engine.Core
             CurrentSave.saveInfo.globalSwitches.SetSwitch("61_Cid", true);
             StageSave.saveInfo.globalSwitches.SetSwitch("61_Cid", true);
             uint ms;
-            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
             AddEvent(() => cid.ChangeState("wakingUp"), offset);
             hero.Velocity.X = 0;
@@ -55,7 +55,7 @@ namespace MelneTia.Engine.Core
             {
                 showGambiarraSubtitle = false;
                 MusicManager.Self.musicBaseChannel.setVolume(1f);
-                MusicManager.Self.musicBaseChannel.setPosition((uint)8347f, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.musicBaseChannel.setPosition((uint)8347f, FMOD.TIMEUNIT.MS);
                 MusicManager.Self.musicBaseChannel.setPaused(false);
             }, 43252 + offset);
         }
@@ -69,7 +69,7 @@ namespace MelneTia.Engine.Core
         {
             base.Update(gameTime);
             uint ms;
-            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMOD.TIMEUNIT.MS);
             
         }
 

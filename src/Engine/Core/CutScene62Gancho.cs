@@ -32,7 +32,7 @@ namespace MelneTia.Engine.Core
             Sandbox.Self.AddObject(_tooltip);
             _specialChest = Sandbox.Self.GetObjectByName<SpecialChest>("SpecialChestHook");
             uint ms;
-            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMOD.TIMEUNIT.MS);
             int offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
 
             offset = Math.Abs(offset) + (int)MusicManager.Self.verificationOffset * 1;
@@ -43,7 +43,7 @@ namespace MelneTia.Engine.Core
                     // Se não for evento verificar se é bem uma balada do item
                     MusicManager.Self.currentEvent?.melodyChannel.stop();
                     MusicManager.Self.TryPlayNextEvent();
-                    MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMODWrapper.TIMEUNIT.MS);
+                    MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offset, FMOD.TIMEUNIT.MS);
                 }
             }
             hero.Velocity.X = 0;

@@ -25,7 +25,7 @@ namespace MelneTia.Engine.Core
             Save.StageSave.saveInfo.globalSwitches.SetSwitch("72_Cid", true);
 
             uint part = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out part, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out part, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - (part - MusicManager.Self.currentHarmony.entry_time));
 
             hero.InvulCounter = 2400;

@@ -29,7 +29,7 @@ namespace MelneTia.Engine.Core
         public CutScene83Mid(Rectangle area, string name) : base(area, name)
         {
             uint pos;
-            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - (pos - MusicManager.Self.currentHarmony.entry_time));
             heroPosition = GetIdealHeroPosition(Self.GetObjectByName<CustomMarker>("HeroPosition").area);
             idealLight = new Color(190, 130, 190);

@@ -42,7 +42,7 @@ namespace MelneTia.Engine.Core
             Trace.WriteLine("CutScene91CidBarbudo SET SWITCHES");
 
             uint current = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out current, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out current, FMOD.TIMEUNIT.MS);
 
             offset = (int)(MusicManager.Self.currentHarmony.duration - (current - MusicManager.Self.currentHarmony.entry_time));
 

@@ -26,7 +26,7 @@ namespace MelneTia.Engine.Core
             : base(area, name)
         {
             uint current = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out current, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out current, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - (current - MusicManager.Self.currentHarmony.entry_time));
             Trace.WriteLine("CutScene91End: offset: " + offset);
             if (offset <= 0)

@@ -35,7 +35,7 @@ namespace MelneTia.Engine.Core
             commandList.Add(new CutsceneCommand(KeyAction.Command.RIGHT, 3150, 3600));
 
             uint current = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out current, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out current, FMOD.TIMEUNIT.MS);
 
             commandList.Add(new CutsceneCommand(KeyAction.Command.RIGHT, 4800 + offset, 5200 + offset));
 

@@ -23,7 +23,7 @@ namespace MelneTia.Engine.Core
             hero.Position.X = 8784;
             hero.animation.flip = SpriteEffects.None;
 
-            MusicManager.Self.musicBaseChannel.setPosition(135850, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.setPosition(135850, FMOD.TIMEUNIT.MS);
 
             commandList.Add(new CutsceneCommand(KeyAction.Command.RIGHT, 120));
 

@@ -19,12 +19,12 @@ namespace MelneTia.Engine.Core
         {
             if (Sandbox.Self.checkPoint == 1)
             {
-                MusicManager.Self.musicBaseChannel.setPosition(135850, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.musicBaseChannel.setPosition(135850, FMOD.TIMEUNIT.MS);
             }
             else
             {
                 uint currentMusicPosition = 0;
-                MusicManager.Self.musicBaseChannel.getPosition(out currentMusicPosition, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.musicBaseChannel.getPosition(out currentMusicPosition, FMOD.TIMEUNIT.MS);
                 offset = (int)MusicManager.Self.currentHarmony.duration - (int)(currentMusicPosition - MusicManager.Self.currentHarmony.entry_time);
             }
             CoffinZe = Sandbox.Self.GetObjectByName<CoffinZeBoss>("CoffinZeBoss");

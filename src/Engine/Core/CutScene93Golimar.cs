@@ -70,7 +70,7 @@ namespace MelneTia.Engine.Core
                 if (MusicManager.Self.eventIsPlaying)
                 {
                     uint currenteventposition = 0;
-                    MusicManager.Self.currentEvent.melodyChannel.getPosition(out currenteventposition, FMODWrapper.TIMEUNIT.MS);
+                    MusicManager.Self.currentEvent.melodyChannel.getPosition(out currenteventposition, FMOD.TIMEUNIT.MS);
                     if (currenteventposition < MusicManager.Self.currentHarmony.duration)
                     {
                         startAux = 2;
@@ -78,7 +78,7 @@ namespace MelneTia.Engine.Core
                 }
 
                 uint currentMusicPosition = 0;
-                MusicManager.Self.musicBaseChannel.getPosition(out currentMusicPosition, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.musicBaseChannel.getPosition(out currentMusicPosition, FMOD.TIMEUNIT.MS);
                 int startPositionBoss = (int)(MusicManager.Self.currentHarmony.duration * startAux - (currentMusicPosition - MusicManager.Self.currentHarmony.entry_time));
                 startPositionBoss = Math.Abs(startPositionBoss);
 
@@ -88,7 +88,7 @@ namespace MelneTia.Engine.Core
                 {
                     MusicManager.Self.currentEvent.melodyChannel.stop();
                     MusicManager.Self.TryPlayNextEvent();
-                    MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)startPositionBoss, FMODWrapper.TIMEUNIT.MS);
+                    MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)startPositionBoss, FMOD.TIMEUNIT.MS);
                 }
 
 
@@ -299,7 +299,7 @@ namespace MelneTia.Engine.Core
                     if (file.Type == SpriterFileType.Sound)
                     {
                         string soundPath = "Content/" + FormatPath(folder, file, spriterName) + ".wav";
-                        FMODWrapper.Sound newSound = SoundManager.CreateSound(file.Name, soundPath, FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                        FMOD.Sound newSound = SoundManager.CreateSound(file.Name, soundPath, FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                         providerFactory.SetSound(spriter, folder, file, file.Name);
                         continue;
                     }

@@ -176,7 +176,7 @@ namespace MelneTia.Engine.Core
         void ChangeMusic()
         {
             MusicManager.Self.musicBaseChannel.setVolume(1);
-            MusicManager.Self.musicBaseChannel.setPosition(126000, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.setPosition(126000, FMOD.TIMEUNIT.MS);
             MusicManager.Self.musicBaseChannel.setPaused(false);
             gatoso.bossMusic.setPaused(true);
         }

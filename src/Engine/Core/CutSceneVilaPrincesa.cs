@@ -70,7 +70,7 @@ namespace MelneTia.Engine.Core
             _subtitleFont = new FontRenderer(FontLoader.Load(new StreamReader("Content/Fonts/iso8_16.fnt").BaseStream), Loader.LoadTexture("Fonts/iso8_16_0"));
             _videoTime = TimeSpan.FromMilliseconds(0);
             Engine.Music.DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("cut1", "Content/Music/0/Act1/" + LanguageManager.GetMelodiesPath() + "Cut-1.ogg");
-            SoundManager.CreateSound("prologoSound", "Content/Music/0/Act1/Prologo" + LanguageManager.GetCurrentLanguagePrefix() + ".ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("prologoSound", "Content/Music/0/Act1/Prologo" + LanguageManager.GetCurrentLanguagePrefix() + ".ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             Engine.Music.DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("cut2", "Content/Music/0/Act1/" + LanguageManager.GetMelodiesPath() + "Cut-2.ogg");
             Sandbox.Self.cameraManager.overrideHorizontalState = CameraManager.HorizontalState.CENTERED;
             _princesa = Sandbox.Self.GetObjectByName<PrincesaVila>("PrincesaVila");

@@ -28,7 +28,7 @@ namespace MelneTia.Engine.Core
             tooltip.alpha = 0;
             Sandbox.Self.AddObject(tooltip);
             uint ms;
-            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out ms, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - ((int)ms - (int)MusicManager.Self.currentHarmony.entry_time));
             hero.animation.alpha = 0;
             if (offset < 0)

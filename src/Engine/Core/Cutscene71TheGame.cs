@@ -27,7 +27,7 @@ namespace MelneTia.Engine.Core
             _heroPos = Sandbox.Self.GetObjectByName<CustomMarker>("HeroPosition").area.Center.ToVector2();
 
             uint part = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out part, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out part, FMOD.TIMEUNIT.MS);
             int offsetPart = (int)(MusicManager.Self.currentHarmony.duration - (part - MusicManager.Self.currentHarmony.entry_time));
             offsetPart = Math.Abs(offsetPart);
 
@@ -35,7 +35,7 @@ namespace MelneTia.Engine.Core
             {
                 MusicManager.Self.currentEvent.melodyChannel.stop();
                 MusicManager.Self.TryPlayNextEvent();
-                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offsetPart, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)offsetPart, FMOD.TIMEUNIT.MS);
             }
 
         

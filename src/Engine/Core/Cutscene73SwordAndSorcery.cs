@@ -36,7 +36,7 @@ namespace MelneTia.Engine.Core
         PrincesaEntreFases princesaEntreFases;
 
         float fixAlphaControl = 0f;
-        FMODWrapper.Channel fixPrincesaChannel;
+        FMOD.Channel fixPrincesaChannel;
 
         int offset = 0;
         public static Video staticVideo;
@@ -59,21 +59,21 @@ namespace MelneTia.Engine.Core
                 }
                 else
                 {
-                    SoundManager.CreateSound("princesatheme", "Content/Sound/princesa/73princesa.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                    SoundManager.CreateSound("princesatheme", "Content/Sound/princesa/73princesa.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                     fixAlphaControl = 0f;
                 }
 
-                SoundManager.CreateSound("part2", "Content/Sound/Level 7/73 cut 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("part3", "Content/Sound/Level 7/73 cut 3.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("minibolt", "Content/Sound/Level 7/mini bolt.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("nave", "Content/Sound/Level 7/Nave.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("tremor", "Content/Sound/Level 7/Tremor.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("part2", "Content/Sound/Level 7/73 cut 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("part3", "Content/Sound/Level 7/73 cut 3.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("minibolt", "Content/Sound/Level 7/mini bolt.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("nave", "Content/Sound/Level 7/Nave.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("tremor", "Content/Sound/Level 7/Tremor.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
-                MusicManager.Self.musicBase.setMode(FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                MusicManager.Self.musicBaseChannel.setMode(FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                MusicManager.Self.musicBase.setMode(FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                MusicManager.Self.musicBaseChannel.setMode(FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
                 uint revTime = 0;
-                MusicManager.Self.musicBaseChannel.getPosition(out revTime, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.musicBaseChannel.getPosition(out revTime, FMOD.TIMEUNIT.MS);
 
                 offset = -8307;
 

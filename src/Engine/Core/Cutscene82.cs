@@ -25,15 +25,15 @@ namespace MelneTia.Engine.Core
 
         ColorMultiplyShader sirene;
 
-        FMODWrapper.Channel fxDeMerdaDoWelberia;
+        FMOD.Channel fxDeMerdaDoWelberia;
 
         float volumeFx;
 
         public CutScene82PraQueServeEsseBotao(Rectangle area, string name) : base(area, name)
         {
-            SoundManager.CreateSound("fxDeMerdaDoWelberia", "Content/Sound/Level 8/Ato 2/82 cut.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("fxDeMerdaDoWelberia", "Content/Sound/Level 8/Ato 2/82 cut.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             fxDeMerdaDoWelberia = SoundManager.PlaySceneSoundFX("fxDeMerdaDoWelberia", false);
-            fxDeMerdaDoWelberia.setPosition(3600, FMODWrapper.TIMEUNIT.MS);
+            fxDeMerdaDoWelberia.setPosition(3600, FMOD.TIMEUNIT.MS);
 
 
             hero.Velocity = Vector2.Zero;

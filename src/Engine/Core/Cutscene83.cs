@@ -144,7 +144,7 @@ namespace MelneTia.Engine.Core
 
             if (RNG.NextInt(0, 10) > 6)
             {
-                SoundManager.CreateSound("lsr_boom", "Content/Enemies/bossAlien/Alien explosao.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("lsr_boom", "Content/Enemies/bossAlien/Alien explosao.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                 SoundManager.PlaySceneSoundFX("lsr_boom", false).setVolume(0.33f);
             }
             ignoresCollision = true;

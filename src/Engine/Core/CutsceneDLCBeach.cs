@@ -36,14 +36,14 @@ namespace MelneTia.Engine.Core
             SwitchManager.local.SetSwitch("CutsceneGuardDLC1Started", true);
 
             uint currentMusicPosition = 0;
-            MusicManager.Self.musicBaseChannel.getPosition(out currentMusicPosition, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out currentMusicPosition, FMOD.TIMEUNIT.MS);
             int startPositionCutscene = (int)(MusicManager.Self.currentHarmony.duration - (currentMusicPosition - MusicManager.Self.currentHarmony.entry_time));
             startPositionCutscene = Math.Abs(startPositionCutscene);
             if(startPositionCutscene < MusicManager.Self.verificationOffset)
             {
                 MusicManager.Self.currentEvent.melodyChannel.stop();
                 MusicManager.Self.TryPlayNextEvent();
-                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)startPositionCutscene, FMODWrapper.TIMEUNIT.MS);
+                MusicManager.Self.currentEvent.melodyChannel.setPosition((uint)startPositionCutscene, FMOD.TIMEUNIT.MS);
             }
 
             AddEvent(() =>

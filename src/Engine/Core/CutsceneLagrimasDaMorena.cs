@@ -43,7 +43,7 @@ namespace MelneTia.Engine.Core
             }
 
             uint pos;            
-            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - (pos - MusicManager.Self.currentHarmony.entry_time));
             AddEvent(moveHero, 0, 2000);
 

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Objects;
 using MelneTia.Scenes;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Core;
 
@@ -27,7 +27,7 @@ namespace MelneTia.Engine.Core
                 animation.AddAnimationC("boom", 64, 444, new int[] { 6, 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, 4, Animation.LoopType.LoopOnce);
             animation.SetAnimation("boom");
             this.spriteLayer = spriteLayer;
-            SoundManager.CreateSound("lightning_boom", "Content/Enemies/bossSorcerer/Feiticeiro Lightning strike.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("lightning_boom", "Content/Enemies/bossSorcerer/Feiticeiro Lightning strike.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             collidesWithSolid = false;
             
         }

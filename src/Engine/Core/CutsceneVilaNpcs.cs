@@ -25,7 +25,7 @@ namespace MelneTia.Engine.Core
         int offsetFix;
         float fixAlphaControl;
 
-        FMODWrapper.Channel fixPrincesaChannel;
+        FMOD.Channel fixPrincesaChannel;
 
         static public Video staticVideo;
         public CutSceneVilaNpcs(Rectangle area, string name) : base(area, name)
@@ -60,7 +60,7 @@ namespace MelneTia.Engine.Core
             Woman.LockNPC();
 
             uint pos;
-            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMODWrapper.TIMEUNIT.MS);
+            MusicManager.Self.musicBaseChannel.getPosition(out pos, FMOD.TIMEUNIT.MS);
             offset = (int)(MusicManager.Self.currentHarmony.duration - (pos - MusicManager.Self.currentHarmony.entry_time));
             if(offset < 0)
                 offset = 0;

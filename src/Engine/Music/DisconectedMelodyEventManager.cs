@@ -1,4 +1,4 @@
-using FMODWrapper;
+using FMOD;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
-using FMODWrapper;
+using FMOD;
 
 using MelneTia.Scenes;
 using MelneTia.Objects;
@@ -29,7 +29,7 @@ namespace MelneTia.Engine.Music
             #region GimmickManager for World 0 - Act 1
             if (world == 0 && act == 1)
             {
-                SoundManager.CreateSound("Sound_Scroll", "Content/Sound/All/Sound_Scroll.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Sound_Scroll", "Content/Sound/All/Sound_Scroll.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
                 if (!Save.StageSave.saveInfo.globalSwitches.GetSwitch("JaEsteveNaVila").value)//verifica se é a primeira vez em q visitamos a vila
                 {
@@ -41,7 +41,7 @@ namespace MelneTia.Engine.Music
                 if (Save.StageSave.saveInfo.globalSwitches.GetSwitch("world8Beaten").value && !Save.StageSave.saveInfo.globalSwitches.GetSwitch("watchedWorld10Prologue").value)
                 {
                     DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("cut1", "Content/Music/0/Act1/" + LanguageManager.GetMelodiesPath() + "Cut-1.ogg");
-                    SoundManager.CreateSound("prologoSound", "Content/Music/0/Act1/Prologo" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                    SoundManager.CreateSound("prologoSound", "Content/Music/0/Act1/Prologo" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                     DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("cut2", "Content/Music/0/Act1/" + LanguageManager.GetMelodiesPath() + "Cut-2.ogg");
                 }
             }
@@ -60,15 +60,15 @@ namespace MelneTia.Engine.Music
                 {
                     SwitchManager.local.SetSwitch("hasShieldUpgrade", true);
                 }
-                SoundManager.CreateSound("ambienceFD", "Content/Sound/NewFX/Ambiencia 32 fd.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("ambienceDD", "Content/Sound/NewFX/Ambiencia 32 dd.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("ambienceFD", "Content/Sound/NewFX/Ambiencia 32 fd.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+                SoundManager.CreateSound("ambienceDD", "Content/Sound/NewFX/Ambiencia 32 dd.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
                 ambienceFD = SoundManager.PlaySceneSoundFX("ambienceFD", false);
                 ambienceDD = SoundManager.PlaySceneSoundFX("ambienceDD", false);
                 ambienceFD.setVolume(0f);
                 ambienceDD.setVolume(0f);
 
                 listaCurrents = new List<WaterCurrent>();
-                SoundManager.CreateSound("Correnteza", "Content/Sound/Level 3/Correnteza.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Correnteza", "Content/Sound/Level 3/Correnteza.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
                 correntezaChannel = SoundManager.PlaySceneSoundFX("Correnteza", false);
                 correntezaChannel.setVolume(0f);
 
@@ -77,17 +77,17 @@ namespace MelneTia.Engine.Music
             #region GimmickManager for World 4 - Act 1
             if (world == 4 && act == 1)
             {
-                SoundManager.CreateSound("Miragem", "Content/Sound/Level 4/Miragem.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Miragem", "Content/Sound/Level 4/Miragem.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             }
             #endregion
             #region GimmickManager for World 7 - Act 2
             if (world == 7 && act == 2)
             {
-                SoundManager.CreateSound("ambienceDD", "Content/Sound/Level 7/Underwater 72.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("ambienceDD", "Content/Sound/Level 7/Underwater 72.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
                 ambienceDD = SoundManager.PlaySceneSoundFX("ambienceDD", false);
                 ambienceDD.setVolume(0f);
                 listaCurrents = new List<WaterCurrent>();
-                SoundManager.CreateSound("Correnteza", "Content/Sound/Level 3/Correnteza.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Correnteza", "Content/Sound/Level 3/Correnteza.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
                 correntezaChannel = SoundManager.PlaySceneSoundFX("Correnteza", false);
                 correntezaChannel.setVolume(0f);
             }
@@ -96,7 +96,7 @@ namespace MelneTia.Engine.Music
             if (world == 11 && act == 1)
             {
                 listaCurrents = new List<WaterCurrent>();
-                SoundManager.CreateSound("Correnteza", "Content/Sound/Level 3/Correnteza.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Correnteza", "Content/Sound/Level 3/Correnteza.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
                 correntezaChannel = SoundManager.PlaySceneSoundFX("Correnteza", false);
                 correntezaChannel.setVolume(0f);
             }
@@ -122,18 +122,18 @@ namespace MelneTia.Engine.Music
                 {
                     Loader.LoadTexture("Enemies/bossSorcerer/fpart" + part.ToString(), Loader.ContentGroup.LEVEL);
                 }
-                SoundManager.CreateSound("princesatheme", "Content/Sound/princesa/73princesa.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("part2", "Content/Sound/Level 7/73 cut 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("part3", "Content/Sound/Level 7/73 cut 3.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("minibolt", "Content/Sound/Level 7/mini bolt.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("nave", "Content/Sound/Level 7/Nave.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("tremor", "Content/Sound/Level 7/Tremor.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("Gelo quebrando", "Content/Sound/Level 6/Gelo quebrando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("Quebrando madeira", "Content/Sound/Level 6/Quebrando madeira.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("Empurrando bloco de madeira", "Content/Sound/Level 6/Empurrando bloco de madeira.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("drop_ice", "Content/Enemies/bossDragon/Dragao Blue Crystal bloco d gelo caindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("wind_crystal", "Content/Enemies/bossDragon/Dragao Blue Crystal nuvens.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("freeze_crystal", "Content/Enemies/bossDragon/Dragao Blue Crystal nuvem congelando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("princesatheme", "Content/Sound/princesa/73princesa.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("part2", "Content/Sound/Level 7/73 cut 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("part3", "Content/Sound/Level 7/73 cut 3.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("minibolt", "Content/Sound/Level 7/mini bolt.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("nave", "Content/Sound/Level 7/Nave.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("tremor", "Content/Sound/Level 7/Tremor.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("Gelo quebrando", "Content/Sound/Level 6/Gelo quebrando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("Quebrando madeira", "Content/Sound/Level 6/Quebrando madeira.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("Empurrando bloco de madeira", "Content/Sound/Level 6/Empurrando bloco de madeira.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+                SoundManager.CreateSound("drop_ice", "Content/Enemies/bossDragon/Dragao Blue Crystal bloco d gelo caindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("wind_crystal", "Content/Enemies/bossDragon/Dragao Blue Crystal nuvens.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("freeze_crystal", "Content/Enemies/bossDragon/Dragao Blue Crystal nuvem congelando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                 PreLoadedBloom = new Bloom(5);
             }
             #endregion
@@ -142,7 +142,7 @@ namespace MelneTia.Engine.Music
             {
                 var heroTexture = global::SkinManager.GetCurrentSkin().SSJTexture;
                 var swordTexture = Loader.LoadTexture("Objects/espada_brilhando", Loader.ContentGroup.LEVEL);
-                SoundManager.CreateSound("Pedra caindo", "Content/Sound/Level 10/Pedregulho.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Pedra caindo", "Content/Sound/Level 10/Pedregulho.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
                 DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("sorcererFinal", "Content/Sound/Level 10/sorcererFinal.ogg");
                 DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("sorcererFinal2", "Content/Sound/Level 10/sorcererFinal2.ogg");

@@ -10,7 +10,7 @@ using MelneTia.Engine.Music;
 using MelneTia.Objects.Enemies;
 using MelneTia.Scenes;
 using MelneTia.src.FMOD;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

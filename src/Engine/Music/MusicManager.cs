@@ -16,14 +16,14 @@ namespace MelneTia.Engine.Music
         private MelodyEvent startMelodyEvent;
 
         public static MusicManager Self;
-        private FMODWrapper.DSP spectrumDSP;
-        private FMODWrapper.CHANNELCONTROL_CALLBACK callback;
+        private FMOD.DSP spectrumDSP;
+        private FMOD.CHANNELCONTROL_CALLBACK callback;
 
         private string musicPath;
         public MusicInfo info;
 
-        public FMODWrapper.Sound musicBase;
-        public FMODWrapper.Channel musicBaseChannel;
+        public FMOD.Sound musicBase;
+        public FMOD.Channel musicBaseChannel;
 
         public List<MusicInfo.EventInfo> eventInfo;
         public MusicInfo.EventInfo currentHarmony;
@@ -91,7 +91,7 @@ namespace MelneTia.Engine.Music
 
 
 			this.musicBase = SoundManager.CreateSound("base", "Content/" + musicPath + "base" + SoundExtention.ogg,
-													FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+													FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 
 			this.info = new MusicInfo();
 
@@ -344,7 +344,7 @@ namespace MelneTia.Engine.Music
             {
                 if(!(Sandbox.Self.currentWorld == 8 && Sandbox.Self.currentStage == 3))
                 {
-                    FMODWrapper.RESULT FINAL = this.musicBaseChannel.setPaused(false);
+                    FMOD.RESULT FINAL = this.musicBaseChannel.setPaused(false);
                 }
 
                 if (Sandbox.Self.currentWorld == 0 && Sandbox.Self.currentStage == 1)
@@ -352,7 +352,7 @@ namespace MelneTia.Engine.Music
                     if (Save.CurrentSave.saveInfo.globalSwitches.GetSwitch("CutSceneVilaNpcsHappenned").value &&
                         !Save.CurrentSave.saveInfo.globalSwitches.GetSwitch("CutSceneLagrimasDaMorenaHappened").value)
                     {
-                        musicBaseChannel.setPosition(98650, FMODWrapper.TIMEUNIT.MS);
+                        musicBaseChannel.setPosition(98650, FMOD.TIMEUNIT.MS);
                         SetLoopPoint(1);
                     }
                     else
@@ -385,7 +385,7 @@ namespace MelneTia.Engine.Music
         {
             bool isPlaying = false;
 
-            FMODWrapper.Sound currentSound;
+            FMOD.Sound currentSound;
             Self.musicBaseChannel.getCurrentSound(out currentSound);
 
             foreach (var melody in melodyEvents.Values)
@@ -403,17 +403,17 @@ namespace MelneTia.Engine.Music
             if (index < 0)
             {
                 uint length = 0;
-                this.musicBase.getLength(out length, FMODWrapper.TIMEUNIT.MS);
+                this.musicBase.getLength(out length, FMOD.TIMEUNIT.MS);
 
-                FMODWrapper.RESULT result = this.musicBaseChannel.setLoopPoints(0, FMODWrapper.TIMEUNIT.MS, length - 1,
-                                                                 FMODWrapper.TIMEUNIT.MS);
+                FMOD.RESULT result = this.musicBaseChannel.setLoopPoints(0, FMOD.TIMEUNIT.MS, length - 1,
+                                                                 FMOD.TIMEUNIT.MS);
 
             }
             else
             {
 
-                this.musicBaseChannel.setLoopPoints(this.idleLoopAreas[index].start, FMODWrapper.TIMEUNIT.MS,
-                                                    this.idleLoopAreas[index].end, FMODWrapper.TIMEUNIT.MS);
+                this.musicBaseChannel.setLoopPoints(this.idleLoopAreas[index].start, FMOD.TIMEUNIT.MS,
+                                                    this.idleLoopAreas[index].end, FMOD.TIMEUNIT.MS);
             }
 			this.setLoopFlags(index + 1);
 		}
@@ -430,34 +430,34 @@ namespace MelneTia.Engine.Music
 		public uint GetCurrentTime()
 		{
 			uint time = 0;
-			this.musicBaseChannel.getPosition(out time, FMODWrapper.TIMEUNIT.MS);
+			this.musicBaseChannel.getPosition(out time, FMOD.TIMEUNIT.MS);
 			return time;
 		}
-		public static FMODWrapper.RESULT SyncPointCallback(IntPtr channelraw,
-																		FMODWrapper.CHANNELCONTROL_TYPE controltype,
-																		FMODWrapper.CHANNELCONTROL_CALLBACK_TYPE type, IntPtr commanddata1,
+		public static FMOD.RESULT SyncPointCallback(IntPtr channelraw,
+																		FMOD.CHANNELCONTROL_TYPE controltype,
+																		FMOD.CHANNELCONTROL_CALLBACK_TYPE type, IntPtr commanddata1,
 																		IntPtr commanddata2)
 		{
 			if (controltype != 0)
-				return FMODWrapper.RESULT.OK;
+				return FMOD.RESULT.OK;
 
 			MusicManager instance = MusicManager.Self;
 
-			if (type == FMODWrapper.CHANNELCONTROL_CALLBACK_TYPE.SYNCPOINT)
+			if (type == FMOD.CHANNELCONTROL_CALLBACK_TYPE.SYNCPOINT)
 			{
 
 				uint curTime = 0;
-				instance.musicBaseChannel.getPosition(out curTime, FMODWrapper.TIMEUNIT.MS);
+				instance.musicBaseChannel.getPosition(out curTime, FMOD.TIMEUNIT.MS);
 
                 IntPtr pSyncPoint = new IntPtr();
 				instance.musicBase.getSyncPoint((int) commanddata1, out pSyncPoint);
 				uint time = 0;
 				string name;
-				instance.musicBase.getSyncPointInfo(pSyncPoint, out name, 16, out time, FMODWrapper.TIMEUNIT.MS);
+				instance.musicBase.getSyncPointInfo(pSyncPoint, out name, 16, out time, FMOD.TIMEUNIT.MS);
 
 				//This happens only when restarting!
 				if (Math.Abs((int) (curTime - time)) > 70)
-					return FMODWrapper.RESULT.OK;
+					return FMOD.RESULT.OK;
 
 				if(name.Contains("VerifyNextMelod"))
 				{
@@ -482,16 +482,16 @@ namespace MelneTia.Engine.Music
 					if (String.IsNullOrEmpty(instance.nextHarmonyID))
 					{
                         uint nextToCheckTime = 0;
-						Sandbox.Self.musicManager.musicBaseChannel.getPosition(out nextToCheckTime, FMODWrapper.TIMEUNIT.MS);
+						Sandbox.Self.musicManager.musicBaseChannel.getPosition(out nextToCheckTime, FMOD.TIMEUNIT.MS);
 						nextToCheckTime += 400;
 
                         uint trackLength = 0;
-                        instance.musicBase.getLength(out trackLength, FMODWrapper.TIMEUNIT.MS);
+                        instance.musicBase.getLength(out trackLength, FMOD.TIMEUNIT.MS);
 
                         uint startLoopTime = 0;
                         uint endLoopTime = trackLength;
 
-                        instance.musicBaseChannel.getLoopPoints(out startLoopTime, FMODWrapper.TIMEUNIT.MS, out endLoopTime, FMODWrapper.TIMEUNIT.MS);
+                        instance.musicBaseChannel.getLoopPoints(out startLoopTime, FMOD.TIMEUNIT.MS, out endLoopTime, FMOD.TIMEUNIT.MS);
 
                         if (nextToCheckTime > endLoopTime)
 						{
@@ -528,7 +528,7 @@ namespace MelneTia.Engine.Music
 
                     instance.SetLoopPoint((int) loopAreaID - 1);
 
-                    instance.musicBaseChannel.setPosition(entryTime, FMODWrapper.TIMEUNIT.MS);
+                    instance.musicBaseChannel.setPosition(entryTime, FMOD.TIMEUNIT.MS);
                     
                     instance.currentHarmony = nextEvent;
 
@@ -538,12 +538,12 @@ namespace MelneTia.Engine.Music
 
                     if (instance.currentHarmony.ID == "END")
                     {
-                        instance.musicBase.setMode(FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                        instance.musicBaseChannel.setMode(FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                        instance.musicBase.setMode(FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                        instance.musicBaseChannel.setMode(FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                     }
                 }
 			}
-			return FMODWrapper.RESULT.OK;
+			return FMOD.RESULT.OK;
 		}
 
 		
@@ -553,12 +553,12 @@ namespace MelneTia.Engine.Music
             if (currentEvent == null)
                 return true;
 
-            FMODWrapper.Sound sound;
+            FMOD.Sound sound;
             currentEvent.melodyChannel.getCurrentSound(out sound);
 
             uint length, position;
-            sound.getLength(out length, FMODWrapper.TIMEUNIT.MS);
-            currentEvent.melodyChannel.getPosition(out position, FMODWrapper.TIMEUNIT.MS);
+            sound.getLength(out length, FMOD.TIMEUNIT.MS);
+            currentEvent.melodyChannel.getPosition(out position, FMOD.TIMEUNIT.MS);
 
             return (int)(length - position) < gracePeriod;
         }
@@ -572,7 +572,7 @@ namespace MelneTia.Engine.Music
                 nextHarmonyID = harmonyID;
 
                 uint currentTime = 0;
-                musicBaseChannel.getPosition(out currentTime, FMODWrapper.TIMEUNIT.MS);
+                musicBaseChannel.getPosition(out currentTime, FMOD.TIMEUNIT.MS);
                 Trace.WriteLine("Next Melody is " + melodyEvent.name + " in harmony " + harmonyID + " in " + currentTime);
                 Console.WriteLine("Next Melody is " + melodyEvent.name + " in harmony " + harmonyID + " in " + currentTime);
             }
@@ -626,7 +626,7 @@ namespace MelneTia.Engine.Music
 
 			if (!syncPoints.Any(x => x.Key == time))
 			{
-				var result = musicBase.addSyncPoint(time, FMODWrapper.TIMEUNIT.MS, name, out outPoint);
+				var result = musicBase.addSyncPoint(time, FMOD.TIMEUNIT.MS, name, out outPoint);
 
 				Trace.WriteLine("SynchPoint added: " + result);
 				Console.WriteLine("SynchPoint added: " + result);
@@ -675,7 +675,7 @@ namespace MelneTia.Engine.Music
 				LineBatch.DrawLine(spriteBatch, Color.OrangeRed, new Vector2(500, -5) + offset, new Vector2(500, 5) + offset);
 
 				uint curTime = 0;
-				musicBaseChannel.getPosition(out curTime, FMODWrapper.TIMEUNIT.MS);
+				musicBaseChannel.getPosition(out curTime, FMOD.TIMEUNIT.MS);
 
 				float start = (curTime - currentHarmony.entry_time)/(float) currentHarmony.duration;
 				float verify_start = ((float) currentHarmony.duration - verificationOffset)/ (float) currentHarmony.duration;
@@ -695,7 +695,7 @@ namespace MelneTia.Engine.Music
 
 				
 				uint length;
-				musicBase.getLength(out length, FMODWrapper.TIMEUNIT.MS);
+				musicBase.getLength(out length, FMOD.TIMEUNIT.MS);
 				float normTime = curTime/(float) length;
 
 				LineBatch.DrawLine(spriteBatch, Color.YellowGreen, new Vector2(normTime * 500, 11) + offset, new Vector2(normTime * 500, 19) + offset);
@@ -709,7 +709,7 @@ namespace MelneTia.Engine.Music
 					musicBase.getSyncPoint(i, out num);
 					uint time = 0;
 					string name;
-					musicBase.getSyncPointInfo(num, out name, 16, out time, FMODWrapper.TIMEUNIT.MS);
+					musicBase.getSyncPointInfo(num, out name, 16, out time, FMOD.TIMEUNIT.MS);
 
 					if (name.Contains("VerifyNextMelod"))
 					{
@@ -720,7 +720,7 @@ namespace MelneTia.Engine.Music
 
                 uint start1 = 0;
                 uint end = 0;
-				musicBaseChannel.getLoopPoints(out start1, FMODWrapper.TIMEUNIT.MS, out end, FMODWrapper.TIMEUNIT.MS);
+				musicBaseChannel.getLoopPoints(out start1, FMOD.TIMEUNIT.MS, out end, FMOD.TIMEUNIT.MS);
 
 				float normal_time = start1/(float) length;
 				float normal_time_end = end/(float) length;

@@ -1,7 +1,7 @@
 using MelneTia.Core;
 using DumaCommon;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 using System.Collections.Generic;
 using System.Linq;
 

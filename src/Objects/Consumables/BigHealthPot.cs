@@ -22,7 +22,7 @@ namespace MelneTia.Objects.Consumables
             name = "Poção de Cura G";
             price = 250;
 
-            SoundManager.CreateSound("LifePot", "Content/Sound/All/life_pot.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("LifePot", "Content/Sound/All/life_pot.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
         
 

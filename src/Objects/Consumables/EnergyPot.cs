@@ -22,7 +22,7 @@ namespace MelneTia.Objects.Consumables
             name = "Poção de Energia";
             price = 75;
 
-            SoundManager.CreateSound("EnergyPot", "Content/Sound/All/energy_pot.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("EnergyPot", "Content/Sound/All/energy_pot.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
         
 

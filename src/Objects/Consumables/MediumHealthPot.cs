@@ -15,7 +15,7 @@ namespace MelneTia.Objects.Consumables
             name = "Poção de Cura M";
             price = 150;
 
-            SoundManager.CreateSound("LifePot", "Content/Sound/All/life_pot.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("LifePot", "Content/Sound/All/life_pot.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public MediumHealthPot(Consumable consumable)
@@ -29,7 +29,7 @@ namespace MelneTia.Objects.Consumables
             name = "Poção de Cura M";
             price = 150;
 
-            SoundManager.CreateSound("LifePot", "Content/Sound/All/life_pot.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("LifePot", "Content/Sound/All/life_pot.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
         
 

@@ -13,7 +13,7 @@ namespace MelneTia.Objects.Enemies
         int counter = 0;
         bool wanderer;
         float idlevariation;
-        private FMODWrapper.Channel attackFxChannel;
+        private FMOD.Channel attackFxChannel;
         Vector2 startingPosition;
         public ArmouredSnakeCut82()
             : base(Loader.LoadTexture("Enemies/yellow_snake", Loader.ContentGroup.LEVEL))

@@ -13,7 +13,7 @@ namespace MelneTia.Objects.Enemies
         Object2D.Facing facing;
         int patrolTime;
         bool left;
-        FMODWrapper.Channel gronf;
+        FMOD.Channel gronf;
         int stuckCounter;
         float lastPosX;
 
@@ -36,9 +36,9 @@ namespace MelneTia.Objects.Enemies
             ChangeState("idle", true);
             HP = 6;
 
-            SoundManager.CreateSound("Javali bufando", @"Content/Sound/Level 5/Javali bufando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Javali ataque", @"Content/Sound/Level 5/Javali ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Javali dano", @"Content/Sound/Level 5/Javali dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Javali bufando", @"Content/Sound/Level 5/Javali bufando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Javali ataque", @"Content/Sound/Level 5/Javali ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Javali dano", @"Content/Sound/Level 5/Javali dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             patrolTime = 60;
             facing = Object2D.Facing.LEFT;

@@ -63,7 +63,7 @@ namespace MelneTia.Objects.Enemies
         private float colorizeFactor = 0;
         private List<Effect> effectList = new List<Effect>();
         private Effect redSkin;
-        private FMODWrapper.Channel bossMusic;
+        private FMOD.Channel bossMusic;
 
         public BossBird() : base(null, null)
         {
@@ -109,9 +109,9 @@ namespace MelneTia.Objects.Enemies
             
             _tintEffectColor = ShaderManager.tintEffect.Parameters["tintColor"];
 
-            SoundManager.CreateSound("hawk", "Content/Sound/Level 5/hawk.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("bossTheme", "Content/Music/All/boss.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.soundList["bossTheme"].setLoopPoints(0x3840, FMODWrapper.TIMEUNIT.MS, 0xCE40, FMODWrapper.TIMEUNIT.MS);
+            SoundManager.CreateSound("hawk", "Content/Sound/Level 5/hawk.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("bossTheme", "Content/Music/All/boss.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.soundList["bossTheme"].setLoopPoints(0x3840, FMOD.TIMEUNIT.MS, 0xCE40, FMOD.TIMEUNIT.MS);
             DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("boss5Start", "Content/Sound/Level 5/boss5start" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg");
         }
 
@@ -332,8 +332,8 @@ namespace MelneTia.Objects.Enemies
                 this.ApplyGravity = false;
                 this.collidesWithSolid = false;
                 this.Velocity = Vector2.Zero;
-                this.bossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-                this.bossMusic.setPosition(0xCE40, FMODWrapper.TIMEUNIT.MS);
+                this.bossMusic.setMode(FMOD.MODE.LOOP_OFF);
+                this.bossMusic.setPosition(0xCE40, FMOD.TIMEUNIT.MS);
                 StageTimeCounter.StopTime();
                 this.ChangeState("morte");
             }

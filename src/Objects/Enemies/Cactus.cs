@@ -22,9 +22,9 @@ namespace MelneTia.Objects.Enemies
             AddState("ded", UpdateDed);
             ChangeState("flop");
 
-            SoundManager.CreateSound("Cacto atacando", @"Content/Sound/Level 4/Cacto atacando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cacto carregando", @"Content/Sound/Level 4/Cacto carregando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cacto dano", @"Content/Sound/Level 4/Cacto dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Cacto atacando", @"Content/Sound/Level 4/Cacto atacando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cacto carregando", @"Content/Sound/Level 4/Cacto carregando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cacto dano", @"Content/Sound/Level 4/Cacto dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             HP = 3;
             spriteLayer = 2;
         }

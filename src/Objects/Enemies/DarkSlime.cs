@@ -14,7 +14,7 @@ namespace MelneTia.Objects.Enemies {
 
         float andandoChannelVolume;
 
-        FMODWrapper.Channel andandoChannel;
+        FMOD.Channel andandoChannel;
 
         public DarkSlime(bool darkGreen) : base(null, new Animation(Loader.LoadTexture(darkGreen ? $"Enemies/darkgreen_slime" : $"Enemies/DLC_MORTOS/dark_slime", Loader.ContentGroup.LEVEL))) {
             animation.AddAnimationC("idle", 39, 4, 3, 6);
@@ -28,10 +28,10 @@ namespace MelneTia.Objects.Enemies {
             ApplyGravity = true;
             collidesWithSolid = true;
 
-            SoundManager.CreateSound("Dark Slime Andando", @"Content/Sound/All/Dark Slime Andando.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Dark Slime Ataque 1", @"Content/Sound/All/Dark Slime Ataque 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Dark Slime Ataque 2", @"Content/Sound/All/Dark Slime Ataque 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Dark Slime Ataque 3", @"Content/Sound/All/Dark Slime Ataque 3.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Dark Slime Andando", @"Content/Sound/All/Dark Slime Andando.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.CreateSound("Dark Slime Ataque 1", @"Content/Sound/All/Dark Slime Ataque 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Dark Slime Ataque 2", @"Content/Sound/All/Dark Slime Ataque 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Dark Slime Ataque 3", @"Content/Sound/All/Dark Slime Ataque 3.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             andandoChannel = SoundManager.PlaySceneSoundFX("Dark Slime Andando");
             andandoChannel.setVolume(andandoChannelVolume);

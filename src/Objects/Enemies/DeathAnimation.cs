@@ -22,7 +22,7 @@ namespace MelneTia.Objects.Enemies
             ignoresCollision = true;
 
             if (!soundless && rect.Contains(position.ToPoint())) {
-                SoundManager.CreateSound("DeathExplosion", @"Content/Sound/All/death_explosion.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("DeathExplosion", @"Content/Sound/All/death_explosion.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                 SoundManager.PlaySceneSoundFX("DeathExplosion", false).setVolume(.55f);
             }
         }

@@ -42,8 +42,8 @@ namespace MelneTia.Objects.Enemies
 
             _tornadoEnemy = tornadoEnemy;
 
-            SoundManager.CreateSound("Aguia dano", "Content/Sound/Level 5/Aguia dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Aguia atacando", "Content/Sound/Level 5/Aguia atacando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Aguia dano", "Content/Sound/Level 5/Aguia dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Aguia atacando", "Content/Sound/Level 5/Aguia atacando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             HP = 2;
         }

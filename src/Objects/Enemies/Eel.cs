@@ -16,7 +16,7 @@ namespace MelneTia.Objects.Enemies
 
         bool left;
         float intensity;
-        PenumbraLight.PointLight light = new PenumbraLight.PointLight();
+        Penumbra.PointLight light = new Penumbra.PointLight();
         public Eel (Rectangle swimArea) : base(null, new Animation(Loader.LoadTexture("Enemies/eel", Loader.ContentGroup.LEVEL)))
         {
             this.swimArea = swimArea;
@@ -34,7 +34,7 @@ namespace MelneTia.Objects.Enemies
             AddState("return", () => { Velocity = Vector2.Zero; });
             ChangeState("swim");
 
-            SoundManager.CreateSound("Peixe eletrico", "Content/Sound/Level 3/Peixe eletrico.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Peixe eletrico", "Content/Sound/Level 3/Peixe eletrico.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             ignoreCollisionWith.Add(typeof(MelneTia.Objects.GameObjects.WaterArea));
 
@@ -102,7 +102,7 @@ namespace MelneTia.Objects.Enemies
             base.OnCollide(otherObject);
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = new Color(128, 196, 255);
             light.Intensity = intensity;

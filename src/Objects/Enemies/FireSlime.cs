@@ -1,9 +1,9 @@
 using MelneTia.Core;
 using MelneTia.Objects.GameObjects;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Scenes;
 using static MelneTia.Scenes.Sandbox;
 using MelneTia.Engine.Core.Objects;
@@ -91,7 +91,7 @@ namespace MelneTia.Objects.Enemies
             }
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = new Color(255, 200, 200);
             light.Intensity = lightIntensity;

@@ -1,6 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Objects.GameObjects;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

@@ -11,7 +11,7 @@ namespace MelneTia.Objects.Enemies {
         private int retreatCounter;
         private bool awakened;
         private Switch onKillSwitch;
-        private FMODWrapper.Channel andandoChannel;
+        private FMOD.Channel andandoChannel;
         private float andandoChannelVolume;
         public GhostKnight(bool facingLeft, string onKillSwitch): base(null, new Core.Animation(Loader.LoadTexture("Enemies/DLC_MORTOS/ghost_knight", Loader.ContentGroup.LEVEL))) {
             animation.AddAnimationC("idle", 102, 90, 17, 7, Core.Animation.LoopType.LoopOnce, 0, 0, 0, 0, () => {
@@ -39,10 +39,10 @@ namespace MelneTia.Objects.Enemies {
             shield = new KnightShield() { isSolid = true, collidesWithSolid = false };
             Scenes.Sandbox.Self.AddObject(shield);
 
-            SoundManager.CreateSound("Cavaleiro ataque", "Content/Sound/DLC_MORTOS/Dark Knight Ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Dark Knight Surgindo", "Content/Sound/DLC_MORTOS/Dark Knight Surgindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Dark Knight Morte", "Content/Sound/DLC_MORTOS/Dark Knight Morte.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Dark Knight Andando", "Content/Sound/DLC_MORTOS/Dark Knight Andando.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Cavaleiro ataque", "Content/Sound/DLC_MORTOS/Dark Knight Ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Dark Knight Surgindo", "Content/Sound/DLC_MORTOS/Dark Knight Surgindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Dark Knight Morte", "Content/Sound/DLC_MORTOS/Dark Knight Morte.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Dark Knight Andando", "Content/Sound/DLC_MORTOS/Dark Knight Andando.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
         }
 
         public override void OnDestroy() {

@@ -29,8 +29,8 @@ namespace MelneTia.Objects.Enemies {
             AddState("attack", UpdateAttack);
             AddState("hurt", UpdateHurt);
 
-            SoundManager.CreateSound("Goblin atacando", "Content/Sound/Level 7/Goblin atacando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Goblin dano", "Content/Sound/Level 7/Goblin dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Goblin atacando", "Content/Sound/Level 7/Goblin atacando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Goblin dano", "Content/Sound/Level 7/Goblin dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             ChangeState("idle", true);
         }
 

@@ -138,10 +138,10 @@ namespace MelneTia.Objects.Enemies
 			this.ChangeState("idle", true);
 			this.HP = 10;
 			this.averageGoldDrop = 12f;
-			SoundManager.CreateSound("LDH_GORILLA_BEAT", "Content/Sound/Level 2/Gorila batendo no peito.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Gorila bufada", "Content/Sound/Level 2/Gorila bufada.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Gorila impacto", "Content/Sound/Level 2/Gorila impacto.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Gorila ataque", "Content/Sound/Level 2/Gorila ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("LDH_GORILLA_BEAT", "Content/Sound/Level 2/Gorila batendo no peito.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Gorila bufada", "Content/Sound/Level 2/Gorila bufada.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Gorila impacto", "Content/Sound/Level 2/Gorila impacto.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Gorila ataque", "Content/Sound/Level 2/Gorila ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 		private static string GetPrefix()
 		{

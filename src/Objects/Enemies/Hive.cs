@@ -24,7 +24,7 @@ namespace MelneTia.Objects.Enemies
 			this.ChangeState("idle", true);
 			this.lowPriority = true;
 			this.crossbowLock = false;
-			SoundManager.CreateSound("Spawn abelha", "Content/Sound/Level 2/Spawn abelha.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Spawn abelha", "Content/Sound/Level 2/Spawn abelha.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		public override void Update(GameTime gameTime)

@@ -15,7 +15,7 @@ namespace MelneTia.Objects.Enemies
 		private int counter;
 		private bool left;
 		private int attackDelayTimer;
-		private FMODWrapper.Channel _attackChannel;
+		private FMOD.Channel _attackChannel;
 		public IceSnake(Vector2 position, bool facingLeft, string onDeathSwitch, string onDamageSwitch) : base(Loader.LoadTexture("Enemies/ice_snake", Loader.ContentGroup.LEVEL), null)
 		{
 			this.Position = position + new Vector2(16f, 0f);
@@ -37,8 +37,8 @@ namespace MelneTia.Objects.Enemies
 			this.ChangeState("idle", true);
 			this.HP = 2;
 			this.animation.flip = (facingLeft ? SpriteEffects.None : SpriteEffects.FlipHorizontally);
-			SoundManager.CreateSound("Cobra Dano", "Content/Sound/Level 1/Cobra Dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Cobra azul ataque", "Content/Sound/Level 6/Cobra azul ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Cobra Dano", "Content/Sound/Level 1/Cobra Dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Cobra azul ataque", "Content/Sound/Level 6/Cobra azul ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			this.onDeathSwitch = onDeathSwitch;
 			this.onDamageSwitch = onDamageSwitch;
 		}

@@ -44,12 +44,12 @@ namespace MelneTia.Objects.Enemies
             Sandbox.Self.AddObject(shield);
 
 
-            SoundManager.CreateSound("Cavaleiro passo 1", "Content/Sound/Level 7/Cavaleiro passo 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cavaleiro passo 2", "Content/Sound/Level 7/Cavaleiro passo 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cavaleiro passo 3", "Content/Sound/Level 7/Cavaleiro passo 3.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cavaleiro passo 4", "Content/Sound/Level 7/Cavaleiro passo 4.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cavaleiro ataque", "Content/Sound/Level 7/Cavaleiro ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cavaleiro morte", "Content/Sound/Level 7/Cavaleiro morte.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Cavaleiro passo 1", "Content/Sound/Level 7/Cavaleiro passo 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cavaleiro passo 2", "Content/Sound/Level 7/Cavaleiro passo 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cavaleiro passo 3", "Content/Sound/Level 7/Cavaleiro passo 3.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cavaleiro passo 4", "Content/Sound/Level 7/Cavaleiro passo 4.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cavaleiro ataque", "Content/Sound/Level 7/Cavaleiro ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cavaleiro morte", "Content/Sound/Level 7/Cavaleiro morte.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             if (inverted)
             {

@@ -9,7 +9,7 @@ namespace MelneTia.Objects.Enemies
     {
         bool left;
         bool noStand;
-        FMODWrapper.Channel andandoChannel;
+        FMOD.Channel andandoChannel;
 
         
         public MatoMonster(float chance) : base(null, new Animation(Loader.LoadTexture("Enemies/DLC_MORTOS/matomonster")))
@@ -33,10 +33,10 @@ namespace MelneTia.Objects.Enemies
             ChangeState("wait");
             HP = 4;
 
-            SoundManager.CreateSound("Mato Andando", "Content/Sound/DLC_MORTOS/Mato Andando.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Mato Dano", "Content/Sound/DLC_MORTOS/Mato Dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Mato Escondendo", "Content/Sound/DLC_MORTOS/Mato Escondendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Mato Nascendo", "Content/Sound/DLC_MORTOS/Mato Nascendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Mato Andando", "Content/Sound/DLC_MORTOS/Mato Andando.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.CreateSound("Mato Dano", "Content/Sound/DLC_MORTOS/Mato Dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Mato Escondendo", "Content/Sound/DLC_MORTOS/Mato Escondendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Mato Nascendo", "Content/Sound/DLC_MORTOS/Mato Nascendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

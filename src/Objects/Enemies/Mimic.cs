@@ -43,8 +43,8 @@ namespace MelneTia.Objects.Enemies
 			base.AddState("hurt", new Action(this.UpdateIdle));
 			base.AddState("dead", new Action(this.UpdateDead));
 			base.ChangeState("superIdle", true);
-			SoundManager.CreateSound("Mimic andando", "Content/Sound/Level 4/Mimic andando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Mimic mordida", "Content/Sound/Level 4/Mimic mordida.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Mimic andando", "Content/Sound/Level 4/Mimic andando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Mimic mordida", "Content/Sound/Level 4/Mimic mordida.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			this.HP = 7;
 			this.damageTint = Color.GhostWhite;
 			if (direita)

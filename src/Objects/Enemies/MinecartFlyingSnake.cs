@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
 using MelneTia.Objects.GameObjects;
-using FMODWrapper;
+using FMOD;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using static MelneTia.Scenes.Sandbox;

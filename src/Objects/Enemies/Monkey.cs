@@ -69,8 +69,8 @@ namespace MelneTia.Objects.Enemies
 			base.ChangeState("idle", true);
 			this.collidesWithSolid = true;
 			base.averageGoldDrop = 5f;
-			SoundManager.CreateSound("Macaco ataque", "Content/Sound/Level 2/Macaco ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Macaco morte", "Content/Sound/Level 2/Macaco morte.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Macaco ataque", "Content/Sound/Level 2/Macaco ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Macaco morte", "Content/Sound/Level 2/Macaco morte.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		private static string GetPrefix()

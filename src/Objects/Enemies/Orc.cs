@@ -56,9 +56,9 @@ namespace MelneTia.Objects.Enemies
 			AddState("walk_forward", new Action(this.UpdateWalk));
 			AddState("walk_backward", new Action(this.UpdateWalk));
 			HP = 8;
-			SoundManager.CreateSound("Orc ataque", "Content/Sound/Level 7/Orc ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Orc impacto", "Content/Sound/Level 7/Orc impacto.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Orc morte", "Content/Sound/Level 7/Orc morte.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Orc ataque", "Content/Sound/Level 7/Orc ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Orc impacto", "Content/Sound/Level 7/Orc impacto.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Orc morte", "Content/Sound/Level 7/Orc morte.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			ChangeState("idle", true);
 		}
 

@@ -16,7 +16,7 @@ namespace MelneTia.Objects.Enemies
 
 		public bool soundlessDeath;
 
-		private FMODWrapper.Channel channelDezlizando;
+		private FMOD.Channel channelDezlizando;
 
 		public Penguin(bool left, float speed) : base(null, new Animation(Loader.LoadTexture("Enemies/penguin", Loader.ContentGroup.LEVEL)))
 		{
@@ -34,8 +34,8 @@ namespace MelneTia.Objects.Enemies
 			this.animation.flip = (left ? SpriteEffects.None : SpriteEffects.FlipHorizontally);
 			this.HP = 1;
 			this.NoDrop = true;
-			SoundManager.CreateSound("Pinguim parede", "Content/Sound/Level 6/Pinguim parede.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Pinguim deslizando", "Content/Sound/Level 6/Pinguim deslizando.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Pinguim parede", "Content/Sound/Level 6/Pinguim parede.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Pinguim deslizando", "Content/Sound/Level 6/Pinguim deslizando.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 			this.channelDezlizando = SoundManager.PlaySceneSoundFX("Pinguim deslizando", false);
 			this.channelDezlizando.setVolume(0f);
 			base.ignoreCollisionWith.Add(typeof(InvisibleWall));

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using MelneTia.Scenes;
 using MelneTia.Objects.Projectiles;
-using FMODWrapper;
+using FMOD;
 using MelneTia.Core;
 
 namespace MelneTia.Objects.Enemies

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Scenes;
 using MelneTia.Core;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Objects.Enemies
 {

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MelneTia.Core;
 using Microsoft.Xna.Framework.Audio;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Objects.Enemies
 {

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Input;
 using MelneTia.Core;
 using Microsoft.Xna.Framework.Audio;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Objects.Enemies
 {

@@ -20,10 +20,10 @@ namespace MelneTia.Objects.Enemies
 			this.AddState("walk", new Action(this.UpdateWalk));
 			this.AddState("hurt", new Action(this.UpdateHurt));
 			this.HP = 6;
-			SoundManager.CreateSound("Slime dano", "Content/Sound/Level 3/Slime dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Slime morte", "Content/Sound/Level 3/Slime morte.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Slime andando", "Content/Sound/Level 3/Slime andando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Slime congelando", "Content/Sound/Level 6/Slime congelando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Slime dano", "Content/Sound/Level 3/Slime dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Slime morte", "Content/Sound/Level 3/Slime morte.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Slime andando", "Content/Sound/Level 3/Slime andando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Slime congelando", "Content/Sound/Level 6/Slime congelando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			this.ChangeState("idle", true);
 		}
 		public override void CalculateCollisionBounds()

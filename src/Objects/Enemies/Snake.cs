@@ -21,7 +21,7 @@ namespace MelneTia.Objects.Enemies
 		private bool wanderer;
 		private int stuckCounter;
 		private float lastPosX;
-		private FMODWrapper.Channel attackFxChannel;
+		private FMOD.Channel attackFxChannel;
 		public Snake(int minX, int maxX, string onDeathSwitch, string onDamageSwitch, bool armored = false) : base(armored ? Loader.LoadTexture("Enemies/yellow_snake", Loader.ContentGroup.LEVEL) : Loader.LoadTexture(Snake.GetPrefix() + "snake", Loader.ContentGroup.LEVEL), null)
 		{
 			this.animation = new Animation(this.texture);
@@ -75,8 +75,8 @@ namespace MelneTia.Objects.Enemies
 			this.wanderer = true;
 			this.damageTint = Color.GhostWhite;
 			this.averageGoldDrop = 5f;
-			SoundManager.CreateSound("snakeJump", "Content/Sound/Level 1/GreenSnake_attack.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Cobra Dano Amarela", armored ? "Content/Sound/Level 1/YellowSnake_damage.ogg" : "Content/Sound/Level 1/Cobra Dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("snakeJump", "Content/Sound/Level 1/GreenSnake_attack.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("Cobra Dano Amarela", armored ? "Content/Sound/Level 1/YellowSnake_damage.ogg" : "Content/Sound/Level 1/Cobra Dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			this.ignoreCollisionWith.Add(typeof(Snake));
 		}
 		private static string GetPrefix()

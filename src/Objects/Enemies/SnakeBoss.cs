@@ -80,9 +80,9 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
     private readonly EffectParameter _effectAddedBrightness;
     private readonly EffectParameter _tintEffectColor;
 
-    public FMODWrapper.Channel bossMusic;
+    public FMOD.Channel bossMusic;
 
-    private FMODWrapper.Channel _bossHiss;
+    private FMOD.Channel _bossHiss;
     private float _bossHissVolume;
 
     private bool flipHorizontal
@@ -135,7 +135,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
         activated = true;
         ChangeState("aparecendo");
         ChannelGroupManager.SceneMusic.stop();
-        SoundManager.soundList["bossTheme"].setLoopPoints(14400u, FMODWrapper.TIMEUNIT.MS, 52800u, FMODWrapper.TIMEUNIT.MS);
+        SoundManager.soundList["bossTheme"].setLoopPoints(14400u, FMOD.TIMEUNIT.MS, 52800u, FMOD.TIMEUNIT.MS);
         bossMusic = SoundManager.PlaySound("bossTheme", false, ChannelGroupManager.SceneMusic);
         DisconectedMelodyEventManager.PlayDisconectedEvent("boss1Start", ChannelGroupManager.MusicVoices);
         Sandbox.Self.GetObjectByName<Object2D>("Wall2").Trigger();
@@ -252,7 +252,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
         if (!_isCarnival)
         {
             SoundManager.CreateSound("bossTheme", "Content/Music/All/boss.ogg",
-                FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+                FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
         }
 
 
@@ -260,7 +260,7 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
             $"Content/Sound/Level 1/boss1Start{LanguageManager.GetCurrentLanguagePrefix()}.ogg");
 
         SoundManager.CreateSound("boss_hiss", "Content/Sound/Level 1/Pre_boss_snake_hiss.ogg",
-            FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 
 
         _bossHiss = SoundManager.PlaySceneSoundFX("boss_hiss", false);
@@ -931,8 +931,8 @@ internal class SnakeBoss : Enemy, MelneTia.Objects.Bosses.IHealthBar
             Sandbox.Self.GetObjectByName<Object2D>("Wall").Trigger();
             Sandbox.Self.GetObjectByName<Object2D>("WallTexture").Trigger();
             Sandbox.Self.hero.LockHero();
-            bossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-            bossMusic.setPosition(52800u, FMODWrapper.TIMEUNIT.MS);
+            bossMusic.setMode(FMOD.MODE.LOOP_OFF);
+            bossMusic.setPosition(52800u, FMOD.TIMEUNIT.MS);
             if (willEarnAchievement)
             {
                 SteamManager.ToggleAchievement("NO_DAMAGE_BOSS_WORLD1");

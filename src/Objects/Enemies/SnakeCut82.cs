@@ -13,7 +13,7 @@ namespace MelneTia.Objects.Enemies
         int counter = 0;
         bool wanderer;
         float idlevariation;
-        private FMODWrapper.Channel attackFxChannel;
+        private FMOD.Channel attackFxChannel;
         public SnakeCut82(int minX, int maxX, String onDeathSwitch, String onDamageSwitch, bool armored = false)
             : base(armored ? Loader.LoadTexture("Enemies/yellow_snake", Loader.ContentGroup.LEVEL) : Loader.LoadTexture("Enemies/snake", Loader.ContentGroup.LEVEL))
         {

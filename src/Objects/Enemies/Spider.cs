@@ -30,8 +30,8 @@ namespace MelneTia.Objects.Enemies
             AddState("hurt", UpdateHurt);
             AddState("dying", UpdateDying);
             ChangeState("idle", true);
-            SoundManager.CreateSound("Aranha ataque", "Content/Sound/Level 3/Aranha ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Aranha morte", "Content/Sound/Level 3/Porta morte.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Aranha ataque", "Content/Sound/Level 3/Aranha ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Aranha morte", "Content/Sound/Level 3/Porta morte.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             HP = 3;
         }
 

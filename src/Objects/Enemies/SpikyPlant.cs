@@ -24,8 +24,8 @@ namespace MelneTia.Objects.Enemies
             AddState("grow", UpdateGrow);
             AddState("idle2", UpdateIdle2);
             ChangeState("idle", true);
-            SoundManager.CreateSound("Mamona espinhos", "Content/Sound/Level 5/Mamona espinhos.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Mamona", "Content/Sound/Level 5/Mamona.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Mamona espinhos", "Content/Sound/Level 5/Mamona espinhos.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Mamona", "Content/Sound/Level 5/Mamona.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         private void UpdateIdle()

@@ -20,9 +20,9 @@ namespace MelneTia.Objects.Enemies
             ChangeState("idle", true);
             animation.flippedHorizontally = !facingRight;
             HP = 4;
-            SoundManager.CreateSound("Esqueleto Ataque", "Content/Sound/DLC_MORTOS/Esqueleto Ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Esqueleto Dano", "Content/Sound/DLC_MORTOS/Esqueleto Dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Esqueleto Osso no Escudo", "Content/Sound/DLC_MORTOS/Esqueleto Osso no Escudo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Esqueleto Ataque", "Content/Sound/DLC_MORTOS/Esqueleto Ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Esqueleto Dano", "Content/Sound/DLC_MORTOS/Esqueleto Dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Esqueleto Osso no Escudo", "Content/Sound/DLC_MORTOS/Esqueleto Osso no Escudo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         private void UpdateIdle()

@@ -27,7 +27,7 @@ namespace MelneTia.Objects.Enemies
             this.animation.alpha = 0.1f;
             this.collidesWithSolid = false;
 
-            SoundManager.CreateSound("tornado_eagle", "Content/Enemies/bossEagle/Eagle tornado.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("tornado_eagle", "Content/Enemies/bossEagle/Eagle tornado.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.PlaySceneSoundFX("tornado_eagle");
         }
 

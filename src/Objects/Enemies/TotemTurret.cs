@@ -35,7 +35,7 @@ namespace MelneTia.Objects.Enemies
             isSolid           = true;
             ApplyGravity      = false;
             collidesWithSolid = false;
-            SoundManager.CreateSound("arrow", "Content/Sound/Level 1/arrow_shoot.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("arrow", "Content/Sound/Level 1/arrow_shoot.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             ignoreCollisionWith.Add(typeof(TotemTurret));
         }
 

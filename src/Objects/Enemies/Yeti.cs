@@ -49,9 +49,9 @@ namespace MelneTia.Objects.Enemies {
             ChangeState("idle", true);
             _eventEnemy = eventEnemy;
 
-            SoundManager.CreateSound("Yetipequeno ataque", "Content/Sound/Level 6/Yetipequeno ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Yetipequeno dano", "Content/Sound/Level 6/Yetipequeno dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Yetipequeno impacto", "Content/Sound/Level 6/Yetipequeno impacto.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Yetipequeno ataque", "Content/Sound/Level 6/Yetipequeno ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Yetipequeno dano", "Content/Sound/Level 6/Yetipequeno dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Yetipequeno impacto", "Content/Sound/Level 6/Yetipequeno impacto.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             HP = 6;
         }   
         static string GetPrefix()

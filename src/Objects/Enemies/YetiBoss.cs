@@ -20,7 +20,7 @@ using System.Xml.Serialization;
 using System.Xml.Linq;
 using MelneTia.Engine.Music;
 using System.Diagnostics;
-using FMODWrapper;
+using FMOD;
 using MelneTia.Objects.Particles;
 using MelneTia.src.Engine;
 
@@ -205,9 +205,9 @@ namespace MelneTia.Objects.Enemies
 
             HP = 800;
 
-            SoundManager.CreateSound("Yetipequeno ataque", "Content/Sound/Level 6/Yetipequeno ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("bossTheme", "Content/Music/All/boss.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.soundList["bossTheme"].setLoopPoints(14400, FMODWrapper.TIMEUNIT.MS, 52800, FMODWrapper.TIMEUNIT.MS);
+            SoundManager.CreateSound("Yetipequeno ataque", "Content/Sound/Level 6/Yetipequeno ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("bossTheme", "Content/Music/All/boss.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.soundList["bossTheme"].setLoopPoints(14400, FMOD.TIMEUNIT.MS, 52800, FMOD.TIMEUNIT.MS);
             DisconectedMelodyEventManager.CreateDisconectedMelodyEvent("boss6Start", "Content/Sound/Level 6/boss6start" + LanguageManager.GetCurrentLanguagePrefix(true) + ".ogg");
         }
 
@@ -273,8 +273,8 @@ namespace MelneTia.Objects.Enemies
                 icehog = null;
             }
 
-            bossMusic.setMode(FMODWrapper.MODE.LOOP_OFF);
-            bossMusic.setPosition(52800, FMODWrapper.TIMEUNIT.MS);
+            bossMusic.setMode(FMOD.MODE.LOOP_OFF);
+            bossMusic.setPosition(52800, FMOD.TIMEUNIT.MS);
             StageTimeCounter.StopTime();
             ChangeState("morte");
         }
@@ -787,7 +787,7 @@ namespace MelneTia.Objects.Enemies
             spriteLayer = 1;
             alpha = 0;
 
-            SoundManager.CreateSound("Gelo quebrando", "Content/Sound/Level 6/Gelo quebrando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Gelo quebrando", "Content/Sound/Level 6/Gelo quebrando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
 

@@ -5,7 +5,7 @@ using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.Enemies {
 
@@ -63,16 +63,16 @@ namespace MelneTia.Objects.Enemies {
 
             left = animation.flippedHorizontally = RNG.NextBool(0.5f);
 
-            SoundManager.CreateSound("Zumbi Andando 1", "Content/Sound/DLC_MORTOS/Zumbi Andando 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Zumbi Andando 2", "Content/Sound/DLC_MORTOS/Zumbi Andando 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Zumbi Andando 3", "Content/Sound/DLC_MORTOS/Zumbi Andando 3.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Zumbi Andando 4", "Content/Sound/DLC_MORTOS/Zumbi Andando 4.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Zumbi Andando 1", "Content/Sound/DLC_MORTOS/Zumbi Andando 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Zumbi Andando 2", "Content/Sound/DLC_MORTOS/Zumbi Andando 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Zumbi Andando 3", "Content/Sound/DLC_MORTOS/Zumbi Andando 3.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Zumbi Andando 4", "Content/Sound/DLC_MORTOS/Zumbi Andando 4.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
-            SoundManager.CreateSound("Zumbi Dano 1", "Content/Sound/DLC_MORTOS/Zumbi Dano 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Zumbi Dano 2", "Content/Sound/DLC_MORTOS/Zumbi Dano 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Zumbi Dano 3", "Content/Sound/DLC_MORTOS/Zumbi Dano 3.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Zumbi Dano 4", "Content/Sound/DLC_MORTOS/Zumbi Dano 4.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Zumbi Surgindo", "Content/Sound/DLC_MORTOS/Zumbi Surgindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Zumbi Dano 1", "Content/Sound/DLC_MORTOS/Zumbi Dano 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Zumbi Dano 2", "Content/Sound/DLC_MORTOS/Zumbi Dano 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Zumbi Dano 3", "Content/Sound/DLC_MORTOS/Zumbi Dano 3.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Zumbi Dano 4", "Content/Sound/DLC_MORTOS/Zumbi Dano 4.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Zumbi Surgindo", "Content/Sound/DLC_MORTOS/Zumbi Surgindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             speed = RNG.NextFloat(0.55f, 0.75f);
 
@@ -111,7 +111,7 @@ namespace MelneTia.Objects.Enemies {
                     }
                 } else {
                     ChangeState("appear", true);
-                    FMODWrapper.Channel channel = SoundManager.PlaySceneSoundFX("Zumbi Surgindo", false);
+                    FMOD.Channel channel = SoundManager.PlaySceneSoundFX("Zumbi Surgindo", false);
                     channel.setPitch(RNG.NextFloat(0.8f, 1.2f));
                 }
             }

@@ -9,7 +9,7 @@ using MelneTia.Objects.Projectiles;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using MelneTia.Engine.Core.Objects;
-using PenumbraLight;
+using Penumbra;
 using System.Diagnostics;
 using MelneTia.Engine.Music.ScriptedEvents;
 
@@ -23,15 +23,15 @@ namespace MelneTia.Objects.Enemies
         int _attackDelayTimer;
         private int _chargeMeleeAttackTimer;
 
-        private FMODWrapper.Channel _attackFxChannel;
+        private FMOD.Channel _attackFxChannel;
         private Switch _onKillSwitch;
         private bool _aztec;
 
         private int stuckCounter; // Number of left/right flips
         private float lastPosX; // Last x position
 
-        FMODWrapper.Channel _chargingChannel;
-        FMODWrapper.Channel _chargingChannel2;
+        FMOD.Channel _chargingChannel;
+        FMOD.Channel _chargingChannel2;
 
         public ZombieSnake(string onKillSwitch, bool aztec = false) : base(Loader.LoadTexture((aztec ? "Enemies/aztec_snake" : "Enemies/DLC_MORTOS/zombie_snake"), Loader.ContentGroup.LEVEL))
         {
@@ -74,13 +74,13 @@ namespace MelneTia.Objects.Enemies
             averageGoldDrop = 5;
 
 
-            SoundManager.CreateSound("snakeJump", "Content/Sound/Level 1/GreenSnake_attack.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cobra Dano Zombie", "Content/Sound/DLC_MORTOS/Dark Snake Dano.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("snakeJump", "Content/Sound/Level 1/GreenSnake_attack.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cobra Dano Zombie", "Content/Sound/DLC_MORTOS/Dark Snake Dano.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             if (aztec)
-                SoundManager.CreateSound("Dark Snake Projetil", "Content/Sound/Level 10/AztecSnakeAttack.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Dark Snake Projetil", "Content/Sound/Level 10/AztecSnakeAttack.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             else
-                SoundManager.CreateSound("Dark Snake Projetil", "Content/Sound/DLC_MORTOS/Dark Snake Projetil.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Dark Snake Projetil", "Content/Sound/DLC_MORTOS/Dark Snake Projetil.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
         }
 
@@ -526,7 +526,7 @@ namespace MelneTia.Objects.Enemies
     class AztecShockProjectile : AnimatedProjectile, ILightSource
     {
         int counter;
-        PenumbraLight.PointLight light = new PenumbraLight.PointLight();
+        Penumbra.PointLight light = new Penumbra.PointLight();
 
         public AztecShockProjectile(Vector2 velocity, int damage) : base(Loader.LoadTexture("Particles/eletricball-sheet", Loader.ContentGroup.LEVEL), velocity, damage, new Point(24, 36))
         {
@@ -537,7 +537,7 @@ namespace MelneTia.Objects.Enemies
             animation.AddAnimationC("dissipando", 47, 35, 6, 2, Animation.LoopType.LoopOnce, 0, 36, 0, 0, killObject);
             animation.SetAnimation("fire", false);
             animation.Scales = 1;
-            SoundManager.CreateSound("SnakeFireball", "Content/Sound/Level 1/RedSnake_fireball.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("SnakeFireball", "Content/Sound/Level 1/RedSnake_fireball.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
 
             lowPriority = true;
@@ -633,7 +633,7 @@ namespace MelneTia.Objects.Enemies
         {
             if (animation.currentAnimation.name != "boom")
             {
-                FMODWrapper.Channel tempchannel = SoundManager.PlaySceneSoundFX("SnakeFireball", false);
+                FMOD.Channel tempchannel = SoundManager.PlaySceneSoundFX("SnakeFireball", false);
                 tempchannel.setVolume((animation.scale.X > 1 ? 1f : .3f));
             }
                 animation.SetAnimation("boom", false);          
@@ -641,7 +641,7 @@ namespace MelneTia.Objects.Enemies
         }
 
         #region ILightSource Implementation
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             
             light.Color = new Color(225, 200, 180);
@@ -691,7 +691,7 @@ namespace MelneTia.Objects.Enemies
 
             if (!soundless && bounds.Contains(position.ToPoint()))
             {
-                SoundManager.CreateSound("DeathExplosion", "Content/Sound/All/death_explosion.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("DeathExplosion", "Content/Sound/All/death_explosion.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                 SoundManager.PlaySceneSoundFX("DeathExplosion", false).setVolume(.55f);
             }
         }
@@ -735,8 +735,8 @@ namespace MelneTia.Objects.Enemies
             this.horizontal = horizontal;
 
             ignoreCollisionWith.Add(typeof(DedSword));
-            SoundManager.CreateSound("Pilar movendo", "Content/Sound/Level 4/Pilar movendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pilar batendo", "Content/Sound/Level 4/Pilar batendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Pilar movendo", "Content/Sound/Level 4/Pilar movendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pilar batendo", "Content/Sound/Level 4/Pilar batendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             OnSomEstourado = SwitchManager.local.GetSwitch("OnSomEstourado");
         }
 

@@ -32,8 +32,8 @@ namespace MelneTia.Objects.Enemies
             ChangeState("run", true);
             _eventEnemy = eventEnemy;
 
-            SoundManager.CreateSound("Lobo ataque", "Content/Sound/Level 6/Lobo ataque.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D); //inimigo ataca
-            SoundManager.CreateSound("Lobo morte", "Content/Sound/Level 6/Lobo morte.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D); //inimigo morre
+            SoundManager.CreateSound("Lobo ataque", "Content/Sound/Level 6/Lobo ataque.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D); //inimigo ataca
+            SoundManager.CreateSound("Lobo morte", "Content/Sound/Level 6/Lobo morte.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D); //inimigo morre
             HP = 4;
         }
 

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Core;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Objects.Enemies
 {
@@ -74,9 +74,9 @@ namespace MelneTia.Objects.Enemies
             averageGoldDrop = 12;
             HP = 6;
 
-            SoundManager.CreateSound("Verme_show", "Content/Sound/Level 4/Verme_show.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Verme_clap", "Content/Sound/Level 4/Verme_clap.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Verme idle and attack", "Content/Sound/Level 4/Verme idle and attack.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Verme_show", "Content/Sound/Level 4/Verme_show.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Verme_clap", "Content/Sound/Level 4/Verme_clap.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Verme idle and attack", "Content/Sound/Level 4/Verme idle and attack.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             this.spriteLayer = 1;
         }

@@ -45,7 +45,7 @@ class CheckPointFlag : AnimatedObject
         ignoresCollision = true;
         collidesWithSolid = false;
 
-        SoundManager.CreateSound("checkpoint", "Content/Sound/All/checkpoint.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+        SoundManager.CreateSound("checkpoint", "Content/Sound/All/checkpoint.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
         spriteLayer = 2;
     }

@@ -32,7 +32,7 @@ namespace MelneTia.Objects.Events
                     intervall = 0;
 
                     uint time = 0;
-                    MusicManager.Self.musicBaseChannel.getPosition(out time, FMODWrapper.TIMEUNIT.MS);
+                    MusicManager.Self.musicBaseChannel.getPosition(out time, FMOD.TIMEUNIT.MS);
 
                     if (startTime < time && time < (startTime + 10 * 1000))
                     {

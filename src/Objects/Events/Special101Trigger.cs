@@ -3,7 +3,7 @@ using MelneTia.Engine.Core;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Objects.NPCs;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

@@ -30,7 +30,7 @@ namespace MelneTia.Objects.GameObjects
             isSolid = false;
             collidesWithSolid = false;
 
-            SoundManager.CreateSound("Heroi respirando bolha", "Content/Sound/heroi/Heroi respirando bolha.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Heroi respirando bolha", "Content/Sound/heroi/Heroi respirando bolha.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

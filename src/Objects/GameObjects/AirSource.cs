@@ -13,7 +13,7 @@ namespace MelneTia.Objects.GameObjects
         ParticleGenerator<Particle> gen;
 
         int count;
-        FMODWrapper.Channel bolhasChannel;
+        FMOD.Channel bolhasChannel;
 
         public AirSource(Vector2 position) : base(null)
         {
@@ -36,7 +36,7 @@ namespace MelneTia.Objects.GameObjects
                 Position = this.Position
             };
 
-            SoundManager.CreateSound("Bolhas", "Content/Sound/Level 3/Bolhas.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Bolhas", "Content/Sound/Level 3/Bolhas.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             bolhasChannel = SoundManager.PlaySceneSoundFX("Bolhas", false);
             bolhasChannel.setVolume(0f);
 

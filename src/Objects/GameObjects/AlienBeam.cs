@@ -24,7 +24,7 @@ namespace MelneTia.Objects.GameObjects {
 
 		private bool goingUp;
 
-		private FMODWrapper.Channel sound;
+		private FMOD.Channel sound;
 
 		private List<AlientBeamTrail> _trails = new List<AlientBeamTrail>();
 
@@ -47,7 +47,7 @@ namespace MelneTia.Objects.GameObjects {
 			collidesWithSolid = false;
 			isSolid = false;
 			alpha = 1f;
-			SoundManager.CreateSound("AlienBeam", "Content/Sound/Level 8/Ato 2/AlienBeam.ogg",  FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("AlienBeam", "Content/Sound/Level 8/Ato 2/AlienBeam.ogg",  FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 			  sound = SoundManager.PlaySceneSoundFX("AlienBeam", true);
 		}
 

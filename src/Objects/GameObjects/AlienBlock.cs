@@ -5,7 +5,7 @@ using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using System.Collections.Generic;
 
 namespace MelneTia.Objects.GameObjects {

@@ -1,7 +1,7 @@
 using MelneTia.Objects.Events;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects {
 	internal class AlienCrystal : Object2D, MelneTia.Engine.Core.Objects.ILightSource {

@@ -23,7 +23,7 @@ namespace MelneTia.Objects.GameObjects {
 				0
 			}, 6, Animation.LoopType.FixedLastFrame, 0, 0, 0, 0, (System.Action)null);
 			anim.SetAnimation("closed", false);
-			  SoundManager.CreateSound("Porta alien abrindo", "Content/Sound/Level 8/Ato 2/Porta alien abrindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			  SoundManager.CreateSound("Porta alien abrindo", "Content/Sound/Level 8/Ato 2/Porta alien abrindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		public override void Initialize() {

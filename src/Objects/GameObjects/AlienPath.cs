@@ -1,7 +1,7 @@
 using MelneTia.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using System.Collections.Generic;
 
 namespace MelneTia.Objects.GameObjects {
@@ -27,7 +27,7 @@ namespace MelneTia.Objects.GameObjects {
 			setOrigin(0f, 0f);
 			ignoresCollision = true;
 			spriteLayer = 1;
-			SoundManager.CreateSound("Stream de luz", "Content/Sound/Level 4/Stream de luz.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Stream de luz", "Content/Sound/Level 4/Stream de luz.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		public override void Initialize() {

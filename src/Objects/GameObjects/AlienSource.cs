@@ -7,7 +7,7 @@ using MelneTia.Scenes;
 using MelneTia.Objects.Enemies;
 using MelneTia.Engine;
 using MelneTia.Engine.Core;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -13,8 +13,8 @@ namespace MelneTia.Objects.GameObjects {
             animation.SetAnimation("default");
             ignoredTypes.Add(typeof(Enemy));
             ignoredTypes.Add(typeof(Hero));
-            SoundManager.CreateSound("Alien torpedo", "Content/Sound/Level 8/Ato 1/Alien torpedo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Alien torpedo defesa", "Content/Sound/Level 8/Ato 1/Alien torpedo defesa.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Alien torpedo", "Content/Sound/Level 8/Ato 1/Alien torpedo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Alien torpedo defesa", "Content/Sound/Level 8/Ato 1/Alien torpedo defesa.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             SoundManager.PlaySceneSoundFX("Alien torpedo", false);
         }
 

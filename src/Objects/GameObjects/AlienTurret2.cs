@@ -37,7 +37,7 @@ namespace MelneTia.Objects.GameObjects
 
             counter = -delay + interval - 1;
 
-            SoundManager.CreateSound("Turret alien", "Content/Sound/Level 8/Ato 2/Turret alien.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Turret alien", "Content/Sound/Level 8/Ato 2/Turret alien.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             collidesWithSolid = false;
             isSolid = true;
         }

@@ -15,7 +15,7 @@ namespace MelneTia.Objects.GameObjects
         {
             this.collisionBounds = area;
             this.velocity = velocity;
-            SoundManager.CreateSound("Mola alien", @"Content/Sound/Level 8/Ato 2/Mola alien.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Mola alien", @"Content/Sound/Level 8/Ato 2/Mola alien.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void CalculateCollisionBounds()

@@ -9,7 +9,7 @@ using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects
 {

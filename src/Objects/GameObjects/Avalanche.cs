@@ -20,7 +20,7 @@ namespace MelneTia.Objects.GameObjects
         List<Particle> particleList;
         public Object2D dummy;
         Vector2 dummyOffset;
-        FMODWrapper.Channel eqChannel;
+        FMOD.Channel eqChannel;
         float secondRotation = 316;
         int counter;
         Color snowColor = new Color(199, 213, 214);
@@ -34,7 +34,7 @@ namespace MelneTia.Objects.GameObjects
             spriteLayer = 4;
             dummy = new Object2D(null);
             particleList = new List<Particle>();
-            SoundManager.CreateSound("Avalanche", "Content/Sound/Level 6/Avalanche.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Avalanche", "Content/Sound/Level 6/Avalanche.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             eqChannel = SoundManager.PlaySceneSoundFX("Avalanche");
             eqChannel.setVolume(0);
         }

@@ -8,7 +8,7 @@ using MelneTia.Engine.Tilemap;
 using MelneTia.Objects.Enemies;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

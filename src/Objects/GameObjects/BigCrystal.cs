@@ -22,7 +22,7 @@ namespace MelneTia.Objects.GameObjects
 
         public List<CircuitPath> _nearPaths;
 
-        PenumbraLight.PointLight light = new PenumbraLight.PointLight();
+        Penumbra.PointLight light = new Penumbra.PointLight();
 
         List<CircuitPath> energizedSources = new List<CircuitPath>();
 
@@ -35,7 +35,7 @@ namespace MelneTia.Objects.GameObjects
 
             ignoresCollision = true;
 
-            SoundManager.CreateSound("Cristal acendendo", "Content/Sound/Level 4/Cristal acendendo.ogg", FMODWrapper.MODE._2D | FMODWrapper.MODE.LOOP_OFF);
+            SoundManager.CreateSound("Cristal acendendo", "Content/Sound/Level 4/Cristal acendendo.ogg", FMOD.MODE._2D | FMOD.MODE.LOOP_OFF);
         }
 
         public override void Initialize()
@@ -75,7 +75,7 @@ namespace MelneTia.Objects.GameObjects
                 if (path.progress >= 1f && !energizedSources.Contains(path))
                 {
                     energizedSources.Add(path);
-                    FMODWrapper.Channel channel = SoundManager.PlaySceneSoundFX("Cristal acendendo", true);
+                    FMOD.Channel channel = SoundManager.PlaySceneSoundFX("Cristal acendendo", true);
                     float pitch = 0.5f + energy/4f;
                     channel.setPitch(pitch);
                     channel.setPaused(false);
@@ -95,7 +95,7 @@ namespace MelneTia.Objects.GameObjects
                 spriteBatch.Draw(texture, Position, new Rectangle(0,160*(int)(energy+1),160,160), Color.White*(energy - (int)energy));
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = new Color(128, 255, 255);
             light.Intensity = energy / 2f;

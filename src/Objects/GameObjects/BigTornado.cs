@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using MelneTia.Objects.GameObjects;
-using FMODWrapper;
+using FMOD;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Core;
 

@@ -16,9 +16,9 @@ namespace MelneTia.Objects.GameObjects {
             initialPosition = position;
             Position = position;
             this.activationSwitch = SwitchManager.local.GetSwitch(activationSwitch);
-            SoundManager.CreateSound("Pedra Caindo", "Content/Sound/DLC_MORTOS/Pedra Caindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pedra Movimento", "Content/Sound/DLC_MORTOS/Pedra Movimento.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pedrona Caindo", "Content/Sound/DLC_MORTOS/Pedrona Caindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Pedra Caindo", "Content/Sound/DLC_MORTOS/Pedra Caindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pedra Movimento", "Content/Sound/DLC_MORTOS/Pedra Movimento.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pedrona Caindo", "Content/Sound/DLC_MORTOS/Pedrona Caindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime) {

@@ -50,7 +50,7 @@ namespace MelneTia.Objects.GameObjects
             this.ignoreCollisionWith.Add(typeof(KillArea));
             this.ignoreCollisionWith.Add(typeof(KillTrigger));
 
-            SoundManager.CreateSound("Quebra galho", "Content/Sound/Level 2/Quebra galho.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Quebra galho", "Content/Sound/Level 2/Quebra galho.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

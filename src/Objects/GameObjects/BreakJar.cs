@@ -37,9 +37,9 @@ namespace MelneTia.Objects.GameObjects
             this.collidesWithSolid = true;
             this.setOrigin(0, 0);
 
-            SoundManager.CreateSound("Vaso quebrando 1", "Content/Sound/Level 4/Vaso quebrando 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Vaso quebrando 2", "Content/Sound/Level 4/Vaso quebrando 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Vaso quebrando 3", "Content/Sound/Level 4/Vaso quebrando 3.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Vaso quebrando 1", "Content/Sound/Level 4/Vaso quebrando 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Vaso quebrando 2", "Content/Sound/Level 4/Vaso quebrando 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Vaso quebrando 3", "Content/Sound/Level 4/Vaso quebrando 3.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             this.ignoreCollisionWith.Add(typeof(BreakJar));
             this.ignoreCollisionWith.Add(typeof(MinecartPath));

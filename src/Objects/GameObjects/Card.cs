@@ -4,7 +4,7 @@ using MelneTia.Core;
 using System;
 using System.Diagnostics;
 using System.Linq;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Engine.Core.Particles;
 using static System.Math;
 

@@ -22,7 +22,7 @@ namespace MelneTia.Objects.GameObjects
                 effect = SpriteEffects.FlipHorizontally;
             }
 
-            SoundManager.CreateSound("Carrinho batendo", "Content/Sound/Level 5/Carrinho batendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Carrinho batendo", "Content/Sound/Level 5/Carrinho batendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             shatterTexturesSources = JewUtils.ShatterSource(texture, 2, 4);
         }
 

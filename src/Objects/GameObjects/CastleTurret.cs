@@ -31,7 +31,7 @@ namespace MelneTia.Objects.GameObjects
                 ignoresCollision = true;
                 collidesWithSolid = false;
             }
-            SoundManager.CreateSound("Estatua de fogo", "Content/Sound/Level 7/Estatua de fogo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Estatua de fogo", "Content/Sound/Level 7/Estatua de fogo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)
@@ -94,7 +94,7 @@ namespace MelneTia.Objects.GameObjects
 
     class Firebally : AnimatedProjectile, ILightSource
     {
-        private PenumbraLight.PointLight light=new PenumbraLight.PointLight();
+        private Penumbra.PointLight light=new Penumbra.PointLight();
         public Firebally(Texture2D t, Vector2 v, int d, Point s) : base(t,v,d,s)
         {
             ignoreCollisionWith.Add(typeof(Firebally));
@@ -106,7 +106,7 @@ namespace MelneTia.Objects.GameObjects
             base.Update(gameTime);
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = Color.LightGoldenrodYellow;
             light.Intensity = 1;

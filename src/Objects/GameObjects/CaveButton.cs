@@ -32,7 +32,7 @@ namespace MelneTia.Objects.GameObjects
             isSemiSolid = true;
             collidesWithSolid = false;
 
-            SoundManager.CreateSound("Botao de pedra", "Content/Sound/Level 3/Botao de pedra.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Botao de pedra", "Content/Sound/Level 3/Botao de pedra.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             Position = this.initialPosition = initialPosition;
             setOrigin(0, 0);

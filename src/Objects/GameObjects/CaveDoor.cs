@@ -29,7 +29,7 @@ namespace MelneTia.Objects.GameObjects
             anim.AddAnimationC("opening", 96, 128, 13, 6, Animation.LoopType.FixedLastFrame, 0, 0, 0, 0, null);
             anim.SetAnimation("closed", false);
 
-            SoundManager.CreateSound("Porta caverna", "Content/Sound/Level 3/Porta caverna.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Porta caverna", "Content/Sound/Level 3/Porta caverna.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             spriteLayer = 1;
         }

@@ -20,7 +20,7 @@ namespace MelneTia.Objects.GameObjects
         private float engineOffset;
         private Vector2 initialPosition;
         private List<DynamicObject> collidedObjects = new List<DynamicObject>();
-        FMODWrapper.Channel sound;
+        FMOD.Channel sound;
         public ChainLift(float ceiling, bool isBig, Vector2 position) : base(Loader.LoadTexture("Objects/7/lift"+(isBig ? "" : "2"), Loader.ContentGroup.LEVEL))
         {
             this.isBig = isBig;
@@ -32,7 +32,7 @@ namespace MelneTia.Objects.GameObjects
 		    isSolid = true;
             collidesWithSolid = false;
 
-		    SoundManager.CreateSound("Engrenagens", "Content/Sound/Level 7/Engrenagens.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+		    SoundManager.CreateSound("Engrenagens", "Content/Sound/Level 7/Engrenagens.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 		    sound=SoundManager.PlaySceneSoundFX("Engrenagens", true);
 		    sound.setVolume(0);
         }

@@ -5,7 +5,7 @@ using MelneTia.Objects.Enemies;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using System;
 using System.Collections.Generic;
 
@@ -36,7 +36,7 @@ namespace MelneTia.Objects.GameObjects
         Vector2 initialPosition;
 
         PointLight light = new PointLight();
-        FMODWrapper.Channel pushSound;
+        FMOD.Channel pushSound;
 
         int respawnCounter;
 
@@ -53,14 +53,14 @@ namespace MelneTia.Objects.GameObjects
             this.crushesVertically = true;
             this.crushesHorizontally = false;
 
-            SoundManager.CreateSound("Empurrar objeto", "Content/Sound/Level 4/Empurrar objeto.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Quebrando objeto", "Content/Sound/Level 4/Quebrando objeto.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Empurrar objeto", "Content/Sound/Level 4/Empurrar objeto.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.CreateSound("Quebrando objeto", "Content/Sound/Level 4/Quebrando objeto.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             this.particleTexturesSources = MelneTia.Engine.Utils.JewUtils.ShatterSource(this.texture, 6, 8);
             pushSound = SoundManager.PlaySceneSoundFX("Empurrar objeto", true);
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = new Color(128, 255, 255);
             light.Intensity = lightIntensity;

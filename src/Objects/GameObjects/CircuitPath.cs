@@ -2,7 +2,7 @@ using MelneTia.Core;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using System.Collections.Generic;
 
 namespace MelneTia.Objects.GameObjects
@@ -32,7 +32,7 @@ namespace MelneTia.Objects.GameObjects
 
             this.ignoresCollision = true;
 
-            SoundManager.CreateSound("Stream de luz", "Content/Sound/Level 4/Stream de luz.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Stream de luz", "Content/Sound/Level 4/Stream de luz.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Initialize()
@@ -166,7 +166,7 @@ namespace MelneTia.Objects.GameObjects
             spriteBatch.Draw(texture, Position, new Rectangle(0, 32, 32, 32), Color.White * progress);
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = new Color(128, 255, 255);
             light.Intensity = this.progress;

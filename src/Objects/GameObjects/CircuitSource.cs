@@ -1,7 +1,7 @@
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using System;
 
 namespace MelneTia.Objects.GameObjects
@@ -44,7 +44,7 @@ namespace MelneTia.Objects.GameObjects
             spriteBatch.Draw(texture, Position, new Rectangle(0, 32, 32, 32), Color.White * wut);
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = new Color(128, 255, 255);
             light.Intensity = 0.75f - wut / 4f;

@@ -4,7 +4,7 @@ using MelneTia.Core;
 using System;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Core.Objects;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects
 {
@@ -47,7 +47,7 @@ namespace MelneTia.Objects.GameObjects
       this.ApplyGravity = falling;
       this.isHookable = falling;
       this.ignoresCollision = !falling;
-      SoundManager.CreateSound("coin", "Content/Sound/All/Coin_S.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+      SoundManager.CreateSound("coin", "Content/Sound/All/Coin_S.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
       CreateLight();
 
     }
@@ -151,7 +151,7 @@ namespace MelneTia.Objects.GameObjects
     {
       light.Scale = new Vector2((float)(size+8));
       light.Position = collisionBounds.Center.ToVector2();
-      return (PenumbraLight.Light)light;
+      return (Penumbra.Light)light;
     }
 
     public void UpdateLight()

@@ -28,7 +28,7 @@ namespace MelneTia.Objects.GameObjects
             collidesWithSolid = false;
             ApplyGravity = false;
             setOrigin(0, 0);
-            SoundManager.CreateSound("Chao quebrando", "Content/Sound/Level 7/Chao quebrando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Chao quebrando", "Content/Sound/Level 7/Chao quebrando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             if(!string.IsNullOrEmpty(targetSwitch))
                 this.targetSwitch = SwitchManager.local.GetSwitch(targetSwitch);
             particleTexturesSources = texture.ShatterSource(8, 8);

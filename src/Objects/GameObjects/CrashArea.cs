@@ -29,7 +29,7 @@ namespace MelneTia.Objects.GameObjects
             _spawnPointName = spawnPointName;
             collidesWithSolid = false;
 
-            SoundManager.CreateSound("Carrinho batendo", "Content/Sound/Level 5/Carrinho batendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Carrinho batendo", "Content/Sound/Level 5/Carrinho batendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             ignoreCollisionWith.Add(typeof(BreakJar));
             ignoreCollisionWith.Add(typeof(ZombieSnake));

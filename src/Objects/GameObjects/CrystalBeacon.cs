@@ -3,7 +3,7 @@ using MelneTia.Engine.Core.Objects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects
 {
@@ -129,7 +129,7 @@ namespace MelneTia.Objects.GameObjects
             
         }
 
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = lightColor * _gain;
             light.Intensity = (2.5f) *_gain;

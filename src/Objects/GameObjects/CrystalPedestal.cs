@@ -3,7 +3,7 @@ using MelneTia.Engine.Core.Objects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -83,12 +83,12 @@ namespace MelneTia.Objects.GameObjects
 			this.bounds.Inflate(-10, 0);
 			if (Sandbox.Self.currentWorld == 9)
 			{
-				SoundManager.CreateSound("Porta de madeira", "Content/Sound/DLC_MORTOS/Porta abrindo.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-				SoundManager.CreateSound("Porta Fechando", "Content/Sound/DLC_MORTOS/Porta fechando.wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				SoundManager.CreateSound("Porta de madeira", "Content/Sound/DLC_MORTOS/Porta abrindo.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+				SoundManager.CreateSound("Porta Fechando", "Content/Sound/DLC_MORTOS/Porta fechando.wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			}
 			else
 			{
-				SoundManager.CreateSound("Porta de madeira", "Content/Sound/Level 7/Porta de madeira.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				SoundManager.CreateSound("Porta de madeira", "Content/Sound/Level 7/Porta de madeira.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			}
 			this.ExitLookLeft = ExitLookLeft;
 			if (targetSwitch != "")

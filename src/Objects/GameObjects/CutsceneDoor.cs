@@ -28,7 +28,7 @@ namespace MelneTia.Objects.GameObjects
             transition = new VillageDoorTransition();
             transition.alpha = 0;
             Sandbox.Self.AddObject(transition);
-            SoundManager.CreateSound("Porta laser", @"Content/Sound/Level 8/Ato 2/Porta laser.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Porta laser", @"Content/Sound/Level 8/Ato 2/Porta laser.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void CalculateCollisionBounds()

@@ -19,7 +19,7 @@ namespace MelneTia.Objects.GameObjects
             collidesWithSolid = false;
             isSolid = true;
             spriteLayer = 1;
-            SoundManager.CreateSound("Porta laser", @"Content/Sound/Level 8/Ato 2/Porta laser.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Porta laser", @"Content/Sound/Level 8/Ato 2/Porta laser.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             ignoreCollisionWith.Add(typeof(GroundDrone));
         }
 

@@ -45,8 +45,8 @@ namespace MelneTia.Objects.GameObjects
 			cogs.Add(new Object2D(Loader.LoadTexture("Objects/Bridge/cog2")) { Position = Position + new Vector2(8, 24) });
 			cogs.Add(new Object2D(Loader.LoadTexture("Objects/Bridge/cog1")) { Position = Position + new Vector2(0, -10) });
 
-			SoundManager.CreateSound("Cogs", @"Content/Sound/Level 1/bridge_mechanism.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("BridgeImpact", @"Content/Sound/Level 1/bridge_fall.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Cogs", @"Content/Sound/Level 1/bridge_mechanism.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+			SoundManager.CreateSound("BridgeImpact", @"Content/Sound/Level 1/bridge_fall.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
 			spriteLayer = 4;
 			Offset = new Rectangle(0, 1, 0, 0);
@@ -79,7 +79,7 @@ namespace MelneTia.Objects.GameObjects
 
 			if (!played1)
 			{
-				SoundManager.PlaySound("Cogs", false, ChannelGroupManager.SceneFX).setPosition(2800, FMODWrapper.TIMEUNIT.MS);
+				SoundManager.PlaySound("Cogs", false, ChannelGroupManager.SceneFX).setPosition(2800, FMOD.TIMEUNIT.MS);
 				played1 = true;
 			}
 

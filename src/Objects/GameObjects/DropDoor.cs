@@ -15,7 +15,7 @@ namespace MelneTia.Objects.GameObjects
         List<Switch> switchList;
         Vector2 initialPosition;
 
-        PenumbraLight.Hull hull;
+        Penumbra.Hull hull;
 
         public DropDoor(string activatingSwitches, int dropHeight, Vector2 initialPosition, bool altVersion)
             : base(Loader.LoadTexture("Objects/pyr_door" + (altVersion ? "2" : ""), Loader.ContentGroup.LEVEL))
@@ -28,7 +28,7 @@ namespace MelneTia.Objects.GameObjects
             collidesWithSolid = false;
             setOrigin(0, 0);
 
-            SoundManager.CreateSound("Porta interna piramide", "Content/Sound/Level 4/Porta interna piramide.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Porta interna piramide", "Content/Sound/Level 4/Porta interna piramide.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)
@@ -82,9 +82,9 @@ namespace MelneTia.Objects.GameObjects
             UpdateShadowCaster();
         }
 
-        public PenumbraLight.Hull GetShadowHull()
+        public Penumbra.Hull GetShadowHull()
         {
-            hull = PenumbraLight.Hull.CreateRectangle(new Vector2(collisionBounds.Width, collisionBounds.Height));
+            hull = Penumbra.Hull.CreateRectangle(new Vector2(collisionBounds.Width, collisionBounds.Height));
             hull.Position = collisionBounds.Center.ToVector2();
             hull.Scale = new Vector2(collisionBounds.Width, collisionBounds.Height);
 

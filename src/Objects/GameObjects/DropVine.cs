@@ -26,7 +26,7 @@ namespace MelneTia.Objects.GameObjects
             this.dropHeight = dropHeight;
             this.collisionBounds = area;
             this.rollTexture = Loader.LoadTexture("Levels/2/Objects/roll", Loader.ContentGroup.LEVEL);
-            SoundManager.CreateSound("Cipo caindo", "Content/Sound/Level 2/Cipo caindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Cipo caindo", "Content/Sound/Level 2/Cipo caindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Initialize()

@@ -14,7 +14,7 @@ namespace MelneTia.Objects.GameObjects
         Vector2 internalPosition;
         Vector2 finalPosition;
         float velocity;
-        FMODWrapper.Channel sound;
+        FMOD.Channel sound;
         
         public EnergyBall(ObjectTemplate template, Vector2 position, float velocity) : base(Loader.LoadTexture("Enemies/alienSpike",Loader.ContentGroup.LEVEL))
         {
@@ -26,7 +26,7 @@ namespace MelneTia.Objects.GameObjects
             this.velocity = velocity;
             isSolid = false;
             this.collidesWithSolid = false;
-            SoundManager.CreateSound("Estrela na plataforma", @"Content/Sound/Level 8/Ato 2/Estrela na plataforma.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Estrela na plataforma", @"Content/Sound/Level 8/Ato 2/Estrela na plataforma.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             sound = SoundManager.PlaySceneSoundFX("Estrela na plataforma", true);
         }
 

@@ -22,7 +22,7 @@ namespace MelneTia.Objects.GameObjects
             isHookable = true;
             gravityMultiplier = 0.5f;
 
-            SoundManager.CreateSound("energy_drop", @"Content/Sound/All/mana_pot.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("energy_drop", @"Content/Sound/All/mana_pot.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void OnCrushed(Facing direction)

@@ -33,7 +33,7 @@ namespace MelneTia.Objects.GameObjects
 
         static List<FallingRock> _fallingRocks;
 
-        static FMODWrapper.Channel earthquakeChannel;
+        static FMOD.Channel earthquakeChannel;
 
         public FallingRock(Vector2 pos, Rectangle area, float dropOffsetSeconds, float fallSpeed = 1, int fallHeight = 440, bool respawn = false)
             : base(null)
@@ -57,15 +57,15 @@ namespace MelneTia.Objects.GameObjects
 
             _respawn = respawn;
 
-            SoundManager.CreateSound("Pedra caindo 1", "Content/Sound/Level 3/Pedra caindo 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pedra caindo 2", "Content/Sound/Level 3/Pedra caindo 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pedra caindo 3", "Content/Sound/Level 3/Pedra caindo 3.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pedra caindo 4", "Content/Sound/Level 3/Pedra caindo 4.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pedra caindo 5", "Content/Sound/Level 3/Pedra caindo 5.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pedra caindo 6", "Content/Sound/Level 3/Pedra caindo 6.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Pedra caindo 7", "Content/Sound/Level 3/Pedra caindo 7.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Pedra caindo 1", "Content/Sound/Level 3/Pedra caindo 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pedra caindo 2", "Content/Sound/Level 3/Pedra caindo 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pedra caindo 3", "Content/Sound/Level 3/Pedra caindo 3.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pedra caindo 4", "Content/Sound/Level 3/Pedra caindo 4.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pedra caindo 5", "Content/Sound/Level 3/Pedra caindo 5.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pedra caindo 6", "Content/Sound/Level 3/Pedra caindo 6.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Pedra caindo 7", "Content/Sound/Level 3/Pedra caindo 7.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
-            SoundManager.CreateSound("Terremoto", "Content/Sound/Level 3/Terremoto.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Terremoto", "Content/Sound/Level 3/Terremoto.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             spriteLayer = 1;
 

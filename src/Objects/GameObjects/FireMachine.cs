@@ -13,9 +13,9 @@ namespace MelneTia.Objects.GameObjects
 		List<Switch> _triggerSwitches;
 		bool _triggered, _done;
 		Animation _animation;
-		FMODWrapper.Channel _motorChannel, _queimandoChannel;
+		FMOD.Channel _motorChannel, _queimandoChannel;
 		float _lightIntensity;
-		PenumbraLight.PointLight light = new PenumbraLight.PointLight();
+		Penumbra.PointLight light = new Penumbra.PointLight();
 		int _stateCounter;
 
 		public bool Subsolo;
@@ -37,9 +37,9 @@ namespace MelneTia.Objects.GameObjects
 			lowPriority = true;
 			Subsolo = subsolo;
 
-			SoundManager.CreateSound("Fornalha Motor", @"Content/Sound/Level 1/Fornalha Motor.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("Fornalha queimando", @"Content/Sound/Level 1/Fornalha queimando.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-			SoundManager.CreateSound("steam", @"Content/Sound/Level 1/steam.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Fornalha Motor", @"Content/Sound/Level 1/Fornalha Motor.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+			SoundManager.CreateSound("Fornalha queimando", @"Content/Sound/Level 1/Fornalha queimando.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+			SoundManager.CreateSound("steam", @"Content/Sound/Level 1/steam.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		public void Burn(HeroFireball fireball)
@@ -153,7 +153,7 @@ namespace MelneTia.Objects.GameObjects
 			_animation.Draw(spriteBatch, Position + new Vector2(0, -2));
 		}
 
-		public PenumbraLight.Light GetLight()
+		public Penumbra.Light GetLight()
 		{
 			light.Color = Color.LightGoldenrodYellow;
 			light.Intensity = _lightIntensity;

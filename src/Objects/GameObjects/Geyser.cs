@@ -33,7 +33,7 @@ namespace MelneTia.Objects.GameObjects
 
         Object2D top;
 
-        FMODWrapper.Channel idleChannel;
+        FMOD.Channel idleChannel;
 
         private Texture2D _espumaTex;
         private int _counterToEspumaFrame;
@@ -67,9 +67,9 @@ namespace MelneTia.Objects.GameObjects
 
             lowPriority = true;
 
-            SoundManager.CreateSound("Geiser subindo", "Content/Sound/Level 3/Geiser subindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Geiser descendo", "Content/Sound/Level 3/Geiser descendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Geiser idle", "Content/Sound/Level 3/Geiser idle.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Geiser subindo", "Content/Sound/Level 3/Geiser subindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Geiser descendo", "Content/Sound/Level 3/Geiser descendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Geiser idle", "Content/Sound/Level 3/Geiser idle.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 
             idleChannel = SoundManager.PlaySceneSoundFX("Geiser idle", false);
             idleChannel.setVolume(0);

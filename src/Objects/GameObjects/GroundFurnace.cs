@@ -3,9 +3,9 @@ using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Collections.Generic;
 using MelneTia.Objects.Projectiles;
-using FMODWrapper;
+using FMOD;
 using static System.Math;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Engine.Core.Objects;
 
 namespace MelneTia.Objects.GameObjects
@@ -156,7 +156,7 @@ namespace MelneTia.Objects.GameObjects
       this.light.Position = this.collisionBounds.Center.ToVector2();
       this.light.ShadowType = Scenes.Sandbox.Self.shadowtype;
       this.light.OverrideDisabledWhenDistant = true;
-      return (PenumbraLight.Light) this.light;
+      return (Penumbra.Light) this.light;
     }
 
     public void UpdateLight()

@@ -21,7 +21,7 @@ namespace MelneTia.Objects.GameObjects
             isSolid = false;
             isHookable = true;
 
-            SoundManager.CreateSound("health_drop", @"Content/Sound/All/life_pot.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("health_drop", @"Content/Sound/All/life_pot.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             gravityMultiplier = 0.5f;
         }
 

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using System;
 using MelneTia.Core;
 using MelneTia.Engine.Core;
@@ -27,7 +27,7 @@ namespace MelneTia.Objects.GameObjects
             initialPosition = Position = position;
             ignoreCollisionWith.Add(typeof(WaterArea));
 
-            SoundManager.CreateSound("coin_G", @"Content/Sound/All/Coin_G.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("coin_G", @"Content/Sound/All/Coin_G.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             ignoreCollisionWith.Add(typeof(Coin));
         }
 

@@ -26,7 +26,7 @@ namespace MelneTia.Objects.GameObjects
             visible = true;
             glow = Loader.LoadTexture("Objects/itemGlow", Loader.ContentGroup.LEVEL);
             Position = initialPosition = position;
-            SoundManager.CreateSound("LetterGet", "Content/Sound/All/Coin_G.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("LetterGet", "Content/Sound/All/Coin_G.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			_index = index;
 			switch (index)
             {

@@ -4,7 +4,7 @@ using static MelneTia.Save;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects
 {
@@ -52,7 +52,7 @@ namespace MelneTia.Objects.GameObjects
         }
 
         #region ILightSource
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = Color.LightBlue;
             light.Intensity = 0.8f * alpha;

@@ -26,7 +26,7 @@ namespace MelneTia.Objects.GameObjects
             ignoresCollision = true;
 
 
-            SoundManager.CreateSound("Sopro de gelo", "Content/Sound/Level 6/Sopro de gelo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Sopro de gelo", "Content/Sound/Level 6/Sopro de gelo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
 
         }

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 using MelneTia.Scenes;
 using System;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Objects.GameObjects
 {
@@ -20,7 +20,7 @@ namespace MelneTia.Objects.GameObjects
             pathName = path;
             collidesWithSolid = false;
 
-            SoundManager.CreateSound("Carrinho freando", "Content/Sound/Level 5/Carrinho freando.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Carrinho freando", "Content/Sound/Level 5/Carrinho freando.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 
             ignoreCollisionWith.Add(typeof(MinecartPath));
             ignoreCollisionWith.Add(typeof(Coin));

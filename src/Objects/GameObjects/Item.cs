@@ -60,7 +60,7 @@ namespace MelneTia.Objects.GameObjects
                     this.initialPosition = this.Position;
                 }
             );
-            SoundManager.CreateSound("ItemCollect", "Content/Sound/All/item.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("ItemCollect", "Content/Sound/All/item.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void CalculateCollisionBounds()

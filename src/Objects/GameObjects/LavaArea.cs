@@ -15,7 +15,7 @@ namespace MelneTia.Objects.GameObjects
 
         public Rectangle area;
         static List<LavaArea> lavaAreas;
-        static FMODWrapper.Channel lavaChannel;
+        static FMOD.Channel lavaChannel;
 
         public LavaArea(Rectangle area)
             : base(null)
@@ -25,7 +25,7 @@ namespace MelneTia.Objects.GameObjects
             isSolid = false;
             collisionBounds = area;
 
-            SoundManager.CreateSound("Lava bg", "Content/Sound/Level 3/Lava bg.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Lava bg", "Content/Sound/Level 3/Lava bg.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             if (!lavaChannel.hasHandle())
             {
                 lavaChannel = SoundManager.PlaySceneSoundFX("Lava bg", false);

@@ -39,7 +39,7 @@ namespace MelneTia.Objects.GameObjects
         int baseFrame;
         int topFrame;
 
-        FMODWrapper.Channel idleChannel;
+        FMOD.Channel idleChannel;
 
         public LavaGeyser(Vector2 position, Rectangle area, bool hasPlatform, int timeOffset = 0)
         {
@@ -73,9 +73,9 @@ namespace MelneTia.Objects.GameObjects
 
             Position = position;
 
-            SoundManager.CreateSound("Geiser lava subindo", "Content/Sound/Level 3/Geiser lava subindo.ogg", FMODWrapper.MODE._2D | FMODWrapper.MODE.LOOP_OFF);
-            SoundManager.CreateSound("Geiser lava descendo", "Content/Sound/Level 3/Geiser lava descendo.ogg", FMODWrapper.MODE._2D | FMODWrapper.MODE.LOOP_OFF);
-            SoundManager.CreateSound("Geiser lava idle", "Content/Sound/Level 3/Geiser lava idle.ogg", FMODWrapper.MODE._2D | FMODWrapper.MODE.LOOP_NORMAL);
+            SoundManager.CreateSound("Geiser lava subindo", "Content/Sound/Level 3/Geiser lava subindo.ogg", FMOD.MODE._2D | FMOD.MODE.LOOP_OFF);
+            SoundManager.CreateSound("Geiser lava descendo", "Content/Sound/Level 3/Geiser lava descendo.ogg", FMOD.MODE._2D | FMOD.MODE.LOOP_OFF);
+            SoundManager.CreateSound("Geiser lava idle", "Content/Sound/Level 3/Geiser lava idle.ogg", FMOD.MODE._2D | FMOD.MODE.LOOP_NORMAL);
 
             idleChannel = SoundManager.PlaySceneSoundFX("Geiser lava idle");
             idleChannel.setVolume(0f);

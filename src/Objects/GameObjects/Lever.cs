@@ -20,7 +20,7 @@ namespace MelneTia.Objects.GameObjects
 				this.animation.flip = SpriteEffects.FlipHorizontally;
 			}
 			this.crossbowLock = true;
-			SoundManager.CreateSound("Metal switch", "Content/Sound/Level 7/Metal switch.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Metal switch", "Content/Sound/Level 7/Metal switch.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			this.targetSwitch = SwitchManager.local.GetSwitch(targetSwitch);
 		}
 		public override void OnCollide(Object2D otherObject)

@@ -13,13 +13,13 @@ namespace MelneTia.Objects.GameObjects
         Vector2 initialPosition;
         Switch targetSwitch;
 
-        FMODWrapper.Channel fanfare;
+        FMOD.Channel fanfare;
 
         public LifeToken(Vector2 position) : base(Loader.LoadTexture("Objects/lifeToken", Loader.ContentGroup.LEVEL))
         {
             position += new Vector2(texture.Width / 2, texture.Height / 2);
             initialPosition = Position = position;
-            SoundManager.CreateSound("Fanfarra_vida", @"Content/Sound/All/Fanfarra_vida.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Fanfarra_vida", @"Content/Sound/All/Fanfarra_vida.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void OnCollide(Object2D otherObject)

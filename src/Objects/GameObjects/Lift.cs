@@ -15,7 +15,7 @@ namespace MelneTia.Objects.GameObjects
 		private float _engineOffset;
 		private float _velocity;
 		private Texture2D _engine;
-		private FMODWrapper.Channel _sound;
+		private FMOD.Channel _sound;
 		private List<DynamicObject> _collidedObjects = new List<DynamicObject>();
 		private Vector2 _startPosition;
 		public Lift(Vector2 startPosition, float targetX) : base(Loader.LoadTexture("Objects/7/lift", Loader.ContentGroup.LEVEL))
@@ -26,7 +26,7 @@ namespace MelneTia.Objects.GameObjects
 			this._engine = Loader.LoadTexture("Objects/7/engine", Loader.ContentGroup.LEVEL);
 			this.isSolid = true;
 			this.collidesWithSolid = false;
-			SoundManager.CreateSound("Engrenagens", "Content/Sound/Level 7/Engrenagens.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Engrenagens", "Content/Sound/Level 7/Engrenagens.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
 			this._sound = SoundManager.PlaySceneSoundFX("Engrenagens", true);
 		}
 		public void ResetLift()

@@ -63,7 +63,7 @@ namespace MelneTia.Objects.GameObjects
             isSolid = true;
             setOrigin(0.5f, 1);
 
-            SoundManager.CreateSound("Gelo derretendo", "Content/Sound/Level 6/Gelo derretendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Gelo derretendo", "Content/Sound/Level 6/Gelo derretendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             if (!string.IsNullOrEmpty(targetSwitch))
             {

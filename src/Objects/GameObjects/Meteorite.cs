@@ -18,7 +18,7 @@ namespace MelneTia.Objects.GameObjects {
             ApplyGravity = false;
             collidesWithSolid = false;
             ignoresCollision = true;
-            SoundManager.CreateSound("Meteorito quebrando", "Content/Sound/Level 8/Ato 1/Meteorito quebrando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Meteorito quebrando", "Content/Sound/Level 8/Ato 1/Meteorito quebrando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
         
         public override void Initialize() {

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelneTia.Engine.Core.Objects;
 using Microsoft.Xna.Framework.Input;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Objects.GameObjects
 {

@@ -9,7 +9,7 @@ using Animation = MelneTia.Core.Animation;
 using MelneTia.Engine.Core.Objects;
 using MelneTia.Engine.Core;
 using MelneTia.Objects.Projectiles;
-using FMODWrapper;
+using FMOD;
 using MelneTia.Objects.Enemies;
 
 namespace MelneTia.Objects.GameObjects
@@ -29,7 +29,7 @@ namespace MelneTia.Objects.GameObjects
         #endregion
 
         //Cache
-        FMODWrapper.Channel _audioLoop;
+        FMOD.Channel _audioLoop;
         public float speed
         {
             get

@@ -13,8 +13,8 @@ namespace MelneTia.Objects.GameObjects
 		private int duration;
         private bool responsibleForTheAudio;
         private static Switch onSalaDoTetoSwitch;
-        private static FMODWrapper.Channel channelMove;
-        private static FMODWrapper.Channel channelImpacto;
+        private static FMOD.Channel channelMove;
+        private static FMOD.Channel channelImpacto;
 
 		public MovingCeiling(int tileHeight, int duration, Vector2 position, bool responsibleForTheAudio) : base(Loader.LoadTexture("Objects/7/crusher", Loader.ContentGroup.LEVEL))
 		{
@@ -36,8 +36,8 @@ namespace MelneTia.Objects.GameObjects
             if (!responsibleForTheAudio) return;
 
             onSalaDoTetoSwitch = SwitchManager.local.GetSwitch("OnSalaDoTeto");
-            SoundManager.CreateSound("Teto se movendo", "Content/Sound/Level 7/Teto se movendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Teto IMPAKTO", "Content/Sound/Level 7/Teto impacto.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Teto se movendo", "Content/Sound/Level 7/Teto se movendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Teto IMPAKTO", "Content/Sound/Level 7/Teto impacto.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         private static void PlayMoveSound()

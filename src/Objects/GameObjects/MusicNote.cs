@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Core;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Objects;
@@ -49,7 +49,7 @@ namespace MelneTia.Objects.GameObjects
             isSolid = false;
             collidesWithSolid = false;
 
-            SoundManager.CreateSound("NoteGet", @"Content/Sound/All/Coin_G.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("NoteGet", @"Content/Sound/All/Coin_G.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             ignoreCollisionWith.Add(typeof(Coin));
             ignoresCollision = true;
         }

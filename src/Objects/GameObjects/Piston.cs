@@ -17,7 +17,7 @@ namespace MelneTia.Objects.GameObjects
 			animation.AddAnimationC("drop", 32, 32, 3, 7, Animation.LoopType.FixedLastFrame);
 			animation.SetAnimation("idle");
 
-			SoundManager.CreateSound("Fornalha pistao descendo", @"Content/Sound/Level 1/Fornalha pistao descendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Fornalha pistao descendo", @"Content/Sound/Level 1/Fornalha pistao descendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		public override void Update(GameTime gameTime)
@@ -53,7 +53,7 @@ namespace MelneTia.Objects.GameObjects
 			animation.AddAnimationC("drop3", 64, 32, 3, 10, Animation.LoopType.FixedLastFrame, 256, 0);
 			animation.SetAnimation("idle");
 
-			SoundManager.CreateSound("Fornalha pistao descendo", @"Content/Sound/Level 1/Fornalha pistao descendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Fornalha pistao descendo", @"Content/Sound/Level 1/Fornalha pistao descendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		public override void Update(GameTime gameTime)

@@ -13,7 +13,7 @@ namespace MelneTia.Objects.GameObjects
         Rectangle area;
         AreaParticleGenerator<SmokeParticle> smokeParticles;
         int timeColliding = 0;
-        FMODWrapper.Channel poisonSound;
+        FMOD.Channel poisonSound;
 
         public PoisonArea(Rectangle area)
             : base(null)
@@ -40,7 +40,7 @@ namespace MelneTia.Objects.GameObjects
             isSolid = false;
             collidesWithSolid = false;
 
-            SoundManager.CreateSound("Gas venenoso", "Content/Sound/Level 4/Gas venenoso.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Gas venenoso", "Content/Sound/Level 4/Gas venenoso.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             poisonSound = SoundManager.PlaySceneSoundFX("Gas venenoso", true);
             poisonSound.setVolume(0.9f);
         }

@@ -5,7 +5,7 @@ using MelneTia.Engine.Core.Particles;
 using MelneTia.Engine.Utils;
 using MelneTia.Objects.Events;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

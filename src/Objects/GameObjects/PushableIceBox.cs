@@ -10,7 +10,7 @@ using MelneTia.Engine.Utils;
 using MelneTia.Engine.Core;
 using MelneTia.Engine.Core.Particles;
 using MelneTia.Core;
-using FMODWrapper;
+using FMOD;
 
 namespace MelneTia.Objects.GameObjects
 {
@@ -47,9 +47,9 @@ namespace MelneTia.Objects.GameObjects
             isHookable = true;
             crushesVertically = true;
 
-            SoundManager.CreateSound("Quebrando madeira", "Content/Sound/Level 6/Quebrando madeira.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Empurrando bloco de madeira", "Content/Sound/Level 6/Empurrando bloco de madeira.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("drop_ice", "Content/Enemies/bossDragon/Dragao Blue Crystal bloco d gelo caindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Quebrando madeira", "Content/Sound/Level 6/Quebrando madeira.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Empurrando bloco de madeira", "Content/Sound/Level 6/Empurrando bloco de madeira.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.CreateSound("drop_ice", "Content/Enemies/bossDragon/Dragao Blue Crystal bloco d gelo caindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             pushSound = SoundManager.PlaySceneSoundFX("Empurrando bloco de madeira",true);
 

@@ -28,7 +28,7 @@ namespace MelneTia.Objects.GameObjects
 
             finishSwitch = SwitchManager.local.GetSwitch("pyr_door_finally_open");
 
-            SoundManager.CreateSound("Portao piramide abrindo", "Content/Sound/Level 4/Portao piramide abrindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Portao piramide abrindo", "Content/Sound/Level 4/Portao piramide abrindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             spriteLayer = 1;
         }

@@ -27,15 +27,15 @@ namespace MelneTia.Objects.GameObjects
 
             if(Sandbox.Self.currentWorld != 4)
             {
-                SoundManager.CreateSound("Afundando na lama", "Content/Sound/Level 2/Afundando na lama.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("Pisando da lama 1", "Content/Sound/Level 2/Pisando da lama 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("Pisando da lama 2", "Content/Sound/Level 2/Pisando da lama 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Afundando na lama", "Content/Sound/Level 2/Afundando na lama.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+                SoundManager.CreateSound("Pisando da lama 1", "Content/Sound/Level 2/Pisando da lama 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("Pisando da lama 2", "Content/Sound/Level 2/Pisando da lama 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             }
             else
             {
-                SoundManager.CreateSound("Afundando na lama", "Content/Sound/Level 4/Areia_idle.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("Pisando da lama 1", "Content/Sound/Level 4/Caindo na areia.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-                SoundManager.CreateSound("Pisando da lama 2", "Content/Sound/Level 4/Caindo na areia.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Afundando na lama", "Content/Sound/Level 4/Areia_idle.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+                SoundManager.CreateSound("Pisando da lama 1", "Content/Sound/Level 4/Caindo na areia.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+                SoundManager.CreateSound("Pisando da lama 2", "Content/Sound/Level 4/Caindo na areia.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             }
 
             this.spriteLayer = 3;
@@ -151,7 +151,7 @@ namespace MelneTia.Objects.GameObjects
         public bool updated;
         public DynamicObject obj;
         public float yOffset = -4;
-        public FMODWrapper.Channel afundando;
+        public FMOD.Channel afundando;
 
         public AreiaEffect(DynamicObject obj, Animation animation, Vector2 position, bool onScreen)
         {

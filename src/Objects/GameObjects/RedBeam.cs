@@ -30,7 +30,7 @@ namespace MelneTia.Objects.GameObjects
 
             anim.SetAnimation("boom", false);
 
-            SoundManager.CreateSound("Bolt", "Content/Sound/Level 5/Bolt.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Bolt", "Content/Sound/Level 5/Bolt.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             this.volume = volume;
 

@@ -28,7 +28,7 @@ namespace MelneTia.Objects.GameObjects
 
         Vector2 initialPosition;
 
-        FMODWrapper.Channel quakeChannel;
+        FMOD.Channel quakeChannel;
 
         
 
@@ -43,7 +43,7 @@ namespace MelneTia.Objects.GameObjects
             isSolid = true;
             ApplyGravity = false;
 
-            SoundManager.CreateSound("Pedregulho", "Content/Sound/Level 3/Pedregulho.ogg", FMODWrapper.MODE._2D | FMODWrapper.MODE.LOOP_OFF);
+            SoundManager.CreateSound("Pedregulho", "Content/Sound/Level 3/Pedregulho.ogg", FMOD.MODE._2D | FMOD.MODE.LOOP_OFF);
         }
 
         public override void Update(GameTime gameTime)

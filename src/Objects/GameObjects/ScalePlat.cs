@@ -20,7 +20,7 @@ namespace MelneTia.Objects.GameObjects
 
         private List<DynamicObject> objs = new List<DynamicObject>();
 
-        PenumbraLight.Hull hull;
+        Penumbra.Hull hull;
 
         public ScalePlat(bool weighted, string otherPlat, Vector2 position)
             : base(Loader.LoadTexture("Objects/pyr_scale_plat", Loader.ContentGroup.LEVEL))
@@ -162,9 +162,9 @@ namespace MelneTia.Objects.GameObjects
             }
         }
 
-        public PenumbraLight.Hull GetShadowHull()
+        public Penumbra.Hull GetShadowHull()
         {
-            hull = PenumbraLight.Hull.CreateRectangle(new Vector2(collisionBounds.Width, collisionBounds.Height));
+            hull = Penumbra.Hull.CreateRectangle(new Vector2(collisionBounds.Width, collisionBounds.Height));
             hull.Position = new Vector2(collisionBounds.Center.X, Position.Y + texture.Height / 2);
             hull.Scale = new Vector2(collisionBounds.Width, collisionBounds.Height);
 

@@ -2,7 +2,7 @@ using MelneTia.Core;
 using MelneTia.Engine.Core.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects
 {
@@ -29,7 +29,7 @@ namespace MelneTia.Objects.GameObjects
 
             setOrigin(0, 0);
 
-            SoundManager.CreateSound("Cristal acendendo", "Content/Sound/Level 4/Cristal acendendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Cristal acendendo", "Content/Sound/Level 4/Cristal acendendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

@@ -18,7 +18,7 @@ namespace MelneTia.Objects.GameObjects {
 			objBounds = new Rectangle(RNG.NextInt(liftBounds.Left + 24, liftBounds.Right - 24), liftBounds.Bottom - 72, 48, 48);
 			spriteLayer = 4;
 			lowPriority = true;
-			SoundManager.CreateSound("Bolt summon", "Content/Sound/Level 7/Bolt summon.ogg",  FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Bolt summon", "Content/Sound/Level 7/Bolt summon.ogg",  FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			  SoundManager.PlaySceneSoundFX("Bolt summon", false);
 		}
 

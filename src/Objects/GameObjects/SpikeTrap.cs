@@ -21,7 +21,7 @@ namespace MelneTia.Objects.GameObjects
 
             for (int i = 1; i <= 10; i++)
             {
-                SoundManager.CreateSound("Spike trap " + i, "Content/Sound/Level 4/Spike trap " + i + ".ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Spike trap " + i, "Content/Sound/Level 4/Spike trap " + i + ".ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             }
 
             ignoresCollision = true;

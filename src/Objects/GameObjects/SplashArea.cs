@@ -31,8 +31,8 @@ namespace MelneTia.Objects.GameObjects
 
             collidesWithSolid = false;
 
-            SoundManager.CreateSound("Spash pequeno", "Content/Sound/All/Splash pequeno.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Spash grande", "Content/Sound/All/Splash grande.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Spash pequeno", "Content/Sound/All/Splash pequeno.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Spash grande", "Content/Sound/All/Splash grande.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             ignoreCollisionWith.Add(typeof(WaterArea));
             ignoreCollisionWith.Add(typeof(SplashArea));

@@ -20,7 +20,7 @@ namespace MelneTia.Objects.GameObjects
             this.velocity = velocity;
             isSolid = false;
             collidesWithSolid = false;
-            SoundManager.CreateSound("Spring", "Content/Sound/Level 1/spring.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Spring", "Content/Sound/Level 1/spring.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(Microsoft.Xna.Framework.GameTime gameTime)

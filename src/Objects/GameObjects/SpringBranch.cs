@@ -29,7 +29,7 @@ namespace MelneTia.Objects.GameObjects
 
             this.isSemiSolid = false;
 
-            SoundManager.CreateSound("Mola arvore", "Content/Sound/Level 2/Mola arvore.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Mola arvore", "Content/Sound/Level 2/Mola arvore.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

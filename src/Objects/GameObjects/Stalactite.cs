@@ -42,8 +42,8 @@ namespace MelneTia.Objects.GameObjects
 
             this.eventName = eventName;
 
-            SoundManager.CreateSound("Estalactite quebrando", "Content/Sound/Level 3/Estalactite quebrando.ogg", FMODWrapper.MODE._2D | FMODWrapper.MODE.LOOP_OFF);
-            SoundManager.CreateSound("Estalactite no chao", "Content/Sound/Level 3/Estalactite no chao.ogg", FMODWrapper.MODE._2D | FMODWrapper.MODE.LOOP_OFF);
+            SoundManager.CreateSound("Estalactite quebrando", "Content/Sound/Level 3/Estalactite quebrando.ogg", FMOD.MODE._2D | FMOD.MODE.LOOP_OFF);
+            SoundManager.CreateSound("Estalactite no chao", "Content/Sound/Level 3/Estalactite no chao.ogg", FMOD.MODE._2D | FMOD.MODE.LOOP_OFF);
             spriteLayer = 1;
 
             ignoreCollisionWith.Add(typeof(Coin));

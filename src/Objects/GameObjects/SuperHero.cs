@@ -33,9 +33,9 @@ namespace MelneTia.Objects.GameObjects
         public CameraDummy dummy;
         float moveSpeed = 4f;
         public bool cutscene73 = false;
-        public FMODWrapper.Channel barrierSound;
-        public FMODWrapper.Channel powerSound;
-        public FMODWrapper.Channel meteorBG;
+        public FMOD.Channel barrierSound;
+        public FMOD.Channel powerSound;
+        public FMOD.Channel meteorBG;
 
         public bool enableClamping;
         public SuperHero(bool cutscene73, bool enableClamping = true) : base(null,null)
@@ -73,13 +73,13 @@ namespace MelneTia.Objects.GameObjects
             }
 
             this.ApplyGravity = false;
-            SoundManager.CreateSound("Heroi poder", @"Content/Sound/Level 8/Ato 1/Heroi poder.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Heroi Defesa especial", @"Content/Sound/Level 8/Ato 1/Heroi Defesa especial.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Heroi Defesa especial start", @"Content/Sound/Level 8/Ato 1/Heroi Defesa especial start.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Meteoros passando", @"Content/Sound/Level 8/Ato 1/Meteoros passando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Heroi poder", @"Content/Sound/Level 8/Ato 1/Heroi poder.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.CreateSound("Heroi Defesa especial", @"Content/Sound/Level 8/Ato 1/Heroi Defesa especial.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.CreateSound("Heroi Defesa especial start", @"Content/Sound/Level 8/Ato 1/Heroi Defesa especial start.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Meteoros passando", @"Content/Sound/Level 8/Ato 1/Meteoros passando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             for (int i = 1; i <= 28; i++)
             {
-                SoundManager.CreateSound("Meteoro " + i.ToString(), @"Content/Sound/Level 8/Ato 1/Meteoro "+i.ToString()+".ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                SoundManager.CreateSound("Meteoro " + i.ToString(), @"Content/Sound/Level 8/Ato 1/Meteoro "+i.ToString()+".ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             }
             barrierSound = SoundManager.PlaySceneSoundFX("Heroi Defesa especial", true);
             barrierSound.setVolume(0.55f);

@@ -2,7 +2,7 @@ using MelneTia.Core;
 using MelneTia.Engine.Core.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.GameObjects
 {

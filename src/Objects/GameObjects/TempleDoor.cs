@@ -25,7 +25,7 @@ namespace MelneTia.Objects.GameObjects
 			spriteLayer = 1;
 			collidesWithSolid = false;
 			ignoresCollision = true;
-			SoundManager.CreateSound("doorFx", "Content/Sound/Level 10/LDH_STONE_DOOR.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("doorFx", "Content/Sound/Level 10/LDH_STONE_DOOR.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
 		public override void Update(GameTime gameTime)

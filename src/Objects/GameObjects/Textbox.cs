@@ -154,7 +154,7 @@ namespace MelneTia.Objects.GameObjects
 			down = Loader.LoadTexture("Textbox/down", Loader.ContentGroup.LEVEL);
 			this.spriteLayer = spriteLayer;
 			appearing = true;
-			SoundManager.CreateSound("Sound_Scroll", "Content/Sound/All/Sound_Scroll.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Sound_Scroll", "Content/Sound/All/Sound_Scroll.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 		}
 
 		// Token: 0x0600066C RID: 1644 RVA: 0x0002DBC8 File Offset: 0x0002BDC8

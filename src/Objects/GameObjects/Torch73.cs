@@ -5,7 +5,7 @@ using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using static MelneTia.Loader;
 
 namespace MelneTia.Objects.GameObjects
@@ -101,8 +101,8 @@ namespace MelneTia.Objects.GameObjects
 					}
 				});
 				animation.AddAnimationC("lit2", 32, 32, 4, 6, Animation.LoopType.InfiniteLoop, 160, 0, 0, 0, null);
-				SoundManager.CreateSound("Lampada caveira on", "Content/Sound/Level 3/Lampada caveira on.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-				SoundManager.CreateSound("Lampada caveira off", "Content/Sound/Level 3/Lampada caveira off.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				SoundManager.CreateSound("Lampada caveira on", "Content/Sound/Level 3/Lampada caveira on.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+				SoundManager.CreateSound("Lampada caveira off", "Content/Sound/Level 3/Lampada caveira off.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			}
 			else
 			{
@@ -110,7 +110,7 @@ namespace MelneTia.Objects.GameObjects
 				animation.AddAnimationC("unlit", 32, 32, 1, 32, Animation.LoopType.FixedLastFrame);
 				animation.AddAnimationC("lit", 32, 32, 4, 6, Animation.LoopType.InfiniteLoop, 32, 0, 0, 0, null);
 				animation.SetAnimation("unlit", false);
-				SoundManager.CreateSound("Vela acendendo", "Content/Sound/Level 3/Vela acendendo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+				SoundManager.CreateSound("Vela acendendo", "Content/Sound/Level 3/Vela acendendo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 			}
 			this.isLit = isLit;
 			spriteLayer = 1;

@@ -3,7 +3,7 @@ using MelneTia.Engine.Core.Objects;
 using MelneTia.Objects.Projectiles;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using System;
 using Microsoft.Xna.Framework;
 using static MelneTia.Loader;

@@ -15,7 +15,7 @@ namespace MelneTia.Objects.GameObjects
         List<Switch> switchList;
         Vector2 initialPosition;
 
-        PenumbraLight.Hull hull;
+        Penumbra.Hull hull;
 
         public TrapFloor(string activatingSwitches, int dropHeight, Vector2 initialPosition, bool altVersion)
             : base(Loader.LoadTexture("Objects/pyr_floor" + (altVersion ? "2" : ""), Loader.ContentGroup.LEVEL))
@@ -69,9 +69,9 @@ namespace MelneTia.Objects.GameObjects
             UpdateShadowCaster();
         }
 
-        public PenumbraLight.Hull GetShadowHull()
+        public Penumbra.Hull GetShadowHull()
         {
-            hull = PenumbraLight.Hull.CreateRectangle(new Vector2(collisionBounds.Width, collisionBounds.Height));
+            hull = Penumbra.Hull.CreateRectangle(new Vector2(collisionBounds.Width, collisionBounds.Height));
             hull.Position = collisionBounds.Center.ToVector2();
             hull.Scale = new Vector2(collisionBounds.Width, collisionBounds.Height);
 

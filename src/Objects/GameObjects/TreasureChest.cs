@@ -42,7 +42,7 @@ namespace MelneTia.Objects.GameObjects
                 animation.SetAnimation("open", false);
             }
 
-            SoundManager.CreateSound("chest", "Content/Sound/All/chest.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("chest", "Content/Sound/All/chest.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void CalculateCollisionBounds()

@@ -15,7 +15,7 @@ namespace MelneTia.Objects.GameObjects
             this.launchSpeed = launchSpeed;
             animation.AddAnimationC("typhooning", 64, 64, 6, 6, Animation.LoopType.InfiniteLoop,0,0,0,0,null);
             animation.SetAnimation("typhooning", false);
-            SoundManager.CreateSound("Mini furacao", "Content/Sound/Level 5/Mini furacao.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Mini furacao", "Content/Sound/Level 5/Mini furacao.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

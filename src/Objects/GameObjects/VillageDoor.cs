@@ -39,7 +39,7 @@ namespace MelneTia.Objects.GameObjects
 			transition = new VillageDoorTransition();
 			transition.alpha = 0f;
 
-			SoundManager.CreateSound("Porta", @"Content/Sound/Level 0/Porta.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+			SoundManager.CreateSound("Porta", @"Content/Sound/Level 0/Porta.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
 			this.IsGoingIn = IsGoingIn;
 			this.ExitLookLeft = ExitLookLeft;

@@ -23,7 +23,7 @@ namespace MelneTia.Objects.GameObjects
 
         int counterPause;
 
-        FMODWrapper.Channel channel;
+        FMOD.Channel channel;
 
 
         public VineElevator(Vector2 initialPosition, int minHeight, int maxHeight) : base(Loader.LoadTexture("Levels/2/Objects/roll", Loader.ContentGroup.LEVEL)) {
@@ -64,7 +64,7 @@ namespace MelneTia.Objects.GameObjects
 
             this.lowPriority = true;
 
-            SoundManager.CreateSound("Elevador", "Content/Sound/Level 2/Elevador.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Elevador", "Content/Sound/Level 2/Elevador.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

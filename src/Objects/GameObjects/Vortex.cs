@@ -24,14 +24,14 @@ namespace MelneTia.Objects.GameObjects
 
         Rectangle area;
 
-        FMODWrapper.Channel channelVortex;
+        FMOD.Channel channelVortex;
 
         public Vortex(float pullIntensity, Rectangle area)
         {
             this.area = area;
             this.pullIntensity = pullIntensity;
 
-            SoundManager.CreateSound("Redemoinho", "Content/Sound/Level 3/Redemoinho.ogg", FMODWrapper.MODE._2D | FMODWrapper.MODE.LOOP_NORMAL);
+            SoundManager.CreateSound("Redemoinho", "Content/Sound/Level 3/Redemoinho.ogg", FMOD.MODE._2D | FMOD.MODE.LOOP_NORMAL);
             channelVortex = SoundManager.PlaySceneSoundFX("Redemoinho");
             channelVortex.setVolume(0f);
 

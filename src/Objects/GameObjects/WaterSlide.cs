@@ -53,7 +53,7 @@ namespace MelneTia.Objects.GameObjects
                 }
             }
 
-            SoundManager.CreateSound("Caindo no toboga", "Content/Sound/Level 2/Caindo no toboga.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Caindo no toboga", "Content/Sound/Level 2/Caindo no toboga.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             this.ignoreCollisionWith.Add(typeof(WaterSlide));
 

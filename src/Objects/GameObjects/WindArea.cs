@@ -28,8 +28,8 @@ namespace MelneTia.Objects.GameObjects
     {
         public AreaParticleGenerator<WindLeafParticle> leafBlower;
         public Vector2 windSpeed;
-        public static FMODWrapper.Channel windChannel;
-        public static FMODWrapper.Channel heroiNoVentoChannel;
+        public static FMOD.Channel windChannel;
+        public static FMOD.Channel heroiNoVentoChannel;
 
         public WindArea(Rectangle area, float windSpeedX, float windSpeedY) : base(null)
         {
@@ -53,8 +53,8 @@ namespace MelneTia.Objects.GameObjects
                                                   particlesPerCycle = 1,
                                                   followCamera = false
                                               };
-            SoundManager.CreateSound("Vento", "Content/Sound/Level 5/Vento.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Heroi no vento", "Content/Sound/Level 5/Heroi no vento.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Vento", "Content/Sound/Level 5/Vento.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
+            SoundManager.CreateSound("Heroi no vento", "Content/Sound/Level 5/Heroi no vento.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             if (!windChannel.hasHandle())
             {

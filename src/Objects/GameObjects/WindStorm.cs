@@ -18,12 +18,12 @@ namespace MelneTia.Objects.GameObjects
         private BlizzardManager blizzardManager;
         public float windIntensity = 1;
         public bool updateParticles;
-        FMODWrapper.Channel blizzard;
+        FMOD.Channel blizzard;
         public WindStorm(Rectangle area, int preset) : base(null)
         {
             this.area = area;
             this.preset = preset;
-            SoundManager.CreateSound("ambience63Vento", "Content/Sound/NewFX/Ambiencia 63 vento.ogg", FMODWrapper.MODE.LOOP_NORMAL | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("ambience63Vento", "Content/Sound/NewFX/Ambiencia 63 vento.ogg", FMOD.MODE.LOOP_NORMAL | FMOD.MODE._2D);
             blizzard=SoundManager.PlaySceneSoundFX("ambience63Vento", false);
             blizzard.setVolume(0);
         }

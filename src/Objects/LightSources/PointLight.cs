@@ -5,7 +5,7 @@ namespace MelneTia.Objects.LightSources
     using MelneTia.Scenes;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
-    using PenumbraLight;
+    using Penumbra;
 
     internal class PointLight : Object2D, ILightSource
     {
@@ -21,7 +21,7 @@ namespace MelneTia.Objects.LightSources
         private float fov;
         private float angle;
         public bool deactivate;
-        private PenumbraLight.PointLight light;
+        private Penumbra.PointLight light;
 
         public PointLight(Rectangle bounds, float intensity, int R, int G, int B, bool active, float offset, float fov = 360, double rotation = 0, bool deactivate = false)
             : base(null)
@@ -61,7 +61,7 @@ namespace MelneTia.Objects.LightSources
 
         public Light GetLight()
         {
-            this.light = new PenumbraLight.PointLight();
+            this.light = new Penumbra.PointLight();
             this.light.Color = this.lightColor;
             this.light.Intensity = this.lightIntensity + (float)(Math.Sin(this.counter) * this.intensityVariance);
             this.light.SetScale = (this.lightRange + (float)(Math.Sin(this.counter) * this.rangeVariance)) * 2;

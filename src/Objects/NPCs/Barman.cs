@@ -20,7 +20,7 @@ namespace MelneTia.Objects.NPCs
             AddState("idle", UpdateIdle);
             AddState("talk", UpdateTalk);
             ChangeState("idle");
-            SoundManager.CreateSound("Limpa copo", "Content/Sound/Level 0/Limpa copo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Limpa copo", "Content/Sound/Level 0/Limpa copo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         private int delayLimpaCopo;

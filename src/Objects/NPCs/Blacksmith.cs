@@ -19,7 +19,7 @@ namespace MelneTia.Objects.NPCs
             AddState("idle", UpdateIdle);
             AddState("talk", UpdateTalk);
             ChangeState("idle");
-            SoundManager.CreateSound("Bigorna", "Content/Sound/Level 0/Bigorna.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Bigorna", "Content/Sound/Level 0/Bigorna.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         void UpdateIdle()

@@ -41,8 +41,8 @@ namespace MelneTia.Objects.NPCs
             AddState("talk", UpdateTalk);
             AddState("waiting", () => { });
             ChangeState("idle");
-            SoundManager.CreateSound("Bigorna", "Content/Sound/Level 0/Bigorna.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("ItemCollect", "Content/Sound/All/item.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Bigorna", "Content/Sound/Level 0/Bigorna.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("ItemCollect", "Content/Sound/All/item.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

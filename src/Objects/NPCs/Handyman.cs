@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using MelneTia.Scenes;
-using FMODWrapper;
+using FMOD;
 #endregion
 
 namespace MelneTia.Objects.NPCs

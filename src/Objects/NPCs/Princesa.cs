@@ -6,7 +6,7 @@ using MelneTia.Engine.Utils;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Objects.NPCs
 {

@@ -41,9 +41,9 @@ namespace MelneTia.Objects.NPCs {
 
             InitializeItems(shopIndex);
 
-            SoundManager.CreateSound("shop_select", "Content/Sound/Hud/Selection.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("purchase", "Content/Sound/Hud/Purchase.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("exitShop", "Content/Sound/Hud/Close 1.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("shop_select", "Content/Sound/Hud/Selection.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("purchase", "Content/Sound/Hud/Purchase.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("exitShop", "Content/Sound/Hud/Close 1.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             
             spriteLayer = 2;
             lowPriority = true;
@@ -503,7 +503,7 @@ namespace MelneTia.Objects.NPCs {
             onPurchaseAction = onPurchase;
             this.description = description;
             Cost = cost;
-            SoundManager.CreateSound("buyError", "Content/Sound/Hud/Nope.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("buyError", "Content/Sound/Hud/Nope.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public virtual Shop.BuyResults OnPurchase() {

@@ -40,8 +40,8 @@ namespace MelneTia.Objects.NPCs
 
             MelneTia.Scenes.Sandbox.Self.AddObject(shop);
 
-            SoundManager.CreateSound("Dormindo", @"Content/Sound/Level 0/Dormindo.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Acordando", @"Content/Sound/Level 0/Acordando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Dormindo", @"Content/Sound/Level 0/Dormindo.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Acordando", @"Content/Sound/Level 0/Acordando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Initialize()

@@ -9,7 +9,7 @@ namespace MelneTia.Objects.Platforms
     using MelneTia.Objects.Particles;
     using MelneTia.Scenes;
     using Microsoft.Xna.Framework;
-    using PenumbraLight;
+    using Penumbra;
 
     internal class FallingPlatform : DynamicObject, IShadowCaster
     {
@@ -45,7 +45,7 @@ namespace MelneTia.Objects.Platforms
             this.ignoreCollisionWith.Add(typeof(GridBarrier));
             this.ignoreCollisionWith.Add(typeof(MusicNote));
 
-            SoundManager.CreateSound("plat_fall", "Content/Sound/All/plat_fall.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("plat_fall", "Content/Sound/All/plat_fall.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public void StartDragonBoss(Vector2 pos)

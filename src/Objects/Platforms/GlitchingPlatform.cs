@@ -11,7 +11,7 @@ namespace MelneTia.Objects.Platforms
     using MelneTia.Scenes;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
-    using PenumbraLight;
+    using Penumbra;
 
     internal class GlitchingPlatformTimer : Object2D
     {

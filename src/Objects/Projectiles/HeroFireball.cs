@@ -6,7 +6,7 @@ using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using static MelneTia.Scenes.Sandbox;
 
 namespace MelneTia.Objects.Projectiles

@@ -14,7 +14,7 @@ namespace MelneTia.Objects.Projectiles
             animation.SetAnimation("default");
             animation.flip = velocity.X > 0 ? SpriteEffects.None : SpriteEffects.FlipHorizontally;
             offset = animation.flip == SpriteEffects.FlipHorizontally ? new Point(0, 0) : new Point(0, 0);
-            SoundManager.CreateSound("Gelo quebrando", "Content/Sound/Level 6/Gelo quebrando.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Gelo quebrando", "Content/Sound/Level 6/Gelo quebrando.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
         }
 
         public override void Update(GameTime gameTime)

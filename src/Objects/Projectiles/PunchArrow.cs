@@ -19,8 +19,8 @@ namespace MelneTia.Objects.Projectiles
             lowPriority = true;
             spriteLayer = 3;
             SoundManager.CreateSound("Arrow_Hit", "Content/Sound/Level 1/arrow_hit.ogg",
-                FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("shieldBlock", "Content/Sound/heroi/shieldBlock.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("shieldBlock", "Content/Sound/heroi/shieldBlock.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
             ignoredTypes.Add(typeof(CustomMarker));
             ignoredTypes.Add(typeof(OnPositionCheck));
             ignoredTypes.Add(typeof(MelneTia.Objects.Enemies.Barrel));

@@ -5,7 +5,7 @@ using MelneTia.Objects.Enemies;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using static MelneTia.Scenes.Sandbox;
 
 namespace MelneTia.Objects.Projectiles
@@ -39,7 +39,7 @@ namespace MelneTia.Objects.Projectiles
             }
             animation.Scales = 1f;
 
-            SoundManager.CreateSound("SnakeFireball", "Content/Sound/Level 1/RedSnake_fireball.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("SnakeFireball", "Content/Sound/Level 1/RedSnake_fireball.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             lowPriority = true;
             spriteLayer = 4;

@@ -33,7 +33,7 @@ namespace OldSpriterImplementation.Monogame
 
                     if (file.Type == SpriterFileType.Sound)
                     {
-                        SoundManager.CreateSound(file.Name, "Content/" + path + ".wav", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+                        SoundManager.CreateSound(file.Name, "Content/" + path + ".wav", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
                         ProviderFactory.SetSound(Entity.Spriter, folder, file, file.Name);
                     }
                     else

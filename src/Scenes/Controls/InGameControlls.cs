@@ -64,9 +64,9 @@ namespace MelneTia.Scenes.Controls
         {
             pageBG = Loader.LoadTexture("Menu/bgsubMenu");
 
-            SoundManager.CreateSound("Selection", "Content/Sound/Hud/Selection.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Confirm 2", "Content/Sound/Hud/Confirm 2.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
-            SoundManager.CreateSound("Cancel", "Content/Sound/Hud/Cancel.ogg", FMODWrapper.MODE.LOOP_OFF | FMODWrapper.MODE._2D);
+            SoundManager.CreateSound("Selection", "Content/Sound/Hud/Selection.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Confirm 2", "Content/Sound/Hud/Confirm 2.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
+            SoundManager.CreateSound("Cancel", "Content/Sound/Hud/Cancel.ogg", FMOD.MODE.LOOP_OFF | FMOD.MODE._2D);
 
             backButton = new Object2D(Loader.LoadLanguageDependentTexture("Menu/Armario/botaoVoltar"));
             backButton.Position = new Vector2(445, 265);

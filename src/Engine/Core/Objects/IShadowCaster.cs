@@ -1,4 +1,4 @@
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Engine.Core.Objects
 {

@@ -3,7 +3,7 @@ using MelneTia.Engine.Core.Objects;
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using MelneTia.Objects.GameObjects;
 using MelneTia.Scenes;
 
@@ -90,7 +90,7 @@ namespace MelneTia.Engine.Core.Objects
         }
 
         #region LightSource
-        public PenumbraLight.Light GetLight()
+        public Penumbra.Light GetLight()
         {
             light.Color = new Color(255, 148, 190);
             light.Intensity = (this.intensity + (float)(Math.Sin(counter) * 0.05f)) * 1f;

@@ -1,7 +1,7 @@
 using MelneTia.Engine.Core.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 
 namespace MelneTia.Engine.Core.Particles
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using MelneTia.Engine.Core.Objects;
 using Microsoft.Xna.Framework.Graphics;
-using PenumbraLight;
+using Penumbra;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
 
 namespace MelneTia.Engine.Core.Particles

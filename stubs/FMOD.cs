@@ -1,4 +1,4 @@
-// Stand-in for the FMOD low-level C# wrapper (namespace FMODWrapper).
+// Stand-in for the FMOD low-level C# wrapper (namespace FMOD).
 // There is no audio device: nothing is heard, but every sound, channel and channel group keeps its state,
 // channel positions advance with the real clock (scaled by pitch, stopped while paused), loop points wrap them,
 // and System.update() delivers the SYNCPOINT and END callbacks.
@@ -9,7 +9,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 
-namespace FMODWrapper
+namespace FMOD
 {
     public enum RESULT
     {
