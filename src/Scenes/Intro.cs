@@ -109,8 +109,7 @@ namespace MelneTia.Scenes
             videoL.Update(gameTime);
             videoR.Update(gameTime);
 
-            uint tmp1 = countCanPlay++;
-            if (tmp1 > 180)
+            if (countCanPlay++ > 180)
             {
                 alphaVariation += 0.05f;
                 textAlpha = MathHelper.Lerp(textAlpha, 1f + (float)Math.Sin(alphaVariation) * 0.4f, 0.05f);
@@ -136,8 +135,7 @@ namespace MelneTia.Scenes
             }
             else
             {
-                uint tmp2 = countCanPlay++;
-                if (tmp2 > 120)
+                if (countCanPlay++ > 120)
                 {
                     logoAlpha += 0.1f;
                 }

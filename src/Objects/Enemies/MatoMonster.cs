@@ -96,16 +96,16 @@ namespace MelneTia.Objects.Enemies
             if (OnGround)
             {
                 //turn around
-                bool foo;
+                bool onSlope;
                 if (left)
                 {
                     if (!Sandbox.Self.LineCast(new Vector2(collisionBounds.Left, collisionBounds.Bottom), new Vector2(collisionBounds.Left, collisionBounds.Bottom + 24), 4))
                     {
                         left = false;
                     }
-                    if (Sandbox.Self.PointCast(new Point(collisionBounds.Left - 4, collisionBounds.Center.Y), out foo))
+                    if (Sandbox.Self.PointCast(new Point(collisionBounds.Left - 4, collisionBounds.Center.Y), out onSlope))
                     {
-                        if (!foo)
+                        if (!onSlope)
                         {
                             left = false;
                         }
@@ -117,10 +117,10 @@ namespace MelneTia.Objects.Enemies
                     {
                         left = true;
                     }
-                    if (Sandbox.Self.PointCast(new Point(collisionBounds.Right + 4, collisionBounds.Center.Y), out foo))
+                    if (Sandbox.Self.PointCast(new Point(collisionBounds.Right + 4, collisionBounds.Center.Y), out onSlope))
                     {
                         
-                        if (!foo)
+                        if (!onSlope)
                         {
                             left = true;
                         }

@@ -328,29 +328,29 @@ namespace MelneTia.Objects.GameObjects
                 return;
             }
 
-            Particle lol = new Particle(animation.spriteSheet, Position + new Vector2(-animation.source.Width / 2, -animation.source.Height / 2));
-            lol.alphaDecay = 0.07f;
-            lol.alpha = 0.7f;
-            lol.sourceRectangle = animation.source;
-            lol.origin = Origin;
+            Particle trail = new Particle(animation.spriteSheet, Position + new Vector2(-animation.source.Width / 2, -animation.source.Height / 2));
+            trail.alphaDecay = 0.07f;
+            trail.alpha = 0.7f;
+            trail.sourceRectangle = animation.source;
+            trail.origin = Origin;
             if (!cutscene73)
             {
-                lol.velocity.X = -2.5f;
+                trail.velocity.X = -2.5f;
                 if (dummy != null)
                 {
-                    lol.velocity.X = -dummy.speed;
+                    trail.velocity.X = -dummy.speed;
                 }
 
                 if (Controller.KeyDown(Command.RIGHT))
                 {
-                    lol.velocity.X += moveSpeed * (currentState.name.Contains("defesa") ? 0.5f : 1);
+                    trail.velocity.X += moveSpeed * (currentState.name.Contains("defesa") ? 0.5f : 1);
                 }
                 if (Controller.KeyDown(Command.LEFT))
                 {
-                    lol.velocity.X -= moveSpeed * (currentState.name.Contains("defesa") ? 0.5f : 1);
+                    trail.velocity.X -= moveSpeed * (currentState.name.Contains("defesa") ? 0.5f : 1);
                 }
             }
-            Sandbox.Self.particleLayers[1].AddSimpleParticle(lol);
+            Sandbox.Self.particleLayers[1].AddSimpleParticle(trail);
         }
 
         public override void Draw(SpriteBatch spriteBatch)
