@@ -97,7 +97,6 @@ namespace MelneTia.HUD
                 {
                     float air = drawAir*4;
                     air -= i;
-                    Color ppp = Color.White;
                     if (i == 0)
                     {
                         if (air < 0.5f)
@@ -128,8 +127,8 @@ namespace MelneTia.HUD
                     }
                     if (globalAirAlpha > 0.01f)
                     {
-                        spriteBatch.Draw(airContainer, new Vector2(88 + (19 * i), 41), ppp * globalAirAlpha);
-                        spriteBatch.Draw(airPoint, new Vector2(88 + (19 * i), 41), ppp * air * globalAirAlpha * airPointAlpha);
+                        spriteBatch.Draw(airContainer, new Vector2(88 + (19 * i), 41), Color.White * globalAirAlpha);
+                        spriteBatch.Draw(airPoint, new Vector2(88 + (19 * i), 41), Color.White * air * globalAirAlpha * airPointAlpha);
                     }
                 }
             }

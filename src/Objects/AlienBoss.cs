@@ -262,7 +262,7 @@ namespace MelneTia.Objects
 
             foreach (AlienTentacle alienTentacle in Sandbox.Self.GetObjects<AlienTentacle>())
             {
-                alienTentacle.Disapppear();
+                alienTentacle.Disappear();
             }
 
             Rectangle bounds = this.collisionBounds;
@@ -871,7 +871,7 @@ namespace MelneTia.Objects
             Sandbox.Self.RemoveObject(this);
             ChangeState("tentáculo_sumido", true);
         }
-        public void Disapppear()
+        public void Disappear()
         {
             ChangeState("tentáculo_sumindo", true);
         }
