@@ -1,4 +1,4 @@
-// Stand-in for the Penumbra 2D lighting library (the game's build of it, namespace Penumbra).
+// Stand-in for the Penumbra 2D lighting library (namespace Penumbra).
 // It keeps the lights and shadow hulls and lights the scene with a light map: the ambient colour
 // plus each enabled light's glow, multiplied over the scene. Hulls are kept but cast no shadows.
 using System;

@@ -11,18 +11,15 @@ namespace MelneTia.Objects.GameObjects {
         float speedY;
 
         Rectangle area;
-        int type;
 
         bool played;
 
         SuperHero shero;
 
-        static bool[][,] collisionData = new bool[5][,];
-        static Dictionary<Texture2D, bool[,]> textureCollisionData = new Dictionary<Texture2D, bool[,]>();
+        static Dictionary<Texture2D, bool[,]> collisionData = new Dictionary<Texture2D, bool[,]>();
 
         public BigMeteor(int textureType, Vector2 position, Rectangle area, float speedX, float speedY)
             : base(Loader.LoadTexture("Objects/meteoro" + textureType + (textureType == 1 ? RNG.NextInt(0, 3).ToString() : ""), Loader.ContentGroup.LEVEL)) {
-            type = textureType;
             this.area = area;
             Position = area.Center.ToVector2();
             this.speedX = speedX;
@@ -38,7 +35,7 @@ namespace MelneTia.Objects.GameObjects {
             shero = Sandbox.Self.GetObjects<SuperHero>()[0];
         }
 
-        void InitData(int type) {
+        void InitData() {
             bool[,] data = new bool[texture.Width, texture.Height];
             Color[] vals = new Color[texture.Width * texture.Height];
             texture.GetData(vals);
@@ -47,8 +44,7 @@ namespace MelneTia.Objects.GameObjects {
                     data[PX, PY] = !(vals[texture.Width * PY + PX] == Color.Transparent);
                 }
             }
-            collisionData[type] = data;
-            textureCollisionData[texture] = data;
+            collisionData[texture] = data;
         }
 
         public override void CalculateCollisionBounds() {
@@ -57,7 +53,7 @@ namespace MelneTia.Objects.GameObjects {
         }
 
         public override void Update(GameTime gameTime) {
-            if (!textureCollisionData.ContainsKey(texture)) InitData(type);
+            if (!collisionData.ContainsKey(texture)) InitData();
             if (onScreen) {
                 Position.X += speedX;
                 Position.Y += speedY;
@@ -96,7 +92,7 @@ namespace MelneTia.Objects.GameObjects {
             return 
                 ExtensionMethods.Between(p.X, 0f, texture.Width - 1f) && 
                 ExtensionMethods.Between(p.Y, 0f, texture.Height - 1f) && 
-                textureCollisionData[texture][p.X, p.Y];
+                collisionData[texture][p.X, p.Y];
         }
 
         public void VerifyColideSuperHero(SuperHero otherObject) {

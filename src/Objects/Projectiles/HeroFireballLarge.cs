@@ -1,7 +1,6 @@
 using MelneTia.Core;
 using MelneTia.Scenes;
 using Microsoft.Xna.Framework;
-using static MelneTia.Scenes.Sandbox;
 
 namespace MelneTia.Objects.Projectiles
 {

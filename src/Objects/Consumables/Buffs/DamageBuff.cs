@@ -9,12 +9,10 @@ namespace MelneTia.Objects.Consumables.Buffs
     class DamageBuff : Buff
     {
         AnimatedParticle swordAnim = null;
-        static DamageBuff latestBuff = null;
 
         public DamageBuff() : base(30*60)
         {
             Sandbox.Self.hero.damageDealtFactor = 2f;
-            latestBuff = this;
 
             swordAnim = new AnimatedParticle(Loader.LoadTexture("Particles/sword_anim", Loader.ContentGroup.LEVEL), Sandbox.Self.hero.Position, 8, 3, LoopType.LoopOnce);
             Sandbox.Self.particleLayers[(int)Particle.Layers.FgLight].AddSimpleParticle(swordAnim);
@@ -48,11 +46,10 @@ namespace MelneTia.Objects.Consumables.Buffs
 
         public override void OnBuffEnd()
         {
-            if (latestBuff == this)
+            if (!Sandbox.Self.hero.buffList.Exists(buff => buff is DamageBuff && buff != this))
             {
                 Sandbox.Self.hero.color = Color.White;
                 Sandbox.Self.hero.damageDealtFactor = 1f;
-                latestBuff = null;
             }
 
             base.OnBuffEnd();
