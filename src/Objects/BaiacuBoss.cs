@@ -730,7 +730,7 @@ namespace MelneTia.Objects
                 return;
             }
             ApplyGravity = true;
-            _timeToInflate = TotalTimeToInflate;
+            _timeToInflateDry = TotalTimeToInflate;
         }
 
         private void OnStartInflate() {

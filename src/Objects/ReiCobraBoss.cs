@@ -73,15 +73,15 @@ namespace MelneTia.Objects {
         private CarnivalSnakesBoss _carnivalSnakesBoss;
 
         public ReiCobraBoss(bool isCarnival = false) : base(null, null) {
-            var reader = new StreamReader(GetPath() + "/reicobra.scml");
-            var data = SpriterReader.Default.Read(reader.ReadToEnd());
-
-            var providerFactory = new DefaultProviderFactory<ISprite, string>(new Config());
-
             if (Sandbox.Self.nextWorld == 11)
                 _isCarnival = true;
             else
                 _isCarnival = false;
+
+            var reader = new StreamReader(GetPath() + "/reicobra.scml");
+            var data = SpriterReader.Default.Read(reader.ReadToEnd());
+
+            var providerFactory = new DefaultProviderFactory<ISprite, string>(new Config());
 
             if (_isCarnival)
                 RegisterTextures(data, "Enemies/DLC_BEACH/reicobra", providerFactory);

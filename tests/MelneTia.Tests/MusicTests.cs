@@ -141,7 +141,9 @@ namespace MelneTia.Tests
         public void VillageDoorLeadsIntoTheDlcOnlyWhileItIsAvailable()
         {
             Sandbox village = StartStage(0, 1);
-            Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("HeroiTemChaveDLCMortos", true);
+            // no key yet, but act 9-1 beaten: the door hands the key over
+            Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("HeroiTemChaveDLCMortos", false);
+            Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("act91Beaten", true);
             Rectangle area = village.hero.collisionBounds;
             area.Inflate(32, 32);
             area.Y -= 32;

@@ -307,6 +307,36 @@ namespace MelneTia.Tests
             Assert.True(Save.CurrentSave.saveInfo.globalSwitches.GetSwitchValue("Miniboss1Beaten"));
         }
 
+        // The puffer fish of act 3-6, inflated on the dry floor while the water is down: held where the rising water covers it, it stays dry
+        // for its whole time in the water, counted again after it was knocked out of the water and fell back in, before it is IdleBig
+        [Fact]
+        public void DryPufferFishKnockedOutOfTheWaterCountsItsTimeInTheWaterAgain()
+        {
+            Sandbox s = game.EnterAct(3, 6);
+            BaiacuBoss fish = s.GetObjects<BaiacuBoss>().Single();
+            MovableWaterArea water = s.GetObjects<MovableWaterArea>().Single();
+            FieldInfo area = typeof(WaterArea).GetField("Area", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo state = typeof(Enemy).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<bool> dry = () => (string)state.FieldType.GetField("name").GetValue(state.GetValue(fish)) == "IdleBigDry";
+            Func<float, Func<bool>, int, int> holdAt = (y, until, max) =>
+            {
+                int frames = 0;
+                for (; frames < max && !until(); frames++)
+                {
+                    fish.Position = new Vector2(480, y);
+                    fish.Velocity = Vector2.Zero;
+                    game.Frames(1);
+                }
+                return frames;
+            };
+            Assert.True(game.RunUntil(() => ((Rectangle)area.GetValue(water)).Y == 400, 600));
+            fish.ChangeState("IdleBigDry");
+            holdAt(350, () => ((Rectangle)area.GetValue(water)).Y < 330, 900);
+            Assert.Equal(20, holdAt(350, () => !dry(), 20));
+            holdAt(200, () => false, 5);
+            Assert.InRange(holdAt(350, () => !dry(), 100), 40, 99);
+        }
+
         // The trap room miniboss (act 4-6) as the portal of 4-3 enters it, fought from x 300: the boomerang thrown up at the mask until it breaks,
         // then the crystal that comes out hooked down and struck; its fight shortened to two hit points, one a round
         [Fact]

@@ -7,7 +7,7 @@ class IceBlockKillArea : EventTrigger
 {
     public IceBlockKillArea(Rectangle area, string condition, bool ignoreHero, string spawnPointName) : base (area)
     {
-        Sandbox.Self.AddObject(new MinecartKillTrigger(area, condition, ignoreHero, spawnPointName));
+        Sandbox.Self.AddObject(new IceBlockKillTrigger(area, condition, ignoreHero, spawnPointName));
         kill = true;
     }
 

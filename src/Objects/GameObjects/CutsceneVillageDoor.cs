@@ -121,6 +121,9 @@ namespace MelneTia.Objects.GameObjects
                     return;
                 }
 
+                if (Save.CurrentSave.saveInfo.globalSwitches.GetSwitch("act91Beaten").value)
+                    Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("HeroiTemChaveDLCMortos", true);
+
                 bool hasKey = Save.CurrentSave.saveInfo.globalSwitches.GetSwitch("HeroiTemChaveDLCMortos").value;
                 if (hasKey == false)
                 {
@@ -138,9 +141,6 @@ namespace MelneTia.Objects.GameObjects
                     }
                     return;
                 }
-
-                if (Save.CurrentSave.saveInfo.globalSwitches.GetSwitch("act91Beaten").value)
-                    Save.CurrentSave.saveInfo.globalSwitches.SetSwitch("HeroiTemChaveDLCMortos", true);
 
                 Hero hero = otherObject as Hero;
                 if (hero.currentState.name == "idle_locked")

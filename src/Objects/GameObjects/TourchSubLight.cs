@@ -50,7 +50,7 @@ namespace MelneTia.Objects.GameObjects
 			light.Intensity = intensity + (float) Math.Sin(counter) * 0.05f;
 			light.SetScale = radius * 2f;
 			light.Enabled = true;
-			light.Position = new Vector2(Position.X + 16f, -Position.Y - 16f);
+			light.Position = new Vector2(Position.X + 16f, Position.Y + 16f);
 			light.ShadowType = Sandbox.Self.shadowtype;
 			light.CastsShadows = false;
 			return light;
@@ -65,7 +65,7 @@ namespace MelneTia.Objects.GameObjects
 			}
 			light.Intensity = 0.1f + MathHelper.Clamp(intensity * 0.2f + (float) Math.Sin(counter) * 0.05f, 0f, 1f);
 
-			light.Position = new Vector2(Position.X + 16f, -Position.Y - 16f);
+			light.Position = new Vector2(Position.X + 16f, Position.Y + 16f);
 		}
 	}
 }
